@@ -1,0 +1,144 @@
+using UnityEngine;
+
+public class AnimatedObject : MonoBehaviour
+{
+	private GameObject mObject;
+	private AnimatedObjectData mData;
+
+	public bool Updating
+	{
+		get
+		{
+			return (ActionsManager.SharedInstance.GetCurrentPlayingAction(mObject, null) != null);
+		}
+	}
+
+	/// <summary>
+	/// Adds the action-event controllers to pGO and, for low-quality shadows only, attaches a
+	/// ground shadow sized from the model's BoxCollider. pGO needs a child named "Model".
+	/// </summary>
+	public static GameObject CreateAnimatedObject(GameObject pGO, ActionsData kActionsData, string strLayer, bool bCreateShadow = true)
+	{
+		GameObject gameObject = null;
+		if (pGO != null)
+		{
+			gameObject = pGO;
+			AEEventsController controller = gameObject.AddComponent<AEEventsController>();
+			gameObject.AddComponent<AEParticlesController>();
+			gameObject.AddComponent<AEProjectilesController>();
+			gameObject.AddComponent<AETrailsController>();
+			gameObject.AddComponent<AEDecorationsController>();
+			gameObject.AddComponent<AESceneEffectsController>();
+			if (kActionsData != null)
+			{
+				controller.SetActionsDataRelated(kActionsData);
+			}
+			GameObject modelGameObject = gameObject.transform.Find("Model").gameObject;
+			CharacterHeightModifier component = modelGameObject.AddComponent<CharacterHeightModifier>();
+			component.IsCreature = false;
+			if (bCreateShadow)
+			{
+				GameObject original = null;
+				GameObject obj4 = null;
+				if (!GlobalConfiguration.QUALITY_HIGH_SHADOWS)
+				{
+					obj4 = (GameObject)Resources.Load("Scene/Decorations/GroundShadows/GroundShadows");
+				}
+				if (obj4)
+				{
+					original = Object.Instantiate<GameObject>(obj4);
+					original.GetComponentInChildren<GroundShadowModifier>().enabled = true;
+					if (original.GetComponentInChildren<GroundShadowModifierHighQuality>() != null)
+					{
+						original.GetComponentInChildren<GroundShadowModifierHighQuality>().enabled = false;
+					}
+					original.transform.SetParent(modelGameObject.transform, false);
+					original.transform.localPosition = Vector3.zero;
+					original.transform.localRotation = Quaternion.identity;
+					GroundShadowModifier modifier2 = original.GetComponent<GroundShadowModifier>();
+					if (modifier2)
+					{
+						BoxCollider collider = modelGameObject.GetComponent<BoxCollider>();
+						// The collider bounds are rotated into the root's frame and flattened to
+						// the ground. They are then divided by the model scale because the shadow
+						// is parented under the model.
+						Vector3 center = gameObject.transform.rotation * collider.bounds.center;
+						center.y = 0f;
+						Vector3 size = collider.bounds.size;
+						center.x *= 1f / modelGameObject.transform.localScale.x;
+						center.y *= 1f / modelGameObject.transform.localScale.y;
+						center.z *= 1f / modelGameObject.transform.localScale.z;
+						size.x *= 1f / modelGameObject.transform.localScale.x;
+						size.y *= 1f / modelGameObject.transform.localScale.y;
+						size.z *= 1f / modelGameObject.transform.localScale.z;
+						// This check comes after collider.bounds has been read, so a missing
+						// collider fails above and the fallback size is not reached.
+						if (collider)
+						{
+							modifier2.SetDefaultOffsetAndScale(center, size);
+						}
+						else
+						{
+							modifier2.SetDefaultOffsetAndScale(Vector3.zero, new Vector3(10f, 1f, 10f));
+						}
+						controller.SetGroundShadowLogic(modifier2);
+					}
+				}
+			}
+			UIUtils.setLayer(modelGameObject, strLayer, null, -1, false);
+		}
+		return gameObject;
+	}
+
+	/// <summary>
+	/// Unknown skus leave mObject null, so later idle or clean calls act on nothing.
+	/// </summary>
+	public void create(string _sku)
+	{
+		if (AnimatedObjectCollection.Instance.exists(_sku))
+		{
+			this.mData = AnimatedObjectCollection.Instance.get(_sku);
+			GameObject original = Resources.Load("Scene/Objects/" + this.mData.AnimationPath) as GameObject;
+			ActionsData kActionsData = (ActionsData)Resources.Load("Scene/Objects/" + this.mData.FileName + "/ActionsData/" + AEEditorManager.c_strActionsDataDataFile);
+			if (original != null)
+			{
+				this.mObject = CreateAnimatedObject(Object.Instantiate<GameObject>(original), kActionsData, "Models", false);
+				this.mObject.transform.SetParent(base.transform, false);
+			}
+		}
+	}
+
+	public bool contains(GameObject _go)
+	{
+		if (_go != null)
+		{
+			// Walks up the parents, so a deep child of this object counts.
+			for (Transform transform = _go.transform; transform != null; transform = transform.parent)
+			{
+				if (transform == base.transform)
+				{
+					return true;
+				}
+			}
+		}
+		return false;
+	}
+
+	public void idle(float _offset = 0)
+	{
+		this.__playAction("ACTION_IDLE", false, _offset);
+	}
+
+	public void clean()
+	{
+		if (this.mObject != null)
+		{
+			this.mObject.GetComponent<AEEventsController>().CleanActions();
+		}
+	}
+
+	private void __playAction(string _action, bool _critical, float _offset = 0)
+	{
+		ActionsManager.SharedInstance.PlayAction(this.mObject, _action, _critical, 1f, _offset, false, false, -1, "{}");
+	}
+}

@@ -1,0 +1,16 @@
+	/// <summary>
+	/// Generic class to handle pair elemnts 
+	/// </summary>
+	public class Pair<T, U> 
+	{ 
+	     public Pair() { } 
+	  
+	     public Pair(T first, U second) 
+	     { 
+	         this.First = first; 
+	         this.Second = second; 
+	     } 
+	  
+	     public T First { get; set; } 
+	     public U Second { get; set; } 
+	} 

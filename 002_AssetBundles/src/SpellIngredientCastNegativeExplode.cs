@@ -1,0 +1,111 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+/// <summary>
+/// Rival-targeting instant effect that detonates bombs on targets using "amount".
+/// </summary>
+public class SpellIngredientCastNegativeExplode : ISpellIngredient
+{
+	public static readonly string sName = "explode";
+
+	private SpellIngredientCastNegativeExplode()
+	{
+	}
+
+	private SpellIngredientCastNegativeExplode( ISpellIngredient.TIngredient _ingredient )
+	{
+		mTarget = _ingredient.TargetEnum;
+	}
+
+	#region IActionIngredient implementation
+
+	public override ISpellIngredient.eTeam			Team				{ get { return ISpellIngredient.eTeam.				E_RIVAL; } }
+	public override ISpellIngredient.eType			Type				{ get { return ISpellIngredient.eType.				E_EXPLODE; } }
+	public override ISpellIngredient.eUpdateType	UpdateType			{ get { return ISpellIngredient.eUpdateType.		E_INSTANT; } }
+	public override bool							Groupable			{ get { return false; } }
+	public override bool							KeepOnlyLatest		{ get { return true; } }
+	public override string 							Name				{ get { return sName; } }
+	public override ISpellIngredient.eFamily		Family				{ get { return ISpellIngredient.eFamily.			E_CAST_NEGATIVE; } }
+
+	/// <summary>
+	/// 	Little factory that checks if it the ingredient has a valid Name and creates it in such a case.
+	/// </summary>
+	/// <param name='_asAvatar'>
+	/// 	TRUE if it is a skill for an avatar, FALSE otherwise.
+	/// </param>
+	/// <param name="_ingredient">The ingredient definition.</param>
+	public static ISpellIngredient getValidIngredient( bool _asAvatar, ISpellIngredient.TIngredient _ingredient)
+	{
+		if (_ingredient.Type != sName)
+			return null;
+
+		// Only rival target kinds are allowed.
+		if (!__checkTargetsOr( _ingredient.TargetEnum, ISpellIngredient.TIngredient.eTarget.E_ALL, ISpellIngredient.TIngredient.eTarget.E_ALL_MINUS_ONE, ISpellIngredient.TIngredient.eTarget.E_ONE, ISpellIngredient.TIngredient.eTarget.E_RANDOM ))
+			return null;
+
+		return new SpellIngredientCastNegativeExplode(_ingredient);
+	}
+		
+	/// <summary>
+	/// Configure the ingredient with the given params.
+	/// </summary>
+	/// <param name="_params">Params.</param>
+	/// <param name="_skillUps">Skill ups.</param>
+	protected override bool __configure(string[] _params, List<ISpellIngredientSkillUp> _skillUps)
+	{
+        // Amount is required, and skill-ups adjust it after it is parsed.
+        if (FileUtils.getParam(_params, "amount") != string.Empty)
+		{
+            mAmount = float.Parse( FileUtils.getParam( _params, "amount" ) );
+            __updateAmount( _skillUps);
+            return true;
+		}
+		return false;
+	}
+		
+
+	/// <summary>
+	/// 	Create a clone of this ingredient.
+	/// </summary>
+	/// <returns>A clone of this ingredient.</returns>
+	public override ISpellIngredient clone()
+	{
+		SpellIngredientCastNegativeExplode nuevo = new SpellIngredientCastNegativeExplode();
+		return __clone(nuevo);
+	}
+
+    protected override void __getReceivers( ref Dictionary< GameObject, List< IReceiver > > _receivers )
+    {
+        mAction.mLauncher.prepareCastExplode(mAction.mTargets, this, ref _receivers);
+    }
+
+	protected override void __executeIngredient()
+	{
+        mAction.mLauncher.castSpell( mAction.mTargets, true, true );
+	}
+
+	public override string getAction()
+	{
+        return mAction.mLauncher.castSpell(mAction.mTargets, false, true);
+	}
+
+	protected override bool __canExecute()
+	{
+		return true;
+	}
+
+    /// <summary>
+    /// Usable only if some rival target carries a bomb. Returns false with no targets.
+    /// </summary>
+    public override bool canUse(CharacterActions _character)
+    {
+		List<GameObject> targets = getTargets( _character.IsEnemy, Team );
+		foreach( GameObject go in targets )
+		{
+			if ( go.GetComponent<Creature>().hasBomb() )
+				return true;
+		}
+		return false;
+    }
+	#endregion
+}
