@@ -105,6 +105,8 @@ public class Debug
 			return sInstance;
 		}
 	}
+
+	public static bool isDebugBuild { get { return UnityEngine.Debug.isDebugBuild; } }
 	
 	public static void Log(object _message)
 	{

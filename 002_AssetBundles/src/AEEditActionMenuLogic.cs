@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using CaletyCSLib;
 
 public class AEEditActionMenuLogic : MonoBehaviour
 {
@@ -164,7 +163,7 @@ public class AEEditActionMenuLogic : MonoBehaviour
     }
 
 
-    AE3DAxis.Set3DAxisActive(false);
+    AE3DAxis.Set3DAxisActive(false, Vector3.zero);
     AEEditorManager.s_eEditorState = AEEditorManager.EEditorState.E_EDITOR_STATE_ACTIONS_LIST;
   }
 

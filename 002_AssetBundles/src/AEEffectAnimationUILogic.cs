@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using CREngine.RealTime;
 
 public class AEEffectAnimationUILogic : IAEEffectUILogic {
     public DeltaTimer m_kResetDurationTimer;

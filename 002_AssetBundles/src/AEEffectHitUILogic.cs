@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using CreativeSpore.RpgMapEditor;
 
 public class AEEffectHitUILogic : IAEEffectUILogic
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using SimpleJSON;
 using UnityEngine.UI;
-using CaletyDataType;
 
 public class AEEffectTransformUILogic : IAEEffectUILogic {
 	public DeltaTimer m_kResetDurationTimer;

@@ -30,7 +30,7 @@ public class AEParticlesController : MonoBehaviour
         if (string.IsNullOrEmpty(bundleID))
             return Resources.Load(strParticlePath) as GameObject;
         else
-            return AssetBundleManagerImpl.Instance.LoadAsset(strParticlePath, bundleID) as GameObject;
+            return AssetBundleManagerImpl.Instance.LoadAsset(bundleID, strParticlePath) as GameObject;
     }
 
     /*
@@ -75,7 +75,7 @@ public class AEParticlesController : MonoBehaviour
 		// the last non-main name is kept whole.
 		for(int i = 0, iSceneCount = SceneManager.sceneCount; i < iSceneCount; ++i)
 		{
-			Scene kIthScene = SceneManager.GetSceneAt(i);
+			UnityEngine.SceneManagement.Scene kIthScene = SceneManager.GetSceneAt(i);
 
 			// Keep main scenes, as opened together with actions editor
 			if(	kIthScene.name != "ActionsEditor" &&

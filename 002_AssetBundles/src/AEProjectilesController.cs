@@ -45,7 +45,7 @@ public class AEProjectilesController : MonoBehaviour
         if (string.IsNullOrEmpty(bundleID))
             return Resources.Load(strProjectilePath) as GameObject;
         else
-            return AssetBundleManagerImpl.Instance.LoadAsset(strProjectilePath, bundleID) as GameObject;
+            return AssetBundleManagerImpl.Instance.LoadAsset(bundleID, strProjectilePath) as GameObject;
     }
 
     /*

@@ -197,7 +197,7 @@ public class AESceneSelectorMenuLogic : MonoBehaviour
 	{
 		if (m_bNeedToCheckNewScene && m_strLastSceneLoaded.Length > 0)
 		{
-			Scene newSceneFound = SceneManager.GetSceneByName (m_strLastSceneLoaded);
+			UnityEngine.SceneManagement.Scene newSceneFound = SceneManager.GetSceneByName (m_strLastSceneLoaded);
 			if (newSceneFound.IsValid() && newSceneFound.isLoaded)
 			{
 				m_bNeedToCheckNewScene = false;

@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using System;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
-using FullSerializer;
 using SimpleJSON;
 
 

@@ -33,7 +33,7 @@ public class AETrailsController : MonoBehaviour
         if ( string.IsNullOrEmpty(bundleID)  )
             return Resources.Load(strTrailPath) as GameObject;
 
-        return AssetBundleManagerImpl.Instance.LoadAsset(strTrailPath, bundleID) as GameObject;
+        return AssetBundleManagerImpl.Instance.LoadAsset(bundleID, strTrailPath) as GameObject;
     }
 
     private AETrail CreateTrail(GameObject kTrailParent, string strTrailPath, Transform kBoneInitPoint = null, Transform kBoneEndPoint = null)

@@ -14,9 +14,9 @@ public class AchievementCompleted : MonoBehaviour
 		{
 			if(t.name == "IconShad" || t.name == "Icon")
 			{
-				// Only E_INSTANT shows the medal and achievement text; every other mission type
+				// Only E_ACHIEVEMENT shows the medal and achievement text; every other mission type
 				// falls through to the missions icon and mission text.
-				if( _type == IMission.eMissionType.E_INSTANT )
+				if( _type == IMission.eMissionType.E_ACHIEVEMENT )
 				{
 					UIUtils.loadRawImageKeepingHeightAR(t.gameObject, "UI/Assets/Icons/medal");
 				}
@@ -27,7 +27,7 @@ public class AchievementCompleted : MonoBehaviour
 			}
 			else if (t.name == "Text")
 			{
-				if( _type == IMission.eMissionType.E_INSTANT )
+				if( _type == IMission.eMissionType.E_ACHIEVEMENT )
 				{
 					t.GetComponent<Text>().text = TranslationsManager.Instance.get("TID_ACHIEVEMENT_COMPLETED", string.Empty, string.Empty, string.Empty);
 				}

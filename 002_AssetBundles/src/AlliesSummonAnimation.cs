@@ -1,5 +1,4 @@
 using UnityEngine;
-using JALVEDOR.ExternalLibraries.Calety.Chrono;
 
 public class AlliesSummonAnimation : SummonAnimation
 {

@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using CaletyConstants;
-using CaletyGame;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -201,7 +201,7 @@ public class Avatar : CharacterActions {
 					// All receivers are grouped under this avatar's own GameObject key.
 					if(!_receivers.ContainsKey(gameObject))
 						_receivers.Add(gameObject, new List<IReceiver>());
-					_receivers[gameObject].Add(new ReceiverAttack(_target, false, _currentDamage, false));
+					_receivers[gameObject].Add(new ReceiverAttack(_target, false, _currentDamage, false, this));
 					_hit = true;
 				}
 			}
@@ -397,12 +397,12 @@ public class Avatar : CharacterActions {
 	
 	public void preloadAllParticleSpells(GameObject _container)
 	{
-		ActionsManager.SharedInstance.PreloadParticleSpells(mAnimator.Prefab, _container);
+		ActionsManager.SharedInstance.PreloadParticleSpells(mAnimator.Prefab, _container, string.Empty);
 	}
 	
 	public void preloadAllSounds(GameObject _container)
 	{
-		ActionsManager.SharedInstance.PreloadSounds(mAnimator.Prefab, _container);
+		ActionsManager.SharedInstance.PreloadSounds(mAnimator.Prefab, _container, string.Empty);
 	}
 	
 	public bool ProgressBarVisible

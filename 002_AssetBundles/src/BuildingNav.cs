@@ -243,7 +243,7 @@ public class BuildingNav : MonoBehaviour, IPointerEnterHandler, IPointerExitHand
     {
         if (mGOName != null)
         {
-            mGOName.GetComponent<Text>().text = TranslationsManager.Instance.get(CityBuildingManager.TID(mType));
+            mGOName.GetComponent<Text>().text = TranslationsManager.Instance.get(CityBuildingManager.TID(mType, false));
 
             if (mGOName.GetComponent<TextModifier>() != null)
                 mGOName.GetComponent<TextModifier>().update();

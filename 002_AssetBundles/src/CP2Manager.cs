@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using UnityEngine;
-using AOT;
 using UnityEngine.UI;
 
 /// <summary>

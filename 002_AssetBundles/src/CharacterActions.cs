@@ -143,7 +143,7 @@ public abstract class CharacterActions : MonoBehaviour
 	/// is passed along too. The shared mAnimPrefabs list gets refilled on each call, so it must not
 	/// be kept between calls.
 	/// </summary>
-	public void playAction(List<Creature> _targets, string _action, bool _critical, float _speed, float _offset, bool _killPreviousActions = false, bool _onlyIfNothingIsPlayed = false)
+	public void playAction(List<Creature> _targets, string _action, bool _critical = false, float _speed = 1f, float _offset = 0f, bool _killPreviousActions = false, bool _onlyIfNothingIsPlayed = false)
 	{
 		// This only logs. An idle request on a dead creature still gets played.
 		if (IsDead && _action == "ACTION_IDLE")
@@ -180,7 +180,7 @@ public abstract class CharacterActions : MonoBehaviour
 	/// false only dead ones. When _targets is null, mTargets keeps whatever the previous call left
 	/// in it.
 	/// </summary>
-	public string castSpell(List<Creature> _targets, bool _execute, bool _alive)
+	public string castSpell(List<Creature> _targets, bool _execute = true, bool _alive = true)
 	{
         if (_targets != null)
         {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using FKAEditorExport;
 
 public class CharacterHelper
 {

@@ -153,7 +153,7 @@ public class CrossPromo2Android : CP2Interface
 	/// Android start-up that takes the activity handle. The language and country overload below
 	/// does nothing on this platform, so callers must use this one.
 	/// </summary>
-	public void InitCrossPromo (IntPtr androidActivity,string _gameCode,
+	public override void InitCrossPromo (IntPtr androidActivity,string _gameCode,
 	                            int _daysInstall,
 	                            int _retention,
 	                            int _level,
@@ -396,7 +396,7 @@ public class CrossPromo2Android : CP2Interface
 			}
 		}
 
-	public void subscribeEvents()
+	public override void subscribeEvents()
 	{
 
 		crosspromo_moreGamesOpened_Event += moreGamesOpenedEvent;
@@ -445,7 +445,7 @@ public class CrossPromo2Android : CP2Interface
 	/// <summary>
 	/// This removes the managed handlers from the events. No native call is made here.
 	/// </summary>
-	public void unsubscribeEvents()
+	public override void unsubscribeEvents()
 	{
 
 

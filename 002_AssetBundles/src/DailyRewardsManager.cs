@@ -4,7 +4,6 @@ using System.IO;
 using System.Collections.Generic;
 using System.Linq;
 using SimpleJSON;
-using CaletyCsLib.Utils;
 
 public class DailyRewardsManager : IContentManager
 {

@@ -3,8 +3,6 @@ using System.IO;
 
 using System.Collections.Generic;
 
-using CaletyConstants;
-using CaletyEnums;
 
 public class GDCManager : MonoBehaviour {
 	

@@ -33,6 +33,8 @@ public class GameContext
 				// The native and Android initialisation below runs only when the host is created
 				// here, never when an existing one is reused.
 				pGameObjectContext = new GameObject( "GameContext" );
+				// The managers initialised below add their components to this host through SharedInstance.
+				s_pInstance.m_pGameContext = pGameObjectContext;
 
 				// DontDestroyOnLoad is only allowed in play mode, so it is skipped in edit mode.
 				if( Application.isPlaying )

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using SimpleJSON;
 using System.Collections;
 using System.Collections.Generic;
-using CaletyOriginalUnityNativeToolkit.General;
 using Facebook.Unity;
 using System;
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using SimpleJSON;
 using System.Collections.Generic;
-using CaletyOriginalUnityNativeToolkit.General;
 
 public partial class GameSessionManager : MonoBehaviour
 {	

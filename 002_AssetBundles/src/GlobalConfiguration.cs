@@ -34,5 +34,24 @@ public class GlobalConfiguration
 	/// tutorials.
 	/// </summary>
 	public static bool TUTORIAL_ENABLED					= true;
-	
+
+	// Shadow quality, from plain shadows up to 8x8 PCF; SHADOW_TYPE holds it as an int.
+	public enum EShadowType
+	{
+		SIMPLE = 1,
+		NO_PCF,
+		PCF_2x,
+		PCF_3x,
+		PCF_4x,
+		PCF_5x,
+		PCF_6x,
+		PCF_7x,
+		PCF_8x
+	}
+
+	// Antialias modes as stored in ANTIALIAS.
+	public static class AntiAliasType
+	{
+		public const int NONE = 0;
+	}
 }

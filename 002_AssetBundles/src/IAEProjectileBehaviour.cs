@@ -5,7 +5,7 @@ using SimpleJSON;
 /// Base for projectile movement strategies; a behaviour does nothing until
 /// ConfigureProjectileBehaviour has run.
 /// </summary>
-public abstract class IAEProjectileBehaviour
+public abstract class IAEProjectileBehaviour : UnityEngine.Object
 {
     protected GameObject m_kProjectileGO;
     protected GameObject m_kTargetGO;

@@ -80,27 +80,27 @@ public abstract class IRange {
                     int numberIni = int.Parse(split[0].Substring(indexIniBracket + 1, indexDotDot - indexIniBracket - 1));
                     int numberEnd = int.Parse(split[0].Substring(indexDotDot + 2, indexEndBracket - indexDotDot - 2));
 
-                    Range.IIntervalLimit startingInterval;
+                    RangeInterval.IIntervalLimit startingInterval;
                     if (hasIniBracket)
                     {
-                        startingInterval = new Range.IIntervalLimitStartContaining(numberIni);
+                        startingInterval = new RangeInterval.IIntervalLimitStartContaining(numberIni);
                     }
                     else
                     {
-                        startingInterval = new Range.IIntervalLimitStartNoContaining(numberIni);
+                        startingInterval = new RangeInterval.IIntervalLimitStartNoContaining(numberIni);
                     }
 
-                    Range.IIntervalLimit endingInterval;
+                    RangeInterval.IIntervalLimit endingInterval;
                     if (hasEndBracket)
                     {
-                        endingInterval = new Range.IIntervalLimitEndContaining(numberEnd);
+                        endingInterval = new RangeInterval.IIntervalLimitEndContaining(numberEnd);
                     }
                     else
                     {
-                        endingInterval = new Range.IIntervalLimitEndNoContaining(numberEnd);
+                        endingInterval = new RangeInterval.IIntervalLimitEndNoContaining(numberEnd);
                     }
 
-                    return new Range(startingInterval, endingInterval);
+                    return new RangeInterval(startingInterval, endingInterval);
                 }
             }
         }

@@ -23,6 +23,7 @@ public abstract class ISpellIngredient
     {
         E_RIVAL,
         E_MINE,
+        E_ALL,
         E_ERROR//EVIL!!!
     }
 
@@ -1017,7 +1018,7 @@ public abstract class ISpellIngredient
     #region TIngredient class
     public class TIngredient
     {
-        public enum eTarget { E_ONE, E_ALL, E_RANDOM, E_SELF, E_ALL_MINUS_ONE, E_ALL_MINUS_SELF, E_ONE_MINUS_SELF, E_ERROR /*EVIL!!*/ };
+        public enum eTarget { E_ONE, E_ALL, E_RANDOM, E_SELF, E_ALL_MINUS_ONE, E_ALL_MINUS_SELF, E_ONE_MINUS_SELF, E_AVATAR, E_ERROR /*EVIL!!*/ };
 
         private string mType;
         private string mTarget;

@@ -6,7 +6,7 @@ using UnityEngine;
 /// entries, keyed either by item code string or by the entry's GameObject, and fill the box from a
 /// selection.
 /// </summary>
-public abstract class IUIScrollListFilterType {
+public abstract class IUIScrollListFilterType : UnityEngine.Object {
 	//------------------------------------------------------------------//
 	// MEMBERS															//
 	//------------------------------------------------------------------//

@@ -20,7 +20,8 @@ public class InboxTray
 			ubi = 6, // valdemex
 			unknown = 7,
 			inb = 8, // inbox
-			btl = 9 // battle
+			btl = 9, // battle
+			COUNT
 		};
 
 		public enum eVisualTimeType

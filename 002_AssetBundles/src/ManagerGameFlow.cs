@@ -1883,12 +1883,12 @@ public class ManagerGameFlow : MonoBehaviour
 					
 					TrackingStatesManager.Instance.startLoadingBattle();
 
-					if(mTransition.mParam3.Length != 0)
+					if(mTransition.mParam4.Length != 0)
 					{
 						mAllyAvatar = bool.Parse(mTransition.mParam4);
 					}
 					
-					if(mTransition.mParam4.Length != 0)
+					if(mTransition.mParam5.Length != 0)
 					{
 						mEnemyAvatar = bool.Parse(mTransition.mParam5);
 					}
@@ -3108,7 +3108,7 @@ public class ManagerGameFlow : MonoBehaviour
 			{
 				string strFlurryKey = "FLURRY_API_KEY_DEV";
 				// Only the production build environment uses the production Flurry key.
-				if( kCaletySettings.m_iBuildEnvironmentSelected  == (int)CaletySettings.eEnvironments.EEnv_Prod )
+				if( kCaletySettings.m_iBuildEnvironmentSelected  == (int)CaletyConstants.eBuildEnvironments.BUILD_PRODUCTION )
 				{
 					strFlurryKey = "FLURRY_API_KEY_PROD";
 				}
@@ -3165,8 +3165,8 @@ public class ManagerGameFlow : MonoBehaviour
 			ContentDeltaManager.SharedInstance.Initialise((string)"AssetsLUT/assetsLUT",(string)ServerManager.SharedInstance.GetServerConfig().m_strServerApplicationSecretKey);
 
 			CaletySettings kCaletySettings = (CaletySettings)Resources.Load("CaletySettings");
-			// Server CRCs are reviewed only in environments ordered below Cert.
-			if( (kCaletySettings != null) && (kCaletySettings.m_iBuildEnvironmentSelected < (int)CaletySettings.eEnvironments.EEnv_Cert) )
+			// Server CRCs are reviewed only in environments ordered below stage QC.
+			if( (kCaletySettings != null) && (kCaletySettings.m_iBuildEnvironmentSelected < (int)CaletyConstants.eBuildEnvironments.BUILD_STAGE_QC) )
 			{
 				List<string> strContentFolders = new List<string>();
 				strContentFolders.Add("Languages");

@@ -26,7 +26,7 @@ public abstract class ManagerGameFlowActionGameAction : IManagerGameFlowAction
 	{
 		get
 		{
-			return ( ServerManager.SharedInstance.GetServerConfig().m_eBuildEnvironment < ServerData.ServerConfig.eBuildEnvironment.PRODUCTION );
+			return ( ServerManager.SharedInstance.GetServerConfig().m_eBuildEnvironment < CaletyConstants.eBuildEnvironments.BUILD_PRODUCTION );
 		}
 	}
 	

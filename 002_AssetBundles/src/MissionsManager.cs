@@ -1193,11 +1193,11 @@ public class MissionsManager : IContentManager
 		if (data != null) {
 			// Sacarme sku a CreatureData
 			IMission.eElement elem = IMission.CategoryElementStrToEnum(data.Element);
-			if (elem == IMission.eElement.E_NONE) {
+			if (elem == IMission.eElement.E_ANY) {
 				return;
 			}
 			IMission.eClass charClass = IMission.CategoryClassStrToEnum(data.Class);
-			if (charClass == IMission.eClass.E_NONE) {
+			if (charClass == IMission.eClass.E_ANY) {
 				return;
 			}
 			__summonCreature(elem, charClass);
@@ -1226,11 +1226,11 @@ public class MissionsManager : IContentManager
 		if (data != null) {
 			// Sacarme sku a CreatureData
 			IMission.eElement elem = IMission.CategoryElementStrToEnum(data.Element);
-			if (elem == IMission.eElement.E_NONE) {
+			if (elem == IMission.eElement.E_ANY) {
 				return;
 			}
 			IMission.eClass charClass = IMission.CategoryClassStrToEnum(data.Class);
-			if (charClass == IMission.eClass.E_NONE) {
+			if (charClass == IMission.eClass.E_ANY) {
 				return;
 			}
 			__obtainCreature(elem, charClass);
@@ -1279,11 +1279,11 @@ public class MissionsManager : IContentManager
 		if (data != null) {
 			// Sacarme sku a CreatureData
 			IMission.eElement elem = IMission.CategoryElementStrToEnum(data.Element);
-			if (elem == IMission.eElement.E_NONE) {
+			if (elem == IMission.eElement.E_ANY) {
 				return;
 			}
 			IMission.eClass charClass = IMission.CategoryClassStrToEnum(data.Class);
-			if (charClass == IMission.eClass.E_NONE) {
+			if (charClass == IMission.eClass.E_ANY) {
 				return;
 			}
 			__evolveCreature(elem, charClass);
@@ -1311,7 +1311,7 @@ public class MissionsManager : IContentManager
 		if (data != null) {
 			// Sacarme sku a CreatureData
 			IMission.eElement elem = IMission.CategoryElementStrToEnum(data.Element);
-			if (elem == IMission.eElement.E_NONE) {
+			if (elem == IMission.eElement.E_ANY) {
 				return;
 			}
 			// So rank is the next, +1

@@ -8,7 +8,6 @@ using System.ComponentModel;
 using System.Collections.Generic;
 using System.Security.Cryptography.X509Certificates;
 using System.Net.Security;
-using CaletyCSLib.SystemData;
 using SimpleJSON;
 
 public class NetworkManager : MonoBehaviour
@@ -52,6 +51,18 @@ public class NetworkManager : MonoBehaviour
 		NETWORK_RESULT_CANCELLED,
 		NETWORK_RESULT_FAILED,
 		NETWORK_RESULT_UNKNOWN
+	}
+	public enum EPacketRespondCodes
+	{
+		EPacketRespondCode_RequestSucceeded = 200,
+		EPacketRespondCode_BadRequest = 400,
+		EPacketRespondCode_Unauthorized = 401,
+		EPacketRespondCode_PaymentRequired = 402,
+		EPacketRespondCode_NotFound = 404,
+		EPacketRespondCode_NotAcceptable = 406,
+		EPacketRespondCode_Conflict = 409,
+		EPacketRespondCode_InternalServerError = 500,
+		EPacketRespondCode_ServiceUnavailable = 503
 	}
 
 	public class NetworkResponseListenerBase

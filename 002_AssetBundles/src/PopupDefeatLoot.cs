@@ -1,8 +1,5 @@
 using System.Collections.Generic;
-using CaletyConstants;
-using CaletyGame;
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 
 /// <summary>

@@ -266,7 +266,7 @@ public class PopupDefeatLootPVP : IPopup
                 ScreenUI screenUIC = screenUI.GetComponent<ScreenUI>();
                 if (screenUIC != null && screenUIC.GameScene != null && screenUIC.GameScene.CurrentSceneConfig != null)
                 {
-                    SceneGame.SceneConfig lastSceneConfig = screenUIC.GameScene.CurrentSceneConfig;
+                    SceneConfig lastSceneConfig = screenUIC.GameScene.CurrentSceneConfig;
                     int numberOfWaves = screenUIC.GameScene.Rewards.Length;
                     if (numberOfWaves > 0)
                     {
@@ -288,7 +288,7 @@ public class PopupDefeatLootPVP : IPopup
                                 // Reports the defeat and calls __serverDone when it is done;
                                 // without a valid level and difficulty that callback never runs,
                                 // and the popup shows no XP or loot.
-                                ManagerGameFlow.getThis().addActionPVPBattleEnd(false, PVPManager.Instance.Rewards.RewardsSku, mRewards, mCreatureSkus, __serverDone, !screenUIC.GameScene.IsPVPAutoBattle);
+                                ManagerGameFlow.getThis().addActionPVPBattleEnd(false, PVPManager.Instance.Rewards.RewardsSku, mRewards, mCreatureSkus, __serverDone, screenUIC.GameScene.IsPVPAutoBattle);
                             }
                         }
                     }

@@ -1,4 +1,3 @@
-using SocialPlatforms;
 using System;
 using UnityEngine;
 using UnityEngine.Events;

@@ -2,9 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using CreatureSystem;
-using Scenario;
-using Scene;
+using static Scene;
 
 /// <summary>
 /// Runs each battle definition except the allies entry as a batch of simulated battles, one batch
@@ -267,7 +265,7 @@ public class PopupGamePlaySimBalancing : IPopup
                     mIsBattleRunning = true;
 
                     ScreenUI sui = ScreenManager.Instance.enqueue("UI").GetComponent<ScreenUI>();
-                    sui.GameScene.restart(SimulationTest.NUM_ITERATIONS_PER_TEST);
+                    sui.GameScene.restart();
                 }
             }
 

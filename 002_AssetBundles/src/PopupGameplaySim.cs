@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using Scene;
+using static Scene;
 
 /// <summary>
 /// Simulator setup popup with level, ally and enemy tabs in "Tab1"; Play stays disabled until every

@@ -13,7 +13,7 @@ public class PopupLottery : IPopup
     private class TReward
     {
         private int mAmount = 0;
-        private IUIReward.eRewardType mRewardType = IUIReward.eRewardType.RUNES;
+        private IUIReward.eRewardType mRewardType = IUIReward.eRewardType.E_RUNE;
 
         private TReward() { }
 

@@ -191,7 +191,7 @@ public class PopupLotteryScratchImage : MonoBehaviour
 		if(mGOForeground != null)
 		{
 			mFXs = new VisualFXManager();
-			mFXs.addAlpha(mGOForeground, TIME, 0.0f);
+			mFXs.addAlpha(mGOForeground, TIME, 0.0f, IEaseFunction.eType.E_LINEAL, false, false, 0.0f);
 		}
 	}
 
@@ -201,7 +201,7 @@ public class PopupLotteryScratchImage : MonoBehaviour
 		mFXs = new VisualFXManager();
 		// The fade starts after a random delay of up to one second, so several tiles do not vanish
 		// together.
-		mFXs.addAlpha(gameObject, TIME, UnityEngine.Random.Range(0.0f,1.0f));
+		mFXs.addAlpha(gameObject, TIME, UnityEngine.Random.Range(0.0f,1.0f), IEaseFunction.eType.E_LINEAL, false, false, 0.0f);
 	}
 
 	//------------------------------------------------------------------
@@ -210,10 +210,10 @@ public class PopupLotteryScratchImage : MonoBehaviour
 		if(mGOForeground != null)
 		{
 			mFXs = new VisualFXManager();
-			mFXs.addAlpha(mGOForeground, TIME, UnityEngine.Random.Range(1.0f,2.0f));
+			mFXs.addAlpha(mGOForeground, TIME, UnityEngine.Random.Range(1.0f,2.0f), IEaseFunction.eType.E_LINEAL, false, false, 0.0f);
 			// The tile fades out about two seconds after its foreground has gone, leaving time to
 			// see the prize.
-			mFXs.addAlpha(gameObject, TIME, TIME+2.0f+UnityEngine.Random.Range(0.0f,1.0f));
+			mFXs.addAlpha(gameObject, TIME, TIME+2.0f+UnityEngine.Random.Range(0.0f,1.0f), IEaseFunction.eType.E_LINEAL, false, false, 0.0f);
 		}
 	}
 
@@ -230,7 +230,7 @@ public class PopupLotteryScratchImage : MonoBehaviour
 	public class TReward
 	{
 		//-------------------------------------------------------------------
-		private IUIReward.eRewardType mReward = IUIReward.eRewardType.E_COUNT;
+		private IUIReward.eRewardType mReward = IUIReward.eRewardType.E_NONE;
 		private int mAmount = 0;
 
 		//-------------------------------------------------------------------

@@ -49,7 +49,7 @@ public class PopupSettingsItemConnected : IScrollBoxItem {
 				// finish and reads the result.
 				mConnectingState = true;
 				GameSessionManager.SharedInstance.ResetGameCenterCancelState();
-				GameSessionManager.SharedInstance.LogInToGameCenter();
+				GameSessionManager.SharedInstance.LogInToGameCenter(false);
 			}
 		}
 	}

@@ -968,7 +968,7 @@ public class QualitySettingsManager : MonoBehaviour
 
     public void RetrieveQualitySettingsFromServer()
     {
-        ServerManager.SharedInstance.SendCommand( QUALITY_SETTINGS_RETRIEVE_ENDPOINT, null );
+        ServerManager.SharedInstance.SendCommand( QUALITY_SETTINGS_RETRIEVE_ENDPOINT, (string)null );
     }
 
 

@@ -628,7 +628,7 @@ public void configure(IUIReward.eRewardType _rewardType, int _amount, string _na
 	
 	translate();
 }
-public static void configureExternal(GameObject _go, IUIReward.eRewardType _rewardType, int _amount, string _name, string _sku = "")
+public static void configureExternal(GameObject _go, IUIReward.eRewardType _rewardType, int _amount, string _name = "", string _sku = "")
 {
 	List<GameObject> t = null;
 	foreach(Transform lTransform in _go.GetComponentsInChildren<Transform>())

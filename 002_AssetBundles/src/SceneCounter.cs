@@ -132,7 +132,7 @@ public partial class Scene	// Retains counter and debug methods
 	/// </summary>
 	public void showCounters(Creature _caster, ISpellIngredient _ingredient, bool _killed = false)								// Shows all counters. 
 	{
-		if (_ingredient.Target == ISpellIngredient.TIngredient.eTarget.E_ATTACK || 
+		if (_ingredient.Target == ISpellIngredient.TIngredient.eTarget.E_ONE || 
 		    _ingredient.Target == ISpellIngredient.TIngredient.eTarget.E_ALL || 
 		    _ingredient.Target == ISpellIngredient.TIngredient.eTarget.E_ALL_MINUS_ONE ||
 		    _ingredient.Target == ISpellIngredient.TIngredient.eTarget.E_RANDOM)

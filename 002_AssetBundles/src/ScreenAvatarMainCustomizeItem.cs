@@ -48,6 +48,18 @@ public class ScreenAvatarMainCustomizeItemEyesColor : IScreenAvatarMainCustomize
         }
     }
 
+    // Set enabled: the "Selected" frame shows the selected or up texture, as the other colour items do.
+    public void setEnabled(bool _enabled)
+    {
+        foreach (Transform pTransform in gameObject.GetComponentsInChildren<Transform>())
+        {
+            if (pTransform.name == "Selected")
+            {
+                pTransform.GetComponent<RawImage>().texture = (Texture)Resources.Load(_enabled ? "UI/Assets/Lists/Avatar Customizer/color-selection-selected" : "UI/Assets/Lists/Avatar Customizer/color-selection-up");
+            }
+        }
+    }
+
     // Translate
     public override void translate()
     {

@@ -3,6 +3,7 @@ using System;
 
 public class ScreenCharacterRunes : IScreen 
 {	
+	public const string SCREEN_NAME = "CharacterRunes";
 	#region Vars
 	private GameObject mGOCreatureHolder = null;
 	private GameObject mGOSwitch = null;

@@ -50,7 +50,7 @@ public class ScreenCharacterRunesListRuneFilterItem : IScrollBoxItem {
 			GetComponent< UIImageModifier >().AddToImageResources( gameObject );
 			// Reads mRuneTypeStr without a null check, so an unknown type index throws here when
 			// the component exists.
-			GetComponent< UIImageModifier >().SetState( RuneManager.Instance.countOfTypeNotEngraved( mRuneTypeStr.Sku ) > 0 ? UIImageModifier.EImageState.BLACK_WHITE : UIImageModifier.EImageState.MONOCHROME, false, false );
+			GetComponent< UIImageModifier >().SetState( RuneManager.Instance.countOfTypeNotEngraved( mRuneTypeStr.Sku ) > 0 ? UIImageModifier.EImageState.E_IMAGE_NORMAL : UIImageModifier.EImageState.E_IMAGE_DISABLED, false, false );
 		}
 
 		translate();

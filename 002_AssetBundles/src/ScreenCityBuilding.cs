@@ -183,13 +183,13 @@ public class ScreenCityBuilding : IScreen
 	
 	/// <summary>
 	/// Every enum value is visited, including types with no building placed. The chosen type
-	/// becomes E_NORMAL and all others E_NO_SWAP_NO_CLICK.
+	/// becomes E_ENABLED and all others E_NOT_CLICKABLE.
 	/// </summary>
 	public void setOnlyBuildingEnabled(CityBuildingManager.eBuildingType _type)
 	{
 		foreach (CityBuildingManager.eBuildingType buildingType in Enum.GetValues(typeof(CityBuildingManager.eBuildingType))) 
 		{
-			setBuildingEnabled(buildingType, buildingType == _type ? IScreenCityBuilding.eEnableType.E_NORMAL : IScreenCityBuilding.eEnableType.E_NO_SWAP_NO_CLICK);    
+			setBuildingEnabled(buildingType, buildingType == _type ? IScreenCityBuilding.eEnableType.E_ENABLED : IScreenCityBuilding.eEnableType.E_NOT_CLICKABLE);    
 		}			
 	}
 	

@@ -140,7 +140,7 @@ public class ScreenGatchaCreatureHolder : MonoBehaviour
         switch (mType)
         {
             case ScreenGatchaListItem.eType.E_CHEST:
-                GatchaManager.Instance.getChestPrice(mSize, out price, out type);
+                GatchaManager.Instance.getChestPrice(mSize, ref price, ref type);
                 TrackingStatesManager.TrackRuneEcoSpent(
                     type,
                     TrackingStatesManager.eWhere.Chests,
@@ -154,7 +154,7 @@ public class ScreenGatchaCreatureHolder : MonoBehaviour
                                                       + ":" + price.ToString());
                 break;
             case ScreenGatchaListItem.eType.E_STONE:
-                GatchaManager.Instance.getStonePrice(mSize, out price, out type);
+                GatchaManager.Instance.getStonePrice(mSize, ref price, ref type);
                 TrackingStatesManager.TrackRuneEcoSpent(
                     type,
                     TrackingStatesManager.eWhere.Soulstones,
@@ -685,11 +685,11 @@ public class ScreenGatchaCreatureHolder : MonoBehaviour
             switch (mType)
             {
                 case ScreenGatchaListItem.eType.E_CHEST:
-                    GatchaManager.Instance.getChestPrice(mSize, out price, out type);
+                    GatchaManager.Instance.getChestPrice(mSize, ref price, ref type);
                     __setBuyableButton(price, type);
                     break;
                 case ScreenGatchaListItem.eType.E_STONE:
-                    GatchaManager.Instance.getStonePrice(mSize, out price, out type);
+                    GatchaManager.Instance.getStonePrice(mSize, ref price, ref type);
                     __setBuyableButton(price, type);
                     break;
                 case ScreenGatchaListItem.eType.E_STONE_PART:

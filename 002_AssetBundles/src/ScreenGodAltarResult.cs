@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using FTools;
 
 /// <summary>
 /// Result screen for an altar action: shows the panel for that action until it reports Done, then

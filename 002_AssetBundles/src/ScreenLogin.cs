@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using FTools;
 
 /// <summary>
 /// Loading overlay shown while signing in: a status line plus a popup that animates while locked.

@@ -1,7 +1,6 @@
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using FTools;
 
 /// <summary>
 /// World map: the first in-game region is always playable, later ones need the previous one played

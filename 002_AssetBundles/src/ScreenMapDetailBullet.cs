@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using FTools;
 
 public class ScreenMapDetailBullet : MonoBehaviour 
 {

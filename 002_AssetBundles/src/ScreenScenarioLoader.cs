@@ -74,7 +74,7 @@ public class ScreenScenarioLoader : IScreen
 		// The enqueued UI screen is placed just below this one in sibling order, so this screen
 		// draws on top while loading.
 		GameObject _go = ScreenManager.Instance.enqueue("UI", string.Empty, UIManager.eUILayer.E_NORMAL_UI);
-		_go.GetComponent<ScreenUI>().loadLevel(_level, _difficultyLevel, _allySkus, _enemyAvatar, _performanceTest, false);
+		_go.GetComponent<ScreenUI>().loadLevel(_level, _difficultyLevel, _allySkus, false, _enemyAvatar, _performanceTest);
         _go.GetComponent<ScreenUI>().IsPerformanceTestScene = _performanceTest;
         if (_performanceTest)
         {

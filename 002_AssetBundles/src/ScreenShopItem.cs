@@ -538,7 +538,7 @@ public class ScreenShopItemTicketPack : IScreenShopItem
 
         if (mItem != null)
         {
-            List <IProcessedReward> lRewardDict = UIRewardsHelper.getRewardsDict(mItem.Rewards);
+            List <IProcessedReward> lRewardDict = UIRewardsHelper.getRewardsDict(mItem.Rewards, IUIReward.eVictoryType.E_BOTH, 1);
 
             // Indexing [0] throws on an empty reward list; only the first reward decides which
             // amount is shown.

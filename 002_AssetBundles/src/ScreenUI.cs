@@ -4,6 +4,7 @@ using UnityEngine.UI;
 
 public class ScreenUI : IScreen
 {
+    public const string SCREEN_NAME = "UI";
     private List<GameObject> mGOMinionSpells = new List<GameObject>();
     private List<GameObject> mGOMinionSpellsAnchors = new List<GameObject>();
 

@@ -471,7 +471,7 @@ public class ScreenUISpell : IScrollBoxItem
 
 		// Boss slots take their look from the image modifier, with a separate state for a dead
 		// boss.
-		mUIImageModifier.SetState(_isDead ? UIImageModifier.EImageState.E_DEADBOSS : UIImageModifier.EImageState.E_BOSS, false, true);
+		mUIImageModifier.SetState(_isDead ? UIImageModifier.EImageState.E_IMAGE_DISABLED : UIImageModifier.EImageState.E_IMAGE_NORMAL, false, true);
 	}
 
 	private void __setUpSpellGlow(bool _enabled)

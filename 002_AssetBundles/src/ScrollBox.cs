@@ -1531,7 +1531,7 @@ public class ScrollBox : MonoBehaviour
      * create
      * creates the box with a scroll
      ***********************************/
-    public static GameObject create(bool _multi, bool _centerWhenPossible, bool _createScrollBar, GameObject _searchParent, GameObject _parent, string _limitsName, eScrollType _scrollType, bool _canPickElements, int _levelsUpToCloneChild = 0)
+    public static GameObject create(bool _multi, bool _centerWhenPossible, bool _createScrollBar, GameObject _searchParent, GameObject _parent, string _limitsName, eScrollType _scrollType, bool _canPickElements = false, int _levelsUpToCloneChild = 0)
     {
         // get the start and end transforms
         Transform[] lTransforms = _searchParent.GetComponentsInChildren<Transform>();

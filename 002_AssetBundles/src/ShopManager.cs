@@ -424,7 +424,7 @@ public class ShopManager : IContentManager
 	/// </summary>
 	public static bool enought(string _currenciesStr)
 	{
-		for(int i = 0; i < (int)Currency.eType.E_NUM_TYPES; ++i)
+		for(int i = 0; i < (int)Currency.eType.E_COUNT; ++i)
 		{
 			if(getAmountFromStr(_currenciesStr, (Currency.eType)i) > PlayerProfile.Instance.getCurrency((Currency.eType)i))
 				return false;
@@ -443,7 +443,7 @@ public class ShopManager : IContentManager
 			string[] nav = str.Split(':');
 			if(nav.Length == 2)
 			{
-				for(int i = 0; i < (int)Currency.eType.E_NUM_TYPES; ++i)
+				for(int i = 0; i < (int)Currency.eType.E_COUNT; ++i)
 				{
 					if(nav[0] == Currency.nameEnumToStr((Currency.eType)i))
 					{

@@ -843,7 +843,7 @@ public class TrackingStatesManager
     /// The loading time is multiplied by 1000 before sending; the other overload sends its value
     /// unchanged. No event is sent unless the GameLoop object has an FPS component.
     /// </summary>
-    public static void TrackRuneGameState(eGameState _origin, eGameState _dest, int _loadingTime)
+    public static void TrackRuneGameState(eGameState _origin, eGameState _dest, int _loadingTime = 0)
     {
         if(Instance.mCanTrack)
         {

@@ -20,7 +20,7 @@ internal class TutorialConditionIsBossWave : TutorialCondition
 			{
 				// Waiting for the scene's animations keeps the step from firing while the wave
 				// intro is still playing.
-				return s.GameScene.IsBossWave && s.GameScene.__animationsFinished();
+				return s.GameScene.IsBossWave && s.GameScene.__animationsFinished(false);
 			}
 		}
 		return false;

@@ -1,6 +1,4 @@
 using System.Text.RegularExpressions;
-using CaletyCSLib;
-using CaletyCSLib.UnityDebug;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 
-using CaletyCSLib.UnityDebug;
 
 /// <summary>
 /// Builds the tutorial's shared UI objects from Resources prefabs and maps condition and action

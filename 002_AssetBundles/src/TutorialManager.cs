@@ -1,7 +1,5 @@
 using UnityEngine;
-using LorvaLia;
 using System.Collections.Generic;
-using FullInspector;
 
 public class TutorialManager : IContentManager
 {

@@ -1,4 +1,3 @@
-using UnityEngine.Assertions.Must;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

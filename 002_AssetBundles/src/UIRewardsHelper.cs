@@ -486,7 +486,7 @@ public class UIRewardsHelper
 	/// Parses a reward string of entries "type:value" separated by ';', where value is a comma list
 	/// whose meaning depends on the type, and returns the rewards won. With E_BOTH nothing is
 	/// rolled and every entry is returned in full, so callers use it to list or grant everything.
-	/// With E_VICTORY or E_LOOSE the random drops are rolled. The whole parse and roll runs _times
+	/// With E_WIN or E_LOOSE the random drops are rolled. The whole parse and roll runs _times
 	/// times and the results are appended, so duplicates are expected; joinRewards merges them.
 	/// </summary>
 	public static List<IProcessedReward> getRewardsDict(string _rewards, IUIReward.eVictoryType _victoryType, int _wave, int _times = 1)
@@ -536,7 +536,7 @@ public class UIRewardsHelper
 						// types take "wave,amount" and only count when wave equals _wave.
 						if(!hasWavedRewards && type == IUIReward.eRewardType.E_SC_VICTORY)
 						{
-							if(_victoryType == IUIReward.eVictoryType.E_VICTORY || _victoryType == IUIReward.eVictoryType.E_BOTH)
+							if(_victoryType == IUIReward.eVictoryType.E_WIN || _victoryType == IUIReward.eVictoryType.E_BOTH)
 							{
 								TRewardSCVictory SCVictory = new TRewardSCVictory( int.Parse( lStrings[1] ));
 								lRewardsDictVictoryDefeat[lStrings[0]].Add( SCVictory );
@@ -565,7 +565,7 @@ public class UIRewardsHelper
 						}
 						else if(!hasWavedXP && type == IUIReward.eRewardType.E_XP_VICTORY)
 						{
-							if(_victoryType == IUIReward.eVictoryType.E_VICTORY || _victoryType == IUIReward.eVictoryType.E_BOTH)
+							if(_victoryType == IUIReward.eVictoryType.E_WIN || _victoryType == IUIReward.eVictoryType.E_BOTH)
 							{
 								TRewardXPVictory XPVictory = new TRewardXPVictory( int.Parse( lStrings[1] ));
 								lRewardsDictVictoryDefeat[lStrings[0]].Add( XPVictory );
@@ -610,7 +610,7 @@ public class UIRewardsHelper
 						{
 							lRewardsDictPatterns.Add( lStrings[0], new List<IPatternReward>() );
 						}
-						if(_victoryType == IUIReward.eVictoryType.E_BOTH || _victoryType == IUIReward.eVictoryType.E_VICTORY)
+						if(_victoryType == IUIReward.eVictoryType.E_BOTH || _victoryType == IUIReward.eVictoryType.E_WIN)
 						{
 							string[] reward = lStrings[1].Split(',');
 							if(reward.Length == 2)
@@ -669,7 +669,7 @@ public class UIRewardsHelper
 					}
 					else
 					{
-						if(_victoryType == IUIReward.eVictoryType.E_BOTH || _victoryType == IUIReward.eVictoryType.E_VICTORY)
+						if(_victoryType == IUIReward.eVictoryType.E_BOTH || _victoryType == IUIReward.eVictoryType.E_WIN)
 						{
 							string[] reward = lStrings[1].Split(',');
 							if(!lRewardsDictGatcha.ContainsKey( lStrings[0] ))
@@ -740,7 +740,7 @@ public class UIRewardsHelper
 						{
 							lRewardsDictAmount.Add( lStrings[0], new List<IAmountReward>() );
 						}
-						if(_victoryType == IUIReward.eVictoryType.E_BOTH || _victoryType == IUIReward.eVictoryType.E_VICTORY)
+						if(_victoryType == IUIReward.eVictoryType.E_BOTH || _victoryType == IUIReward.eVictoryType.E_WIN)
 						{
 							string[] reward = lStrings[1].Split(',');
 							if(reward.Length == 2)
@@ -2155,7 +2155,7 @@ public class UIRewardsHelper
 					    && lsObj["id"] != null)
 					{
 						string lSku = lsObj["sku"].ToString().Replace("\"", string.Empty);
-						lRet.Add( new TProcessedRewardRune(lSku) );
+						lRet.Add( new TProcessedRewardRune(lSku, false) );
 					}
 					break;
 				case IUIReward.eRewardType.E_SMALL_POTION:

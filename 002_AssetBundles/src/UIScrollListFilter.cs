@@ -5,33 +5,6 @@ using System;
 using UnityEngine.UI;
 
 /// <summary>
-/// Strategy behind a filter tab: fills a ScrollBox and reads or changes its elements by sku or by
-/// GameObject.
-/// </summary>
-public interface IUIScrollListFilterType
-{
-	/// <summary>
-	/// Runs as a coroutine; callers start it with StartCoroutine and keep the handle so they can
-	/// stop it.
-	/// </summary>
-	IEnumerator fill (ScrollBox _box, int _selected);
-	void setElementEnabled(string _sku, ScrollBox _box, bool _enabled);
-	bool getElementEnabled(string _sku, ScrollBox _box);
-	void setElementEnabled(GameObject _go, ScrollBox _box, bool _enabled);
-	bool getElementEnabled(GameObject _go, ScrollBox _box);
-	void setElementState(string _sku, ScrollBox _box, EScrollListElementState _state);
-	EScrollListElementState getElementState(string _sku, ScrollBox _box);
-	void setElementState(GameObject _go, ScrollBox _box, EScrollListElementState _state);
-	EScrollListElementState getElementState(GameObject _go, ScrollBox _box);
-	bool existsElement(string _sku, ScrollBox _box);
-	GameObject getElement(string _sku, ScrollBox _box);
-	/// <summary>
-	/// Called every frame from the owning component's Update while a filter is set.
-	/// </summary>
-	void update();
-}
-
-/// <summary>
 /// A filter tab that draws its button, icon and text from its filter class and fills the shared
 /// ScrollBox through the matching filter strategy.
 /// </summary>

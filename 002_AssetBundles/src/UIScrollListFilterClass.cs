@@ -316,7 +316,7 @@ public class UIScrollListFilterClass
         return new UIScrollListFilterClass(_id, _inverse, _mode, _sku);
     }
     //------------------------------------------------------------------------//
-    public static UIScrollListFilterClass idObtainedAll(bool _blockingOnMission, bool _inverse, CreatureStats.eMode _mode, bool _fillCreaturesWithEmptySlots, bool _blockDefenders, bool _blockFavourites, bool _showSocial, bool _showLocked, List<string> _excluded)
+    public static UIScrollListFilterClass idObtainedAll(bool _blockingOnMission, bool _inverse, CreatureStats.eMode _mode, bool _fillCreaturesWithEmptySlots = false, bool _blockDefenders = false, bool _blockFavourites = false, bool _showSocial = false, bool _showLocked = false, List<string> _excluded = null)
     {
         // 536870912 is 2^29, the owned-all family. Only bit 0 (blocking) is added to it.
         long _id = 536870912L;
@@ -354,7 +354,7 @@ public class UIScrollListFilterClass
         return new UIScrollListFilterClass(134217728L, _rewards, _goTooltipAnchor);
     }
     //------------------------------------------------------------------------//
-    public static UIScrollListFilterClass idRuneType(int _type, string _runeShapeSku, bool _inverse)
+    public static UIScrollListFilterClass idRuneType(int _type, string _runeShapeSku = null, bool _inverse = false)
     {
         // 268435456 is 2^28. The rune type is stored one-hot in bits 0 to 15 with no shift. For
         // example, type 3 gives 268435464. A type above 15 reaches the sub-kind bits.

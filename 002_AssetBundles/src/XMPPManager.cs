@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
-using Calety;
 using SimpleJSON;
 using UnityEngine;
 using UnityEngine.UI;

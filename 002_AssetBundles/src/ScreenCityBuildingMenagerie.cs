@@ -1,0 +1,34 @@
+using UnityEngine;
+using System;
+
+public class ScreenCityBuildingMenagerie : IScreenCityBuilding
+{	
+	#region public methods	
+	public override CityBuildingManager.eBuildingType Type
+	{
+		get
+		{
+			return CityBuildingManager.eBuildingType.menagerie;
+		}
+	}
+	
+	/// <summary>
+	/// Menagerie building only forwards the tap to the click callback.
+	/// </summary>
+	protected override void __execute()
+	{
+		if (mCallbackOnClick != null)
+		{
+			mCallbackOnClick(gameObject);
+		}
+	}
+	
+	protected override void __start()
+	{
+	}
+
+	protected override void __update()
+	{
+	}
+	#endregion
+}

@@ -1,0 +1,19 @@
+/// <summary>
+/// Stat bar of CreatureData.eStatType.accuracy.
+/// </summary>
+public class StatBarTypeAccuracy : IStatBarType
+{
+	public StatBarTypeAccuracy()
+	{
+	}
+
+	public StatBarTypeAccuracy(eStatBarType _type)
+	{
+		mBarType = _type;
+	}
+
+	public override CreatureData.eStatType Stat
+	{
+		get { return CreatureData.eStatType.accuracy; }
+	}
+}

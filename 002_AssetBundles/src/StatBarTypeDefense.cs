@@ -1,0 +1,19 @@
+/// <summary>
+/// Stat bar of CreatureData.eStatType.defense.
+/// </summary>
+public class StatBarTypeDefense : IStatBarType
+{
+	public StatBarTypeDefense()
+	{
+	}
+
+	public StatBarTypeDefense(eStatBarType _type)
+	{
+		mBarType = _type;
+	}
+
+	public override CreatureData.eStatType Stat
+	{
+		get { return CreatureData.eStatType.defense; }
+	}
+}

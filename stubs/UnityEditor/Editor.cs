@@ -1,0 +1,32 @@
+// Stands in for Unity's editor (UnityEditor): only what ExporterSettingsEditor uses. There is no inspector: fields give
+// back the value passed in.
+using System;
+using UnityEngine;
+
+namespace UnityEditor
+{
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class CustomEditor : Attribute
+	{
+		public CustomEditor(Type inspectedType) { this.inspectedType = inspectedType; }
+		public Type inspectedType { get; private set; }
+	}
+
+	public class Editor : ScriptableObject
+	{
+		public UnityEngine.Object target { get; set; }
+		public virtual void OnInspectorGUI() { }
+	}
+
+	public static class EditorGUILayout
+	{
+		public static string TextField(string label, string text) { return text; }
+		public static string TextArea(string text) { return text; }
+		public static UnityEngine.Object ObjectField(string label, UnityEngine.Object obj, Type objType, bool allowSceneObjects) { return obj; }
+	}
+
+	public static class EditorStyles
+	{
+		public static GUIStyle miniButtonRight { get; } = new GUIStyle();
+	}
+}

@@ -1,0 +1,58 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Starts the game once per test run the way the host does (Init scene, then the roots of each scene
+// the code loads), against the server stand-in, and keeps what the game logs.
+public static class GameBoot
+{
+	static GameServer.GameServerStandIn sServer;
+	static StringBuilder sLog = new StringBuilder();
+	static bool sBooted;
+
+	public static string Log { get { lock (sLog) return sLog.ToString(); } }
+
+	public static void Ensure()
+	{
+		if (sBooted)
+			return;
+		sBooted = true;
+		string data = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
+		Directory.CreateDirectory(data);
+		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", data);
+		Console.SetOut(new LogWriter());
+		sServer = new GameServer.GameServerStandIn();
+		sServer.Log = line => { };
+		sServer.Start(18080);
+		Player.SceneLoading += Program.CreateSceneRoots;
+		new GameObject("InitLoop").AddComponent<InitLoop>();
+		Assert.True(RunUntil(() => Log.Contains("Screen <color=#ffffff>Splash</color> has no prefab"), 30), Log);
+	}
+
+	// Runs frames until the condition holds or the time (seconds of wall clock) is up.
+	public static bool RunUntil(Func<bool> condition, double seconds)
+	{
+		Stopwatch watch = Stopwatch.StartNew();
+		while (!condition())
+		{
+			if (watch.Elapsed.TotalSeconds > seconds)
+				return false;
+			Player.RunFrame(1f / 30f);
+			Thread.Sleep(1);
+		}
+		return true;
+	}
+
+	class LogWriter : TextWriter
+	{
+		public override Encoding Encoding { get { return Encoding.UTF8; } }
+		public override void Write(char value) { lock (sLog) sLog.Append(value); }
+		public override void Write(string value) { lock (sLog) sLog.Append(value); }
+	}
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+using Xunit;
+
+public class StartTests
+{
+	// Job 1, 3, 4, 7: Init scene -> init flow -> Main -> GameLoop (definitions parsed, server configured,
+	// managers created) -> quality settings answered by the server -> the splash screen is asked for.
+	[Fact]
+	public void StartReachesTheSplashWithDefinitionsAndQualitySettings()
+	{
+		GameBoot.Ensure();
+		Assert.NotEmpty(DefinitionsManager.SharedInstance.GetDefinitions(ContentManager.CATEGORY_CREATURES));
+		Assert.Contains("UPLOAD PACKET [200] Response: {\"qualitySettings\"", GameBoot.Log);
+		Assert.Contains("Changing to state <color=#ffffff>E_SPLASH</color>", GameBoot.Log);
+	}
+}
