@@ -47,12 +47,16 @@ public static class Program
 			GameObject all = new GameObject("Scene Camera All");
 			all.transform.SetParent(new GameObject("Scene Camera").transform);
 			all.transform.parent.SetParent(cameras.transform);
+			new GameObject("Scene Camera All Buffer").transform.SetParent(all.transform.parent);
 			all.AddComponent<Camera>().tag = "MainCamera";
 			GameObject ui = new GameObject("Scene Camera UI");
 			ui.transform.SetParent(all.transform);
 			ui.AddComponent<Camera>();
 			new GameObject("ResourceLoader").AddComponent<ResourceLoader>();
-			new GameObject("GameLoop").AddComponent<GameLoop>();
+			// The Main scene's GameLoop object also carries the scene optimiser (SceneOptimiser.SharedInstance finds it there).
+			GameObject loop = new GameObject("GameLoop");
+			loop.AddComponent<GameLoop>();
+			loop.AddComponent<SceneOptimiser>();
 		}
 	}
 }

@@ -1770,6 +1770,7 @@ public class LevelManager : IContentManager
 		if(mDifficultyLevels.ContainsKey(DIFFICULTY_LEVEL))
 		{
 			mDifficultyLevels.Remove(DIFFICULTY_LEVEL);
+			mWaves.Remove(DIFFICULTY_LEVEL);
 		}
 
 		// Creatures
@@ -1784,8 +1785,7 @@ public class LevelManager : IContentManager
 			creatures[i] = "sku:" + creatures[i];
 		}
 		_creatures = string.Join(";", creatures);
-        // The wave is stored under the difficulty sku and is not removed first, so calling twice
-        // with the same creatures throws on this Add.
+        // The wave is stored under the difficulty sku.
         mWaves.Add(DIFFICULTY_LEVEL, new TWave( 0, creatures.Count(), 0, 0, string.Empty, _creatures, string.Empty));
 		mDifficultyLevels [DIFFICULTY_LEVEL].addWave (DIFFICULTY_LEVEL);
 

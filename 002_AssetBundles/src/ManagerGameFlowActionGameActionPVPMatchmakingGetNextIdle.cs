@@ -65,10 +65,10 @@ public class ManagerGameFlowActionGameActionPVPMatchmakingGetNextIdle : ManagerG
 
     protected override void __replyToGameAction()
     {
-        // The callback is checked for null but never invoked, so callers get no completion signal
-        // from this action.
+        // The idle lookup is done: after the reply, or once sent where actions do not block.
         if (mCallbackWhenDone != null)
         {
+            mCallbackWhenDone(true);
         }
     }
 

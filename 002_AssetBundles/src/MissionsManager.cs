@@ -622,6 +622,7 @@ public class MissionsManager : IContentManager
 				// Esto que inicie un countdown
 				if ( mGOMissionsTimer == null ) {
 					mGOMissionsTimer = new GameObject();
+					GameLoop.getThis().makeObjectPersistent(mGOMissionsTimer);
 				}
 				mGOMissionsTimer.name = "MissionsTimer";
 				if ( mGOMissionsTimer.GetComponent<MissionsTimer>() == null ) {

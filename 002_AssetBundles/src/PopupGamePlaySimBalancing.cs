@@ -26,6 +26,12 @@ public class PopupGamePlaySimBalancing : IPopup
         /// </summary>
         public static readonly string ALLIES_DEFINITION_SKU = "allies";
 
+        /// <summary>
+        /// The battle definitions: the allies entry and one entry per battle (creature1Sku to
+        /// creature5Sku, useAvatars).
+        /// </summary>
+        public static readonly string BATTLES_XML = "Content/gameplaySimBalancingDefinitions";
+
         public Dictionary<string, DefinitionNode> mBattlesInfo = new Dictionary<string, DefinitionNode>();
         IEnumerator mBattlesInfoIt;
         public string mCurrentSimulationSku = string.Empty;
@@ -176,6 +182,9 @@ public class PopupGamePlaySimBalancing : IPopup
     void __loadXML()
     {
         mSimulationTest = new SimulationTest();
+        TextAsset xml = Resources.Load<TextAsset>(SimulationTest.BATTLES_XML);
+        DefinitionsManager.SharedInstance.AddDefinitionsToDictionary(xml.text, SimulationTest.BATTLES_XML, ref mSimulationTest.mBattlesInfo);
+        mSimulationTest.ResetInfoEnumerator();
 
         mAreTestsDone = false;
     }
@@ -272,7 +281,7 @@ public class PopupGamePlaySimBalancing : IPopup
 
             if (mAreTestsDone)
             {
-                mGOTextResults.text = "All tests performed";
+                mGOTextResults.text = mSimulationTest.finalText + "All tests performed";
                 mGOStartButton.interactable = true;
 
                 mSimulationTest = null;

@@ -360,7 +360,7 @@ public class ScreenGodAltarResultEvolvePanel : IScreenGodAltarResultPanel
 							// The swap runs only once: the state moves to FINISHING in the same
 							// step, and rune holes carry over to the evolved data.
 							mEvolutionSku = CreatureManager.Instance.swapCreature(mEvolutionSku, mSku);
-							_dataNew.RuneHoles = _dataOriginal.RuneHoles;
+							CreatureManager.Instance.get(mEvolutionSku).RuneHoles = _dataOriginal.RuneHoles;
 
 							mState = eState.E_FINISHING;
 						}

@@ -193,7 +193,7 @@ public class ShopManager : IContentManager
 	static ShopManager sInstance;
 	Dictionary<string, TItem> mItems;
 	StoreListener mStoreListener;
-	string mLastPurchaseSku;
+	string mLastPurchaseSku = string.Empty;
 	bool mBlocked;
 	
 	private ShopManager()
@@ -400,14 +400,12 @@ public class ShopManager : IContentManager
 	}
 	
 	/// <summary>
-	/// Parses a comma-separated "name:amount" list and returns the first amount for the given
+	/// Parses a ";"-separated "name:amount" list and returns the first amount for the given
 	/// currency, or 0 when it is absent.
 	/// </summary>
 	public static float getAmountFromStr(string _currenciesStr, Currency.eType _type)
 	{
-		// This splits on ',' while spend, hasHC and getHC split on ';', so one string is not read
-		// the same way by all of them.
-		string[] parsed = _currenciesStr.Split(',');
+		string[] parsed = _currenciesStr.Split(';');
 		foreach(string str in parsed)
 		{
 			string[] nav = str.Split(':');

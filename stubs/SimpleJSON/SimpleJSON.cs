@@ -101,8 +101,40 @@ namespace SimpleJSON
 		{
 			if (string.IsNullOrWhiteSpace(aJSON)) return null;
 			var options = new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip };
-			using (JsonDocument doc = JsonDocument.Parse(aJSON, options))
+			JsonDocument doc;
+			// Like the library, bare keys and values are read too ("{defenders:[1,2]}").
+			try { doc = JsonDocument.Parse(aJSON, options); }
+			catch (JsonException) { doc = JsonDocument.Parse(QuoteBare(aJSON), options); }
+			using (doc)
 				return FromElement(doc.RootElement);
+		}
+
+		// Puts quotes round bare tokens; bare numbers, true, false and null stay as they are when values.
+		static string QuoteBare(string s)
+		{
+			var sb = new StringBuilder();
+			for (int i = 0; i < s.Length;)
+			{
+				int j = i + 1;
+				if (s[i] == '"')
+				{
+					while (j < s.Length && s[j] != '"') j += s[j] == '\\' ? 2 : 1;
+					j = Math.Min(j + 1, s.Length);
+					sb.Append(s, i, j - i);
+				}
+				else if ("{}[],:".IndexOf(s[i]) >= 0 || char.IsWhiteSpace(s[i])) sb.Append(s[i]);
+				else
+				{
+					while (j < s.Length && "{}[],:\"".IndexOf(s[j]) < 0 && !char.IsWhiteSpace(s[j])) j++;
+					string t = s.Substring(i, j - i);
+					int k = j;
+					while (k < s.Length && char.IsWhiteSpace(s[k])) k++;
+					bool literal = t == "true" || t == "false" || t == "null" || double.TryParse(t, NumberStyles.Float, Inv, out _);
+					sb.Append(literal && (k == s.Length || s[k] != ':') ? t : "\"" + t + "\"");
+				}
+				i = j;
+			}
+			return sb.ToString();
 		}
 
 		static JSONNode FromElement(JsonElement e)

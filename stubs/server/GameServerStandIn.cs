@@ -31,6 +31,8 @@ namespace GameServer
 		public int ChatPort = 5222;
 		public string ChatDomain = "localhost";
 		public Action<string> Log = Console.WriteLine;
+		// Status of the quality settings answer: 200, or an error status standing for a failing service.
+		public int QualityStatus = 200;
 
 		private class Account
 		{
@@ -39,6 +41,8 @@ namespace GameServer
 			public long Since, Last, Played;
 			public bool New = true;
 			public JsonObject Universe, Tracking = new JsonObject();
+			public JsonArray Inbox = new JsonArray();
+			public int NextLetter = 1;
 		}
 
 		private class BadRequest : Exception { public BadRequest(string m) : base(m) { } }
@@ -163,6 +167,7 @@ namespace GameServer
 			switch (path)
 			{
 				case "/api/aquality/settings":
+					if (QualityStatus != 200) { reply = Error(QualityStatus, "quality settings unavailable"); return QualityStatus; }
 					reply = QualityFor(headers["X-Model"]).ToJsonString();
 					return 200;
 				case "/api/quality/upload":
@@ -352,8 +357,9 @@ namespace GameServer
 		#region Game actions
 		/// <summary>
 		/// The reply ("ares") to one game action. Fields the client checks are only sent where they
-		/// follow from the request or from this player's recorded state; currencies are never sent,
-		/// because the client changes them without telling the server (city buildings, quests).
+		/// follow from the request or from this player's recorded state. Soft currency is sent only by
+		/// the creature and rune actions whose check needs it, from the prices and reported rewards this
+		/// server follows; gains the client never reports (city buildings, quests) it cannot know.
 		/// </summary>
 		private JsonObject Action(Account a, string name, JsonObject args)
 		{
@@ -362,7 +368,16 @@ namespace GameServer
 			switch (name)
 			{
 				case "universe":
+					// Daily missions reset at the next local midnight, as the client counts it (TimeUtils).
+					((JsonObject)u["dailyMissions"])["timeLeft"] = (long)(DateTime.Today.AddDays(1) - DateTime.Now).TotalMilliseconds;
 					return (JsonObject)u.DeepClone();
+				case "daily/grant":
+				case "achievement/grant":
+					AddOnce((JsonArray)u[name == "daily/grant" ? "dailyMissions" : "achievements"]["completed"], Str(args["sku"]));
+					break;
+				case "daily/reload":
+					u["dailyMissions"] = new JsonObject { ["progress"] = new JsonObject(), ["completed"] = new JsonArray() };
+					break;
 				case "transaction":
 					return new JsonObject { ["txs"] = new JsonArray() };
 				case "values/get/tracking":
@@ -399,8 +414,8 @@ namespace GameServer
 				case "dungeon/instant":
 				case "dungeon/special/end":
 				{
-					// The client checks the number of new creatures (distinct creature rewards, plus the
-					// captured ones except for an instant win) and of new runes.
+					// The client checks the number of creatures (distinct creature rewards, plus the battle's
+					// creatures except for an instant win) and of new runes.
 					bool special = name == "dungeon/special/end";
 					if (Bool(args["success"]))
 						AddOnce((JsonArray)pve[special ? "specialDungeonsLevels" : "dungeonsDifficultyLevels"], Str(args[special ? "dungeonLevel" : "dungeonDifficultyLevel"]));
@@ -411,9 +426,14 @@ namespace GameServer
 						string type = Str(r?["type"]), id = Str(r?["id"]);
 						if (type == "creature" && seenCreatures.Add(id)) newCreatures.Add(NewEntity(a, creatures, Str(r["sku"]), id));
 						else if (type == "rune" && seenRunes.Add(id)) newRunes.Add(NewEntity(a, runes, Str(r["sku"]), id));
+						else if (type == "scVictory" || type == "scWave") Sc(profile, Int(r["quantity"]));
+						else if (type == "book") profile["books"] = Int(profile["books"]) + Int(r["quantity"]);
+						else if (type == "evolutionItem") Count(profile, "evolveItems", Str(r["sku"]), Int(r["quantity"]));
+						else if (type == "potion") Count(profile, "potions", Definitions("xpPotionsDefinitions").FirstOrDefault(d => d.GetValueOrDefault("type") == Str(r["size"]))?["sku"] ?? Str(r["size"]), Int(r["quantity"]));
 					}
+					// The battle's creatures (the team's ids) come back as they are; a sku not owned is captured.
 					if (name != "dungeon/instant")
-						foreach (JsonNode sku in args["creatures"] as JsonArray ?? new JsonArray()) newCreatures.Add(NewEntity(a, creatures, Str(sku), null));
+						foreach (JsonNode c in args["creatures"] as JsonArray ?? new JsonArray()) newCreatures.Add(Find(creatures, Str(c))?.DeepClone() ?? NewEntity(a, creatures, Str(c), null));
 					return new JsonObject { ["creatures"] = newCreatures, ["runes"] = newRunes };
 				}
 				case "gatcha/chest":
@@ -434,17 +454,48 @@ namespace GameServer
 				}
 				case "creature/evolve":
 				{
+					// The evolution pattern's sc was spent (ScreenGodAltar) and its items are consumed when there is a target.
 					JsonObject c = Find(creatures, Str(args["oldCreature"]));
+					Dictionary<string, string> pattern = Definition("evolveItemsPatternsDefinitions", c == null ? string.Empty : Definition("creaturesDefinitions", Str(c["sku"])).GetValueOrDefault("evolutionPattern", string.Empty));
+					for (int i = 0; Str(args["newCreature"]) != string.Empty && pattern.ContainsKey("item" + i + "Sku"); i++) Count(profile, "evolveItems", pattern["item" + i + "Sku"], -Num(pattern, "item" + i + "Amount"));
+					// The evolved creature keeps its rank (CreatureManager.swapCreature).
+					if (c != null && c["rank"] == null) c["rank"] = Num(Definition("creaturesDefinitions", Str(c["sku"])), "rank");
 					if (c != null) c["sku"] = Str(args["newCreature"]);
-					break;
+					JsonObject reply = Sc(profile, -Num(pattern, "sc"));
+					reply["evolveItems"] = profile["evolveItems"].DeepClone();
+					return reply;
 				}
 				case "creature/rankup":
 				case "creature/skillup":
 				{
 					foreach (JsonNode id in args["otherCreatures"] as JsonArray ?? new JsonArray()) Remove(creatures, Str(id));
 					JsonObject c = Find(creatures, Str(args[name == "creature/rankup" ? "rankedCreature" : "skilledUpCreature"]));
-					if (c != null && name == "creature/rankup") c["rank"] = (c["rank"] == null ? 1 : Int(c["rank"])) + 1;
-					break;
+					// Rank up costs its rank's rankUpSC, skill up skillUpRankUpPrices' sc and books (PopupGodAltarUpgrade,
+					// PlayerProfile); an unranked creature has its definition's rank.
+					Dictionary<string, string> def = Definition("creaturesDefinitions", c == null ? string.Empty : Str(c["sku"]));
+					int rank = c == null ? 0 : c["rank"] == null ? Math.Max(1, Num(def, "rank")) : Int(c["rank"]);
+					Dictionary<string, string> price = name == "creature/rankup" ? Definition("rankUpConstantsDefinitions", "rank_" + rank) : Definition("skillUpRankUpPricesDefinitions", null);
+					if (name == "creature/skillup") profile["books"] = Int(profile["books"]) - Num(price, "books");
+					if (c != null && name == "creature/rankup")
+					{
+						// A new rank starts again at level 1 with no XP (CreatureData.rankUp).
+						c["rank"] = rank + 1;
+						c["level"] = 1;
+						c["xp"] = 0;
+					}
+					else if (c != null)
+					{
+						// Spell levels by index: spellN then passiveSpellN of the definition (CreatureManager reads them so).
+						List<string> spells = new List<string>();
+						foreach (string prefix in new[] { "spell", "passiveSpell" })
+							for (int i = 1; def.ContainsKey(prefix + i); i++) spells.Add(def[prefix + i]);
+						int index = spells.IndexOf(Str(args["spell"]));
+						if (c["spells"] == null) c["spells"] = new JsonArray();
+						JsonArray levels = (JsonArray)c["spells"];
+						while (levels.Count < spells.Count) levels.Add(0);
+						if (index >= 0) levels[index] = Int(levels[index]) + 1;
+					}
+					return Sc(profile, -Num(price, name == "creature/rankup" ? "rankUpSC" : "sc"));
 				}
 				case "creature/rune/couple":
 				{
@@ -453,14 +504,58 @@ namespace GameServer
 					break;
 				}
 				case "creature/rune/decouple":
-					Find(runes, Str(args["runeId"]))?.Remove("creature");
-					break;
+				{
+					// Ungraving costs the rune rarity's ungraveSC (PopupDialogConfirmRuneUngrave).
+					JsonObject r = Find(runes, Str(args["runeId"]));
+					r?.Remove("creature");
+					return Sc(profile, -Num(Definition("runeRaritiesDefinitions", RuneRarity(r)), "ungraveSC"));
+				}
+				case "creature/potion/consume":
+				{
+					// The potions' sc was spent (PopupGodAltarLevelUp); they are removed when owned.
+					string sku = Str(args["sku"]);
+					int quantity = Int(args["quantity"]);
+					if (Int(profile["potions"]?[sku]) >= quantity) Count(profile, "potions", sku, -quantity);
+					JsonObject reply = Sc(profile, -Num(Definition("xpPotionsDefinitions", sku), "sc") * quantity);
+					reply["potions"] = profile["potions"]?.DeepClone() ?? new JsonObject();
+					return reply;
+				}
+				case "rune/upgrade":
+				{
+					// The client rolls the upgrade and sends its outcome; a rune starts at level 1 (RuneManager.TRune).
+					JsonObject r = Find(runes, Str(args["id"]));
+					// The upgrade's softCurrency for the rune's level and rarity is spent before the roll.
+					Dictionary<string, string> upgrade = Definitions("runeUpgradeDefinitions").FirstOrDefault(d => d.GetValueOrDefault("rarity") == RuneRarity(r) && Num(d, "level") == (r?["level"] == null ? 1 : Int(r["level"]))) ?? new Dictionary<string, string>();
+					if (r != null && Bool(args["success"])) r["level"] = (r["level"] == null ? 1 : Int(r["level"])) + 1;
+					return Sc(profile, -Num(upgrade, "softCurrency"));
+				}
 				case "creature/rune/destroy":
+					Remove(runes, Str(args["runeId"]));
+					break;
 				case "rune/sell":
-					Remove(runes, Str(args[name == "rune/sell" ? "id" : "runeId"]));
+				{
+					// A rune sells for the price of its rarity and count of initial secondary stats (RuneManager).
+					JsonObject r = Find(runes, Str(args["id"]));
+					Dictionary<string, string> def = Definition("runeDefinitions", r == null ? string.Empty : Str(r["sku"]));
+					int stats = def.GetValueOrDefault("secondaryStats", string.Empty).Split(',', StringSplitOptions.RemoveEmptyEntries).Length;
+					Dictionary<string, string> sell = Definitions("sellRunesDefinitions").FirstOrDefault(d => d.GetValueOrDefault("raritySku") == RuneRarity(r) && Num(d, "numInitialStats") == stats) ?? new Dictionary<string, string>();
+					Remove(runes, Str(args["id"]));
+					return Sc(profile, Num(sell, "sc"));
+				}
+				case "lottery/end":
+					// Energy won at the lottery is not credited by the client (UIRewardsHelper.getRewards,
+					// source dlo): it is sent as a gift letter of the inbox, credited when collected.
+					if (Str(args["reward"]) == "energy" && Int(args["amount"]) > 0)
+					{
+						long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+						a.Inbox.Add(new JsonObject { ["id"] = "gift#" + a.NextLetter++, ["src"] = "dlo", ["type"] = "energy", ["qty"] = Int(args["amount"]), ["creation"] = now, ["validUntil"] = now + 7L * 86400000 });
+					}
 					break;
 				case "inbox/getall":
-					return new JsonObject { ["inbox"] = new JsonArray() };
+					return new JsonObject { ["inbox"] = a.Inbox.DeepClone() };
+				case "inbox/collect":
+					Remove(a.Inbox, Str(args["id"]));
+					break;
 				case "pvp/defenders":
 					((JsonObject)u["pvpData"])["defenders"] = args["defenders"]?.DeepClone() ?? new JsonArray();
 					break;
@@ -474,6 +569,38 @@ namespace GameServer
 				}
 			}
 			return new JsonObject();
+		}
+
+		// The player's soft currency, evolve items and potions as this server follows them: the prices the
+		// client spends before an action and the rewards it reports, all from the content.
+		private static JsonObject Sc(JsonObject profile, int change)
+		{
+			JsonObject currencies = (JsonObject)profile["currencies"];
+			currencies["sc"] = Int(currencies["sc"]) + change;
+			return new JsonObject { ["sc"] = Int(currencies["sc"]) };
+		}
+
+		private static void Count(JsonObject profile, string key, string sku, int change)
+		{
+			if (profile[key] == null) profile[key] = new JsonObject();
+			profile[key][sku] = Int(profile[key][sku]) + change;
+		}
+
+		// The definition with this sku of Resources/Content/<file>.xml (the first one for a null sku); empty when none.
+		private Dictionary<string, string> Definition(string file, string sku)
+		{
+			return Definitions(file).FirstOrDefault(d => sku == null || d.GetValueOrDefault("sku") == sku) ?? new Dictionary<string, string>();
+		}
+
+		private static int Num(Dictionary<string, string> definition, string key)
+		{
+			double d;
+			return double.TryParse(definition.GetValueOrDefault(key), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out d) ? (int)d : 0;
+		}
+
+		private string RuneRarity(JsonObject rune)
+		{
+			return rune == null ? string.Empty : Definition("runeDefinitions", Str(rune["sku"])).GetValueOrDefault("rarity", string.Empty);
 		}
 
 		// Records a creature or rune under the client's id (or a new one) and returns {id, sku}.
@@ -517,6 +644,10 @@ namespace GameServer
 			JsonArray creatures = new JsonArray();
 			foreach (Dictionary<string, string> c in Definitions("creaturesDefinitions").Where(c => !c.ContainsKey("rank") || c["rank"] == "1").Take(2))
 				creatures.Add(new JsonObject { ["id"] = (a.NextId++).ToString(), ["sku"] = c["sku"], ["level"] = 1, ["xp"] = 0 });
+			// The client's starting evolve items (EvolveItemsManager, one per default definition).
+			JsonObject evolveItems = new JsonObject();
+			foreach (Dictionary<string, string> d in Definitions("defaultObtainedEvolveItemsDefinitions").Where(d => d.ContainsKey("referenceSku")))
+				evolveItems[d["referenceSku"]] = Int(evolveItems[d["referenceSku"]]) + 1;
 			JsonArray unlocked = new JsonArray();
 			Dictionary<string, string> first = Definitions("difficultyLevelsDefinitions").FirstOrDefault();
 			if (first != null) unlocked.Add(first["sku"]);
@@ -527,10 +658,13 @@ namespace GameServer
 				["seed"] = RandomNumberGenerator.GetInt32(1, int.MaxValue).ToString(),
 				["tutorial"] = new JsonArray(),
 				["pve"] = new JsonObject { ["dungeonsDifficultyLevels"] = unlocked, ["specialDungeonsLevels"] = new JsonArray() },
-				["profile"] = new JsonObject { ["currencies"] = currencies, ["xp"] = 0, ["level"] = 1 },
+				["profile"] = new JsonObject { ["currencies"] = currencies, ["xp"] = 0, ["level"] = 1, ["evolveItems"] = evolveItems, ["books"] = 0, ["potions"] = new JsonObject() },
 				["avatar"] = new JsonObject(),
 				["name"] = "Player" + a.Uid,
-				["pvpData"] = new JsonObject { ["defenders"] = new JsonArray() }
+				["pvpData"] = new JsonObject { ["defenders"] = new JsonArray() },
+				// Mission progress is counted by the client; the server keeps which ones were collected.
+				["dailyMissions"] = new JsonObject { ["progress"] = new JsonObject(), ["completed"] = new JsonArray() },
+				["achievements"] = new JsonObject { ["progress"] = new JsonObject(), ["completed"] = new JsonArray() }
 			};
 		}
 

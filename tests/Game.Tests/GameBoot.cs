@@ -16,6 +16,8 @@ public static class GameBoot
 	static StringBuilder sLog = new StringBuilder();
 	static bool sBooted;
 
+	public static GameServer.GameServerStandIn Server { get { return sServer; } }
+
 	public static string Log { get { lock (sLog) return sLog.ToString(); } }
 
 	public static void Ensure()
@@ -29,7 +31,9 @@ public static class GameBoot
 		Console.SetOut(new LogWriter());
 		sServer = new GameServer.GameServerStandIn();
 		sServer.Log = line => { };
-		sServer.Start(18080);
+		sServer.Start(0);
+		// The settings asset is loaded once and cached, as in Unity: point the client at this run's server.
+		((CaletySettings)Resources.Load("CaletySettings")).m_strLocalServerPort[0] = sServer.Port.ToString();
 		Player.SceneLoading += Program.CreateSceneRoots;
 		new GameObject("InitLoop").AddComponent<InitLoop>();
 		Assert.True(RunUntil(() => Log.Contains("Screen <color=#ffffff>Splash</color> has no prefab"), 30), Log);

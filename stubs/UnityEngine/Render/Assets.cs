@@ -278,9 +278,10 @@ namespace UnityEngine
 		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend, float imageAspect) { }
 	}
 
-	// Nothing is shown: no button is ever pressed.
+	// Nothing is shown: a button reads as pressed only while PressedButton names it (a settable input state).
 	public class GUILayout
 	{
-		public static bool Button(string text, GUIStyle style) { return false; }
+		public static string PressedButton;
+		public static bool Button(string text, GUIStyle style) { return text == PressedButton; }
 	}
 }

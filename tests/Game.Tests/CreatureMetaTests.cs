@@ -1,0 +1,357 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using SimpleJSON;
+using UnityEngine;
+using Xunit;
+
+// Jobs 15-18: god altar (evolve, rank up, skill up, level up), runes, teams and avatar, rewards.
+public class CreatureMetaTests
+{
+	// Logs in and loads the universe through the game's own actions, once for the whole run.
+	static void EnsurePlayer()
+	{
+		GameBoot.Ensure();
+		ManagerGameFlow flow = ManagerGameFlow.getThis();
+		if (CreatureManager.Instance.ObtainedSkus != null)
+			return;
+		if (!flow.IsLogged)
+		{
+			// The Login blocker screen has no prefab: the flow gets the component on a built object.
+			FieldInfo screen = typeof(ManagerGameFlow).GetField("mScreenLogin", BindingFlags.NonPublic | BindingFlags.Instance);
+			if (screen.GetValue(flow) == null) screen.SetValue(flow, new GameObject("Login").AddComponent<ScreenLogin>());
+			flow.addActionLogin();
+			Assert.True(GameBoot.RunUntil(() => flow.IsLogged && flow.hasPendingActions(), 20), "login");
+		}
+		flow.addActionUniverse();
+		Assert.True(GameBoot.RunUntil(() => CreatureManager.Instance.ObtainedSkus != null && flow.hasPendingActions(), 20), "universe");
+	}
+
+	// Runs frames until the game has no action waiting for the server.
+	static void Settle()
+	{
+		Assert.True(GameBoot.RunUntil(() => ManagerGameFlow.getThis().hasPendingActions(), 20), "server reply");
+	}
+
+	// Wins rewards the way a finished dungeon hands them out (rolled, granted, reported with dungeon/end),
+	// so the server records what was won; sent as a lost run of no level, so no level is unlocked.
+	static List<IProcessedReward> Win(string _rewards, int _times)
+	{
+		List<IProcessedReward> won = UIRewardsHelper.getRewardsDict(_rewards, IUIReward.eVictoryType.E_WIN, 1, _times);
+		ManagerGameFlow.getThis().addActionDungeonEnd(string.Empty, 1, false, won, new string[0], null);
+		Settle();
+		return won;
+	}
+
+	static string Describe(List<IProcessedReward> _rewards)
+	{
+		return string.Join(";", _rewards.Select(r => r.Type + ":" + r.Amount));
+	}
+
+	// Job 18: a reward string is parsed (E_BOTH: nothing rolled) and granted to the player.
+	[Fact]
+	public void RewardStringIsGrantedToThePlayer()
+	{
+		EnsurePlayer();
+		float sc = PlayerProfile.Instance.getCurrency(Currency.eType.E_SOFT), hc = PlayerProfile.Instance.getCurrency(Currency.eType.E_HARD);
+		string small = PotionsManager.Instance.getSkuForSize(PotionsManager.eSize.E_SMALL), medium = PotionsManager.Instance.getSkuForSize(PotionsManager.eSize.E_MEDIUM);
+		int smalls = PotionsManager.Instance.countObtained(small), mediums = PotionsManager.Instance.countObtained(medium);
+		UIRewardsHelper.getRewards("sc:100;hc:5;potion:pattern_potions_1", InboxTray.Letter.eSource.dmi);
+		Assert.Equal(sc + 100, PlayerProfile.Instance.getCurrency(Currency.eType.E_SOFT));
+		Assert.Equal(hc + 5, PlayerProfile.Instance.getCurrency(Currency.eType.E_HARD));
+		Assert.Equal(smalls + 2, PotionsManager.Instance.countObtained(small));
+		Assert.Equal(mediums + 1, PotionsManager.Instance.countObtained(medium));
+		// Granted here without an action: the server's state is taken back.
+		Resync();
+	}
+
+	// Job 18: victory entries count on a win, wave entries only on a loss at their own wave.
+	[Theory]
+	[InlineData(IUIReward.eVictoryType.E_WIN, 2, "E_SC_VICTORY:100")]
+	[InlineData(IUIReward.eVictoryType.E_LOOSE, 2, "E_SC_WAVE:30;E_XP_WAVE:5")]
+	[InlineData(IUIReward.eVictoryType.E_LOOSE, 1, "")]
+	public void VictoryAndWaveRewardsFollowTheOutcome(IUIReward.eVictoryType _outcome, int _wave, string _expected)
+	{
+		GameBoot.Ensure();
+		Assert.Equal(_expected, Describe(UIRewardsHelper.getRewardsDict("scVictory:100;scWave:2,30;xpWave:2,5", _outcome, _wave)));
+	}
+
+	// Job 18: a creature pattern rolls one of its creatures on a win and lists them all with E_BOTH.
+	[Fact]
+	public void CreaturePatternRollsOneCandidate()
+	{
+		GameBoot.Ensure();
+		string[] candidates = { "creature_1fire", "creature_3water", "creature_4earth", "creature_5air" };
+		List<IProcessedReward> won = UIRewardsHelper.getRewardsDict("creature:pattern_creatures_1,1000", IUIReward.eVictoryType.E_WIN, 1);
+		Assert.Contains(((TProcessedRewardCreature)Assert.Single(won)).Sku, candidates);
+		List<IProcessedReward> all = UIRewardsHelper.getRewardsDict("creature:pattern_creatures_1", IUIReward.eVictoryType.E_BOTH, 1);
+		Assert.Equal(candidates, all.Select(r => ((TProcessedRewardCreature)r).Sku));
+	}
+
+	// Job 18: rewards sent by the server come back as processed rewards; empty and unknown entries are dropped.
+	[Fact]
+	public void ServerRewardsAreRebuiltFromJson()
+	{
+		GameBoot.Ensure();
+		JSONArray json = JSON.Parse("[{\"type\":\"smallPotion\",\"quantity\":3},{\"type\":\"rune\",\"sku\":\"rune_power_square_1\",\"id\":\"7\"},{},{\"type\":\"nothing\",\"quantity\":1},{\"type\":\"instantTicket\",\"quantity\":2}]").AsArray;
+		List<IProcessedReward> rewards = UIRewardsHelper.jsonToList(json);
+		Assert.Equal("E_POTION:3;E_RUNE:1;E_INSTANT_TICKET:2", Describe(rewards));
+		Assert.Equal("rune_power_square_1", ((TProcessedRewardRune)rewards[1]).Sku);
+	}
+	// Loads the universe again, so the client's state is the server's (as at each login).
+	static void Resync()
+	{
+		ManagerGameFlow.getThis().addActionUniverse();
+		Settle();
+	}
+
+	// Pays soft currency as the altar and rune screens do (E_SPEND), then runs what they run once paid.
+	static void Pay(int _sc, Action _then)
+	{
+		bool paid = false;
+		ManagerGameFlow.getThis().changeState(ManagerGameFlow.eGameState.E_SPEND, () => { paid = true; _then(); }, Currency.nameEnumToStr(Currency.eType.E_SOFT) + ":" + _sc);
+		Assert.True(GameBoot.RunUntil(() => paid, 10), "paid");
+	}
+
+	// Runs frames until _done, and fails when the reply's check opened the out-of-sync dialog.
+	static void Replied(Func<bool> _done, int _logFrom)
+	{
+		Assert.True(GameBoot.RunUntil(_done, 20), "reply");
+		Assert.DoesNotContain("DialogSystemMessage", GameBoot.Log.Substring(_logFrom));
+	}
+
+	// Job 15: rank up a creature by sacrificing another, paid in soft currency; the result panel raises
+	// the rank, the server's reply agrees on the currency and keeps the new rank.
+	[Fact]
+	public void RankUpSacrificesAndRaisesTheRank()
+	{
+		EnsurePlayer();
+		Resync();
+		int log = GameBoot.Log.Length;
+		Win("scVictory:5000", 1);
+		List<string> ids = Win("creature:pattern_creatures_1,1000", 2).Select(r => ((TProcessedRewardCreature)r).ID.ToString()).ToList();
+		string ranked = ids[0], sacrificed = ids[1];
+		float sc = PlayerProfile.Instance.getCurrency(Currency.eType.E_SOFT);
+		bool done = false;
+		Pay(RankManager.Instance.getRank(1).RankUpPrice, () => ManagerGameFlow.getThis().addActionRankup(new List<string> { sacrificed }, ranked, () => done = true));
+		Assert.False(CreatureManager.Instance.isObtained(sacrificed));
+		Assert.Equal(sc - 1000, PlayerProfile.Instance.getCurrency(Currency.eType.E_SOFT));
+		Replied(() => done, log);
+		new GameObject("RankUpPanel").AddComponent<ScreenGodAltarResultRankUpPanel>().config(ranked, string.Empty);
+		Assert.Equal((2, 1f), (CreatureManager.Instance.get(ranked).Rank, CreatureManager.Instance.get(ranked).Level));
+		Resync();
+		Assert.Equal((2, 1f), (CreatureManager.Instance.get(ranked).Rank, CreatureManager.Instance.get(ranked).Level));
+		Assert.False(CreatureManager.Instance.isObtained(sacrificed));
+		Assert.Equal(sc - 1000, PlayerProfile.Instance.getCurrency(Currency.eType.E_SOFT));
+	}
+
+	// Job 15: evolving pays the pattern's price, spends its items and swaps the creature keeping its progress.
+	[Fact]
+	public void EvolveSpendsThePatternAndKeepsProgress()
+	{
+		EnsurePlayer();
+		Resync();
+		int log = GameBoot.Log.Length;
+		Win("scVictory:5000", 1);
+		Win("evolutionItem:pattern_evo_1", 3);
+		string id = CreatureManager.Instance.ObtainedSkus.First(i => CreatureManager.Instance.get(i).Sku == "creature_1fire");
+		int small = EvolveItemsManager.Instance.countObtainedItem("evo_fire_small");
+		Assert.False(CreatureManager.Instance.get(id).CanEvolve);
+		Win("evolutionItem:pattern_evo_2", 1);
+		Assert.True(CreatureManager.Instance.get(id).CanEvolve);
+		string evolved = null;
+		Pay(EvolveItemsManager.Instance.getPattern("pattern_fire").SC, () => ManagerGameFlow.getThis().addActionCreatureEvolve(id, s => evolved = s));
+		Assert.Equal(small - 5, EvolveItemsManager.Instance.countObtainedItem("evo_fire_small"));
+		Replied(() => evolved != null, log);
+		Assert.Equal("creature_2fire", evolved);
+		CreatureManager.Instance.swapCreature(evolved, id);
+		Resync();
+		Assert.Equal(("creature_2fire", 1), (CreatureManager.Instance.get(id).Sku, CreatureManager.Instance.get(id).Rank));
+		Assert.Equal(small - 5, EvolveItemsManager.Instance.countObtainedItem("evo_fire_small"));
+	}
+
+	// Job 15: skill up sacrifices a creature and a book; the spell's level is kept by the server.
+	[Fact]
+	public void SkillUpRaisesTheSpellAndSpendsTheSacrifice()
+	{
+		EnsurePlayer();
+		Resync();
+		int log = GameBoot.Log.Length;
+		Win("scVictory:5000;book:1", 1);
+		List<string> ids = Win("creature:pattern_creatures_1,1000", 2).Select(r => ((TProcessedRewardCreature)r).ID.ToString()).ToList();
+		string skilled = ids[0], sacrificed = ids[1];
+		int books = EvolveItemsManager.Instance.ObtainedBook;
+		CreatureData.TCreatureSpell spell = CreatureManager.Instance.get(skilled).getSpellAt(0);
+		// The result panel, as the god altar opens it after payment: the jackpot picks the spell.
+		ScreenGodAltarResultSkillUpPanel panel = new GameObject("SkillUpPanel").AddComponent<ScreenGodAltarResultSkillUpPanel>();
+		panel.setSacrifiedCreaturesSku(new List<string> { sacrificed });
+		panel.config(skilled, string.Empty);
+		Pay(PlayerProfile.Instance.PriceForSkillUp, () => typeof(ScreenGodAltarResultSkillUpPanel).GetMethod("__skillUp", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(panel, new object[] { spell }));
+		spell.skillUp();
+		Replied(() => !CreatureManager.Instance.isObtained(sacrificed), log);
+		Assert.Equal(books - 1, EvolveItemsManager.Instance.ObtainedBook);
+		int level = spell.Level;
+		Resync();
+		Assert.Equal(level, CreatureManager.Instance.get(skilled).getSpellAt(0).Level);
+		Assert.False(CreatureManager.Instance.isObtained(sacrificed));
+	}
+
+	// Job 15: potions given to a creature are paid, consumed, and their XP levels it up.
+	[Fact]
+	public void PotionsArePaidAndConsumedForExperience()
+	{
+		EnsurePlayer();
+		Resync();
+		int log = GameBoot.Log.Length;
+		Win("scVictory:5000;potion:pattern_potions_1", 1);
+		string id = CreatureManager.Instance.ObtainedSkus[0];
+		string potion = PotionsManager.Instance.getSkuForSize(PotionsManager.eSize.E_SMALL);
+		int owned = PotionsManager.Instance.countObtained(potion);
+		PotionsManager.TPotionUsage usage = PotionsManager.Instance.get(potion);
+		bool done = false;
+		Pay(usage.SC * 2, () => ManagerGameFlow.getThis().addActionCreaturePotionConsume(id, potion, 2, () => done = true));
+		Assert.Equal(owned - 2, PotionsManager.Instance.countObtained(potion));
+		Replied(() => done, log);
+		// The level-up popup's XP (PopupGodAltarLevelUp), on a copy: the stand-in does not keep creature XP.
+		CreatureData data = CreatureManager.Instance.get(id).clone();
+		float level = data.Level;
+		data.incXP(usage.XP * 2);
+		Assert.True(data.Level > level);
+	}
+
+	// Job 15: XP levels a creature up level by level and stops at its rank's last level.
+	[Fact]
+	public void ExperienceStopsAtTheRanksLastLevel()
+	{
+		GameBoot.Ensure();
+		CreatureData data = CreatureManager.Instance.getCloned("creature_3water");
+		int levelUps = 0;
+		data.incXP(data.MaxXP, () => levelUps++);
+		Assert.Equal((2f, 1), (data.Level, levelUps));
+		data.incXP(1e9f, () => levelUps++);
+		Assert.True(data.IsMaxLevel);
+		Assert.Equal((float)RankManager.Instance.getRank(1).MaxLevelByRank, data.Level);
+		Assert.Equal(data.MaxXPForRank, data.XP);
+		data.incXP(1000);
+		Assert.Equal(data.MaxXPForRank, data.XP);
+	}
+
+	// Job 16: engrave a rune, ungrave it (paid), then sell it; the server follows each step.
+	[Fact]
+	public void RuneIsEngravedUngravedAndSold()
+	{
+		EnsurePlayer();
+		Resync();
+		int log = GameBoot.Log.Length;
+		Win("scVictory:1000", 1);
+		string creature = ((TProcessedRewardCreature)Win("creature:pattern_creatures_1,1000", 1)[0]).ID.ToString();
+		string rune = ((TProcessedRewardRune)Win("rune:pattern_runes_1", 1)[0]).ID.ToString();
+		CreatureData data = CreatureManager.Instance.get(creature);
+		float attack = data.getStatIncrement("attack") + data.getStatIncrement("attack%");
+		// As ScreenCharacterRunes engraves: the couple action, then the creature's slot.
+		ManagerGameFlow.getThis().addActionCreatureRuneCouple(rune, creature);
+		data.addRuneSku(rune);
+		Assert.Equal(creature, CreatureManager.Instance.getCreatureSkuWithRune(rune));
+		Assert.True(data.getStatIncrement("attack") + data.getStatIncrement("attack%") > attack);
+		Settle();
+		Resync();
+		Assert.Equal(creature, CreatureManager.Instance.getCreatureSkuWithRune(rune));
+		data = CreatureManager.Instance.get(creature);
+		// As PopupDialogConfirmRuneUngrave and ScreenCharacterRunes.ungraveDone: paid, decoupled, slot freed.
+		Pay(RuneManager.Instance.getSCPriceForUngravingRune(rune), () => ManagerGameFlow.getThis().addActionCreatureRuneDecouple(rune, creature));
+		data.removeRuneSku(rune);
+		Assert.False(CreatureManager.Instance.isRuneEngraved(rune));
+		Settle();
+		float sc = PlayerProfile.Instance.getCurrency(Currency.eType.E_SOFT), price = RuneManager.Instance.getSCPriceForSellingRune(rune);
+		Assert.True(price > 0);
+		bool sold = false;
+		ManagerGameFlow.getThis().addActionRuneSell(rune, () => sold = true);
+		Assert.Equal(sc + price, PlayerProfile.Instance.getCurrency(Currency.eType.E_SOFT));
+		Assert.Null(RuneManager.Instance.getRune(rune));
+		Replied(() => sold, log);
+		Resync();
+		Assert.Null(RuneManager.Instance.getRune(rune));
+		Assert.Equal(sc + price, PlayerProfile.Instance.getCurrency(Currency.eType.E_SOFT));
+	}
+
+	// Job 16: engraving over two runes of the same shape destroys the chosen one (PopupRuneEngrave).
+	[Fact]
+	public void DestroyingAnEngravedRuneFreesItsSlot()
+	{
+		EnsurePlayer();
+		string creature = CreatureManager.Instance.ObtainedSkus[0];
+		string rune = ((TProcessedRewardRune)Win("rune:pattern_runes_1", 1)[0]).ID.ToString();
+		ManagerGameFlow.getThis().addActionCreatureRuneCouple(rune, creature);
+		CreatureManager.Instance.get(creature).addRuneSku(rune);
+		ManagerGameFlow.getThis().addActionCreatureRuneDestroy(rune);
+		Assert.Null(RuneManager.Instance.getRune(rune));
+		Assert.False(CreatureManager.Instance.get(creature).hasRune(rune));
+		Settle();
+		Resync();
+		Assert.Null(RuneManager.Instance.getRune(rune));
+	}
+
+	// Job 16: a rune upgrade is paid, rolled on the client, and its outcome kept by the server.
+	[Fact]
+	public void RuneUpgradeOutcomeIsKept()
+	{
+		EnsurePlayer();
+		Resync();
+		int log = GameBoot.Log.Length;
+		Win("scVictory:1000", 1);
+		string rune = ((TProcessedRewardRune)Win("rune:pattern_runes_1", 1)[0]).ID.ToString();
+		RuneManager.TRune data = RuneManager.Instance.getRune(rune);
+		bool? success = null;
+		Pay(RuneManager.Instance.getRuneUpgradeAtLevelAndRarity(data.Level, data.RaritySku).SC, () => ManagerGameFlow.getThis().addActionRuneUpgrade(rune, (ok, value, stat) => success = ok));
+		Replied(() => success != null, log);
+		Resync();
+		Assert.Equal(success == true ? 2 : 1, RuneManager.Instance.getRune(rune).Level);
+	}
+
+	// Job 17: the picked team is saved per team slot and only creatures still owned come back, in order.
+	[Fact]
+	public void TeamKeepsOwnedCreaturesInOrder()
+	{
+		EnsurePlayer();
+		TeamsManager teams = TeamsManager.Instance;
+		TeamsManager.eTeam last = teams.LastUsedTeam;
+		List<string> owned = CreatureManager.Instance.ObtainedSkus;
+		string a = owned[owned.Count - 1], b = owned[0];
+		try
+		{
+			teams.LastUsedTeam = TeamsManager.eTeam.E_TEAM_3;
+			teams.setIDsOfTeam(new List<string> { a, "999999", b });
+			Assert.Equal(new[] { a, b }, teams.getValidIDs());
+			Assert.Equal(new[] { a }, teams.getValidIDs(1));
+			teams.setIDsOfTeam(new List<string>());
+			Assert.Equal(new[] { a, b }, teams.getValidIDs());
+			teams.LastUsedTeam = TeamsManager.eTeam.E_TEAM_2;
+			Assert.DoesNotContain("999999", teams.getValidIDs());
+		}
+		finally { teams.LastUsedTeam = last; }
+	}
+
+	// Job 17: the customised avatar (what ScreenAvatarCustomizer.__save sets, from the presets) is sent
+	// with profile/avatar and comes back at the next universe load.
+	[Fact]
+	public void CustomisedAvatarIsSavedAndRestored()
+	{
+		EnsurePlayer();
+		AvatarManager avatar = AvatarManager.Instance;
+		AvatarConfigurations presets = AvatarConfigurations.Instance;
+		AvatarManager.eGenre genre = avatar.Genre == AvatarManager.eGenre.E_MALE ? AvatarManager.eGenre.E_FEMALE : AvatarManager.eGenre.E_MALE;
+		avatar.Genre = genre;
+		avatar.Head = presets.getHeadAt(genre, presets.countHeadsForGenre(genre) - 1).Model;
+		avatar.Overhead = presets.getHairAt(genre, presets.countHairsForGenre(genre) - 1).Model;
+		avatar.SkinColor = presets.getSkinColorAt(presets.CountSkinColors - 1);
+		avatar.HairColor = presets.getHairColorAt(presets.CountHairColors - 1);
+		string saved = avatar.GenreStr + avatar.Head + avatar.Overhead + UIUtils.colortoHexStr(avatar.SkinColor) + UIUtils.colortoHexStr(avatar.HairColor);
+		ManagerGameFlow.getThis().addActionProfileAvatar();
+		Settle();
+		avatar.Genre = genre == AvatarManager.eGenre.E_MALE ? AvatarManager.eGenre.E_FEMALE : AvatarManager.eGenre.E_MALE;
+		avatar.Head = string.Empty;
+		Resync();
+		Assert.Equal(saved, avatar.GenreStr + avatar.Head + avatar.Overhead + UIUtils.colortoHexStr(avatar.SkinColor) + UIUtils.colortoHexStr(avatar.HairColor));
+	}
+}

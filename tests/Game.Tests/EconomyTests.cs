@@ -1,0 +1,274 @@
+using System;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// Shop, gatcha and lottery, missions, quests and energy, driven through the game's own managers,
+// actions and popups against the server stand-in. Popups and screens have no prefab: where the code
+// waits for a button of one, the test builds the object with the children the code looks up.
+public class EconomyTests
+{
+	static ManagerGameFlow Flow { get { return ManagerGameFlow.getThis(); } }
+	static PlayerProfile Profile { get { return PlayerProfile.Instance; } }
+
+	// Logs in and loads the universe the way the splash does, once per run.
+	static void LoggedIn()
+	{
+		GameBoot.Ensure();
+		if (!Flow.IsLogged)
+		{
+			// The Login blocker screen has no prefab: the flow gets the component on a built object.
+			FieldInfo screen = typeof(ManagerGameFlow).GetField("mScreenLogin", BindingFlags.NonPublic | BindingFlags.Instance);
+			if (screen.GetValue(Flow) == null) screen.SetValue(Flow, new GameObject("Login").AddComponent<ScreenLogin>());
+			Flow.addActionLogin();
+			Assert.True(GameBoot.RunUntil(() => Flow.IsLogged && Flow.hasPendingActions(), 20), GameBoot.Log);
+			Flow.addActionUniverse();
+		}
+		Settle();
+	}
+
+	static void Settle()
+	{
+		Assert.True(GameBoot.RunUntil(() => Flow.hasPendingActions(), 10), GameBoot.Log);
+		GameBoot.RunUntil(() => false, 0.1);
+	}
+
+	// What the Yes / No buttons of the spend confirmation popup call.
+	static void AnswerSpend(bool yes)
+	{
+		typeof(ManagerGameFlow).GetMethod(yes ? "__popupSpendCurrencyConfirmationYes" : "__popupSpendCurrencyConfirmationNo", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Flow, null);
+	}
+
+	static string LogSince(int start) { return GameBoot.Log.Substring(start); }
+
+	static void StoreEvent(string name, string paramsJson)
+	{
+		StoreManager.SharedInstance.onNativeEventStore("{\"EVENT_TYPE\":\"EventTypeStore\",\"EVENT_NAME\":\"" + name + "\"" + (paramsJson == null ? "" : ",\"EVENT_PARAMS\":" + paramsJson) + "}");
+	}
+
+	static GameObject Child(GameObject parent, string name, params Type[] components)
+	{
+		GameObject go = new GameObject(name, components);
+		go.transform.SetParent(parent.transform, false);
+		return go;
+	}
+
+	// Job 19: an item priced in hard currency: E_SPEND, the player confirms, shop/purchase, rewards granted.
+	[Fact]
+	public void InGamePurchaseSpendsThePriceAndGrantsTheItem()
+	{
+		LoggedIn();
+		float hc = Profile.getCurrency(Currency.eType.E_HARD), sc = Profile.getCurrency(Currency.eType.E_SOFT);
+		int start = GameBoot.Log.Length;
+		ShopManager.Instance.buy(ShopManager.Instance.get("shop_sc_1"));
+		Assert.True(GameBoot.RunUntil(() => LogSince(start).Contains("Popup <color=#ffffff>DialogConfirmSpendCurrency</color> has no prefab"), 5));
+		Assert.Equal(hc, Profile.getCurrency(Currency.eType.E_HARD));
+		AnswerSpend(true);
+		Settle();
+		Assert.Contains("\"action\":\"shop/purchase\",\"args\":{\"itemSku\":\"shop_sc_1\"}", LogSince(start));
+		Assert.Equal(hc - 10, Profile.getCurrency(Currency.eType.E_HARD));
+		Assert.Equal(sc + 1000, Profile.getCurrency(Currency.eType.E_SOFT));
+	}
+
+	// Job 19: a price the player cannot pay asks to go to the shop, spends nothing and buys nothing.
+	[Fact]
+	public void InGamePurchaseWithoutEnoughCurrencyOffersTheShopInstead()
+	{
+		LoggedIn();
+		float hc = Profile.getCurrency(Currency.eType.E_HARD), tickets = Profile.getCurrency(Currency.eType.E_TICKETS);
+		Profile.setCurrency(Currency.eType.E_HARD, 3);
+		int start = GameBoot.Log.Length;
+		try
+		{
+			ShopManager.Instance.buy(ShopManager.Instance.get("shop_tickets_1"));
+			Assert.True(GameBoot.RunUntil(() => LogSince(start).Contains("Popup <color=#ffffff>DialogConfirmGoToShop</color> has no prefab"), 5));
+			Settle();
+			Assert.DoesNotContain("shop/purchase", LogSince(start));
+			Assert.Equal(3, Profile.getCurrency(Currency.eType.E_HARD));
+			Assert.Equal(tickets, Profile.getCurrency(Currency.eType.E_TICKETS));
+		}
+		finally { Profile.setCurrency(Currency.eType.E_HARD, hc); }
+	}
+
+	// Job 19: real money. The store lists its products, but the billing stand-in cannot take payments, so
+	// nothing is requested and the shop stays blocked; a purchase the store reports is refused by the
+	// server's check (/api/googlePayment/apply answers 402), discarded, and never granted.
+	[Fact]
+	public void RealMoneyPurchaseIsNeverGranted()
+	{
+		LoggedIn();
+		float hc = Profile.getCurrency(Currency.eType.E_HARD);
+		try
+		{
+			StoreEvent("StoreInitialisationFinished", null);
+			StoreEvent("StoreGetProducts", "{\"products\":[{\"sku\":\"shop_hc_1\",\"localisedPriceStr\":\"0.99 EUR\",\"currencySymbol\":\"EUR\",\"currencyCode\":\"EUR\",\"price\":0.99,\"localisedPrice\":0.99}]}");
+			Assert.Equal("0.99 EUR", ShopManager.Instance.get("shop_hc_1").LocalizedPrice);
+			Assert.False(ShopManager.Instance.Blocked);
+
+			int start = GameBoot.Log.Length;
+			ShopManager.Instance.buy(ShopManager.Instance.get("shop_hc_1"));
+			Assert.True(ShopManager.Instance.Blocked);
+			// While blocked every other purchase is ignored.
+			ShopManager.Instance.buy(ShopManager.Instance.get("shop_sc_1"));
+			GameBoot.RunUntil(() => false, 0.2);
+			Assert.DoesNotContain("E_SPEND", LogSince(start));
+
+			StoreEvent("StoreVerifyPurchase", "{\"purchaseData\":\"{\\\"productId\\\":\\\"shop_hc_1\\\",\\\"orderId\\\":\\\"order-1\\\"}\",\"signature\":\"unsigned\"}");
+			Assert.True(GameBoot.RunUntil(() => LogSince(start).Contains("Purchase with productId: shop_hc_1 verified with code 402"), 10), LogSince(start));
+			Settle();
+			Assert.False(ShopManager.Instance.Blocked);
+			Assert.DoesNotContain("\"action\":\"transaction\"", LogSince(start));
+			Assert.Equal(hc, Profile.getCurrency(Currency.eType.E_HARD));
+		}
+		finally { ShopManager.Instance.Blocked = false; }
+	}
+
+	// Job 20: the free small chest rolls five rows, adds the rolled runes (the server records the same
+	// ones) and starts the 8 hour timer.
+	[Fact]
+	public void FreeChestGrantsItsRollsAndStartsTheTimer()
+	{
+		LoggedIn();
+		FreebiesManager.Instance.setRemainingTime(FreebiesManager.eType.E_GATCHA_CHEST, 0);
+		int runes = RuneManager.Instance.CountObtained, start = GameBoot.Log.Length;
+		SimpleJSON.JSONArray rolled = null;
+		Flow.addActionGatchaChest("chest_small", true, r => rolled = r);
+		Settle();
+		Assert.NotNull(rolled);
+		Assert.Equal(5, rolled.Count);
+		int rolledRunes = 0;
+		for (int i = 0; i < rolled.Count; i++) if ((string)rolled[i]["type"] == "rune") rolledRunes++;
+		Assert.Equal(runes + rolledRunes, RuneManager.Instance.CountObtained);
+		Assert.Contains("\"action\":\"gatcha/chest\"", LogSince(start));
+		Assert.False(FreebiesManager.Instance.isFree(FreebiesManager.eType.E_GATCHA_CHEST));
+		Assert.InRange(FreebiesManager.Instance.getRemainingTime(FreebiesManager.eType.E_GATCHA_CHEST), 8 * 3600 - 60, 8 * 3600);
+	}
+
+	// Job 20: the free stone gives a creature of the stone's ranks under the id the screen took, and is
+	// free again only the next day.
+	[Fact]
+	public void FreeStoneGivesACreature()
+	{
+		LoggedIn();
+		FreebiesManager.Instance.setRemainingTime(FreebiesManager.eType.E_GATCHA_STONE, 0);
+		int creatures = CreatureManager.Instance.CountObtained;
+		string id = IDManager.Instance.generateNewID(IDManager.eKeyType.E_CREATURES).ToString(), sku = null;
+		// What ScreenGatchaCreatureHolder.__openStoneDone does with the reply.
+		Flow.addActionGatchaStone(id, "stone_small", true, false, (i, s) => { sku = s; CreatureManager.Instance.addCreature(i, s); });
+		Settle();
+		Assert.NotNull(sku);
+		Assert.Equal(creatures + 1, CreatureManager.Instance.CountObtained);
+		Assert.Contains("{\"id\":\"" + id + "\",\"sku\":\"" + sku + "\"}", GameBoot.Log);
+		Assert.False(FreebiesManager.Instance.isFree(FreebiesManager.eType.E_GATCHA_STONE));
+	}
+
+	// Job 20: the lottery's free play starts a round; the prize sent with lottery/end is granted and the
+	// next play costs hard currency, asked for before anything is sent.
+	[Fact]
+	public void LotteryFreePlayThenPrizeThenPaidPlay()
+	{
+		LoggedIn();
+		FreebiesManager.Instance.setRemainingTime(FreebiesManager.eType.E_LOTTERY, 0);
+		GameObject popup = new GameObject("Lottery");
+		GameObject play = Child(Child(popup, "StartView", typeof(CanvasGroup)), "ButtonPlayFree", typeof(CanvasGroup), typeof(Button));
+		popup.AddComponent<PopupLottery>().configure();
+		int start = GameBoot.Log.Length;
+		play.GetComponent<Button>().onClick.Invoke();
+		Settle();
+		Assert.Contains("\"action\":\"lottery/start\",\"args\":{\"lotterySku\":\"lottery_1\",\"isFree\":true}", LogSince(start));
+
+		// Three matching scratched cards send their prize (PopupLottery.update); the cards need their prefab.
+		float sc = Profile.getCurrency(Currency.eType.E_SOFT);
+		Flow.addActionLotteryEnd(IUIReward.eRewardType.E_SC, 500, null);
+		Settle();
+		Assert.Equal(sc + 500, Profile.getCurrency(Currency.eType.E_SOFT));
+		Assert.False(FreebiesManager.Instance.isFree(FreebiesManager.eType.E_LOTTERY));
+
+		start = GameBoot.Log.Length;
+		play.GetComponent<Button>().onClick.Invoke();
+		Assert.True(GameBoot.RunUntil(() => LogSince(start).Contains("DialogConfirmSpendCurrency</color> has no prefab"), 5));
+		AnswerSpend(false);
+		Settle();
+		Assert.DoesNotContain("lottery/start", LogSince(start));
+		UnityEngine.Object.Destroy(popup);
+	}
+
+	// Job 21: winning three dungeons completes "daily_win_3"; collecting it sends daily/grant.
+	[Fact]
+	public void DailyMissionProgressesAndIsCollected()
+	{
+		LoggedIn();
+		IMission mission = MissionsManager.Instance.get("daily_win_3")[0];
+		MissionsManager.Instance.resetMissions();
+		for (int i = 0; i < 2; i++) MissionsManager.Instance.winPVE(IMission.eDungeonType.E_NORMAL, "region_1");
+		Assert.Equal(IMission.eStatus.E_IN_PROGRESS, mission.Completed);
+		MissionsManager.Instance.winPVE(IMission.eDungeonType.E_NORMAL, "region_1");
+		Assert.Equal(IMission.eStatus.E_CAN_BE_GRANTED, mission.Completed);
+
+		GameObject row = new GameObject("Row");
+		GameObject collect = Child(row, "ButtonCollect", typeof(Button));
+		row.AddComponent<ScreenMissionsItemCompleted>().configure(mission);
+		int start = GameBoot.Log.Length;
+		collect.GetComponent<Button>().onClick.Invoke();
+		Settle();
+		Assert.Contains("\"action\":\"daily/grant\",\"args\":{\"sku\":\"daily_win_3\"}", LogSince(start));
+		Assert.Contains("Removing action E_DAILY_GRANT", LogSince(start));
+		UnityEngine.Object.Destroy(row);
+	}
+
+	// Job 21: when the day ends the timer sends daily/reload and the daily missions start again.
+	[Fact]
+	public void DailyResetReloadsMissions()
+	{
+		LoggedIn();
+		IMission mission = MissionsManager.Instance.get("daily_win_3")[0];
+		for (int i = 0; i < 3; i++) MissionsManager.Instance.winPVE(IMission.eDungeonType.E_NORMAL, "region_1");
+		Assert.Equal(IMission.eStatus.E_CAN_BE_GRANTED, mission.Completed);
+		MissionsTimer timer = GameObject.Find("MissionsTimer").GetComponent<MissionsTimer>();
+		int start = GameBoot.Log.Length;
+		timer.setUp(-1);
+		Assert.True(GameBoot.RunUntil(() => LogSince(start).Contains("\"action\":\"daily/reload\""), 5));
+		Settle();
+		Assert.Equal(IMission.eStatus.E_IN_PROGRESS, mission.Completed);
+		Assert.Equal("0", mission.Current);
+		Assert.InRange(TimeSpan.Parse(MissionsManager.Instance.getReloadTime()).TotalSeconds, TimeUtils.getRemainingTimeForNextNaturalDay() - 5, TimeUtils.getRemainingTimeForNextNaturalDay() + 1);
+	}
+
+	// Job 24: a quest keeps its team busy for its time; the team-back popup then pays its currencies.
+	[Fact]
+	public void QuestRunsItsTimeThenPaysOut()
+	{
+		LoggedIn();
+		ManagerQuests quests = ManagerQuests.getThis();
+		quests.startMission("quest_1", "c1", "c2", "c3");
+		Assert.True(quests.isOnMission("c2"));
+		Assert.False(quests.AssignedMissionEnded);
+		Player.RunFrame(301f);
+		Assert.True(quests.AssignedMissionEnded);
+		Assert.False(quests.isOnMission("c2"));
+		Assert.True(quests.wasOnMission("c2"));
+		float sc = Profile.getCurrency(Currency.eType.E_SOFT), energy = Profile.getCurrency(Currency.eType.E_ENERGY);
+		new GameObject("TeamBack").AddComponent<PopupTeamBack>().configure();
+		Assert.Equal(sc + 200, Profile.getCurrency(Currency.eType.E_SOFT));
+		Assert.Equal(energy + 5, Profile.getCurrency(Currency.eType.E_ENERGY));
+	}
+
+	// Job 24: when the energy building fills it pays its 30 energy up to the avatar's refill cap (32);
+	// below the cap it starts filling again, at the cap it stops.
+	[Theory]
+	[InlineData(1, 31, true)]
+	[InlineData(5, 32, false)]
+	public void EnergyRefillsUpToTheCap(int before, int after, bool keepsFilling)
+	{
+		LoggedIn();
+		Assert.Equal(32, AvatarManager.Instance.MaxRefillEnergy);
+		RateCurrency rate = Profile.EnergyBuilding.GetComponent<RateCurrency>();
+		Profile.setCurrency(Currency.eType.E_ENERGY, before);
+		Player.RunFrame(1f / 30f);
+		rate.SecondsLeft = 0;
+		Player.RunFrame(1f / 30f);
+		Assert.Equal(after, Profile.getCurrency(Currency.eType.E_ENERGY));
+		Assert.Equal(keepsFilling, rate.SecondsLeft > rate.MaxSeconds - 60);
+	}
+}

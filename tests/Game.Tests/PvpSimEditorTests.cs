@@ -1,0 +1,420 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class PvpSimEditorTests
+{
+	// Logs in and loads the universe the way the splash does, once.
+	static ManagerGameFlow LoggedIn()
+	{
+		GameBoot.Ensure();
+		ManagerGameFlow flow = ManagerGameFlow.getThis();
+		if (!flow.IsLogged)
+		{
+			// The Login blocker screen has no prefab: the flow gets the component on a built object.
+			FieldInfo screen = typeof(ManagerGameFlow).GetField("mScreenLogin", BindingFlags.NonPublic | BindingFlags.Instance);
+			if (screen.GetValue(flow) == null) screen.SetValue(flow, new GameObject("Login").AddComponent<ScreenLogin>());
+			flow.addActionLogin();
+			Assert.True(GameBoot.RunUntil(() => flow.IsLogged && flow.hasPendingActions(), 20), GameBoot.Log);
+			flow.addActionUniverse();
+			Assert.True(GameBoot.RunUntil(() => flow.hasPendingActions(), 20), GameBoot.Log);
+		}
+		return flow;
+	}
+
+	static GameObject Child(GameObject parent, string name, params Type[] components)
+	{
+		GameObject go = new GameObject(name, components);
+		go.transform.SetParent(parent.transform, false);
+		return go;
+	}
+
+	// The Tickets popup as its prefab holds it: amounts, slider and OK button found by name.
+	static PopupTickets TicketsPopup(string difficultySku)
+	{
+		GameObject root = new GameObject("Tickets");
+		Child(Child(root, "PotionsAmount"), "Label", typeof(Text));
+		foreach (string name in new[] { "AmountInstantTickets", "AmountEnergy", "Data1", "Data2" })
+			Child(root, name, typeof(Text));
+		Child(root, "Slider", typeof(Slider));
+		Child(root, "ButtonOk", typeof(Button));
+		PopupTickets popup = root.AddComponent<PopupTickets>();
+		popup.configure(difficultySku);
+		return popup;
+	}
+
+	static Transform Find(Component c, string name)
+	{
+		foreach (Transform t in c.GetComponentsInChildren<Transform>(true))
+			if (t.name == name) return t;
+		return null;
+	}
+
+	// Job 14: two instant runs of a level spend 2 tickets and twice its energy, and dungeon/instant
+	// brings the rolled rewards (sc) to the reward popup.
+	[Fact]
+	public void TicketsSkipSpendsTicketsAndEnergyAndGrantsRewards()
+	{
+		ManagerGameFlow flow = LoggedIn();
+		PlayerProfile profile = PlayerProfile.Instance;
+		profile.setCurrency(Currency.eType.E_TICKETS, 3);
+		profile.setCurrency(Currency.eType.E_ENERGY, 30);
+		PopupTickets popup = TicketsPopup("dl_1_2");
+		Assert.Equal(3f, Find(popup, "Slider").GetComponent<Slider>().maxValue);
+		Find(popup, "Slider").GetComponent<Slider>().value = 2;
+		Assert.Equal("8", Find(popup, "AmountEnergy").GetComponent<Text>().text);
+		UIRewardsHelper.sTempRewards = null;
+		float sc = profile.getCurrency(Currency.eType.E_SOFT);
+		Find(popup, "ButtonOk").GetComponent<Button>().onClick.Invoke();
+		Assert.True(GameBoot.RunUntil(() => UIRewardsHelper.sTempRewards != null && flow.hasPendingActions(), 20), GameBoot.Log);
+		Assert.Equal(1f, profile.getCurrency(Currency.eType.E_TICKETS));
+		Assert.Equal(22f, profile.getCurrency(Currency.eType.E_ENERGY));
+		// rewardsInstant "sc:150", rolled for both runs and granted when the action applies.
+		Assert.Equal(sc + 300, profile.getCurrency(Currency.eType.E_SOFT));
+		Assert.Contains(UIRewardsHelper.sTempRewards, r => r is TProcessedRewardSC);
+		UnityEngine.Object.Destroy(popup.gameObject);
+	}
+
+	// Job 14: the runs offered are bounded by both tickets and energy (dl_1_2 costs 4 energy a run).
+	[Theory]
+	[InlineData(5, 13, 3)]
+	[InlineData(2, 40, 2)]
+	public void TicketsRunsOfferedAreBoundedByTicketsAndEnergy(int tickets, int energy, int runs)
+	{
+		LoggedIn();
+		PlayerProfile.Instance.setCurrency(Currency.eType.E_TICKETS, tickets);
+		PlayerProfile.Instance.setCurrency(Currency.eType.E_ENERGY, energy);
+		PopupTickets popup = TicketsPopup("dl_1_2");
+		Assert.Equal(runs, Find(popup, "Slider").GetComponent<Slider>().maxValue);
+		Assert.Equal(runs.ToString(), Find(popup, "Data2").GetComponent<Text>().text);
+		UnityEngine.Object.Destroy(popup.gameObject);
+	}
+
+	// Job 14: without a ticket nothing is spent and no instant run is sent (the shop is offered).
+	[Fact]
+	public void TicketsWithoutTicketsSpendNothing()
+	{
+		LoggedIn();
+		PlayerProfile.Instance.setCurrency(Currency.eType.E_TICKETS, 0);
+		PlayerProfile.Instance.setCurrency(Currency.eType.E_ENERGY, 30);
+		PopupTickets popup = TicketsPopup("dl_1_1");
+		UIRewardsHelper.sTempRewards = null;
+		int log = GameBoot.Log.Length;
+		Find(popup, "ButtonOk").GetComponent<Button>().onClick.Invoke();
+		Assert.True(GameBoot.RunUntil(() => GameBoot.Log.Substring(log).Contains("DialogConfirmGoToShop"), 5), GameBoot.Log);
+		Assert.Equal(30f, PlayerProfile.Instance.getCurrency(Currency.eType.E_ENERGY));
+		Assert.Equal(0f, PlayerProfile.Instance.getCurrency(Currency.eType.E_TICKETS));
+		Assert.Null(UIRewardsHelper.sTempRewards);
+		UnityEngine.Object.Destroy(popup.gameObject);
+	}
+
+	// Puts a built object where Resources.Load finds its prefab (no prefab is written); like an asset,
+	// it outlives scene loads.
+	static void PrimeAsset(string path, UnityEngine.Object asset)
+	{
+		if (asset is GameObject) UnityEngine.Object.DontDestroyOnLoad(asset);
+		FieldInfo cache = typeof(Resources).GetField("sCache", BindingFlags.NonPublic | BindingFlags.Static);
+		((Dictionary<string, UnityEngine.Object>)cache.GetValue(null))[path + "|" + typeof(UnityEngine.Object).FullName] = asset;
+	}
+
+	class RecordingReceiver : IReceiver
+	{
+		public int Executed;
+		public override eFamily Family { get { return eFamily.E_INSTANT; } }
+		public override void execute() { Executed++; }
+	}
+
+	// A hit group of CharacterHitManager delivered by _owner's animation, as end() leaves it.
+	static RecordingReceiver AwaitHitOf(GameObject owner)
+	{
+		Type groupType = typeof(CharacterHitManager).GetNestedType("THitGroup", BindingFlags.NonPublic);
+		object group = Activator.CreateInstance(groupType);
+		RecordingReceiver receiver = new RecordingReceiver();
+		groupType.GetField("mOwner").SetValue(group, owner);
+		((List<CharacterHitManager.THitInfo>)groupType.GetField("mHits").GetValue(group)).Add(new CharacterHitManager.THitInfo(false, null));
+		((List<IReceiver>)groupType.GetField("mReceivers").GetValue(group)).Add(receiver);
+		((List<List<int>>)groupType.GetField("mReceiverHits").GetValue(group)).Add(new List<int> { 0 });
+		FieldInfo groups = typeof(CharacterHitManager).GetField("mGroups", BindingFlags.NonPublic | BindingFlags.Instance);
+		((System.Collections.IList)groups.GetValue(CharacterHitManager.Instance)).Add(group);
+		return receiver;
+	}
+
+	// Job 28: the editor picks a model, an action with a particle and a hit event is added and saved;
+	// the game's own loader reads the saved ActionsData back, and the action, played by its game action
+	// name through ActionsManager.PlayAction, shows the particle and lands its hit through
+	// CharacterHitManager.consume.
+	[Fact]
+	public void ActionsEditorSavesActionsThatTheBattlePlays()
+	{
+		GameBoot.Ensure();
+		const string folder = "Scene/Creatures/AETestModel";
+		string model = folder + "/AETestModel", data = folder + "/ActionsData/" + AEEditorManager.c_strActionsDataDataFile;
+		GameObject prefab = new GameObject("AETestModel");
+		Child(prefab, "Model");
+		PrimeAsset(model, prefab);
+		PrimeAsset(folder + "/AETestSpark", new GameObject("AETestSpark"));
+		AEEditorManager editor = new GameObject("AEEditorManager").AddComponent<AEEditorManager>();
+		AnimatorManager played = null;
+		try
+		{
+			Assert.True(AEEditorManager.IsInActionsEditor());
+			editor.SelectModel(model, data);
+			Assert.True(editor.m_kCurrentlyEventsControllerOverlay.m_bIsAEGameEventsController);
+			CharacterAction action = editor.m_kCurrentlyEditingActions.AddAction("Punch");
+			action.m_strAssignedGameAction = "ACTION_ATTACK";
+			action.m_iNeutralActionTimeMS = 300;
+			action.AddTimeLineEvent(new ActionEvent { m_strAEEffectName = "AEEffectParticle", m_fStartingTime = 0f, m_fDurationTime = 0.4f, m_strAEEffectJSONData = "{\"ParticleSelected\":\"AETestSpark\",\"ParticlePath\":\"" + folder + "/\",\"ParticleScale\":1,\"ParticleOffset\":\"0,0,0\"}" });
+			action.AddTimeLineEvent(new ActionEvent { m_strAEEffectName = "AEEffectHit", m_fStartingTime = 0.5f, m_fDurationTime = 0.1f, m_strAEEffectJSONData = "{}" });
+			editor.m_kCurrentlyEditingAction = action;
+			editor.SaveActionsData();
+			UnityEngine.Object.DestroyImmediate(editor.gameObject);
+			Assert.False(AEEditorManager.IsInActionsEditor());
+
+			played = CharacterHelper.CreateAnimatorManager(model, false, false, "");
+			ActionsData loaded = played.Prefab.GetComponent<AEEventsController>().m_kActionsData;
+			Assert.NotSame(editor.m_kCurrentlyEditingActions, loaded);
+			CharacterAction back = Assert.Single(loaded.m_kCharacterActions);
+			Assert.Equal("Punch", back.m_strActionName);
+			Assert.Equal(new[] { "AEEffectParticle", "AEEffectHit" }, back.m_kActionEvents.ConvertAll(e => e.m_strAEEffectName));
+			Assert.Equal(0.5f, back.m_kActionEvents[1].m_fStartingTime);
+
+			RecordingReceiver receiver = AwaitHitOf(played.Prefab);
+			Assert.NotNull(ActionsManager.SharedInstance.PlayAction(played.Prefab, new GameObject("Rival"), "ACTION_ATTACK", false));
+			// The 3D particle event shows its particle, the hit event lands the hit.
+			Assert.True(GameBoot.RunUntil(() => GameObject.Find("AETestSpark(Clone)") != null, 5), GameBoot.Log);
+			Assert.True(GameBoot.RunUntil(() => receiver.Executed > 0, 5), GameBoot.Log);
+			Assert.Equal(1, receiver.Executed);
+			Assert.False(CharacterHitManager.Instance.hasPending());
+		}
+		finally
+		{
+			if (editor) UnityEngine.Object.DestroyImmediate(editor.gameObject);
+			UnityEngine.Object.DestroyImmediate(editor.m_kPlayerAnchor);
+			editor.m_pRivals.ForEach(UnityEngine.Object.DestroyImmediate);
+			if (played != null) played.destroy();
+			CharacterHitManager.Instance.reset();
+			Directory.Delete(Path.Combine(Resources.Root, folder), true);
+		}
+	}
+
+	// The PVPMain screen as its prefab holds it: tab buttons and the four tabs, SetDefense with its
+	// defender holders and buttons.
+	static ScreenPVPMain PvpMainScreen()
+	{
+		GameObject root = new GameObject("PVPMain");
+		GameObject buttons = Child(root, "ButtonGroup");
+		for (int i = 0; i < 4; i++) Child(buttons, "Button" + i, typeof(Image), typeof(Button));
+		foreach (string tab in new[] { "Main", "Leagues", "Historic" }) Child(root, tab, typeof(CanvasGroup));
+		GameObject defense = Child(root, "SetDefense", typeof(CanvasGroup));
+		for (int i = 0; i < 4; i++)
+		{
+			GameObject holder = Child(defense, "Creature" + i);
+			Child(holder, "Anchor", typeof(RawImage), typeof(CanvasGroup));
+			Child(holder, "CreatureBasicInfo", typeof(CanvasGroup), typeof(ScreenPVPMainCreatureBasicInfo));
+		}
+		Child(defense, "ButtonTestDefense", typeof(Button));
+		Child(defense, "ButtonSetDefense", typeof(Button));
+		Child(defense, "GlowHighlightedHolder", typeof(CanvasGroup));
+		defense.AddComponent<ScreenPVPMainSetDefense>();
+		ScreenPVPMain screen = root.AddComponent<ScreenPVPMain>();
+		screen.configure();
+		return screen;
+	}
+
+	// Job 12: the PVP main screen starts matchmaking and shows the defense tab; a creature tapped into
+	// a holder is saved as defender on the server, and the versus-me selection gets the player's own
+	// team as the enemy.
+	[Fact]
+	public void PvpDefenseIsSavedAndVersusMeGetsOwnTeamAsEnemy()
+	{
+		ManagerGameFlow flow = LoggedIn();
+		ScreenPVPMain screen = PvpMainScreen();
+		FieldInfo status = typeof(ManagerConfigurePVPBattle).GetField("mStatus", BindingFlags.NonPublic | BindingFlags.Instance);
+		Assert.True(GameBoot.RunUntil(() => (ManagerConfigurePVPBattle.eStatus)status.GetValue(ManagerConfigurePVPBattle.getThis()) == ManagerConfigurePVPBattle.eStatus.E_FINISHED, 20), GameBoot.Log);
+		Assert.Equal(1f, Find(screen, "SetDefense").GetComponent<CanvasGroup>().alpha);
+		Assert.Equal(0f, Find(screen, "Main").GetComponent<CanvasGroup>().alpha);
+
+		// The player taps a creature card of the list: it fills the first free holder, then the
+		// defense is set.
+		string id = CreatureManager.Instance.ObtainedSkus[0];
+		ListCreatureCircularCard card = new GameObject("Card").AddComponent<ListCreatureCircularCard>();
+		card.setUp(id, CreatureStats.eMode.E_NONE);
+		ScreenPVPMainSetDefense defense = Find(screen, "SetDefense").GetComponent<ScreenPVPMainSetDefense>();
+		typeof(ScreenPVPMainSetDefense).GetMethod("__tap", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(defense, new object[] { card.gameObject });
+		Assert.Equal(id, defense.IDs);
+		Assert.Equal(1f, Find(screen, "Creature0").transform.Find("Anchor").GetComponent<CanvasGroup>().alpha);
+		Find(screen, "ButtonSetDefense").GetComponent<Button>().onClick.Invoke();
+		Assert.True(GameBoot.RunUntil(() => flow.hasPendingActions(), 20), GameBoot.Log);
+
+		// The defenders come back from the server with the universe; the versus-me battle (auto) takes
+		// them as its enemies.
+		PVPManager.Instance.setDefenseData(SimpleJSON.JSON.Parse("[]"));
+		flow.addActionUniverse();
+		Assert.True(GameBoot.RunUntil(() => flow.hasPendingActions() && PVPManager.Instance.DefenseCreatures.Count > 0, 20), GameBoot.Log);
+		Assert.Equal(new[] { id }, PVPManager.Instance.DefenseCreatures);
+
+		// "Test defense" opens the versus-me selection, which asks the server for the player's own
+		// PVP data as the enemy's: the same creatures and defenders.
+		GameObject selection = new GameObject("CharacterSelectionPVP");
+		Child(selection, "Start", typeof(Button));
+		Child(selection, "Auto", typeof(Button));
+		selection.AddComponent<ScreenCharacterSelectionPVP>().configure(true.ToString());
+		Assert.True(GameBoot.RunUntil(() => flow.hasPendingActions() && PVPManager.Instance.EnemyInfo != null, 20), GameBoot.Log);
+		Assert.Equal(CreatureManager.Instance.ObtainedSkus, PVPManager.Instance.EnemyInfo.Enemies.Keys);
+		UnityEngine.Object.Destroy(selection);
+		UnityEngine.Object.Destroy(screen.gameObject);
+		UnityEngine.Object.Destroy(card.gameObject);
+	}
+
+	// The balancing popup as its prefab holds it.
+	static PopupGamePlaySimBalancing BalancingPopup()
+	{
+		GameObject root = new GameObject("GameplaySimBalancing");
+		Child(Child(root, "Title"), "Text", typeof(Text));
+		Child(root, "TestResultsText", typeof(Text));
+		Child(root, "SpellsToggle", typeof(Toggle));
+		Child(root, "RunesToggle", typeof(Toggle));
+		Child(root, "StartButton", typeof(Button));
+		PopupGamePlaySimBalancing popup = root.AddComponent<PopupGamePlaySimBalancing>();
+		popup.configure();
+		return popup;
+	}
+
+	// Job 13: each simulation (simulator, balancing tool) fights a fake difficulty level of one wave
+	// holding the chosen creatures; simulating the same creatures again replaces it.
+	[Fact]
+	public void SimulationFakeLevelHoldsTheChosenCreaturesAndCanBeMadeAgain()
+	{
+		GameBoot.Ensure();
+		for (int i = 0; i < 2; i++)
+		{
+			string sku = LevelManager.Instance.addFakeDifficultyLevelForSimulation(true, 1, "creature_5air;creature_2fire");
+			LevelManager.TDifficultyLevel level = LevelManager.Instance.getDifficultyLevel(sku);
+			Assert.Equal(1, level.CountWaves);
+			Assert.Equal("sku:creature_5air;sku:creature_2fire", LevelManager.Instance.getWave(level.getWaveSkuAt(0)).Enemies);
+		}
+	}
+
+	// The battle's prefabs (models, anchors, life bars, its screens) and the scenario's arena, built
+	// with the children the code finds by name.
+	static void BattlePrefabs()
+	{
+		List<string> models = new List<string> { "Scene/Avatar/Avatar", "Scene/Avatar/Complements/Head/head_boy_01", "Scene/Avatar/Complements/Head/head_girl_01" };
+		foreach (string category in new[] { ContentManager.CATEGORY_CREATURES, ContentManager.CATEGORY_BOSS_CREATURES })
+			foreach (DefinitionNode def in DefinitionsManager.SharedInstance.GetDefinitions(category).Values)
+				models.Add("Scene/Creatures/" + def.GetAsString("animationPath", ""));
+		foreach (string path in models)
+		{
+			GameObject model = new GameObject(path);
+			Child(model, "Model", typeof(BoxCollider));
+			PrimeAsset(path, model);
+			PrimeAsset(path.Substring(0, path.LastIndexOf('/')) + "/ActionsData/CharacterActionsData", ScriptableObject.CreateInstance<ActionsData>());
+		}
+		PrimeAsset("Scene/Avatar", new GameObject("Avatar", typeof(Avatar)));
+		PrimeAsset("Scene/CameraShake", new GameObject("CameraShake", typeof(CameraShake)));
+		for (int n = 1; n <= 5; n++)
+			foreach (string kind in new[] { "Ally", "Enemy", "Boss", "Miniboss" })
+			{
+				GameObject anchor = new GameObject(n + "Anchor" + kind, typeof(SceneAnchors));
+				foreach (string name in new[] { "anchor1", "anchor2", "anchor3", "anchor4", "anchor5", "anchorBoss", "avatar", "object" })
+					Child(anchor, name);
+				PrimeAsset("Scene/Anchors/" + n + "Anchor" + kind, anchor);
+			}
+		GameObject canvas = new GameObject("CreatureCanvas", typeof(CreatureCanvas));
+		Child(canvas, "Life bar");
+		PrimeAsset("UI/Prefabs/InGame/CreatureCanvas", canvas);
+		foreach (string bar in new[] { "CreatureLifeBar", "BossLifeBar" })
+		{
+			GameObject lifeBar = new GameObject(bar, typeof(RectTransform), typeof(CanvasGroup), typeof(CreatureLifeBar));
+			foreach (string name in new[] { "LifeGreen", "LifeRed" })
+				Child(lifeBar, name, typeof(CanvasGroup), typeof(Image));
+			PrimeAsset("UI/Prefabs/InGame/" + bar, lifeBar);
+		}
+		GameObject selection = new GameObject("CreatureSelection", typeof(CreatureSelection));
+		foreach (string name in new[] { "Inner", "Outer" })
+			Child(selection, name, typeof(MeshRenderer)).GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+		PrimeAsset("UI/Prefabs/InGame/CreatureSelection", selection);
+		GameObject ui = new GameObject("ScreenUI", typeof(ScreenUI));
+		Child(ui, "Auto", typeof(CanvasGroup), typeof(Image), typeof(Button), typeof(ScreenUIAuto));
+		PrimeAsset("UI/Screens/ScreenUI", ui);
+		PrimeAsset("UI/Screens/ScreenScenarioLoader", new GameObject("ScreenScenarioLoader", typeof(ScreenScenarioLoader)));
+		PrimeAsset("UI/Screens/ScreenWaveIntro", new GameObject("ScreenWaveIntro", typeof(ScreenWaveIntro)));
+	}
+
+	static void Arena(string scene)
+	{
+		if (!scene.StartsWith("scenario")) return;
+		GameObject configuration = Child(new GameObject("Arena"), "Configuration");
+		for (int i = 1; i <= 3; i++)
+		{
+			GameObject wave = Child(configuration, "Wave" + i);
+			foreach (string name in new[] { "Camera", "Enemies", "Allies" })
+				Child(wave, name);
+		}
+	}
+
+	// Job 13: Start of the balancing tool reads its battle definitions and creates the allies entry's
+	// creatures; each battle is fought three times as a simulated auto battle (100x speed) on the
+	// level_0001 arena, and its victory rate is written as "battle:rate" before all tests are done.
+	[Fact]
+	public void BalancingToolSimulatesEveryBattleAndReportsVictoryRates()
+	{
+		LoggedIn();
+		BattlePrefabs();
+		PrimeAsset("UI/Popups/PopupGameplaySimBalancing", BalancingPopup().gameObject);
+		List<string> before = CreatureManager.Instance.ObtainedSkus;
+		float speed = GlobalConfiguration.SPEED_MULTIPLIER;
+		Player.SceneLoading += Arena;
+		// The music composer playing across scenes, which the battle screen takes over.
+		GameObject music = new GameObject("Music", typeof(GameAudioComposer));
+		UnityEngine.Object.DontDestroyOnLoad(music);
+		GameObject go = PopupManager.Instance.enqueue("GameplaySimBalancing", "GameplaySimBalancing", string.Empty, UIManager.eUILayer.E_DEBUG_UI);
+		PopupGamePlaySimBalancing popup = go.GetComponent<PopupGamePlaySimBalancing>();
+		try
+		{
+			popup.StartSimulation();
+			Assert.Equal(new[] { "creature_1fire", "creature_3water", "creature_4earth" }, CreatureManager.Instance.ObtainedSkus.FindAll(id => !before.Contains(id)).ConvertAll(id => CreatureManager.Instance.get(id).Sku));
+			Text results = Find(popup, "TestResultsText").GetComponent<Text>();
+			// Every enemy is kept at 1 life (as by a poison tick), so each battle ends at the allies' first hit.
+			Assert.True(GameBoot.RunUntil(() =>
+			{
+				if (ScreenManager.Instance.exists("UI"))
+				{
+					Scene scene = ScreenManager.Instance.enqueue("UI").GetComponent<ScreenUI>().GameScene;
+					foreach (GameObject enemy in scene.Enemies)
+					{
+						Creature c = enemy.GetComponent<Creature>();
+						if (!c.IsDead && c.Life > 1f) c.changeLife(1f - c.Life, Creature.eLifeAddType.E_BY_POISON);
+					}
+					// A restarted wave replays no intro: the scene's camera rig (not built) ends its next
+					// cinematic, which sets the camera.
+					if (scene.CurrentSceneConfig.CurrentScenario != null && !scene.CurrentSceneConfig.CurrentScenario.FinishedIntro)
+						CameraManager.SharedInstance.onCameraCinematicFinished(Vector3.zero, Quaternion.identity, 25f);
+				}
+				return results.text.EndsWith("All tests performed");
+			}, 60), results.text);
+			Assert.Equal("battle_air:1\rbattle_fire_pair:1\rAll tests performed", results.text);
+			Assert.True(Find(popup, "StartButton").GetComponent<Button>().interactable);
+		}
+		finally
+		{
+			Player.SceneLoading -= Arena;
+			UnityEngine.Object.Destroy(music);
+			GlobalConfiguration.SPEED_MULTIPLIER = speed;
+			foreach (ScreenUI ui in UnityEngine.Object.FindObjectsOfType<ScreenUI>())
+				if (ui.GameScene != null)
+				{
+					ui.GameScene.destroy();
+					UnityEngine.Object.DestroyImmediate(ui.gameObject);
+				}
+			ScreenManager.Instance.close("ScenarioLoader");
+			PopupManager.Instance.closeAll();
+			CharacterHitManager.Instance.reset();
+			foreach (string id in CreatureManager.Instance.ObtainedSkus.FindAll(id => !before.Contains(id))) CreatureManager.Instance.removeCreature(id);
+		}
+	}
+}

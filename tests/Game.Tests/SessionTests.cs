@@ -1,0 +1,278 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using SimpleJSON;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class SessionTests
+{
+	// The "Login" blocker screen the flow opens with its first action (ManagerGameFlow.__preAddAction),
+	// built as its prefab would be (no prefab is written): ScreenLogin with the children it looks up.
+	public static void OpenLoginScreen()
+	{
+		if (ScreenManager.Instance.exists("Login"))
+			return;
+		GameObject go = new GameObject("Login");
+		foreach (string child in new[] { "Status", "Background", "BG" })
+		{
+			GameObject c = new GameObject(child);
+			c.transform.SetParent(go.transform);
+			c.AddComponent<CanvasGroup>();
+			if (child == "Status") c.AddComponent<Text>();
+		}
+		go.AddComponent<ScreenLogin>().configure();
+		((Dictionary<string, GameObject>)typeof(ScreenManager).GetField("mScreens", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ScreenManager.Instance))["Login"] = go;
+	}
+
+	// The system message popup (PopupDialogSystemMessage.OpenDialogSystemMessage) built as its prefab would
+	// be, its four layouts hidden, and registered under its key as PopupManager.enqueue does.
+	static GameObject BuildSystemMessagePopup()
+	{
+		GameObject go = new GameObject("DialogSystemMessage");
+		foreach (string tab in new[] { "TabConfirmation1Button:ButtonOk", "TabConfirmation2Button:ButtonOk,ButtonCancel", "TabCustomizer:ButtonOk", "TabReminder:ButtonOk,ButtonNo,ButtonLater" })
+		{
+			GameObject t = new GameObject(tab.Split(':')[0]);
+			t.transform.SetParent(go.transform);
+			t.AddComponent<CanvasGroup>().alpha = 0f;
+			foreach (string child in (tab.Split(':')[1] + ",Title,Body").Split(','))
+			{
+				GameObject c = new GameObject(child);
+				c.transform.SetParent(t.transform);
+				if (!child.StartsWith("Button")) { c.AddComponent<Text>(); continue; }
+				c.AddComponent<Button>();
+				GameObject label = new GameObject("Text");
+				label.transform.SetParent(c.transform);
+				label.AddComponent<Text>();
+			}
+		}
+		go.AddComponent<PopupDialogSystemMessage>().configure();
+		((List<string>)typeof(PopupManager).GetField("mKeys", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(PopupManager.Instance)).Add(go.name);
+		((Dictionary<string, GameObject>)typeof(PopupManager).GetField("mPopups", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(PopupManager.Instance))[go.name] = go;
+		return go;
+	}
+
+	// Logs in and restores the universe the way the splash does (ScreenSplash: addActionLogin, done at
+	// E_LOGGED, then addActionUniverse), once per run.
+	public static ManagerGameFlow LogIn()
+	{
+		GameBoot.Ensure();
+		OpenLoginScreen();
+		ManagerGameFlow flow = ManagerGameFlow.getThis();
+		if (!flow.IsLogged)
+		{
+			flow.addActionLogin();
+			Assert.True(GameBoot.RunUntil(() => flow.IsLogged && flow.hasPendingActions(), 20), GameBoot.Log);
+			Run(flow.addActionUniverse);
+		}
+		return flow;
+	}
+
+	// Queues the action, runs until every action got its reply and gives what the game logged meanwhile.
+	static string Run(Action add)
+	{
+		int start = GameBoot.Log.Length;
+		add();
+		Assert.True(GameBoot.RunUntil(() => ManagerGameFlow.getThis().hasPendingActions(), 20), GameBoot.Log);
+		return GameBoot.Log.Substring(start);
+	}
+
+	// The reply ("ares") the client logged for the action of that type.
+	static JSONNode Reply(string log, string type)
+	{
+		int at = log.IndexOf("Removing action " + type + "...");
+		Assert.True(at >= 0, log);
+		int from = log.IndexOf("[Gameplay] Response: ", at) + "[Gameplay] Response: ".Length;
+		return JSON.Parse(log.Substring(from, log.IndexOf('\n', from) - from));
+	}
+
+	// Job 2, 3: login (auth, session, asset list and content deltas, customizer) ends logged in, and the
+	// universe the server stand-in sends is applied to the profile and the creatures.
+	[Fact]
+	public void LoginEndsLoggedInAndTheUniverseRestoresTheProfile()
+	{
+		ManagerGameFlow flow = LogIn();
+		Assert.True(GameSessionManager.SharedInstance.IsLogged());
+		Assert.Contains("UPLOAD PACKET [200] Response: {\"urlBase\"", GameBoot.Log);
+		Assert.Contains("{step: 04_customizer", GameBoot.Log);
+
+		JSONNode universe = Reply(Run(flow.addActionUniverse), "E_UNIVERSE");
+		JSONNode currencies = universe["profile"]["currencies"];
+		Assert.True(currencies.Count > 0);
+		foreach (string key in currencies.AsObject.GetKeys())
+			Assert.Equal(currencies[key].AsFloat, PlayerProfile.Instance.getCurrency(Currency.nameStrToEnum(key)));
+		JSONArray creatures = universe["creatures"].AsArray;
+		Assert.True(creatures.Count > 0);
+		foreach (JSONNode c in creatures.Childs)
+			Assert.Equal((string)c["sku"], CreatureManager.Instance.get(c["id"]).Sku);
+	}
+
+	// Job 5: dungeon/start then dungeon/end (rolled rewards of the level, one captured creature) go to
+	// the server and back with the client's reply checks passing; the server keeps the new creatures.
+	[Fact]
+	public void DungeonStartAndEndRoundTripPassTheReplyChecks()
+	{
+		ManagerGameFlow flow = LogIn();
+		GameObject popup = BuildSystemMessagePopup();
+		PersistenceManager.Instance.ShowOOS = true;
+		Run(flow.addActionUniverse);
+		int owned = CreatureManager.Instance.CountObtained, done = 0;
+		LevelManager.TDifficultyLevel dl = LevelManager.Instance.getDifficultyLevel("dl_1_1");
+		List<IProcessedReward> rewards = UIRewardsHelper.getRewardsDict(dl.Rewards, IUIReward.eVictoryType.E_WIN, 1, 3);
+		rewards.Add(new TProcessedRewardCreature(CreatureManager.Instance.getBaseCreatureAt(0).Sku, true));
+		string log = Run(() => flow.addActionDungeonStart(dl.Sku, false, false, () => done++));
+		Assert.Contains("\"action\":\"dungeon/start\",\"args\":{\"dungeonDifficultyLevel\":\"dl_1_1\"", log);
+		log = Run(() => flow.addActionDungeonEnd(dl.Sku, 1, true, rewards, new[] { CreatureManager.Instance.getBaseCreatureAt(1).Sku, "" }, () => done++));
+		int gained = Reply(log, "E_DUNGEON_END")["creatures"].AsArray.Count;
+
+		Assert.Equal(2, done);
+		Assert.Equal(0f, popup.transform.Find("TabConfirmation1Button").GetComponent<CanvasGroup>().alpha);
+		Assert.True(gained >= 2);
+		Run(flow.addActionUniverse);
+		Assert.Equal(owned + gained, CreatureManager.Instance.CountObtained);
+		PopupManager.Instance.close(popup);
+	}
+
+	// Job 5: a reply whose hc or energy differs from the client's goes to the out-of-sync path (openOOS:
+	// the out-of-sync message is shown); a matching one does not.
+	[Theory]
+	[InlineData("hc", 1, true)]
+	[InlineData("energy", 2, true)]
+	[InlineData("energy", 0, false)]
+	public void MismatchingReplyShowsTheOutOfSyncMessage(string field, int difference, bool outOfSync)
+	{
+		ManagerGameFlow flow = LogIn();
+		GameObject popup = BuildSystemMessagePopup();
+		PersistenceManager.Instance.ShowOOS = true;
+		int value = (int)PlayerProfile.Instance.getCurrency(field == "hc" ? Currency.eType.E_HARD : Currency.eType.E_ENERGY) + difference;
+		int start = GameBoot.Log.Length;
+		flow.addActionDungeonStart("dl_1_1", false, false, null);
+		// The server's reply as GameSessionManager hands it over (GameSessionDelegate.onGamePlayActionProcessed).
+		flow.onGameActionSuccess("dungeon/start", "{\"" + field + "\":" + value + "}");
+
+		Transform tab = popup.transform.Find("TabConfirmation1Button");
+		Assert.Equal(outOfSync ? 1f : 0f, tab.GetComponent<CanvasGroup>().alpha);
+		Assert.Equal(outOfSync ? TranslationsManager.Instance.get("TID_OOS_BODY") : "", tab.Find("Body").GetComponent<Text>().text);
+		Assert.True(flow.hasPendingActions());
+		// The stand-in's own reply still comes; nothing waits for it any more.
+		Assert.True(GameBoot.RunUntil(() => GameBoot.Log.IndexOf("\"action\":\"dungeon/start\",\"ares\"", start) >= 0, 20), GameBoot.Log);
+		PopupManager.Instance.close(popup);
+	}
+
+	// Job 6: settings, the id counters and the login key written through PersistenceManager, IDManager
+	// and GameSessionManager are read back after the engine's prefs cache is dropped (an app restart).
+	[Fact]
+	public void SettingsAndProgressKeysSurviveARestart()
+	{
+		LogIn();
+		PersistenceManager p = PersistenceManager.Instance;
+		int speed = p.SpeedSelected, team = p.LastTeamUsed;
+		bool notifications = p.Notifications;
+		p.SpeedSelected = speed % 3 + 1;
+		p.LastTeamUsed = team % 3 + 1;
+		p.Notifications = !notifications;
+		int id = IDManager.Instance.generateNewID(IDManager.eKeyType.E_RUNES);
+
+		typeof(PlayerPrefs).GetMethod("ResetCache", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+		PersistenceManager restarted = (PersistenceManager)Activator.CreateInstance(typeof(PersistenceManager), true);
+		Assert.Equal(speed % 3 + 1, restarted.SpeedSelected);
+		Assert.Equal(team % 3 + 1, restarted.LastTeamUsed);
+		Assert.Equal(!notifications, restarted.Notifications);
+		Assert.Equal(id, restarted.loadID(IDManager.eKeyType.E_RUNES));
+		string anonymous = PlayerPrefs.GetString("Login.AnonymousPlatformUserID");
+		Assert.Contains("\"platformUserId\":\"" + anonymous + "\"", GameBoot.Log);
+		p.SpeedSelected = speed;
+		p.LastTeamUsed = team;
+		p.Notifications = notifications;
+	}
+
+	// Job 27: at login the loading funnel steps reach the server, the SDKs start, tracking starts its
+	// session with 01_START_SESSION; a persisted tracking counter is stored by the server and read back.
+	[Fact]
+	public void TrackingStartsAtLoginAndCountersComeBackFromTheServer()
+	{
+		ManagerGameFlow flow = LogIn();
+		foreach (string step in new[] { "01_start", "02_loged_in", "03_deltas", "04_customizer" })
+			Assert.Contains("/api/loading/step - body: {step: " + step + ",", GameBoot.Log);
+		Assert.True(FlurryManager.SharedInstance.CheckIfInitialised());
+		Assert.NotNull(TrackingManager.SharedInstance.GetNewTrackingEvent("01_START_SESSION", true));
+		Assert.Contains("\"action\":\"values/set/tracking\",\"args\":{\"key\":\"01_START_SESSION\"", GameBoot.Log);
+
+		string key = TrackingStatesManager.ePersistedValue.PStore_Visits.ToString();
+		int visits = int.Parse(TrackingStatesManager.Instance.getTrackingValues()[key]);
+		Run(() => TrackingStatesManager.Instance.incPersistedValue(TrackingStatesManager.ePersistedValue.PStore_Visits));
+		TrackingStatesManager.Instance.getTrackingValues()[key] = "0";
+		JSONNode values = Reply(Run(flow.addActionValuesTrackingGet), "E_VALUES_GET_TRACKING");
+		Assert.Equal(visits + 1, values[key].AsInt);
+		Assert.Equal(visits + 1, int.Parse(TrackingStatesManager.Instance.getTrackingValues()[key]));
+	}
+
+	// Job 22, 26: energy won at the lottery comes as an inbox gift (not credited at once); the inbox call
+	// fetches it and lights the inbox badge; collecting it from its row credits the energy, removes the
+	// letter on both sides and the badge goes off.
+	[Fact]
+	public void LotteryEnergyGiftIsFetchedIntoTheInboxAndCollected()
+	{
+		ManagerGameFlow flow = LogIn();
+		GameObject badge = new GameObject("InboxButton");
+		GameObject mark = new GameObject("Notification");
+		mark.transform.SetParent(badge.transform);
+		mark.AddComponent<CanvasGroup>().alpha = 0f;
+		float energy = PlayerProfile.Instance.getCurrency(Currency.eType.E_ENERGY);
+		Run(() => flow.addActionLotteryEnd(IUIReward.eRewardType.E_ENERGY, 5, null));
+		Assert.Equal(energy, PlayerProfile.Instance.getCurrency(Currency.eType.E_ENERGY));
+
+		// The inbox is fetched at most once a minute of game time.
+		InboxManager.Instance.Timer.needCallInbox();
+		Player.RunFrame(61f);
+		Run(InboxManager.Instance.Timer.callInbox);
+		InboxTray gifts = InboxManager.Instance.getTray(InboxManager.eInboxCategory.E_GIFT);
+		InboxTray.Letter letter = gifts.getAt(gifts.Count - 1);
+		Assert.Equal("energy:5", letter.RewardStr);
+		Assert.Equal(InboxTray.Letter.eSource.dlo, letter.Source);
+		GameNotificationsManager.Instance.addNotification(GameNotificationsManager.eNotificationType.E_HAVE_NEW_INBOX_ITEM, badge);
+		Assert.Equal(1f, mark.GetComponent<CanvasGroup>().alpha);
+
+		// Every gift is collected from its row of the inbox popup (gifts other tests left included).
+		for (int i = gifts.Count - 1; i >= 0; i--)
+		{
+			InboxTray.Letter gift = gifts.getAt(i);
+			float expected = PlayerProfile.Instance.getCurrency(Currency.eType.E_ENERGY) + (gift.RewardType == IUIReward.eRewardType.E_ENERGY ? gift.Amount : 0);
+			GameObject row = new GameObject("Row");
+			GameObject button = new GameObject("ButtonCollect");
+			button.transform.SetParent(row.transform);
+			button.AddComponent<Button>();
+			row.AddComponent<PopupInboxGiftsItemCollect>().configure(gift);
+			Run(button.GetComponent<Button>().onClick.Invoke);
+			Assert.Null(InboxManager.Instance.getLetter(gift.ID));
+			Assert.Equal(expected, PlayerProfile.Instance.getCurrency(Currency.eType.E_ENERGY));
+			UnityEngine.Object.Destroy(row);
+		}
+
+		InboxManager.Instance.Timer.needCallInbox();
+		Player.RunFrame(61f);
+		Run(InboxManager.Instance.Timer.callInbox);
+		Assert.Null(InboxManager.Instance.getTray(InboxManager.eInboxCategory.E_GIFT));
+		GameNotificationsManager.Instance.addNotification(GameNotificationsManager.eNotificationType.E_HAVE_NEW_INBOX_ITEM, badge);
+		Assert.Equal(0f, mark.GetComponent<CanvasGroup>().alpha);
+		UnityEngine.Object.Destroy(badge);
+	}
+
+	// Job 3: the line patches of a content delta file: "U|n|text" changes line n, "I|n|text" inserts
+	// before it, both on one line insert then change it; lines are counted in the original file.
+	[Theory]
+	[InlineData("U|1|B", "a,B,c")]
+	[InlineData("I|1|x", "a,x,b,c")]
+	[InlineData("I|0|x;U|0|A", "x,A,b,c")]
+	[InlineData("U|0|A;U|2|C", "A,b,C")]
+	public void ContentDeltaLinePatches(string patches, string expected)
+	{
+		ContentDeltaManager.DeltaFilesInfo delta = new ContentDeltaManager.DeltaFilesInfo();
+		foreach (string patch in patches.Split(';'))
+			delta.AddLineModifier(patch);
+		string result;
+		delta.ProcessDeltaModifiers("a\nb\nc", out result);
+		Assert.Equal(expected.Replace(",", Environment.NewLine), result);
+	}
+}

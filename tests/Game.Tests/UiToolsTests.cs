@@ -1,0 +1,487 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class UiToolsTests
+{
+	const BindingFlags ANY = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+
+	static object Field(object o, string name) { return (o as Type ?? o.GetType()).GetField(name, ANY).GetValue(o is Type ? null : o); }
+	static void SetField(object o, string name, object v) { (o as Type ?? o.GetType()).GetField(name, ANY).SetValue(o is Type ? null : o, v); }
+
+	// A root object kept across scene loads, as the UI canvases are.
+	static GameObject Root(string name, params Type[] components)
+	{
+		GameObject go = new GameObject(name, components);
+		UnityEngine.Object.DontDestroyOnLoad(go);
+		return go;
+	}
+
+	// A child named as the prefab would name it, with the components the code looks up.
+	static GameObject Child(GameObject parent, string name, params Type[] components)
+	{
+		GameObject go = new GameObject(name, components);
+		if (parent != null) go.transform.SetParent(parent.transform, false);
+		return go;
+	}
+
+	static ManagerGameFlow.eGameState State { get { return (ManagerGameFlow.eGameState)Field(ManagerGameFlow.getThis(), "mState"); } }
+
+	// Logs in and loads the universe the way the splash does, once per run.
+	static void LoggedIn()
+	{
+		GameBoot.Ensure();
+		ManagerGameFlow flow = ManagerGameFlow.getThis();
+		if (flow.IsLogged) return;
+		if (Field(flow, "mScreenLogin") == null) SetField(flow, "mScreenLogin", new GameObject("Login").AddComponent<ScreenLogin>());
+		flow.addActionLogin();
+		Assert.True(GameBoot.RunUntil(() => flow.IsLogged && flow.hasPendingActions(), 20), GameBoot.Log);
+		flow.addActionUniverse();
+		Assert.True(GameBoot.RunUntil(() => flow.hasPendingActions(), 20), GameBoot.Log);
+	}
+
+	// Job 7: the quality settings answer decides: a 200 reply stores the server's configuration (and the
+	// flow goes to the splash), an error reply asks for the performance test.
+	[Theory]
+	[InlineData(200)]
+	[InlineData(500)]
+	public void QualitySettingsReplyChoosesSplashOrPerformanceTest(int status)
+	{
+		GameBoot.Ensure();
+		int saved = QualitySettingsManager.SharedInstance.GetSavedPerformanceConfiguration();
+		int start = GameBoot.Log.Length;
+		PlayerPrefs.DeleteKey("QUALITY_PERFORMANCE_TEST");
+		GameBoot.Server.QualityStatus = status;
+		try
+		{
+			QualitySettingsManager.SharedInstance.RetrieveQualitySettingsFromServer();
+			if (status == 200)
+				Assert.True(GameBoot.RunUntil(() => QualitySettingsManager.SharedInstance.GetSavedPerformanceConfiguration() >= 0, 10), GameBoot.Log.Substring(start));
+			else
+			{
+				Assert.True(GameBoot.RunUntil(() => GameBoot.Log.IndexOf("Changing to state <color=#ffffff>E_PERFORMANCE_TEST</color>", start) >= 0, 10), GameBoot.Log.Substring(start));
+				Assert.Equal(-1, QualitySettingsManager.SharedInstance.GetSavedPerformanceConfiguration());
+			}
+		}
+		finally
+		{
+			GameBoot.Server.QualityStatus = 200;
+			if (saved >= 0) PlayerPrefs.SetInt("QUALITY_PERFORMANCE_TEST", saved);
+		}
+	}
+
+	// Job 7: the performance test measures each quality configuration (frames over 4 s at double game speed),
+	// stops below a threshold, keeps the best passed configuration and moves on to the splash.
+	[Fact]
+	public void PerformanceTestMeasuresAndSelectsAConfiguration()
+	{
+		GameBoot.Ensure();
+		int saved = QualitySettingsManager.SharedInstance.GetSavedPerformanceConfiguration();
+		bool powerSaving = GlobalConfiguration.POWER_SAVING_MODE;
+		GameObject arena = Root("Arena");
+		Child(arena, "Model");
+		int start = GameBoot.Log.Length;
+		try
+		{
+			// The performance-test level's arena (with its "Model") stands here; ScreenUI prepares the results.
+			PerformanceTestManager test = PerformanceTestManager.Instance;
+			test.PrepareNewTestResults();
+			Assert.True(GameBoot.RunUntil(() => test.IsPeformanceTestBeingExecuted(), 10));
+			Assert.True(GameBoot.RunUntil(() => GameBoot.Log.IndexOf("Performance Tests Finished", start) >= 0, 30), GameBoot.Log.Substring(start));
+			// Frames come at 1/30 s, so every configuration measures about 30 FPS: it passes 0 and 25, fails 35,
+			// and the last two are not measured.
+			Assert.Contains("Result 3: 0FPS\nResult 4: 0FPS", GameBoot.Log.Substring(start));
+			Assert.Equal(1, QualitySettingsManager.SharedInstance.GetSavedPerformanceConfiguration());
+			Assert.Equal(1f, Time.timeScale);
+			Assert.True(PerformanceTestManager.mInstance == null);
+		}
+		finally
+		{
+			UnityEngine.Object.Destroy(arena);
+			PerformanceTestManager.mInstance = null;
+			GlobalConfiguration.POWER_SAVING_MODE = powerSaving;
+			QualitySettingsManager.SharedInstance.SetPerformanceConfiguration(saved, true, powerSaving);
+			PlayerPrefs.SetInt("QUALITY_PERFORMANCE_TEST", saved);
+		}
+	}
+
+	// Job 7: the last threshold passed wins, and a worst device (below 15 FPS at level 0) turns power saving on.
+	[Theory]
+	[InlineData(new float[] { 40, 30, 20, 50, 10 }, 3, false)]
+	[InlineData(new float[] { 12, 20, 0, 0, 0 }, 0, true)]
+	public void PerformanceResultsPickTheLastPassedConfiguration(float[] fps, int expected, bool powerSaving)
+	{
+		GameBoot.Ensure();
+		int saved = QualitySettingsManager.SharedInstance.GetSavedPerformanceConfiguration();
+		bool wasPowerSaving = GlobalConfiguration.POWER_SAVING_MODE;
+		GlobalConfiguration.POWER_SAVING_MODE = false;
+		try
+		{
+			QualitySettingsManager.SharedInstance.SelectPerformanceFromData(fps);
+			Assert.Equal(expected, QualitySettingsManager.SharedInstance.GetSavedPerformanceConfiguration());
+			Assert.Equal(powerSaving, GlobalConfiguration.POWER_SAVING_MODE);
+		}
+		finally
+		{
+			GlobalConfiguration.POWER_SAVING_MODE = wasPowerSaving;
+			QualitySettingsManager.SharedInstance.SetPerformanceConfiguration(saved, true, wasPowerSaving);
+			PlayerPrefs.SetInt("QUALITY_PERFORMANCE_TEST", saved);
+		}
+	}
+
+	// Job 8: from the splash the legal terms are asked for; OK stores the acceptance and returns to the splash.
+	[Fact]
+	public void LegalTermsAcceptedReturnToTheSplash()
+	{
+		GameBoot.Ensure();
+		bool accepted = PersistenceManager.Instance.AcceptedLegal;
+		GameObject popup = new GameObject("DialogConfirmLegal");
+		ManagerGameFlow.eGameState state = State;
+		try
+		{
+			// The legal terms are asked for from the splash (ScreenSplash, once loading is done); other tests
+			// may have moved the flow on.
+			SetField(ManagerGameFlow.getThis(), "mState", ManagerGameFlow.eGameState.E_SPLASH);
+			PersistenceManager.Instance.AcceptedLegal = false;
+			ManagerGameFlow.getThis().changeState(ManagerGameFlow.eGameState.E_LEGAL_TERMS);
+			Assert.Equal(ManagerGameFlow.eGameState.E_LEGAL_TERMS, State);
+			// The DialogConfirmLegal prefab is not written: the popup is built with its OK button.
+			Button ok = Child(popup, "ButtonOk", typeof(Button)).GetComponent<Button>();
+			popup.AddComponent<PopupDialogConfirmLegal>().configure();
+			ok.onClick.Invoke();
+			Assert.Equal(ManagerGameFlow.eGameState.E_SPLASH, State);
+			Assert.True(PersistenceManager.Instance.AcceptedLegal);
+		}
+		finally
+		{
+			UnityEngine.Object.Destroy(popup);
+			PersistenceManager.Instance.AcceptedLegal = accepted;
+			SetField(ManagerGameFlow.getThis(), "mState", state);
+		}
+	}
+
+	// Job 8: the settings popup shows one tab at a time.
+	[Fact]
+	public void SettingsPopupShowsOneTabAtATime()
+	{
+		GameBoot.Ensure();
+		GameObject popup = new GameObject("SettingsCityBuilding");
+		try
+		{
+			GameObject options = Child(popup, "TabOptions", typeof(CanvasGroup), typeof(PopupSettingsTabOptions));
+			GameObject connect = Child(popup, "TabConnect", typeof(CanvasGroup), typeof(PopupSettingsTabConnect));
+			GameObject about = Child(popup, "TabAbout", typeof(CanvasGroup), typeof(PopupSettingsTabAbout));
+			Child(popup, "ButtonTabOptions", typeof(Button));
+			Child(popup, "ButtonTabConnect", typeof(Button));
+			Button aboutButton = Child(popup, "ButtonTabAbout", typeof(Button)).GetComponent<Button>();
+			popup.AddComponent<PopupCityBuildingSettings>().configure();
+			aboutButton.onClick.Invoke();
+			Assert.Equal(new[] { 0f, 0f, 1f }, new[] { options.GetComponent<CanvasGroup>().alpha, connect.GetComponent<CanvasGroup>().alpha, about.GetComponent<CanvasGroup>().alpha });
+			Assert.False(options.GetComponent<CanvasGroup>().blocksRaycasts);
+		}
+		finally
+		{
+			UnityEngine.Object.Destroy(popup);
+		}
+	}
+
+	// Job 8: picking the language already in use, or the list terminator, stores nothing.
+	[Theory]
+	[InlineData(TranslationsManager.eLanguage.E_ENGLISH)]
+	[InlineData(TranslationsManager.eLanguage.E_COUNT)]
+	public void LanguageRowKeepsTheStoredLanguage(TranslationsManager.eLanguage language)
+	{
+		GameBoot.Ensure();
+		string iso = PersistenceManager.Instance.ISOLanguage;
+		GameObject popup = new GameObject("LanguageSelection");
+		try
+		{
+			PopupLanguageSelection selection = popup.AddComponent<PopupLanguageSelection>();
+			GameObject row = Child(popup, "Row");
+			Button check = Child(row, "CheckBox", typeof(Button)).GetComponent<Button>();
+			PopupLanguageSelectionItem item = row.AddComponent<PopupLanguageSelectionItem>();
+			item.configure(language);
+			item.setLanguageChangeCallback((Action<TranslationsManager.eLanguage>)Delegate.CreateDelegate(typeof(Action<TranslationsManager.eLanguage>), selection, "__languageChangedCallback"));
+			PersistenceManager.Instance.ISOLanguage = "xx";
+			check.onClick.Invoke();
+			Assert.Equal("xx", PersistenceManager.Instance.ISOLanguage);
+		}
+		finally
+		{
+			UnityEngine.Object.Destroy(popup);
+			PersistenceManager.Instance.ISOLanguage = iso;
+		}
+	}
+
+	// Job 23: friend requests become friends (local data).
+	[Fact]
+	public void FriendRequestBecomesAFriend()
+	{
+		GameBoot.Ensure();
+		ManagerFriends friends = ManagerFriends.getThis();
+		string id = friends.FriendRequestsIDs[0];
+		string name = friends.getFriendRequest(id).Name;
+		int count = friends.CountFriends;
+		friends.makeFriendRequestAFriend(id);
+		Assert.DoesNotContain(id, friends.FriendRequestsIDs);
+		Assert.Equal(count + 1, friends.CountFriends);
+		Assert.Contains(friends.FriendsIDs, k => friends.getFriend(k).Name == name);
+	}
+
+	// Job 23: chat login takes the chat server from the auth config; the plugin stand-in never connects, so
+	// nothing is joined; once the plugin reports a connection the best room comes from the game server's
+	// "chat" command, and a message said there comes back into the chat list.
+	[Fact]
+	public void ChatLogsInJoinsTheBestRoomAndSaysAMessage()
+	{
+		LoggedIn();
+		ManagerChat chat = ManagerChat.getThis();
+		// The chat's XMPP delegate is private to ManagerChat; its Update calls login five seconds after the
+		// game session logs in, and joinBestRoom five seconds after the room is known: the test calls both.
+		object chatDelegate = Field(chat, "m_kChatDelegate");
+		Func<string> status = () => chatDelegate.GetType().GetProperty("Status").GetValue(chatDelegate).ToString();
+		if (status() == "E_NOT_LOGGED") chatDelegate.GetType().GetMethod("login").Invoke(chatDelegate, null);
+		Assert.Equal("E_LOGGING", status());
+		Assert.False(XMPPManager.SharedInstance.IsConnected());
+		NativeEventsManager.SharedInstance.onNativeEvent("{\"EVENT_TYPE\":\"EventTypeXMPP\",\"EVENT_NAME\":\"XMPPConnected\"}");
+		Assert.True(GameBoot.RunUntil(() => status() == "E_PREPARING_ROOM", 10), GameBoot.Log);
+		string room = (string)chatDelegate.GetType().GetProperty("RoomName").GetValue(chatDelegate);
+		Assert.Equal("main_" + TranslationsManager.Instance.ISO, room);
+		chatDelegate.GetType().GetMethod("joinBestRoom").Invoke(chatDelegate, null);
+		NativeEventsManager.SharedInstance.onNativeEvent("{\"EVENT_TYPE\":\"EventTypeXMPP\",\"EVENT_NAME\":\"XMPPJoinRoom\",\"EVENT_PARAMS\":{\"roomName\":\"" + room + "\"}}");
+		Assert.True(chat.IsLogged);
+		chat.sendMessage("hello");
+		NativeEventsManager.SharedInstance.onNativeEvent("{\"EVENT_TYPE\":\"EventTypeXMPP\",\"EVENT_NAME\":\"XMPPNewMessage\",\"EVENT_PARAMS\":{\"roomName\":\"" + room + "\",\"userID\":\"" + GameSessionManager.SharedInstance.GetUID() + "\",\"message\":\"hello\",\"timestamp\":\"1000\"}}");
+		Assert.Equal("hello", chat.LastMessage.mText);
+		NativeEventsManager.SharedInstance.onNativeEvent("{\"EVENT_TYPE\":\"EventTypeXMPP\",\"EVENT_NAME\":\"XMPPDisconnected\"}");
+		Assert.Equal("E_NOT_LOGGED", status());
+	}
+
+	// Job 29 and 30: the cheats popup's action message fades out through VisualFXManager's alpha effect.
+	[Fact]
+	public void DebugPopupActionMessageFadesOut()
+	{
+		GameBoot.Ensure();
+		GameObject popup = Root("Cheats");
+		try
+		{
+			GameObject text = Child(Child(popup, "Actions"), "Text", typeof(CanvasGroup), typeof(Text));
+			PopupDebug debug = popup.AddComponent<PopupDebug>();
+			debug.configure();
+			Assert.Equal(0f, text.GetComponent<CanvasGroup>().alpha);
+			debug.setAction("Debug console enabled");
+			Assert.Equal("Debug console enabled", text.GetComponent<Text>().text);
+			debug.update();
+			Assert.True(text.GetComponent<CanvasGroup>().alpha > 0.9f);
+			GameBoot.RunUntil(() => { debug.update(); return text.GetComponent<CanvasGroup>().alpha == 0f; }, 5);
+			Assert.Equal(0f, text.GetComponent<CanvasGroup>().alpha);
+		}
+		finally
+		{
+			UnityEngine.Object.Destroy(popup);
+		}
+	}
+
+	// Job 29: the cheats tab's quality slider names the level, stores it and applies it.
+	[Fact]
+	public void CheatsQualitySliderSetsTheLevel()
+	{
+		GameBoot.Ensure();
+		int level = GlobalConfiguration.QUALITY_SETTINGS_LEVEL;
+		GameObject tab = new GameObject("TabCheats");
+		try
+		{
+			GameObject quality = Child(tab, "QualitySettingsLevel");
+			Slider slider = Child(quality, "Slider", typeof(Slider)).GetComponent<Slider>();
+			slider.maxValue = 3;
+			Text label = Child(quality, "Label", typeof(Text)).GetComponent<Text>();
+			tab.AddComponent<TabCheats>().configure();
+			slider.value = 2;
+			Assert.Equal("High", label.text);
+			Assert.Equal(2, GlobalConfiguration.QUALITY_SETTINGS_LEVEL);
+		}
+		finally
+		{
+			UnityEngine.Object.Destroy(tab);
+			GlobalConfiguration.QUALITY_SETTINGS_LEVEL = level;
+			QualitySettingsManager.SharedInstance.ConfigureQualitySettingsLevel();
+		}
+	}
+
+	// Job 30: the standard curves run from 0 to 1, and the in-out ones pass the middle at half time.
+	[Theory]
+	[InlineData(IEaseFunction.eType.E_LINEAL)]
+	[InlineData(IEaseFunction.eType.E_QUAD_IN_OUT)]
+	[InlineData(IEaseFunction.eType.E_CUBIC_IN_OUT)]
+	[InlineData(IEaseFunction.eType.E_QUART_IN_OUT)]
+	[InlineData(IEaseFunction.eType.E_QUINT_IN_OUT)]
+	[InlineData(IEaseFunction.eType.E_SINE_IN_OUT)]
+	[InlineData(IEaseFunction.eType.E_CIRC_IN_OUT)]
+	[InlineData(IEaseFunction.eType.E_BOUNCE_IN_OUT)]
+	[InlineData(IEaseFunction.eType.E_BACK_IN_OUT)]
+	public void EaseCurvesRunFromZeroToOne(IEaseFunction.eType type)
+	{
+		IEaseFunction ease = IEaseFunction.create(type);
+		Assert.Equal(type, ease.Type);
+		Assert.Equal(0f, ease.getValue(0f, 2f), 4);
+		Assert.Equal(0.5f, ease.getValue(1f, 2f), 4);
+		Assert.Equal(1f, ease.getValue(2f, 2f), 4);
+	}
+
+	// Job 31: the game loop hands the asset bundle manager over at start; a bundle that is not downloaded
+	// is reported, and an asset load from it ends with nothing.
+	[Fact]
+	public void AssetBundleManagerIsSetAndReportsMissingBundles()
+	{
+		GameBoot.Ensure();
+		Assert.True(ResourcesManager.SharedInstance.m_bIsAssetBundleManagerInitialised);
+		int start = GameBoot.Log.Length;
+		ResourcesManager.SharedInstance.LoadDLC("creatures/dlc.prefab");
+		Assert.Contains("ASSET_TYPE_PREFAB", GameBoot.Log.Substring(start));
+		Assert.Contains("is not", GameBoot.Log.Substring(start));
+		AssetBundles.AssetBundleLoadAssetOperation op = AssetBundles.AssetBundleManagerImpl.Instance.LoadAssetAsync("creatures", "dlc", typeof(GameObject));
+		Assert.True(GameBoot.RunUntil(() => op.IsDone(), 5));
+		Assert.Null(op.GetAsset<GameObject>());
+	}
+
+	// Job 32: Export with inputs missing lists every missing one; with all set it reads both XML files and
+	// hands the server address to the exporter.
+	[Fact]
+	public void ExporterSettingsExportChecksItsInputs()
+	{
+		ExporterSettings settings = ScriptableObject.CreateInstance<ExporterSettings>();
+		ExporterSettingsEditor editor = ScriptableObject.CreateInstance<ExporterSettingsEditor>();
+		editor.target = settings;
+		GameObject converter = new GameObject("XmlConverter", typeof(XmlConverter));
+		GUILayout.PressedButton = "Export";
+		try
+		{
+			settings.m_strOASISUrl = "OASIS URL";
+			editor.OnInspectorGUI();
+			Assert.Equal("OasisUrl not completed;ContentXML not set;TrackingEventsXML not set;", Field(editor, "m_strError"));
+			settings.m_strOASISUrl = "http://127.0.0.1:1/oasis";
+			settings.m_ContentXMLFile = Resources.Load<TextAsset>("Content/tutorialDefinitions");
+			settings.m_TrackingEventsXMLFile = Resources.Load<TextAsset>("Content/tutorialDefinitions");
+			editor.OnInspectorGUI();
+			Assert.Equal("", Field(editor, "m_strError"));
+			Assert.Equal("http://127.0.0.1:1/oasis", SmartFoxManager.SharedInstance.m_strOasisURL);
+		}
+		finally
+		{
+			GUILayout.PressedButton = null;
+			UnityEngine.Object.Destroy(converter);
+		}
+	}
+
+	// Job 25: the "triggered_missions" steps of tutorialDefinitions run through TutorialManager: on the
+	// Missions screen out of battle the guide's dialog shows its message, two seconds later it is hidden
+	// and the group is saved on the server (tutorial/module/completed), and the group counts as complete.
+	[Fact]
+	public void MissionsTutorialShowsItsMessageAndSavesTheGroup()
+	{
+		LoggedIn();
+		TutorialManager tutorial = TutorialManager.Instance;
+		tutorial.DeleteTutorialComplete("triggered_missions");
+		Assert.False(tutorial.IsGroupComplete("triggered_missions"));
+		// The Missions screen, TutorialDialog and TutorialVeil prefabs are not written: both are built with the children
+		// the code looks up by name, and the screen is opened on the normal layer under its name.
+		GameObject missions = Root("Missions", typeof(ScreenMissions));
+		((Dictionary<string, GameObject>)Field(ScreenManager.Instance, "mScreens"))["Missions"] = missions;
+		UIManager.Instance.addElementToLayer(missions, UIManager.eUILayer.E_NORMAL_UI);
+		GameObject dialog = Root("TutorialDialog");
+		Child(dialog, "MessageBody", typeof(Text));
+		Child(dialog, "Name", typeof(Text));
+		Child(dialog, "InputBlocker", typeof(Image), typeof(CanvasGroup));
+		Child(dialog, "CharacterArtL", typeof(Image));
+		Child(dialog, "CharacterArtR", typeof(Image));
+		Child(dialog, "ButtonSkip");
+		Child(dialog, "TapToContinueLabel");
+		dialog.AddComponent<TutorialDialog>().reset(null);
+		SetField(typeof(TutorialFactory), "_messageObject", dialog);
+		if (Field(tutorial, "_goVeil") == null) SetField(tutorial, "_goVeil", Root("TutorialVeil"));
+		int start = GameBoot.Log.Length;
+		try
+		{
+			Assert.True(GameBoot.RunUntil(() => GameBoot.Log.IndexOf("Step = triggered_missions_1", start) >= 0, 10), GameBoot.Log.Substring(start));
+			Assert.Equal("TID_TUTORIAL_MISSIONS", dialog.GetComponent<TutorialDialog>().getConversation().GetSentence()._text);
+			Assert.True(GameBoot.RunUntil(() => tutorial.IsGroupComplete("triggered_missions"), 10), GameBoot.Log.Substring(start));
+			Assert.True(GameBoot.RunUntil(() => GameBoot.Log.IndexOf("tutorial/module/completed", start) >= 0, 10), GameBoot.Log.Substring(start));
+		}
+		finally
+		{
+			ScreenManager.Instance.close(missions);
+			if (dialog != null) UnityEngine.Object.Destroy(dialog);
+			SetField(typeof(TutorialFactory), "_messageObject", null);
+		}
+	}
+
+	// Job 30: a popup's UIFX fade runs on appear (alpha 0 to 1, then idle) and on close (1 to 0), after which
+	// the popup is removed.
+	[Fact]
+	public void PopupFadesInAndOutThroughItsUIFX()
+	{
+		GameBoot.Ensure();
+		GameObject popup = Root("FXPopup");
+		PopupDebug debug = popup.AddComponent<PopupDebug>();
+		SetField(popup.AddComponent<UIFXAppearFade>(), "Time", 0.5f);
+		SetField(popup.AddComponent<UIFXDisappearFade>(), "Time", 0.5f);
+		Assert.True(GameBoot.RunUntil(() => popup.GetComponent<CanvasGroup>() != null && popup.GetComponent<CanvasGroup>().alpha > 0f, 5));
+		Assert.True(popup.GetComponent<CanvasGroup>().alpha < 1f);
+		Assert.True(GameBoot.RunUntil(() => !debug.HasAppearingFXs && popup.GetComponent<CanvasGroup>().alpha == 1f, 5));
+		debug.close();
+		Assert.True(GameBoot.RunUntil(() => popup == null || popup.GetComponent<CanvasGroup>().alpha < 1f, 5));
+		Assert.True(GameBoot.RunUntil(() => popup == null, 5));
+	}
+
+	// Job 29: the cheats tab's console toggle turns the debug console on, asks for the Debug screen (whose
+	// prefab is not written) and tells the cheats popup; the console lists the last 100 messages by tag.
+	[Fact]
+	public void CheatsConsoleToggleAndLogConsoleMessages()
+	{
+		GameBoot.Ensure();
+		bool enabled = GlobalConfiguration.DEBUG_ENABLED;
+		GameObject popup = Root("Cheats");
+		try
+		{
+			Text text = Child(Child(popup, "Actions"), "Text", typeof(CanvasGroup), typeof(Text)).GetComponent<Text>();
+			PopupDebug debug = popup.AddComponent<PopupDebug>();
+			debug.configure();
+			GameObject tabGO = Child(popup, "TabCheats");
+			Toggle console = Child(tabGO, "DebugConsole", typeof(Toggle)).GetComponent<Toggle>();
+			TabCheats tab = tabGO.AddComponent<TabCheats>();
+			tab.Parent = debug;
+			GlobalConfiguration.DEBUG_ENABLED = false;
+			tab.configure();
+			int start = GameBoot.Log.Length;
+			console.isOn = true;
+			Assert.True(GlobalConfiguration.DEBUG_ENABLED);
+			Assert.Equal("Debug console enabled", text.text);
+			Assert.Contains("Screen <color=#ffffff>Debug</color> has no prefab", GameBoot.Log.Substring(start));
+			for (int i = 0; i <= 100; i++)
+				Debug.TaggedLog("UiToolsTests", i);
+			List<Debug.TMessage> mine = Debug.getMessagesByTag("UiToolsTests");
+			Assert.Contains("UiToolsTests", Debug.getAllTags());
+			Assert.Equal(100, Debug.getAllMessages().Count);
+			Assert.Equal(100, mine[mine.Count - 1].Object);
+			Assert.DoesNotContain(mine, m => (int)m.Object == 0);
+		}
+		finally
+		{
+			UnityEngine.Object.Destroy(popup);
+			GlobalConfiguration.DEBUG_ENABLED = enabled;
+		}
+	}
+
+	// Content: the animated scene objects the loaders ask for (chest, gatcha packs and creatures) are defined.
+	[Fact]
+	public void AnimatedObjectDefinitionsLoad()
+	{
+		GameBoot.Ensure();
+		Assert.DoesNotContain("animatedObjectsDefinitions", GameBoot.Log);
+		foreach (string sku in new[] { "animated_object_0000", "animated_object_0003", "animated_object_0004", "animated_object_0005", "animated_object_0006" })
+			Assert.Equal(sku, AnimatedObjectCollection.Instance.get(sku).FileName);
+	}
+}
