@@ -9,150 +9,28 @@ using Xunit;
 // written: each test puts built objects, with the children the code finds by name, where the code loads them.
 public class BattleTests : IDisposable
 {
-	const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
-	static readonly FieldInfo sFlowState = typeof(ManagerGameFlow).GetField("mState", Private);
-	static readonly FieldInfo sSceneState = typeof(Scene).GetField("_mCurrentState", Private);
-	static bool sPrefabs;
-	static readonly List<GameObject> sArenas = new List<GameObject>();
+	static readonly FieldInfo sSceneState = typeof(Scene).GetField("_mCurrentState", BindingFlags.NonPublic | BindingFlags.Instance);
 	object mFlowState;
-	GameAudioComposer mMusic;
 
-	static ManagerGameFlow LoggedIn()
-	{
-		GameBoot.Ensure();
-		ManagerGameFlow flow = ManagerGameFlow.getThis();
-		if (!flow.IsLogged)
-		{
-			FieldInfo screen = typeof(ManagerGameFlow).GetField("mScreenLogin", Private);
-			if (screen.GetValue(flow) == null) screen.SetValue(flow, new GameObject("Login").AddComponent<ScreenLogin>());
-			flow.addActionLogin();
-			Assert.True(GameBoot.RunUntil(() => flow.IsLogged && flow.hasPendingActions(), 20), GameBoot.Log);
-			flow.addActionUniverse();
-			Assert.True(GameBoot.RunUntil(() => flow.hasPendingActions(), 20), GameBoot.Log);
-		}
-		return flow;
-	}
-
-	static readonly Dictionary<string, UnityEngine.Object> sAssets = new Dictionary<string, UnityEngine.Object>();
-	static Dictionary<string, UnityEngine.Object> Cache { get { return (Dictionary<string, UnityEngine.Object>)typeof(Resources).GetField("sCache", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null); } }
-
-	static GameObject sAssetRoot;
-
-	// Assets are kept under an inactive root, out of the running world, as prefabs are.
-	static void Prefab(string path, UnityEngine.Object asset)
-	{
-		if (sAssetRoot == null)
-		{
-			sAssetRoot = new GameObject("BattleTestAssets");
-			sAssetRoot.SetActive(false);
-			UnityEngine.Object.DontDestroyOnLoad(sAssetRoot);
-		}
-		if (asset is GameObject) ((GameObject)asset).transform.SetParent(sAssetRoot.transform, false);
-		else UnityEngine.Object.DontDestroyOnLoad(asset);
-		sAssets[path + "|" + typeof(UnityEngine.Object).FullName] = asset;
-	}
-
-	// The built assets are where Resources.Load finds them only during a battle test.
-	static void Assets(bool on)
-	{
-		lock (Cache)
-			foreach (var asset in sAssets)
-				if (on) Cache[asset.Key] = asset.Value;
-				else if (Cache.ContainsKey(asset.Key) && Cache[asset.Key] == asset.Value) Cache.Remove(asset.Key);
-	}
-
-	static GameObject Child(GameObject parent, string name, params Type[] components)
-	{
-		GameObject go = new GameObject(name, components);
-		go.transform.SetParent(parent.transform, false);
-		return go;
-	}
-
-	static void Prefabs()
-	{
-		if (sPrefabs) return;
-		sPrefabs = true;
-		List<string> models = new List<string> { "Scene/Avatar/Avatar", "Scene/Avatar/Complements/Head/head_boy_01", "Scene/Avatar/Complements/Head/head_girl_01" };
-		foreach (string category in new[] { ContentManager.CATEGORY_CREATURES, ContentManager.CATEGORY_BOSS_CREATURES })
-			foreach (DefinitionNode def in DefinitionsManager.SharedInstance.GetDefinitions(category).Values)
-				models.Add("Scene/Creatures/" + def.GetAsString("animationPath", ""));
-		foreach (string path in models)
-		{
-			GameObject model = new GameObject(path);
-			Child(model, "Model", typeof(BoxCollider));
-			Prefab(path, model);
-			Prefab(path.Substring(0, path.LastIndexOf('/')) + "/ActionsData/CharacterActionsData", ScriptableObject.CreateInstance<ActionsData>());
-		}
-		Prefab("Scene/Avatar", new GameObject("Avatar", typeof(Avatar)));
-		Prefab("Scene/CameraShake", new GameObject("CameraShake", typeof(CameraShake)));
-		for (int n = 1; n <= 5; n++)
-			foreach (string kind in new[] { "Ally", "Enemy", "Boss", "Miniboss" })
-			{
-				GameObject anchor = new GameObject(n + "Anchor" + kind, typeof(SceneAnchors));
-				foreach (string name in new[] { "anchor1", "anchor2", "anchor3", "anchor4", "anchor5", "anchorBoss", "avatar", "object" })
-					Child(anchor, name);
-				Prefab("Scene/Anchors/" + n + "Anchor" + kind, anchor);
-			}
-		GameObject canvas = new GameObject("CreatureCanvas", typeof(CreatureCanvas));
-		Child(canvas, "Life bar");
-		Prefab("UI/Prefabs/InGame/CreatureCanvas", canvas);
-		foreach (string bar in new[] { "CreatureLifeBar", "BossLifeBar" })
-		{
-			GameObject lifeBar = new GameObject(bar, typeof(RectTransform), typeof(CanvasGroup), typeof(CreatureLifeBar));
-			foreach (string name in new[] { "LifeGreen", "LifeRed" })
-				Child(lifeBar, name, typeof(CanvasGroup), typeof(Image));
-			Prefab("UI/Prefabs/InGame/" + bar, lifeBar);
-		}
-		GameObject selection = new GameObject("CreatureSelection", typeof(CreatureSelection));
-		foreach (string name in new[] { "Inner", "Outer" })
-			Child(selection, name, typeof(MeshRenderer)).GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
-		Prefab("UI/Prefabs/InGame/CreatureSelection", selection);
-		GameObject ui = new GameObject("ScreenUI", typeof(ScreenUI));
-		Child(ui, "Auto", typeof(CanvasGroup), typeof(Image), typeof(Button), typeof(ScreenUIAuto));
-		Prefab("UI/Screens/ScreenUI", ui);
-		Prefab("UI/Screens/ScreenScenarioLoader", new GameObject("ScreenScenarioLoader", typeof(ScreenScenarioLoader)));
-		Prefab("UI/Screens/ScreenWaveIntro", new GameObject("ScreenWaveIntro", typeof(ScreenWaveIntro)));
-		Prefab("UI/Popups/PopupVictoryLoot", new GameObject("PopupVictoryLoot", typeof(PopupVictoryLoot)));
-	}
-
-	// The scenario scene's content the battle finds by name: the arena and each wave's camera and team anchors.
-	static void Arena(string scene)
-	{
-		if (!scene.StartsWith("scenario")) return;
-		sArenas.Add(new GameObject("Arena"));
-		GameObject configuration = Child(sArenas[sArenas.Count - 1], "Configuration");
-		for (int i = 1; i <= 3; i++)
-		{
-			GameObject wave = Child(configuration, "Wave" + i);
-			foreach (string name in new[] { "Camera", "Enemies", "Allies" })
-				Child(wave, name);
-		}
-	}
+	static object FlowState { get { return GameBoot.Field(ManagerGameFlow.getThis(), "mState"); } }
 
 	// The player on the team-selection screen of a level presses play (the screen's fields as its configure sets them).
 	Scene Play(string level, string difficulty, bool enemyAvatar, bool arena)
 	{
-		ManagerGameFlow flow = LoggedIn();
-		Prefabs();
+		ManagerGameFlow flow = GameBoot.LogIn();
 		Dispose();
-		Assets(true);
-		// The music composer the map screens leave playing, which the battle screen adopts.
-		mMusic = new GameObject("Music").AddComponent<GameAudioComposer>();
-		mMusic.mMusicParts = mMusic.mAudioDrones = new GameAudioComposer.MusicPart[0];
-		UnityEngine.Object.DontDestroyOnLoad(mMusic.gameObject);
-		object idle = Enum.Parse(typeof(ManagerGameFlow).GetField("mInternalState", Private).FieldType, "E_READY_TO_CHANGE");
-		Assert.True(GameBoot.RunUntil(() => flow.hasPendingActions() && typeof(ManagerGameFlow).GetField("mInternalState", Private).GetValue(flow).Equals(idle), 5), "the game flow is busy");
+		GameBoot.StartBattleWorld(arena);
+		Assert.True(GameBoot.RunUntil(() => flow.hasPendingActions() && GameBoot.Field(flow, "mInternalState").ToString() == "E_READY_TO_CHANGE", 5), "the game flow is busy");
 		// The team holds at most the level's number of allies, as the selection screen's holders do.
 		List<string> team = TeamsManager.Instance.getValidIDs();
 		if (team.Count == 0) team = CreatureManager.Instance.ObtainedSkus;
 		TeamsManager.Instance.setIDsOfTeam(team.GetRange(0, Math.Min(team.Count, LevelManager.Instance.getDifficultyLevel(difficulty).Allies)));
-		if (arena) Player.SceneLoading += Arena;
-		mFlowState = sFlowState.GetValue(flow);
-		sFlowState.SetValue(flow, ManagerGameFlow.eGameState.E_TEAM_SELECTION);
+		mFlowState = FlowState;
+		GameBoot.SetField(flow, "mState", ManagerGameFlow.eGameState.E_TEAM_SELECTION);
 		ScreenCharacterSelection screen = new GameObject("CharacterSelection").AddComponent<ScreenCharacterSelection>();
 		foreach (var field in new Dictionary<string, string> { { "mLevelSku", level }, { "mDifficultyLevelSku", difficulty }, { "mAllyAvatar", "true" }, { "mEnemyAvatar", enemyAvatar.ToString() }, { "mEnergy", "3" } })
-			typeof(ScreenCharacterSelection).GetField(field.Key, Private).SetValue(screen, field.Value);
-		typeof(ScreenCharacterSelection).GetMethod("__playDone", Private).Invoke(screen, null);
+			GameBoot.SetField(screen, field.Key, field.Value);
+		GameBoot.Call(screen, "__playDone");
 		Scene scene = null;
 		Assert.True(GameBoot.RunUntil(() => UI != null && (scene = UI.GameScene) != null && scene.Allies.Count > 0, 10), GameBoot.Log);
 		Player.RunFrame(1f / 30f);
@@ -167,17 +45,8 @@ public class BattleTests : IDisposable
 	{
 		// Replies still on their way are handled while the battle screen they call back into exists.
 		GameBoot.RunUntil(() => ManagerGameFlow.getThis().hasPendingActions(), 10);
-		Player.SceneLoading -= Arena;
-		if (UI != null && UI.GameScene != null) UI.GameScene.destroy();
-		if (UI != null) ScreenManager.Instance.close(UI.gameObject);
-		ScreenManager.Instance.close("ScenarioLoader");
-		PopupManager.Instance.closeAll();
-		CharacterHitManager.Instance.reset();
-		if (mFlowState != null) sFlowState.SetValue(ManagerGameFlow.getThis(), mFlowState);
-		Assets(false);
-		foreach (GameObject arena in sArenas) UnityEngine.Object.Destroy(arena);
-		sArenas.Clear();
-		if (mMusic != null) UnityEngine.Object.Destroy(mMusic.gameObject);
+		GameBoot.EndBattleWorld();
+		if (mFlowState != null) GameBoot.SetField(ManagerGameFlow.getThis(), "mState", mFlowState);
 	}
 
 	// Casts spell idx of the launcher and lands its hits (the models have no hit events, so all land at once).
@@ -198,7 +67,7 @@ public class BattleTests : IDisposable
 	{
 		int log = GameBoot.Log.Length;
 		Scene scene = Play("level_1_2", "dl_1_2", true, true);
-		Assert.Contains("\"action\":\"dungeon/start\",\"args\":{\"dungeonDifficultyLevel\":\"dl_1_2\"", GameBoot.Log.Substring(log));
+		Assert.Contains("\"action\":\"dungeon/start\",\"args\":{\"dungeonDifficultyLevel\":\"dl_1_2\"", GameBoot.LogSince(log));
 		Assert.NotNull(scene.EnemyAvatar);
 		Assert.NotNull(scene.AllyAvatar);
 		Assert.Equal(TeamsManager.Instance.getValidIDs().Count, scene.Allies.Count);
@@ -210,8 +79,8 @@ public class BattleTests : IDisposable
 		UI.transform.Find("Auto").GetComponent<Button>().onClick.Invoke();
 		Assert.True(UI.AutoMode);
 		ManagerGameFlow flow = ManagerGameFlow.getThis();
-		Assert.True(GameBoot.RunUntil(() => { object s = sFlowState.GetValue(flow); return s.Equals(ManagerGameFlow.eGameState.E_VICTORY) || s.Equals(ManagerGameFlow.eGameState.E_FAILURE); }, 60), GameBoot.Log.Substring(log));
-		List<GameObject> losers = sFlowState.GetValue(flow).Equals(ManagerGameFlow.eGameState.E_VICTORY) ? scene.Enemies : scene.Allies;
+		Assert.True(GameBoot.RunUntil(() => { object s = FlowState; return s.Equals(ManagerGameFlow.eGameState.E_VICTORY) || s.Equals(ManagerGameFlow.eGameState.E_FAILURE); }, 60), GameBoot.LogSince(log));
+		List<GameObject> losers = FlowState.Equals(ManagerGameFlow.eGameState.E_VICTORY) ? scene.Enemies : scene.Allies;
 		Assert.All(losers, go => Assert.True(go.GetComponent<Creature>().IsDead));
 	}
 
@@ -235,12 +104,12 @@ public class BattleTests : IDisposable
 				if (!enemy.IsDead && enemy.Life > 1f) enemy.changeLife(1f - enemy.Life, Creature.eLifeAddType.E_BY_POISON);
 				if (!waves.Contains(enemy.CreatureSku + scene.CurrentSceneConfig.Wave)) waves.Add(enemy.CreatureSku + scene.CurrentSceneConfig.Wave);
 			}
-			return sFlowState.GetValue(flow).Equals(ManagerGameFlow.eGameState.E_VICTORY) && GameBoot.Log.IndexOf("\"action\":\"dungeon/end\",\"ares\"", log) >= 0;
+			return FlowState.Equals(ManagerGameFlow.eGameState.E_VICTORY) && GameBoot.Log.IndexOf("\"action\":\"dungeon/end\",\"ares\"", log) >= 0;
 		}, 60), State(scene) + " wave " + scene.CurrentSceneConfig.Wave + " " + string.Join(",", waves));
 		Assert.Equal(new[] { "creature_3water0", "creature_5air0", "creature_4earth1", "creature_1fire1" }, waves);
 		Assert.Equal(1, scene.CurrentSceneConfig.Wave);
-		Assert.Contains("Percentage: 10</color>", GameBoot.Log.Substring(log));
-		Assert.Contains("\"action\":\"dungeon/end\",\"args\":{\"dungeonDifficultyLevel\":\"dl_1_1\"", GameBoot.Log.Substring(log));
+		Assert.Contains("Percentage: 10</color>", GameBoot.LogSince(log));
+		Assert.Contains("\"action\":\"dungeon/end\",\"args\":{\"dungeonDifficultyLevel\":\"dl_1_1\"", GameBoot.LogSince(log));
 	}
 
 	// Element counters of the content (elementsDefinitions): attacker element -> defender element.
@@ -300,7 +169,7 @@ public class BattleTests : IDisposable
 	public void TurnOrderFollowsSpeed()
 	{
 		Scene scene = Play("level_1_1", "dl_1_1", false, false);
-		CreatureSort sort = (CreatureSort)typeof(Scene).GetField("mCreatureSort", Private).GetValue(scene);
+		CreatureSort sort = (CreatureSort)GameBoot.Field(scene, "mCreatureSort");
 		List<float> speeds = new List<float>();
 		foreach (GameObject go in scene.Allies) speeds.Add(go.GetComponent<Creature>().getSpeedStatWithIncrement());
 		foreach (GameObject go in scene.Enemies) speeds.Add(go.GetComponent<Creature>().getSpeedStatWithIncrement());
@@ -322,21 +191,20 @@ public class BattleTests : IDisposable
 	{
 		Scene scene = Play("level_1_1", "dl_1_1", false, false);
 		Creature water = C(scene.Enemies, 0);
-		FieldInfo idx = typeof(Scene).GetField("mNextSpellIdx", Private), target = typeof(Scene).GetField("mNextTarget", Private);
 		UnityEngine.Random.InitState(7);
 		HashSet<int> healthy = new HashSet<int>(), low = new HashSet<int>();
 		for (int i = 0; i < 30; i++)
 		{
 			Assert.True(AI.getBestMovement(water, scene.Enemies, scene.Allies, scene));
-			healthy.Add((int)idx.GetValue(scene));
-			Creature t = (Creature)target.GetValue(scene);
+			healthy.Add((int)GameBoot.Field(scene, "mNextSpellIdx"));
+			Creature t = (Creature)GameBoot.Field(scene, "mNextTarget");
 			Assert.True(!t.IsEnemy && !t.IsDead);
 		}
 		C(scene.Enemies, 1).changeLife(-0.6f * C(scene.Enemies, 1).TotalLife, Creature.eLifeAddType.E_BY_POISON);
 		for (int i = 0; i < 30; i++)
 		{
 			Assert.True(AI.getBestMovement(water, scene.Enemies, scene.Allies, scene));
-			low.Add((int)idx.GetValue(scene));
+			low.Add((int)GameBoot.Field(scene, "mNextSpellIdx"));
 		}
 		Assert.Equal(new[] { 0 }, healthy);
 		Assert.Contains(1, low);
@@ -367,7 +235,7 @@ public class BattleTests : IDisposable
 	[Fact]
 	public void AvatarHouseChangeSetsTheHouse()
 	{
-		ManagerGameFlow flow = LoggedIn();
+		ManagerGameFlow flow = GameBoot.LogIn();
 		int log = GameBoot.Log.Length;
 		int tab = MagicHouseManager.Instance.getMagicHouseAt(0).Sku == AvatarManager.Instance.HouseSku ? 1 : 0;
 		string house = MagicHouseManager.Instance.getMagicHouseAt(tab).Sku;
@@ -379,10 +247,10 @@ public class BattleTests : IDisposable
 		else
 		{
 			flow.changeState(ManagerGameFlow.eGameState.E_SPEND, () => flow.addActionAvatarSetHouse(house, () => done = true), Currency.nameEnumToStr(Currency.eType.E_HARD) + ":" + AvatarManager.Instance.HCPerHouseChange, "", "", "", "", "");
-			GameBoot.RunUntil(() => false, 0.2);
-			typeof(ManagerGameFlow).GetMethod("__popupSpendCurrencyConfirmationYes", Private).Invoke(flow, null);
+			GameBoot.RunFor(0.2);
+			GameBoot.AnswerSpend(true);
 		}
-		Assert.True(GameBoot.RunUntil(() => done && GameBoot.Log.IndexOf("\"action\":\"avatar/sethouse\",\"ares\"", log) >= 0, 20), GameBoot.Log.Substring(log));
+		Assert.True(GameBoot.RunUntil(() => done && GameBoot.Log.IndexOf("\"action\":\"avatar/sethouse\",\"ares\"", log) >= 0, 20), GameBoot.LogSince(log));
 		Assert.Equal(house, AvatarManager.Instance.HouseSku);
 		Assert.Equal(free ? hc : hc - AvatarManager.Instance.HCPerHouseChange, PlayerProfile.Instance.getCurrency(Currency.eType.E_HARD));
 	}

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using SimpleJSON;
 using UnityEngine;
 using Xunit;
@@ -9,39 +8,23 @@ using Xunit;
 // Jobs 15-18: god altar (evolve, rank up, skill up, level up), runes, teams and avatar, rewards.
 public class CreatureMetaTests
 {
-	// Logs in and loads the universe through the game's own actions, once for the whole run.
-	static void EnsurePlayer()
-	{
-		GameBoot.Ensure();
-		ManagerGameFlow flow = ManagerGameFlow.getThis();
-		if (CreatureManager.Instance.ObtainedSkus != null)
-			return;
-		if (!flow.IsLogged)
-		{
-			// The Login blocker screen has no prefab: the flow gets the component on a built object.
-			FieldInfo screen = typeof(ManagerGameFlow).GetField("mScreenLogin", BindingFlags.NonPublic | BindingFlags.Instance);
-			if (screen.GetValue(flow) == null) screen.SetValue(flow, new GameObject("Login").AddComponent<ScreenLogin>());
-			flow.addActionLogin();
-			Assert.True(GameBoot.RunUntil(() => flow.IsLogged && flow.hasPendingActions(), 20), "login");
-		}
-		flow.addActionUniverse();
-		Assert.True(GameBoot.RunUntil(() => CreatureManager.Instance.ObtainedSkus != null && flow.hasPendingActions(), 20), "universe");
-	}
-
-	// Runs frames until the game has no action waiting for the server.
-	static void Settle()
-	{
-		Assert.True(GameBoot.RunUntil(() => ManagerGameFlow.getThis().hasPendingActions(), 20), "server reply");
-	}
-
 	// Wins rewards the way a finished dungeon hands them out (rolled, granted, reported with dungeon/end),
 	// so the server records what was won; sent as a lost run of no level, so no level is unlocked.
 	static List<IProcessedReward> Win(string _rewards, int _times)
 	{
 		List<IProcessedReward> won = UIRewardsHelper.getRewardsDict(_rewards, IUIReward.eVictoryType.E_WIN, 1, _times);
-		ManagerGameFlow.getThis().addActionDungeonEnd(string.Empty, 1, false, won, new string[0], null);
-		Settle();
+		GameBoot.Run(() => ManagerGameFlow.getThis().addActionDungeonEnd(string.Empty, 1, false, won, new string[0], null));
 		return won;
+	}
+
+	// Starts from the server's state (the universe loaded again) with the rewards won; gives where the log stood.
+	static int Start(string _rewards)
+	{
+		GameBoot.LogIn();
+		GameBoot.Resync();
+		int log = GameBoot.Log.Length;
+		Win(_rewards, 1);
+		return log;
 	}
 
 	static string Describe(List<IProcessedReward> _rewards)
@@ -53,7 +36,7 @@ public class CreatureMetaTests
 	[Fact]
 	public void RewardStringIsGrantedToThePlayer()
 	{
-		EnsurePlayer();
+		GameBoot.LogIn();
 		float sc = PlayerProfile.Instance.getCurrency(Currency.eType.E_SOFT), hc = PlayerProfile.Instance.getCurrency(Currency.eType.E_HARD);
 		string small = PotionsManager.Instance.getSkuForSize(PotionsManager.eSize.E_SMALL), medium = PotionsManager.Instance.getSkuForSize(PotionsManager.eSize.E_MEDIUM);
 		int smalls = PotionsManager.Instance.countObtained(small), mediums = PotionsManager.Instance.countObtained(medium);
@@ -63,7 +46,7 @@ public class CreatureMetaTests
 		Assert.Equal(smalls + 2, PotionsManager.Instance.countObtained(small));
 		Assert.Equal(mediums + 1, PotionsManager.Instance.countObtained(medium));
 		// Granted here without an action: the server's state is taken back.
-		Resync();
+		GameBoot.Resync();
 	}
 
 	// Job 18: victory entries count on a win, wave entries only on a loss at their own wave.
@@ -99,13 +82,6 @@ public class CreatureMetaTests
 		Assert.Equal("E_POTION:3;E_RUNE:1;E_INSTANT_TICKET:2", Describe(rewards));
 		Assert.Equal("rune_power_square_1", ((TProcessedRewardRune)rewards[1]).Sku);
 	}
-	// Loads the universe again, so the client's state is the server's (as at each login).
-	static void Resync()
-	{
-		ManagerGameFlow.getThis().addActionUniverse();
-		Settle();
-	}
-
 	// Pays soft currency as the altar and rune screens do (E_SPEND), then runs what they run once paid.
 	static void Pay(int _sc, Action _then)
 	{
@@ -118,7 +94,7 @@ public class CreatureMetaTests
 	static void Replied(Func<bool> _done, int _logFrom)
 	{
 		Assert.True(GameBoot.RunUntil(_done, 20), "reply");
-		Assert.DoesNotContain("DialogSystemMessage", GameBoot.Log.Substring(_logFrom));
+		Assert.DoesNotContain("DialogSystemMessage", GameBoot.LogSince(_logFrom));
 	}
 
 	// Job 15: rank up a creature by sacrificing another, paid in soft currency; the result panel raises
@@ -126,10 +102,7 @@ public class CreatureMetaTests
 	[Fact]
 	public void RankUpSacrificesAndRaisesTheRank()
 	{
-		EnsurePlayer();
-		Resync();
-		int log = GameBoot.Log.Length;
-		Win("scVictory:5000", 1);
+		int log = Start("scVictory:5000");
 		List<string> ids = Win("creature:pattern_creatures_1,1000", 2).Select(r => ((TProcessedRewardCreature)r).ID.ToString()).ToList();
 		string ranked = ids[0], sacrificed = ids[1];
 		float sc = PlayerProfile.Instance.getCurrency(Currency.eType.E_SOFT);
@@ -140,7 +113,7 @@ public class CreatureMetaTests
 		Replied(() => done, log);
 		new GameObject("RankUpPanel").AddComponent<ScreenGodAltarResultRankUpPanel>().config(ranked, string.Empty);
 		Assert.Equal((2, 1f), (CreatureManager.Instance.get(ranked).Rank, CreatureManager.Instance.get(ranked).Level));
-		Resync();
+		GameBoot.Resync();
 		Assert.Equal((2, 1f), (CreatureManager.Instance.get(ranked).Rank, CreatureManager.Instance.get(ranked).Level));
 		Assert.False(CreatureManager.Instance.isObtained(sacrificed));
 		Assert.Equal(sc - 1000, PlayerProfile.Instance.getCurrency(Currency.eType.E_SOFT));
@@ -150,10 +123,7 @@ public class CreatureMetaTests
 	[Fact]
 	public void EvolveSpendsThePatternAndKeepsProgress()
 	{
-		EnsurePlayer();
-		Resync();
-		int log = GameBoot.Log.Length;
-		Win("scVictory:5000", 1);
+		int log = Start("scVictory:5000");
 		Win("evolutionItem:pattern_evo_1", 3);
 		string id = CreatureManager.Instance.ObtainedSkus.First(i => CreatureManager.Instance.get(i).Sku == "creature_1fire");
 		int small = EvolveItemsManager.Instance.countObtainedItem("evo_fire_small");
@@ -166,7 +136,7 @@ public class CreatureMetaTests
 		Replied(() => evolved != null, log);
 		Assert.Equal("creature_2fire", evolved);
 		CreatureManager.Instance.swapCreature(evolved, id);
-		Resync();
+		GameBoot.Resync();
 		Assert.Equal(("creature_2fire", 1), (CreatureManager.Instance.get(id).Sku, CreatureManager.Instance.get(id).Rank));
 		Assert.Equal(small - 5, EvolveItemsManager.Instance.countObtainedItem("evo_fire_small"));
 	}
@@ -175,10 +145,7 @@ public class CreatureMetaTests
 	[Fact]
 	public void SkillUpRaisesTheSpellAndSpendsTheSacrifice()
 	{
-		EnsurePlayer();
-		Resync();
-		int log = GameBoot.Log.Length;
-		Win("scVictory:5000;book:1", 1);
+		int log = Start("scVictory:5000;book:1");
 		List<string> ids = Win("creature:pattern_creatures_1,1000", 2).Select(r => ((TProcessedRewardCreature)r).ID.ToString()).ToList();
 		string skilled = ids[0], sacrificed = ids[1];
 		int books = EvolveItemsManager.Instance.ObtainedBook;
@@ -187,12 +154,12 @@ public class CreatureMetaTests
 		ScreenGodAltarResultSkillUpPanel panel = new GameObject("SkillUpPanel").AddComponent<ScreenGodAltarResultSkillUpPanel>();
 		panel.setSacrifiedCreaturesSku(new List<string> { sacrificed });
 		panel.config(skilled, string.Empty);
-		Pay(PlayerProfile.Instance.PriceForSkillUp, () => typeof(ScreenGodAltarResultSkillUpPanel).GetMethod("__skillUp", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(panel, new object[] { spell }));
+		Pay(PlayerProfile.Instance.PriceForSkillUp, () => GameBoot.Call(panel, "__skillUp", spell));
 		spell.skillUp();
 		Replied(() => !CreatureManager.Instance.isObtained(sacrificed), log);
 		Assert.Equal(books - 1, EvolveItemsManager.Instance.ObtainedBook);
 		int level = spell.Level;
-		Resync();
+		GameBoot.Resync();
 		Assert.Equal(level, CreatureManager.Instance.get(skilled).getSpellAt(0).Level);
 		Assert.False(CreatureManager.Instance.isObtained(sacrificed));
 	}
@@ -201,10 +168,7 @@ public class CreatureMetaTests
 	[Fact]
 	public void PotionsArePaidAndConsumedForExperience()
 	{
-		EnsurePlayer();
-		Resync();
-		int log = GameBoot.Log.Length;
-		Win("scVictory:5000;potion:pattern_potions_1", 1);
+		int log = Start("scVictory:5000;potion:pattern_potions_1");
 		string id = CreatureManager.Instance.ObtainedSkus[0];
 		string potion = PotionsManager.Instance.getSkuForSize(PotionsManager.eSize.E_SMALL);
 		int owned = PotionsManager.Instance.countObtained(potion);
@@ -241,10 +205,7 @@ public class CreatureMetaTests
 	[Fact]
 	public void RuneIsEngravedUngravedAndSold()
 	{
-		EnsurePlayer();
-		Resync();
-		int log = GameBoot.Log.Length;
-		Win("scVictory:1000", 1);
+		int log = Start("scVictory:1000");
 		string creature = ((TProcessedRewardCreature)Win("creature:pattern_creatures_1,1000", 1)[0]).ID.ToString();
 		string rune = ((TProcessedRewardRune)Win("rune:pattern_runes_1", 1)[0]).ID.ToString();
 		CreatureData data = CreatureManager.Instance.get(creature);
@@ -254,15 +215,15 @@ public class CreatureMetaTests
 		data.addRuneSku(rune);
 		Assert.Equal(creature, CreatureManager.Instance.getCreatureSkuWithRune(rune));
 		Assert.True(data.getStatIncrement("attack") + data.getStatIncrement("attack%") > attack);
-		Settle();
-		Resync();
+		GameBoot.Settle();
+		GameBoot.Resync();
 		Assert.Equal(creature, CreatureManager.Instance.getCreatureSkuWithRune(rune));
 		data = CreatureManager.Instance.get(creature);
 		// As PopupDialogConfirmRuneUngrave and ScreenCharacterRunes.ungraveDone: paid, decoupled, slot freed.
 		Pay(RuneManager.Instance.getSCPriceForUngravingRune(rune), () => ManagerGameFlow.getThis().addActionCreatureRuneDecouple(rune, creature));
 		data.removeRuneSku(rune);
 		Assert.False(CreatureManager.Instance.isRuneEngraved(rune));
-		Settle();
+		GameBoot.Settle();
 		float sc = PlayerProfile.Instance.getCurrency(Currency.eType.E_SOFT), price = RuneManager.Instance.getSCPriceForSellingRune(rune);
 		Assert.True(price > 0);
 		bool sold = false;
@@ -270,7 +231,7 @@ public class CreatureMetaTests
 		Assert.Equal(sc + price, PlayerProfile.Instance.getCurrency(Currency.eType.E_SOFT));
 		Assert.Null(RuneManager.Instance.getRune(rune));
 		Replied(() => sold, log);
-		Resync();
+		GameBoot.Resync();
 		Assert.Null(RuneManager.Instance.getRune(rune));
 		Assert.Equal(sc + price, PlayerProfile.Instance.getCurrency(Currency.eType.E_SOFT));
 	}
@@ -279,7 +240,7 @@ public class CreatureMetaTests
 	[Fact]
 	public void DestroyingAnEngravedRuneFreesItsSlot()
 	{
-		EnsurePlayer();
+		GameBoot.LogIn();
 		string creature = CreatureManager.Instance.ObtainedSkus[0];
 		string rune = ((TProcessedRewardRune)Win("rune:pattern_runes_1", 1)[0]).ID.ToString();
 		ManagerGameFlow.getThis().addActionCreatureRuneCouple(rune, creature);
@@ -287,8 +248,8 @@ public class CreatureMetaTests
 		ManagerGameFlow.getThis().addActionCreatureRuneDestroy(rune);
 		Assert.Null(RuneManager.Instance.getRune(rune));
 		Assert.False(CreatureManager.Instance.get(creature).hasRune(rune));
-		Settle();
-		Resync();
+		GameBoot.Settle();
+		GameBoot.Resync();
 		Assert.Null(RuneManager.Instance.getRune(rune));
 	}
 
@@ -296,16 +257,13 @@ public class CreatureMetaTests
 	[Fact]
 	public void RuneUpgradeOutcomeIsKept()
 	{
-		EnsurePlayer();
-		Resync();
-		int log = GameBoot.Log.Length;
-		Win("scVictory:1000", 1);
+		int log = Start("scVictory:1000");
 		string rune = ((TProcessedRewardRune)Win("rune:pattern_runes_1", 1)[0]).ID.ToString();
 		RuneManager.TRune data = RuneManager.Instance.getRune(rune);
 		bool? success = null;
 		Pay(RuneManager.Instance.getRuneUpgradeAtLevelAndRarity(data.Level, data.RaritySku).SC, () => ManagerGameFlow.getThis().addActionRuneUpgrade(rune, (ok, value, stat) => success = ok));
 		Replied(() => success != null, log);
-		Resync();
+		GameBoot.Resync();
 		Assert.Equal(success == true ? 2 : 1, RuneManager.Instance.getRune(rune).Level);
 	}
 
@@ -313,7 +271,7 @@ public class CreatureMetaTests
 	[Fact]
 	public void TeamKeepsOwnedCreaturesInOrder()
 	{
-		EnsurePlayer();
+		GameBoot.LogIn();
 		TeamsManager teams = TeamsManager.Instance;
 		TeamsManager.eTeam last = teams.LastUsedTeam;
 		List<string> owned = CreatureManager.Instance.ObtainedSkus;
@@ -337,7 +295,7 @@ public class CreatureMetaTests
 	[Fact]
 	public void CustomisedAvatarIsSavedAndRestored()
 	{
-		EnsurePlayer();
+		GameBoot.LogIn();
 		AvatarManager avatar = AvatarManager.Instance;
 		AvatarConfigurations presets = AvatarConfigurations.Instance;
 		AvatarManager.eGenre genre = avatar.Genre == AvatarManager.eGenre.E_MALE ? AvatarManager.eGenre.E_FEMALE : AvatarManager.eGenre.E_MALE;
@@ -348,10 +306,10 @@ public class CreatureMetaTests
 		avatar.HairColor = presets.getHairColorAt(presets.CountHairColors - 1);
 		string saved = avatar.GenreStr + avatar.Head + avatar.Overhead + UIUtils.colortoHexStr(avatar.SkinColor) + UIUtils.colortoHexStr(avatar.HairColor);
 		ManagerGameFlow.getThis().addActionProfileAvatar();
-		Settle();
+		GameBoot.Settle();
 		avatar.Genre = genre == AvatarManager.eGenre.E_MALE ? AvatarManager.eGenre.E_FEMALE : AvatarManager.eGenre.E_MALE;
 		avatar.Head = string.Empty;
-		Resync();
+		GameBoot.Resync();
 		Assert.Equal(saved, avatar.GenreStr + avatar.Head + avatar.Overhead + UIUtils.colortoHexStr(avatar.SkinColor) + UIUtils.colortoHexStr(avatar.HairColor));
 	}
 }

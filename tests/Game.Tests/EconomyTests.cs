@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -12,61 +11,31 @@ public class EconomyTests
 	static ManagerGameFlow Flow { get { return ManagerGameFlow.getThis(); } }
 	static PlayerProfile Profile { get { return PlayerProfile.Instance; } }
 
-	// Logs in and loads the universe the way the splash does, once per run.
-	static void LoggedIn()
-	{
-		GameBoot.Ensure();
-		if (!Flow.IsLogged)
-		{
-			// The Login blocker screen has no prefab: the flow gets the component on a built object.
-			FieldInfo screen = typeof(ManagerGameFlow).GetField("mScreenLogin", BindingFlags.NonPublic | BindingFlags.Instance);
-			if (screen.GetValue(Flow) == null) screen.SetValue(Flow, new GameObject("Login").AddComponent<ScreenLogin>());
-			Flow.addActionLogin();
-			Assert.True(GameBoot.RunUntil(() => Flow.IsLogged && Flow.hasPendingActions(), 20), GameBoot.Log);
-			Flow.addActionUniverse();
-		}
-		Settle();
-	}
-
+	// Settles, then runs a moment more for what the replies start.
 	static void Settle()
 	{
-		Assert.True(GameBoot.RunUntil(() => Flow.hasPendingActions(), 10), GameBoot.Log);
-		GameBoot.RunUntil(() => false, 0.1);
+		GameBoot.Settle();
+		GameBoot.RunFor(0.1);
 	}
-
-	// What the Yes / No buttons of the spend confirmation popup call.
-	static void AnswerSpend(bool yes)
-	{
-		typeof(ManagerGameFlow).GetMethod(yes ? "__popupSpendCurrencyConfirmationYes" : "__popupSpendCurrencyConfirmationNo", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Flow, null);
-	}
-
-	static string LogSince(int start) { return GameBoot.Log.Substring(start); }
 
 	static void StoreEvent(string name, string paramsJson)
 	{
 		StoreManager.SharedInstance.onNativeEventStore("{\"EVENT_TYPE\":\"EventTypeStore\",\"EVENT_NAME\":\"" + name + "\"" + (paramsJson == null ? "" : ",\"EVENT_PARAMS\":" + paramsJson) + "}");
 	}
 
-	static GameObject Child(GameObject parent, string name, params Type[] components)
-	{
-		GameObject go = new GameObject(name, components);
-		go.transform.SetParent(parent.transform, false);
-		return go;
-	}
-
 	// Job 19: an item priced in hard currency: E_SPEND, the player confirms, shop/purchase, rewards granted.
 	[Fact]
 	public void InGamePurchaseSpendsThePriceAndGrantsTheItem()
 	{
-		LoggedIn();
+		GameBoot.LogIn();
 		float hc = Profile.getCurrency(Currency.eType.E_HARD), sc = Profile.getCurrency(Currency.eType.E_SOFT);
 		int start = GameBoot.Log.Length;
 		ShopManager.Instance.buy(ShopManager.Instance.get("shop_sc_1"));
-		Assert.True(GameBoot.RunUntil(() => LogSince(start).Contains("Popup <color=#ffffff>DialogConfirmSpendCurrency</color> has no prefab"), 5));
+		Assert.True(GameBoot.RunUntil(() => GameBoot.LogSince(start).Contains("Popup <color=#ffffff>DialogConfirmSpendCurrency</color> has no prefab"), 5));
 		Assert.Equal(hc, Profile.getCurrency(Currency.eType.E_HARD));
-		AnswerSpend(true);
+		GameBoot.AnswerSpend(true);
 		Settle();
-		Assert.Contains("\"action\":\"shop/purchase\",\"args\":{\"itemSku\":\"shop_sc_1\"}", LogSince(start));
+		Assert.Contains("\"action\":\"shop/purchase\",\"args\":{\"itemSku\":\"shop_sc_1\"}", GameBoot.LogSince(start));
 		Assert.Equal(hc - 10, Profile.getCurrency(Currency.eType.E_HARD));
 		Assert.Equal(sc + 1000, Profile.getCurrency(Currency.eType.E_SOFT));
 	}
@@ -75,16 +44,16 @@ public class EconomyTests
 	[Fact]
 	public void InGamePurchaseWithoutEnoughCurrencyOffersTheShopInstead()
 	{
-		LoggedIn();
+		GameBoot.LogIn();
 		float hc = Profile.getCurrency(Currency.eType.E_HARD), tickets = Profile.getCurrency(Currency.eType.E_TICKETS);
 		Profile.setCurrency(Currency.eType.E_HARD, 3);
 		int start = GameBoot.Log.Length;
 		try
 		{
 			ShopManager.Instance.buy(ShopManager.Instance.get("shop_tickets_1"));
-			Assert.True(GameBoot.RunUntil(() => LogSince(start).Contains("Popup <color=#ffffff>DialogConfirmGoToShop</color> has no prefab"), 5));
+			Assert.True(GameBoot.RunUntil(() => GameBoot.LogSince(start).Contains("Popup <color=#ffffff>DialogConfirmGoToShop</color> has no prefab"), 5));
 			Settle();
-			Assert.DoesNotContain("shop/purchase", LogSince(start));
+			Assert.DoesNotContain("shop/purchase", GameBoot.LogSince(start));
 			Assert.Equal(3, Profile.getCurrency(Currency.eType.E_HARD));
 			Assert.Equal(tickets, Profile.getCurrency(Currency.eType.E_TICKETS));
 		}
@@ -97,7 +66,7 @@ public class EconomyTests
 	[Fact]
 	public void RealMoneyPurchaseIsNeverGranted()
 	{
-		LoggedIn();
+		GameBoot.LogIn();
 		float hc = Profile.getCurrency(Currency.eType.E_HARD);
 		try
 		{
@@ -111,14 +80,14 @@ public class EconomyTests
 			Assert.True(ShopManager.Instance.Blocked);
 			// While blocked every other purchase is ignored.
 			ShopManager.Instance.buy(ShopManager.Instance.get("shop_sc_1"));
-			GameBoot.RunUntil(() => false, 0.2);
-			Assert.DoesNotContain("E_SPEND", LogSince(start));
+			GameBoot.RunFor(0.2);
+			Assert.DoesNotContain("E_SPEND", GameBoot.LogSince(start));
 
 			StoreEvent("StoreVerifyPurchase", "{\"purchaseData\":\"{\\\"productId\\\":\\\"shop_hc_1\\\",\\\"orderId\\\":\\\"order-1\\\"}\",\"signature\":\"unsigned\"}");
-			Assert.True(GameBoot.RunUntil(() => LogSince(start).Contains("Purchase with productId: shop_hc_1 verified with code 402"), 10), LogSince(start));
+			Assert.True(GameBoot.RunUntil(() => GameBoot.LogSince(start).Contains("Purchase with productId: shop_hc_1 verified with code 402"), 10), GameBoot.LogSince(start));
 			Settle();
 			Assert.False(ShopManager.Instance.Blocked);
-			Assert.DoesNotContain("\"action\":\"transaction\"", LogSince(start));
+			Assert.DoesNotContain("\"action\":\"transaction\"", GameBoot.LogSince(start));
 			Assert.Equal(hc, Profile.getCurrency(Currency.eType.E_HARD));
 		}
 		finally { ShopManager.Instance.Blocked = false; }
@@ -129,7 +98,7 @@ public class EconomyTests
 	[Fact]
 	public void FreeChestGrantsItsRollsAndStartsTheTimer()
 	{
-		LoggedIn();
+		GameBoot.LogIn();
 		FreebiesManager.Instance.setRemainingTime(FreebiesManager.eType.E_GATCHA_CHEST, 0);
 		int runes = RuneManager.Instance.CountObtained, start = GameBoot.Log.Length;
 		SimpleJSON.JSONArray rolled = null;
@@ -140,7 +109,7 @@ public class EconomyTests
 		int rolledRunes = 0;
 		for (int i = 0; i < rolled.Count; i++) if ((string)rolled[i]["type"] == "rune") rolledRunes++;
 		Assert.Equal(runes + rolledRunes, RuneManager.Instance.CountObtained);
-		Assert.Contains("\"action\":\"gatcha/chest\"", LogSince(start));
+		Assert.Contains("\"action\":\"gatcha/chest\"", GameBoot.LogSince(start));
 		Assert.False(FreebiesManager.Instance.isFree(FreebiesManager.eType.E_GATCHA_CHEST));
 		Assert.InRange(FreebiesManager.Instance.getRemainingTime(FreebiesManager.eType.E_GATCHA_CHEST), 8 * 3600 - 60, 8 * 3600);
 	}
@@ -150,7 +119,7 @@ public class EconomyTests
 	[Fact]
 	public void FreeStoneGivesACreature()
 	{
-		LoggedIn();
+		GameBoot.LogIn();
 		FreebiesManager.Instance.setRemainingTime(FreebiesManager.eType.E_GATCHA_STONE, 0);
 		int creatures = CreatureManager.Instance.CountObtained;
 		string id = IDManager.Instance.generateNewID(IDManager.eKeyType.E_CREATURES).ToString(), sku = null;
@@ -168,15 +137,15 @@ public class EconomyTests
 	[Fact]
 	public void LotteryFreePlayThenPrizeThenPaidPlay()
 	{
-		LoggedIn();
+		GameBoot.LogIn();
 		FreebiesManager.Instance.setRemainingTime(FreebiesManager.eType.E_LOTTERY, 0);
 		GameObject popup = new GameObject("Lottery");
-		GameObject play = Child(Child(popup, "StartView", typeof(CanvasGroup)), "ButtonPlayFree", typeof(CanvasGroup), typeof(Button));
+		GameObject play = GameBoot.Child(GameBoot.Child(popup, "StartView", typeof(CanvasGroup)), "ButtonPlayFree", typeof(CanvasGroup), typeof(Button));
 		popup.AddComponent<PopupLottery>().configure();
 		int start = GameBoot.Log.Length;
 		play.GetComponent<Button>().onClick.Invoke();
 		Settle();
-		Assert.Contains("\"action\":\"lottery/start\",\"args\":{\"lotterySku\":\"lottery_1\",\"isFree\":true}", LogSince(start));
+		Assert.Contains("\"action\":\"lottery/start\",\"args\":{\"lotterySku\":\"lottery_1\",\"isFree\":true}", GameBoot.LogSince(start));
 
 		// Three matching scratched cards send their prize (PopupLottery.update); the cards need their prefab.
 		float sc = Profile.getCurrency(Currency.eType.E_SOFT);
@@ -187,10 +156,10 @@ public class EconomyTests
 
 		start = GameBoot.Log.Length;
 		play.GetComponent<Button>().onClick.Invoke();
-		Assert.True(GameBoot.RunUntil(() => LogSince(start).Contains("DialogConfirmSpendCurrency</color> has no prefab"), 5));
-		AnswerSpend(false);
+		Assert.True(GameBoot.RunUntil(() => GameBoot.LogSince(start).Contains("DialogConfirmSpendCurrency</color> has no prefab"), 5));
+		GameBoot.AnswerSpend(false);
 		Settle();
-		Assert.DoesNotContain("lottery/start", LogSince(start));
+		Assert.DoesNotContain("lottery/start", GameBoot.LogSince(start));
 		UnityEngine.Object.Destroy(popup);
 	}
 
@@ -198,7 +167,7 @@ public class EconomyTests
 	[Fact]
 	public void DailyMissionProgressesAndIsCollected()
 	{
-		LoggedIn();
+		GameBoot.LogIn();
 		IMission mission = MissionsManager.Instance.get("daily_win_3")[0];
 		MissionsManager.Instance.resetMissions();
 		for (int i = 0; i < 2; i++) MissionsManager.Instance.winPVE(IMission.eDungeonType.E_NORMAL, "region_1");
@@ -207,13 +176,13 @@ public class EconomyTests
 		Assert.Equal(IMission.eStatus.E_CAN_BE_GRANTED, mission.Completed);
 
 		GameObject row = new GameObject("Row");
-		GameObject collect = Child(row, "ButtonCollect", typeof(Button));
+		GameObject collect = GameBoot.Child(row, "ButtonCollect", typeof(Button));
 		row.AddComponent<ScreenMissionsItemCompleted>().configure(mission);
 		int start = GameBoot.Log.Length;
 		collect.GetComponent<Button>().onClick.Invoke();
 		Settle();
-		Assert.Contains("\"action\":\"daily/grant\",\"args\":{\"sku\":\"daily_win_3\"}", LogSince(start));
-		Assert.Contains("Removing action E_DAILY_GRANT", LogSince(start));
+		Assert.Contains("\"action\":\"daily/grant\",\"args\":{\"sku\":\"daily_win_3\"}", GameBoot.LogSince(start));
+		Assert.Contains("Removing action E_DAILY_GRANT", GameBoot.LogSince(start));
 		UnityEngine.Object.Destroy(row);
 	}
 
@@ -221,14 +190,14 @@ public class EconomyTests
 	[Fact]
 	public void DailyResetReloadsMissions()
 	{
-		LoggedIn();
+		GameBoot.LogIn();
 		IMission mission = MissionsManager.Instance.get("daily_win_3")[0];
 		for (int i = 0; i < 3; i++) MissionsManager.Instance.winPVE(IMission.eDungeonType.E_NORMAL, "region_1");
 		Assert.Equal(IMission.eStatus.E_CAN_BE_GRANTED, mission.Completed);
 		MissionsTimer timer = GameObject.Find("MissionsTimer").GetComponent<MissionsTimer>();
 		int start = GameBoot.Log.Length;
 		timer.setUp(-1);
-		Assert.True(GameBoot.RunUntil(() => LogSince(start).Contains("\"action\":\"daily/reload\""), 5));
+		Assert.True(GameBoot.RunUntil(() => GameBoot.LogSince(start).Contains("\"action\":\"daily/reload\""), 5));
 		Settle();
 		Assert.Equal(IMission.eStatus.E_IN_PROGRESS, mission.Completed);
 		Assert.Equal("0", mission.Current);
@@ -239,7 +208,7 @@ public class EconomyTests
 	[Fact]
 	public void QuestRunsItsTimeThenPaysOut()
 	{
-		LoggedIn();
+		GameBoot.LogIn();
 		ManagerQuests quests = ManagerQuests.getThis();
 		quests.startMission("quest_1", "c1", "c2", "c3");
 		Assert.True(quests.isOnMission("c2"));
@@ -261,7 +230,7 @@ public class EconomyTests
 	[InlineData(5, 32, false)]
 	public void EnergyRefillsUpToTheCap(int before, int after, bool keepsFilling)
 	{
-		LoggedIn();
+		GameBoot.LogIn();
 		Assert.Equal(32, AvatarManager.Instance.MaxRefillEnergy);
 		RateCurrency rate = Profile.EnergyBuilding.GetComponent<RateCurrency>();
 		Profile.setCurrency(Currency.eType.E_ENERGY, before);

@@ -10,7 +10,7 @@ using Xunit;
 
 // Starts the game once per test run the way the host does (Init scene, then the roots of each scene
 // the code loads), against the server stand-in, and keeps what the game logs.
-public static class GameBoot
+public static partial class GameBoot
 {
 	static GameServer.GameServerStandIn sServer;
 	static StringBuilder sLog = new StringBuilder();
@@ -19,6 +19,8 @@ public static class GameBoot
 	public static GameServer.GameServerStandIn Server { get { return sServer; } }
 
 	public static string Log { get { lock (sLog) return sLog.ToString(); } }
+
+	public static string LogSince(int start) { return Log.Substring(start); }
 
 	public static void Ensure()
 	{
@@ -52,6 +54,42 @@ public static class GameBoot
 		}
 		return true;
 	}
+
+	// Runs frames for that long.
+	public static void RunFor(double seconds) { RunUntil(() => false, seconds); }
+
+	// Logs in and restores the universe the way the splash does (ScreenSplash: addActionLogin, done at
+	// E_LOGGED, then addActionUniverse), once per run; the Login blocker screen the flow opens with its first
+	// action is built as its prefab would be. Then runs until no action waits for its reply.
+	public static ManagerGameFlow LogIn()
+	{
+		Ensure();
+		OpenLoginScreen();
+		ManagerGameFlow flow = ManagerGameFlow.getThis();
+		if (!flow.IsLogged)
+		{
+			flow.addActionLogin();
+			Assert.True(RunUntil(() => flow.IsLogged && flow.hasPendingActions(), 20), Log);
+			Resync();
+		}
+		Settle();
+		return flow;
+	}
+
+	// Runs frames until no action of the game flow waits for the server's reply.
+	public static void Settle() { Assert.True(RunUntil(() => ManagerGameFlow.getThis().hasPendingActions(), 20), Log); }
+
+	// Queues the action, settles and gives what the game logged meanwhile.
+	public static string Run(Action add)
+	{
+		int start = Log.Length;
+		add();
+		Settle();
+		return LogSince(start);
+	}
+
+	// Loads the universe again, so the client's state is the server's (as at each login).
+	public static string Resync() { return Run(ManagerGameFlow.getThis().addActionUniverse); }
 
 	class LogWriter : TextWriter
 	{

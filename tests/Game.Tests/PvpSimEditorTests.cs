@@ -8,40 +8,15 @@ using Xunit;
 
 public class PvpSimEditorTests
 {
-	// Logs in and loads the universe the way the splash does, once.
-	static ManagerGameFlow LoggedIn()
-	{
-		GameBoot.Ensure();
-		ManagerGameFlow flow = ManagerGameFlow.getThis();
-		if (!flow.IsLogged)
-		{
-			// The Login blocker screen has no prefab: the flow gets the component on a built object.
-			FieldInfo screen = typeof(ManagerGameFlow).GetField("mScreenLogin", BindingFlags.NonPublic | BindingFlags.Instance);
-			if (screen.GetValue(flow) == null) screen.SetValue(flow, new GameObject("Login").AddComponent<ScreenLogin>());
-			flow.addActionLogin();
-			Assert.True(GameBoot.RunUntil(() => flow.IsLogged && flow.hasPendingActions(), 20), GameBoot.Log);
-			flow.addActionUniverse();
-			Assert.True(GameBoot.RunUntil(() => flow.hasPendingActions(), 20), GameBoot.Log);
-		}
-		return flow;
-	}
-
-	static GameObject Child(GameObject parent, string name, params Type[] components)
-	{
-		GameObject go = new GameObject(name, components);
-		go.transform.SetParent(parent.transform, false);
-		return go;
-	}
-
 	// The Tickets popup as its prefab holds it: amounts, slider and OK button found by name.
 	static PopupTickets TicketsPopup(string difficultySku)
 	{
 		GameObject root = new GameObject("Tickets");
-		Child(Child(root, "PotionsAmount"), "Label", typeof(Text));
+		GameBoot.Child(GameBoot.Child(root, "PotionsAmount"), "Label", typeof(Text));
 		foreach (string name in new[] { "AmountInstantTickets", "AmountEnergy", "Data1", "Data2" })
-			Child(root, name, typeof(Text));
-		Child(root, "Slider", typeof(Slider));
-		Child(root, "ButtonOk", typeof(Button));
+			GameBoot.Child(root, name, typeof(Text));
+		GameBoot.Child(root, "Slider", typeof(Slider));
+		GameBoot.Child(root, "ButtonOk", typeof(Button));
 		PopupTickets popup = root.AddComponent<PopupTickets>();
 		popup.configure(difficultySku);
 		return popup;
@@ -59,7 +34,7 @@ public class PvpSimEditorTests
 	[Fact]
 	public void TicketsSkipSpendsTicketsAndEnergyAndGrantsRewards()
 	{
-		ManagerGameFlow flow = LoggedIn();
+		ManagerGameFlow flow = GameBoot.LogIn();
 		PlayerProfile profile = PlayerProfile.Instance;
 		profile.setCurrency(Currency.eType.E_TICKETS, 3);
 		profile.setCurrency(Currency.eType.E_ENERGY, 30);
@@ -85,7 +60,7 @@ public class PvpSimEditorTests
 	[InlineData(2, 40, 2)]
 	public void TicketsRunsOfferedAreBoundedByTicketsAndEnergy(int tickets, int energy, int runs)
 	{
-		LoggedIn();
+		GameBoot.LogIn();
 		PlayerProfile.Instance.setCurrency(Currency.eType.E_TICKETS, tickets);
 		PlayerProfile.Instance.setCurrency(Currency.eType.E_ENERGY, energy);
 		PopupTickets popup = TicketsPopup("dl_1_2");
@@ -98,27 +73,18 @@ public class PvpSimEditorTests
 	[Fact]
 	public void TicketsWithoutTicketsSpendNothing()
 	{
-		LoggedIn();
+		GameBoot.LogIn();
 		PlayerProfile.Instance.setCurrency(Currency.eType.E_TICKETS, 0);
 		PlayerProfile.Instance.setCurrency(Currency.eType.E_ENERGY, 30);
 		PopupTickets popup = TicketsPopup("dl_1_1");
 		UIRewardsHelper.sTempRewards = null;
 		int log = GameBoot.Log.Length;
 		Find(popup, "ButtonOk").GetComponent<Button>().onClick.Invoke();
-		Assert.True(GameBoot.RunUntil(() => GameBoot.Log.Substring(log).Contains("DialogConfirmGoToShop"), 5), GameBoot.Log);
+		Assert.True(GameBoot.RunUntil(() => GameBoot.LogSince(log).Contains("DialogConfirmGoToShop"), 5), GameBoot.Log);
 		Assert.Equal(30f, PlayerProfile.Instance.getCurrency(Currency.eType.E_ENERGY));
 		Assert.Equal(0f, PlayerProfile.Instance.getCurrency(Currency.eType.E_TICKETS));
 		Assert.Null(UIRewardsHelper.sTempRewards);
 		UnityEngine.Object.Destroy(popup.gameObject);
-	}
-
-	// Puts a built object where Resources.Load finds its prefab (no prefab is written); like an asset,
-	// it outlives scene loads.
-	static void PrimeAsset(string path, UnityEngine.Object asset)
-	{
-		if (asset is GameObject) UnityEngine.Object.DontDestroyOnLoad(asset);
-		FieldInfo cache = typeof(Resources).GetField("sCache", BindingFlags.NonPublic | BindingFlags.Static);
-		((Dictionary<string, UnityEngine.Object>)cache.GetValue(null))[path + "|" + typeof(UnityEngine.Object).FullName] = asset;
 	}
 
 	class RecordingReceiver : IReceiver
@@ -138,8 +104,7 @@ public class PvpSimEditorTests
 		((List<CharacterHitManager.THitInfo>)groupType.GetField("mHits").GetValue(group)).Add(new CharacterHitManager.THitInfo(false, null));
 		((List<IReceiver>)groupType.GetField("mReceivers").GetValue(group)).Add(receiver);
 		((List<List<int>>)groupType.GetField("mReceiverHits").GetValue(group)).Add(new List<int> { 0 });
-		FieldInfo groups = typeof(CharacterHitManager).GetField("mGroups", BindingFlags.NonPublic | BindingFlags.Instance);
-		((System.Collections.IList)groups.GetValue(CharacterHitManager.Instance)).Add(group);
+		((System.Collections.IList)GameBoot.Field(CharacterHitManager.Instance, "mGroups")).Add(group);
 		return receiver;
 	}
 
@@ -154,9 +119,9 @@ public class PvpSimEditorTests
 		const string folder = "Scene/Creatures/AETestModel";
 		string model = folder + "/AETestModel", data = folder + "/ActionsData/" + AEEditorManager.c_strActionsDataDataFile;
 		GameObject prefab = new GameObject("AETestModel");
-		Child(prefab, "Model");
-		PrimeAsset(model, prefab);
-		PrimeAsset(folder + "/AETestSpark", new GameObject("AETestSpark"));
+		GameBoot.Child(prefab, "Model");
+		GameBoot.Prime(model, prefab);
+		GameBoot.Prime(folder + "/AETestSpark", new GameObject("AETestSpark"));
 		AEEditorManager editor = new GameObject("AEEditorManager").AddComponent<AEEditorManager>();
 		AnimatorManager played = null;
 		try
@@ -197,6 +162,7 @@ public class PvpSimEditorTests
 			editor.m_pRivals.ForEach(UnityEngine.Object.DestroyImmediate);
 			if (played != null) played.destroy();
 			CharacterHitManager.Instance.reset();
+			GameBoot.Unprime();
 			Directory.Delete(Path.Combine(Resources.Root, folder), true);
 		}
 	}
@@ -206,19 +172,19 @@ public class PvpSimEditorTests
 	static ScreenPVPMain PvpMainScreen()
 	{
 		GameObject root = new GameObject("PVPMain");
-		GameObject buttons = Child(root, "ButtonGroup");
-		for (int i = 0; i < 4; i++) Child(buttons, "Button" + i, typeof(Image), typeof(Button));
-		foreach (string tab in new[] { "Main", "Leagues", "Historic" }) Child(root, tab, typeof(CanvasGroup));
-		GameObject defense = Child(root, "SetDefense", typeof(CanvasGroup));
+		GameObject buttons = GameBoot.Child(root, "ButtonGroup");
+		for (int i = 0; i < 4; i++) GameBoot.Child(buttons, "Button" + i, typeof(Image), typeof(Button));
+		foreach (string tab in new[] { "Main", "Leagues", "Historic" }) GameBoot.Child(root, tab, typeof(CanvasGroup));
+		GameObject defense = GameBoot.Child(root, "SetDefense", typeof(CanvasGroup));
 		for (int i = 0; i < 4; i++)
 		{
-			GameObject holder = Child(defense, "Creature" + i);
-			Child(holder, "Anchor", typeof(RawImage), typeof(CanvasGroup));
-			Child(holder, "CreatureBasicInfo", typeof(CanvasGroup), typeof(ScreenPVPMainCreatureBasicInfo));
+			GameObject holder = GameBoot.Child(defense, "Creature" + i);
+			GameBoot.Child(holder, "Anchor", typeof(RawImage), typeof(CanvasGroup));
+			GameBoot.Child(holder, "CreatureBasicInfo", typeof(CanvasGroup), typeof(ScreenPVPMainCreatureBasicInfo));
 		}
-		Child(defense, "ButtonTestDefense", typeof(Button));
-		Child(defense, "ButtonSetDefense", typeof(Button));
-		Child(defense, "GlowHighlightedHolder", typeof(CanvasGroup));
+		GameBoot.Child(defense, "ButtonTestDefense", typeof(Button));
+		GameBoot.Child(defense, "ButtonSetDefense", typeof(Button));
+		GameBoot.Child(defense, "GlowHighlightedHolder", typeof(CanvasGroup));
 		defense.AddComponent<ScreenPVPMainSetDefense>();
 		ScreenPVPMain screen = root.AddComponent<ScreenPVPMain>();
 		screen.configure();
@@ -231,10 +197,9 @@ public class PvpSimEditorTests
 	[Fact]
 	public void PvpDefenseIsSavedAndVersusMeGetsOwnTeamAsEnemy()
 	{
-		ManagerGameFlow flow = LoggedIn();
+		ManagerGameFlow flow = GameBoot.LogIn();
 		ScreenPVPMain screen = PvpMainScreen();
-		FieldInfo status = typeof(ManagerConfigurePVPBattle).GetField("mStatus", BindingFlags.NonPublic | BindingFlags.Instance);
-		Assert.True(GameBoot.RunUntil(() => (ManagerConfigurePVPBattle.eStatus)status.GetValue(ManagerConfigurePVPBattle.getThis()) == ManagerConfigurePVPBattle.eStatus.E_FINISHED, 20), GameBoot.Log);
+		Assert.True(GameBoot.RunUntil(() => (ManagerConfigurePVPBattle.eStatus)GameBoot.Field(ManagerConfigurePVPBattle.getThis(), "mStatus") == ManagerConfigurePVPBattle.eStatus.E_FINISHED, 20), GameBoot.Log);
 		Assert.Equal(1f, Find(screen, "SetDefense").GetComponent<CanvasGroup>().alpha);
 		Assert.Equal(0f, Find(screen, "Main").GetComponent<CanvasGroup>().alpha);
 
@@ -244,7 +209,7 @@ public class PvpSimEditorTests
 		ListCreatureCircularCard card = new GameObject("Card").AddComponent<ListCreatureCircularCard>();
 		card.setUp(id, CreatureStats.eMode.E_NONE);
 		ScreenPVPMainSetDefense defense = Find(screen, "SetDefense").GetComponent<ScreenPVPMainSetDefense>();
-		typeof(ScreenPVPMainSetDefense).GetMethod("__tap", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(defense, new object[] { card.gameObject });
+		GameBoot.Call(defense, "__tap", card.gameObject);
 		Assert.Equal(id, defense.IDs);
 		Assert.Equal(1f, Find(screen, "Creature0").transform.Find("Anchor").GetComponent<CanvasGroup>().alpha);
 		Find(screen, "ButtonSetDefense").GetComponent<Button>().onClick.Invoke();
@@ -260,8 +225,8 @@ public class PvpSimEditorTests
 		// "Test defense" opens the versus-me selection, which asks the server for the player's own
 		// PVP data as the enemy's: the same creatures and defenders.
 		GameObject selection = new GameObject("CharacterSelectionPVP");
-		Child(selection, "Start", typeof(Button));
-		Child(selection, "Auto", typeof(Button));
+		GameBoot.Child(selection, "Start", typeof(Button));
+		GameBoot.Child(selection, "Auto", typeof(Button));
 		selection.AddComponent<ScreenCharacterSelectionPVP>().configure(true.ToString());
 		Assert.True(GameBoot.RunUntil(() => flow.hasPendingActions() && PVPManager.Instance.EnemyInfo != null, 20), GameBoot.Log);
 		Assert.Equal(CreatureManager.Instance.ObtainedSkus, PVPManager.Instance.EnemyInfo.Enemies.Keys);
@@ -274,11 +239,11 @@ public class PvpSimEditorTests
 	static PopupGamePlaySimBalancing BalancingPopup()
 	{
 		GameObject root = new GameObject("GameplaySimBalancing");
-		Child(Child(root, "Title"), "Text", typeof(Text));
-		Child(root, "TestResultsText", typeof(Text));
-		Child(root, "SpellsToggle", typeof(Toggle));
-		Child(root, "RunesToggle", typeof(Toggle));
-		Child(root, "StartButton", typeof(Button));
+		GameBoot.Child(GameBoot.Child(root, "Title"), "Text", typeof(Text));
+		GameBoot.Child(root, "TestResultsText", typeof(Text));
+		GameBoot.Child(root, "SpellsToggle", typeof(Toggle));
+		GameBoot.Child(root, "RunesToggle", typeof(Toggle));
+		GameBoot.Child(root, "StartButton", typeof(Button));
 		PopupGamePlaySimBalancing popup = root.AddComponent<PopupGamePlaySimBalancing>();
 		popup.configure();
 		return popup;
@@ -299,79 +264,17 @@ public class PvpSimEditorTests
 		}
 	}
 
-	// The battle's prefabs (models, anchors, life bars, its screens) and the scenario's arena, built
-	// with the children the code finds by name.
-	static void BattlePrefabs()
-	{
-		List<string> models = new List<string> { "Scene/Avatar/Avatar", "Scene/Avatar/Complements/Head/head_boy_01", "Scene/Avatar/Complements/Head/head_girl_01" };
-		foreach (string category in new[] { ContentManager.CATEGORY_CREATURES, ContentManager.CATEGORY_BOSS_CREATURES })
-			foreach (DefinitionNode def in DefinitionsManager.SharedInstance.GetDefinitions(category).Values)
-				models.Add("Scene/Creatures/" + def.GetAsString("animationPath", ""));
-		foreach (string path in models)
-		{
-			GameObject model = new GameObject(path);
-			Child(model, "Model", typeof(BoxCollider));
-			PrimeAsset(path, model);
-			PrimeAsset(path.Substring(0, path.LastIndexOf('/')) + "/ActionsData/CharacterActionsData", ScriptableObject.CreateInstance<ActionsData>());
-		}
-		PrimeAsset("Scene/Avatar", new GameObject("Avatar", typeof(Avatar)));
-		PrimeAsset("Scene/CameraShake", new GameObject("CameraShake", typeof(CameraShake)));
-		for (int n = 1; n <= 5; n++)
-			foreach (string kind in new[] { "Ally", "Enemy", "Boss", "Miniboss" })
-			{
-				GameObject anchor = new GameObject(n + "Anchor" + kind, typeof(SceneAnchors));
-				foreach (string name in new[] { "anchor1", "anchor2", "anchor3", "anchor4", "anchor5", "anchorBoss", "avatar", "object" })
-					Child(anchor, name);
-				PrimeAsset("Scene/Anchors/" + n + "Anchor" + kind, anchor);
-			}
-		GameObject canvas = new GameObject("CreatureCanvas", typeof(CreatureCanvas));
-		Child(canvas, "Life bar");
-		PrimeAsset("UI/Prefabs/InGame/CreatureCanvas", canvas);
-		foreach (string bar in new[] { "CreatureLifeBar", "BossLifeBar" })
-		{
-			GameObject lifeBar = new GameObject(bar, typeof(RectTransform), typeof(CanvasGroup), typeof(CreatureLifeBar));
-			foreach (string name in new[] { "LifeGreen", "LifeRed" })
-				Child(lifeBar, name, typeof(CanvasGroup), typeof(Image));
-			PrimeAsset("UI/Prefabs/InGame/" + bar, lifeBar);
-		}
-		GameObject selection = new GameObject("CreatureSelection", typeof(CreatureSelection));
-		foreach (string name in new[] { "Inner", "Outer" })
-			Child(selection, name, typeof(MeshRenderer)).GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
-		PrimeAsset("UI/Prefabs/InGame/CreatureSelection", selection);
-		GameObject ui = new GameObject("ScreenUI", typeof(ScreenUI));
-		Child(ui, "Auto", typeof(CanvasGroup), typeof(Image), typeof(Button), typeof(ScreenUIAuto));
-		PrimeAsset("UI/Screens/ScreenUI", ui);
-		PrimeAsset("UI/Screens/ScreenScenarioLoader", new GameObject("ScreenScenarioLoader", typeof(ScreenScenarioLoader)));
-		PrimeAsset("UI/Screens/ScreenWaveIntro", new GameObject("ScreenWaveIntro", typeof(ScreenWaveIntro)));
-	}
-
-	static void Arena(string scene)
-	{
-		if (!scene.StartsWith("scenario")) return;
-		GameObject configuration = Child(new GameObject("Arena"), "Configuration");
-		for (int i = 1; i <= 3; i++)
-		{
-			GameObject wave = Child(configuration, "Wave" + i);
-			foreach (string name in new[] { "Camera", "Enemies", "Allies" })
-				Child(wave, name);
-		}
-	}
-
 	// Job 13: Start of the balancing tool reads its battle definitions and creates the allies entry's
 	// creatures; each battle is fought three times as a simulated auto battle (100x speed) on the
 	// level_0001 arena, and its victory rate is written as "battle:rate" before all tests are done.
 	[Fact]
 	public void BalancingToolSimulatesEveryBattleAndReportsVictoryRates()
 	{
-		LoggedIn();
-		BattlePrefabs();
-		PrimeAsset("UI/Popups/PopupGameplaySimBalancing", BalancingPopup().gameObject);
+		GameBoot.LogIn();
+		GameBoot.StartBattleWorld(true);
+		GameBoot.Prime("UI/Popups/PopupGameplaySimBalancing", BalancingPopup().gameObject);
 		List<string> before = CreatureManager.Instance.ObtainedSkus;
 		float speed = GlobalConfiguration.SPEED_MULTIPLIER;
-		Player.SceneLoading += Arena;
-		// The music composer playing across scenes, which the battle screen takes over.
-		GameObject music = new GameObject("Music", typeof(GameAudioComposer));
-		UnityEngine.Object.DontDestroyOnLoad(music);
 		GameObject go = PopupManager.Instance.enqueue("GameplaySimBalancing", "GameplaySimBalancing", string.Empty, UIManager.eUILayer.E_DEBUG_UI);
 		PopupGamePlaySimBalancing popup = go.GetComponent<PopupGamePlaySimBalancing>();
 		try
@@ -402,18 +305,8 @@ public class PvpSimEditorTests
 		}
 		finally
 		{
-			Player.SceneLoading -= Arena;
-			UnityEngine.Object.Destroy(music);
 			GlobalConfiguration.SPEED_MULTIPLIER = speed;
-			foreach (ScreenUI ui in UnityEngine.Object.FindObjectsOfType<ScreenUI>())
-				if (ui.GameScene != null)
-				{
-					ui.GameScene.destroy();
-					UnityEngine.Object.DestroyImmediate(ui.gameObject);
-				}
-			ScreenManager.Instance.close("ScenarioLoader");
-			PopupManager.Instance.closeAll();
-			CharacterHitManager.Instance.reset();
+			GameBoot.EndBattleWorld();
 			foreach (string id in CreatureManager.Instance.ObtainedSkus.FindAll(id => !before.Contains(id))) CreatureManager.Instance.removeCreature(id);
 		}
 	}

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using SimpleJSON;
 using UnityEngine;
 using UnityEngine.UI;
@@ -8,24 +7,6 @@ using Xunit;
 
 public class SessionTests
 {
-	// The "Login" blocker screen the flow opens with its first action (ManagerGameFlow.__preAddAction),
-	// built as its prefab would be (no prefab is written): ScreenLogin with the children it looks up.
-	public static void OpenLoginScreen()
-	{
-		if (ScreenManager.Instance.exists("Login"))
-			return;
-		GameObject go = new GameObject("Login");
-		foreach (string child in new[] { "Status", "Background", "BG" })
-		{
-			GameObject c = new GameObject(child);
-			c.transform.SetParent(go.transform);
-			c.AddComponent<CanvasGroup>();
-			if (child == "Status") c.AddComponent<Text>();
-		}
-		go.AddComponent<ScreenLogin>().configure();
-		((Dictionary<string, GameObject>)typeof(ScreenManager).GetField("mScreens", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ScreenManager.Instance))["Login"] = go;
-	}
-
 	// The system message popup (PopupDialogSystemMessage.OpenDialogSystemMessage) built as its prefab would
 	// be, its four layouts hidden, and registered under its key as PopupManager.enqueue does.
 	static GameObject BuildSystemMessagePopup()
@@ -33,49 +14,18 @@ public class SessionTests
 		GameObject go = new GameObject("DialogSystemMessage");
 		foreach (string tab in new[] { "TabConfirmation1Button:ButtonOk", "TabConfirmation2Button:ButtonOk,ButtonCancel", "TabCustomizer:ButtonOk", "TabReminder:ButtonOk,ButtonNo,ButtonLater" })
 		{
-			GameObject t = new GameObject(tab.Split(':')[0]);
-			t.transform.SetParent(go.transform);
-			t.AddComponent<CanvasGroup>().alpha = 0f;
+			GameObject t = GameBoot.Child(go, tab.Split(':')[0], typeof(CanvasGroup));
+			t.GetComponent<CanvasGroup>().alpha = 0f;
 			foreach (string child in (tab.Split(':')[1] + ",Title,Body").Split(','))
 			{
-				GameObject c = new GameObject(child);
-				c.transform.SetParent(t.transform);
-				if (!child.StartsWith("Button")) { c.AddComponent<Text>(); continue; }
-				c.AddComponent<Button>();
-				GameObject label = new GameObject("Text");
-				label.transform.SetParent(c.transform);
-				label.AddComponent<Text>();
+				GameObject c = GameBoot.Child(t, child, child.StartsWith("Button") ? typeof(Button) : typeof(Text));
+				if (child.StartsWith("Button")) GameBoot.Child(c, "Text", typeof(Text));
 			}
 		}
 		go.AddComponent<PopupDialogSystemMessage>().configure();
-		((List<string>)typeof(PopupManager).GetField("mKeys", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(PopupManager.Instance)).Add(go.name);
-		((Dictionary<string, GameObject>)typeof(PopupManager).GetField("mPopups", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(PopupManager.Instance))[go.name] = go;
+		((List<string>)GameBoot.Field(PopupManager.Instance, "mKeys")).Add(go.name);
+		((Dictionary<string, GameObject>)GameBoot.Field(PopupManager.Instance, "mPopups"))[go.name] = go;
 		return go;
-	}
-
-	// Logs in and restores the universe the way the splash does (ScreenSplash: addActionLogin, done at
-	// E_LOGGED, then addActionUniverse), once per run.
-	public static ManagerGameFlow LogIn()
-	{
-		GameBoot.Ensure();
-		OpenLoginScreen();
-		ManagerGameFlow flow = ManagerGameFlow.getThis();
-		if (!flow.IsLogged)
-		{
-			flow.addActionLogin();
-			Assert.True(GameBoot.RunUntil(() => flow.IsLogged && flow.hasPendingActions(), 20), GameBoot.Log);
-			Run(flow.addActionUniverse);
-		}
-		return flow;
-	}
-
-	// Queues the action, runs until every action got its reply and gives what the game logged meanwhile.
-	static string Run(Action add)
-	{
-		int start = GameBoot.Log.Length;
-		add();
-		Assert.True(GameBoot.RunUntil(() => ManagerGameFlow.getThis().hasPendingActions(), 20), GameBoot.Log);
-		return GameBoot.Log.Substring(start);
 	}
 
 	// The reply ("ares") the client logged for the action of that type.
@@ -92,12 +42,12 @@ public class SessionTests
 	[Fact]
 	public void LoginEndsLoggedInAndTheUniverseRestoresTheProfile()
 	{
-		ManagerGameFlow flow = LogIn();
+		ManagerGameFlow flow = GameBoot.LogIn();
 		Assert.True(GameSessionManager.SharedInstance.IsLogged());
 		Assert.Contains("UPLOAD PACKET [200] Response: {\"urlBase\"", GameBoot.Log);
 		Assert.Contains("{step: 04_customizer", GameBoot.Log);
 
-		JSONNode universe = Reply(Run(flow.addActionUniverse), "E_UNIVERSE");
+		JSONNode universe = Reply(GameBoot.Resync(), "E_UNIVERSE");
 		JSONNode currencies = universe["profile"]["currencies"];
 		Assert.True(currencies.Count > 0);
 		foreach (string key in currencies.AsObject.GetKeys())
@@ -113,23 +63,23 @@ public class SessionTests
 	[Fact]
 	public void DungeonStartAndEndRoundTripPassTheReplyChecks()
 	{
-		ManagerGameFlow flow = LogIn();
+		ManagerGameFlow flow = GameBoot.LogIn();
 		GameObject popup = BuildSystemMessagePopup();
 		PersistenceManager.Instance.ShowOOS = true;
-		Run(flow.addActionUniverse);
+		GameBoot.Resync();
 		int owned = CreatureManager.Instance.CountObtained, done = 0;
 		LevelManager.TDifficultyLevel dl = LevelManager.Instance.getDifficultyLevel("dl_1_1");
 		List<IProcessedReward> rewards = UIRewardsHelper.getRewardsDict(dl.Rewards, IUIReward.eVictoryType.E_WIN, 1, 3);
 		rewards.Add(new TProcessedRewardCreature(CreatureManager.Instance.getBaseCreatureAt(0).Sku, true));
-		string log = Run(() => flow.addActionDungeonStart(dl.Sku, false, false, () => done++));
+		string log = GameBoot.Run(() => flow.addActionDungeonStart(dl.Sku, false, false, () => done++));
 		Assert.Contains("\"action\":\"dungeon/start\",\"args\":{\"dungeonDifficultyLevel\":\"dl_1_1\"", log);
-		log = Run(() => flow.addActionDungeonEnd(dl.Sku, 1, true, rewards, new[] { CreatureManager.Instance.getBaseCreatureAt(1).Sku, "" }, () => done++));
+		log = GameBoot.Run(() => flow.addActionDungeonEnd(dl.Sku, 1, true, rewards, new[] { CreatureManager.Instance.getBaseCreatureAt(1).Sku, "" }, () => done++));
 		int gained = Reply(log, "E_DUNGEON_END")["creatures"].AsArray.Count;
 
 		Assert.Equal(2, done);
 		Assert.Equal(0f, popup.transform.Find("TabConfirmation1Button").GetComponent<CanvasGroup>().alpha);
 		Assert.True(gained >= 2);
-		Run(flow.addActionUniverse);
+		GameBoot.Resync();
 		Assert.Equal(owned + gained, CreatureManager.Instance.CountObtained);
 		PopupManager.Instance.close(popup);
 	}
@@ -142,7 +92,7 @@ public class SessionTests
 	[InlineData("energy", 0, false)]
 	public void MismatchingReplyShowsTheOutOfSyncMessage(string field, int difference, bool outOfSync)
 	{
-		ManagerGameFlow flow = LogIn();
+		ManagerGameFlow flow = GameBoot.LogIn();
 		GameObject popup = BuildSystemMessagePopup();
 		PersistenceManager.Instance.ShowOOS = true;
 		int value = (int)PlayerProfile.Instance.getCurrency(field == "hc" ? Currency.eType.E_HARD : Currency.eType.E_ENERGY) + difference;
@@ -165,7 +115,7 @@ public class SessionTests
 	[Fact]
 	public void SettingsAndProgressKeysSurviveARestart()
 	{
-		LogIn();
+		GameBoot.LogIn();
 		PersistenceManager p = PersistenceManager.Instance;
 		int speed = p.SpeedSelected, team = p.LastTeamUsed;
 		bool notifications = p.Notifications;
@@ -174,7 +124,7 @@ public class SessionTests
 		p.Notifications = !notifications;
 		int id = IDManager.Instance.generateNewID(IDManager.eKeyType.E_RUNES);
 
-		typeof(PlayerPrefs).GetMethod("ResetCache", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+		GameBoot.Call(typeof(PlayerPrefs), "ResetCache");
 		PersistenceManager restarted = (PersistenceManager)Activator.CreateInstance(typeof(PersistenceManager), true);
 		Assert.Equal(speed % 3 + 1, restarted.SpeedSelected);
 		Assert.Equal(team % 3 + 1, restarted.LastTeamUsed);
@@ -192,7 +142,7 @@ public class SessionTests
 	[Fact]
 	public void TrackingStartsAtLoginAndCountersComeBackFromTheServer()
 	{
-		ManagerGameFlow flow = LogIn();
+		ManagerGameFlow flow = GameBoot.LogIn();
 		foreach (string step in new[] { "01_start", "02_loged_in", "03_deltas", "04_customizer" })
 			Assert.Contains("/api/loading/step - body: {step: " + step + ",", GameBoot.Log);
 		Assert.True(FlurryManager.SharedInstance.CheckIfInitialised());
@@ -201,9 +151,9 @@ public class SessionTests
 
 		string key = TrackingStatesManager.ePersistedValue.PStore_Visits.ToString();
 		int visits = int.Parse(TrackingStatesManager.Instance.getTrackingValues()[key]);
-		Run(() => TrackingStatesManager.Instance.incPersistedValue(TrackingStatesManager.ePersistedValue.PStore_Visits));
+		GameBoot.Run(() => TrackingStatesManager.Instance.incPersistedValue(TrackingStatesManager.ePersistedValue.PStore_Visits));
 		TrackingStatesManager.Instance.getTrackingValues()[key] = "0";
-		JSONNode values = Reply(Run(flow.addActionValuesTrackingGet), "E_VALUES_GET_TRACKING");
+		JSONNode values = Reply(GameBoot.Run(flow.addActionValuesTrackingGet), "E_VALUES_GET_TRACKING");
 		Assert.Equal(visits + 1, values[key].AsInt);
 		Assert.Equal(visits + 1, int.Parse(TrackingStatesManager.Instance.getTrackingValues()[key]));
 	}
@@ -214,19 +164,18 @@ public class SessionTests
 	[Fact]
 	public void LotteryEnergyGiftIsFetchedIntoTheInboxAndCollected()
 	{
-		ManagerGameFlow flow = LogIn();
+		ManagerGameFlow flow = GameBoot.LogIn();
 		GameObject badge = new GameObject("InboxButton");
-		GameObject mark = new GameObject("Notification");
-		mark.transform.SetParent(badge.transform);
-		mark.AddComponent<CanvasGroup>().alpha = 0f;
+		GameObject mark = GameBoot.Child(badge, "Notification", typeof(CanvasGroup));
+		mark.GetComponent<CanvasGroup>().alpha = 0f;
 		float energy = PlayerProfile.Instance.getCurrency(Currency.eType.E_ENERGY);
-		Run(() => flow.addActionLotteryEnd(IUIReward.eRewardType.E_ENERGY, 5, null));
+		GameBoot.Run(() => flow.addActionLotteryEnd(IUIReward.eRewardType.E_ENERGY, 5, null));
 		Assert.Equal(energy, PlayerProfile.Instance.getCurrency(Currency.eType.E_ENERGY));
 
 		// The inbox is fetched at most once a minute of game time.
 		InboxManager.Instance.Timer.needCallInbox();
 		Player.RunFrame(61f);
-		Run(InboxManager.Instance.Timer.callInbox);
+		GameBoot.Run(InboxManager.Instance.Timer.callInbox);
 		InboxTray gifts = InboxManager.Instance.getTray(InboxManager.eInboxCategory.E_GIFT);
 		InboxTray.Letter letter = gifts.getAt(gifts.Count - 1);
 		Assert.Equal("energy:5", letter.RewardStr);
@@ -240,11 +189,9 @@ public class SessionTests
 			InboxTray.Letter gift = gifts.getAt(i);
 			float expected = PlayerProfile.Instance.getCurrency(Currency.eType.E_ENERGY) + (gift.RewardType == IUIReward.eRewardType.E_ENERGY ? gift.Amount : 0);
 			GameObject row = new GameObject("Row");
-			GameObject button = new GameObject("ButtonCollect");
-			button.transform.SetParent(row.transform);
-			button.AddComponent<Button>();
+			GameObject button = GameBoot.Child(row, "ButtonCollect", typeof(Button));
 			row.AddComponent<PopupInboxGiftsItemCollect>().configure(gift);
-			Run(button.GetComponent<Button>().onClick.Invoke);
+			GameBoot.Run(button.GetComponent<Button>().onClick.Invoke);
 			Assert.Null(InboxManager.Instance.getLetter(gift.ID));
 			Assert.Equal(expected, PlayerProfile.Instance.getCurrency(Currency.eType.E_ENERGY));
 			UnityEngine.Object.Destroy(row);
@@ -252,7 +199,7 @@ public class SessionTests
 
 		InboxManager.Instance.Timer.needCallInbox();
 		Player.RunFrame(61f);
-		Run(InboxManager.Instance.Timer.callInbox);
+		GameBoot.Run(InboxManager.Instance.Timer.callInbox);
 		Assert.Null(InboxManager.Instance.getTray(InboxManager.eInboxCategory.E_GIFT));
 		GameNotificationsManager.Instance.addNotification(GameNotificationsManager.eNotificationType.E_HAVE_NEW_INBOX_ITEM, badge);
 		Assert.Equal(0f, mark.GetComponent<CanvasGroup>().alpha);

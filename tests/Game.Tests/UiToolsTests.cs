@@ -1,47 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
 public class UiToolsTests
 {
-	const BindingFlags ANY = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
-
-	static object Field(object o, string name) { return (o as Type ?? o.GetType()).GetField(name, ANY).GetValue(o is Type ? null : o); }
-	static void SetField(object o, string name, object v) { (o as Type ?? o.GetType()).GetField(name, ANY).SetValue(o is Type ? null : o, v); }
-
-	// A root object kept across scene loads, as the UI canvases are.
-	static GameObject Root(string name, params Type[] components)
-	{
-		GameObject go = new GameObject(name, components);
-		UnityEngine.Object.DontDestroyOnLoad(go);
-		return go;
-	}
-
-	// A child named as the prefab would name it, with the components the code looks up.
-	static GameObject Child(GameObject parent, string name, params Type[] components)
-	{
-		GameObject go = new GameObject(name, components);
-		if (parent != null) go.transform.SetParent(parent.transform, false);
-		return go;
-	}
-
-	static ManagerGameFlow.eGameState State { get { return (ManagerGameFlow.eGameState)Field(ManagerGameFlow.getThis(), "mState"); } }
-
-	// Logs in and loads the universe the way the splash does, once per run.
-	static void LoggedIn()
-	{
-		GameBoot.Ensure();
-		ManagerGameFlow flow = ManagerGameFlow.getThis();
-		if (flow.IsLogged) return;
-		if (Field(flow, "mScreenLogin") == null) SetField(flow, "mScreenLogin", new GameObject("Login").AddComponent<ScreenLogin>());
-		flow.addActionLogin();
-		Assert.True(GameBoot.RunUntil(() => flow.IsLogged && flow.hasPendingActions(), 20), GameBoot.Log);
-		flow.addActionUniverse();
-		Assert.True(GameBoot.RunUntil(() => flow.hasPendingActions(), 20), GameBoot.Log);
-	}
+	static ManagerGameFlow.eGameState State { get { return (ManagerGameFlow.eGameState)GameBoot.Field(ManagerGameFlow.getThis(), "mState"); } }
 
 	// Job 7: the quality settings answer decides: a 200 reply stores the server's configuration (and the
 	// flow goes to the splash), an error reply asks for the performance test.
@@ -59,10 +24,10 @@ public class UiToolsTests
 		{
 			QualitySettingsManager.SharedInstance.RetrieveQualitySettingsFromServer();
 			if (status == 200)
-				Assert.True(GameBoot.RunUntil(() => QualitySettingsManager.SharedInstance.GetSavedPerformanceConfiguration() >= 0, 10), GameBoot.Log.Substring(start));
+				Assert.True(GameBoot.RunUntil(() => QualitySettingsManager.SharedInstance.GetSavedPerformanceConfiguration() >= 0, 10), GameBoot.LogSince(start));
 			else
 			{
-				Assert.True(GameBoot.RunUntil(() => GameBoot.Log.IndexOf("Changing to state <color=#ffffff>E_PERFORMANCE_TEST</color>", start) >= 0, 10), GameBoot.Log.Substring(start));
+				Assert.True(GameBoot.RunUntil(() => GameBoot.Log.IndexOf("Changing to state <color=#ffffff>E_PERFORMANCE_TEST</color>", start) >= 0, 10), GameBoot.LogSince(start));
 				Assert.Equal(-1, QualitySettingsManager.SharedInstance.GetSavedPerformanceConfiguration());
 			}
 		}
@@ -81,8 +46,8 @@ public class UiToolsTests
 		GameBoot.Ensure();
 		int saved = QualitySettingsManager.SharedInstance.GetSavedPerformanceConfiguration();
 		bool powerSaving = GlobalConfiguration.POWER_SAVING_MODE;
-		GameObject arena = Root("Arena");
-		Child(arena, "Model");
+		GameObject arena = GameBoot.Root("Arena");
+		GameBoot.Child(arena, "Model");
 		int start = GameBoot.Log.Length;
 		try
 		{
@@ -90,10 +55,10 @@ public class UiToolsTests
 			PerformanceTestManager test = PerformanceTestManager.Instance;
 			test.PrepareNewTestResults();
 			Assert.True(GameBoot.RunUntil(() => test.IsPeformanceTestBeingExecuted(), 10));
-			Assert.True(GameBoot.RunUntil(() => GameBoot.Log.IndexOf("Performance Tests Finished", start) >= 0, 30), GameBoot.Log.Substring(start));
+			Assert.True(GameBoot.RunUntil(() => GameBoot.Log.IndexOf("Performance Tests Finished", start) >= 0, 30), GameBoot.LogSince(start));
 			// Frames come at 1/30 s, so every configuration measures about 30 FPS: it passes 0 and 25, fails 35,
 			// and the last two are not measured.
-			Assert.Contains("Result 3: 0FPS\nResult 4: 0FPS", GameBoot.Log.Substring(start));
+			Assert.Contains("Result 3: 0FPS\nResult 4: 0FPS", GameBoot.LogSince(start));
 			Assert.Equal(1, QualitySettingsManager.SharedInstance.GetSavedPerformanceConfiguration());
 			Assert.Equal(1f, Time.timeScale);
 			Assert.True(PerformanceTestManager.mInstance == null);
@@ -144,12 +109,12 @@ public class UiToolsTests
 		{
 			// The legal terms are asked for from the splash (ScreenSplash, once loading is done); other tests
 			// may have moved the flow on.
-			SetField(ManagerGameFlow.getThis(), "mState", ManagerGameFlow.eGameState.E_SPLASH);
+			GameBoot.SetField(ManagerGameFlow.getThis(), "mState", ManagerGameFlow.eGameState.E_SPLASH);
 			PersistenceManager.Instance.AcceptedLegal = false;
 			ManagerGameFlow.getThis().changeState(ManagerGameFlow.eGameState.E_LEGAL_TERMS);
 			Assert.Equal(ManagerGameFlow.eGameState.E_LEGAL_TERMS, State);
 			// The DialogConfirmLegal prefab is not written: the popup is built with its OK button.
-			Button ok = Child(popup, "ButtonOk", typeof(Button)).GetComponent<Button>();
+			Button ok = GameBoot.Child(popup, "ButtonOk", typeof(Button)).GetComponent<Button>();
 			popup.AddComponent<PopupDialogConfirmLegal>().configure();
 			ok.onClick.Invoke();
 			Assert.Equal(ManagerGameFlow.eGameState.E_SPLASH, State);
@@ -159,7 +124,7 @@ public class UiToolsTests
 		{
 			UnityEngine.Object.Destroy(popup);
 			PersistenceManager.Instance.AcceptedLegal = accepted;
-			SetField(ManagerGameFlow.getThis(), "mState", state);
+			GameBoot.SetField(ManagerGameFlow.getThis(), "mState", state);
 		}
 	}
 
@@ -171,12 +136,12 @@ public class UiToolsTests
 		GameObject popup = new GameObject("SettingsCityBuilding");
 		try
 		{
-			GameObject options = Child(popup, "TabOptions", typeof(CanvasGroup), typeof(PopupSettingsTabOptions));
-			GameObject connect = Child(popup, "TabConnect", typeof(CanvasGroup), typeof(PopupSettingsTabConnect));
-			GameObject about = Child(popup, "TabAbout", typeof(CanvasGroup), typeof(PopupSettingsTabAbout));
-			Child(popup, "ButtonTabOptions", typeof(Button));
-			Child(popup, "ButtonTabConnect", typeof(Button));
-			Button aboutButton = Child(popup, "ButtonTabAbout", typeof(Button)).GetComponent<Button>();
+			GameObject options = GameBoot.Child(popup, "TabOptions", typeof(CanvasGroup), typeof(PopupSettingsTabOptions));
+			GameObject connect = GameBoot.Child(popup, "TabConnect", typeof(CanvasGroup), typeof(PopupSettingsTabConnect));
+			GameObject about = GameBoot.Child(popup, "TabAbout", typeof(CanvasGroup), typeof(PopupSettingsTabAbout));
+			GameBoot.Child(popup, "ButtonTabOptions", typeof(Button));
+			GameBoot.Child(popup, "ButtonTabConnect", typeof(Button));
+			Button aboutButton = GameBoot.Child(popup, "ButtonTabAbout", typeof(Button)).GetComponent<Button>();
 			popup.AddComponent<PopupCityBuildingSettings>().configure();
 			aboutButton.onClick.Invoke();
 			Assert.Equal(new[] { 0f, 0f, 1f }, new[] { options.GetComponent<CanvasGroup>().alpha, connect.GetComponent<CanvasGroup>().alpha, about.GetComponent<CanvasGroup>().alpha });
@@ -200,8 +165,8 @@ public class UiToolsTests
 		try
 		{
 			PopupLanguageSelection selection = popup.AddComponent<PopupLanguageSelection>();
-			GameObject row = Child(popup, "Row");
-			Button check = Child(row, "CheckBox", typeof(Button)).GetComponent<Button>();
+			GameObject row = GameBoot.Child(popup, "Row");
+			Button check = GameBoot.Child(row, "CheckBox", typeof(Button)).GetComponent<Button>();
 			PopupLanguageSelectionItem item = row.AddComponent<PopupLanguageSelectionItem>();
 			item.configure(language);
 			item.setLanguageChangeCallback((Action<TranslationsManager.eLanguage>)Delegate.CreateDelegate(typeof(Action<TranslationsManager.eLanguage>), selection, "__languageChangedCallback"));
@@ -237,11 +202,11 @@ public class UiToolsTests
 	[Fact]
 	public void ChatLogsInJoinsTheBestRoomAndSaysAMessage()
 	{
-		LoggedIn();
+		GameBoot.LogIn();
 		ManagerChat chat = ManagerChat.getThis();
 		// The chat's XMPP delegate is private to ManagerChat; its Update calls login five seconds after the
 		// game session logs in, and joinBestRoom five seconds after the room is known: the test calls both.
-		object chatDelegate = Field(chat, "m_kChatDelegate");
+		object chatDelegate = GameBoot.Field(chat, "m_kChatDelegate");
 		Func<string> status = () => chatDelegate.GetType().GetProperty("Status").GetValue(chatDelegate).ToString();
 		if (status() == "E_NOT_LOGGED") chatDelegate.GetType().GetMethod("login").Invoke(chatDelegate, null);
 		Assert.Equal("E_LOGGING", status());
@@ -265,10 +230,10 @@ public class UiToolsTests
 	public void DebugPopupActionMessageFadesOut()
 	{
 		GameBoot.Ensure();
-		GameObject popup = Root("Cheats");
+		GameObject popup = GameBoot.Root("Cheats");
 		try
 		{
-			GameObject text = Child(Child(popup, "Actions"), "Text", typeof(CanvasGroup), typeof(Text));
+			GameObject text = GameBoot.Child(GameBoot.Child(popup, "Actions"), "Text", typeof(CanvasGroup), typeof(Text));
 			PopupDebug debug = popup.AddComponent<PopupDebug>();
 			debug.configure();
 			Assert.Equal(0f, text.GetComponent<CanvasGroup>().alpha);
@@ -294,10 +259,10 @@ public class UiToolsTests
 		GameObject tab = new GameObject("TabCheats");
 		try
 		{
-			GameObject quality = Child(tab, "QualitySettingsLevel");
-			Slider slider = Child(quality, "Slider", typeof(Slider)).GetComponent<Slider>();
+			GameObject quality = GameBoot.Child(tab, "QualitySettingsLevel");
+			Slider slider = GameBoot.Child(quality, "Slider", typeof(Slider)).GetComponent<Slider>();
 			slider.maxValue = 3;
-			Text label = Child(quality, "Label", typeof(Text)).GetComponent<Text>();
+			Text label = GameBoot.Child(quality, "Label", typeof(Text)).GetComponent<Text>();
 			tab.AddComponent<TabCheats>().configure();
 			slider.value = 2;
 			Assert.Equal("High", label.text);
@@ -340,8 +305,8 @@ public class UiToolsTests
 		Assert.True(ResourcesManager.SharedInstance.m_bIsAssetBundleManagerInitialised);
 		int start = GameBoot.Log.Length;
 		ResourcesManager.SharedInstance.LoadDLC("creatures/dlc.prefab");
-		Assert.Contains("ASSET_TYPE_PREFAB", GameBoot.Log.Substring(start));
-		Assert.Contains("is not", GameBoot.Log.Substring(start));
+		Assert.Contains("ASSET_TYPE_PREFAB", GameBoot.LogSince(start));
+		Assert.Contains("is not", GameBoot.LogSince(start));
 		AssetBundles.AssetBundleLoadAssetOperation op = AssetBundles.AssetBundleManagerImpl.Instance.LoadAssetAsync("creatures", "dlc", typeof(GameObject));
 		Assert.True(GameBoot.RunUntil(() => op.IsDone(), 5));
 		Assert.Null(op.GetAsset<GameObject>());
@@ -361,12 +326,12 @@ public class UiToolsTests
 		{
 			settings.m_strOASISUrl = "OASIS URL";
 			editor.OnInspectorGUI();
-			Assert.Equal("OasisUrl not completed;ContentXML not set;TrackingEventsXML not set;", Field(editor, "m_strError"));
+			Assert.Equal("OasisUrl not completed;ContentXML not set;TrackingEventsXML not set;", GameBoot.Field(editor, "m_strError"));
 			settings.m_strOASISUrl = "http://127.0.0.1:1/oasis";
 			settings.m_ContentXMLFile = Resources.Load<TextAsset>("Content/tutorialDefinitions");
 			settings.m_TrackingEventsXMLFile = Resources.Load<TextAsset>("Content/tutorialDefinitions");
 			editor.OnInspectorGUI();
-			Assert.Equal("", Field(editor, "m_strError"));
+			Assert.Equal("", GameBoot.Field(editor, "m_strError"));
 			Assert.Equal("http://127.0.0.1:1/oasis", SmartFoxManager.SharedInstance.m_strOasisURL);
 		}
 		finally
@@ -382,39 +347,39 @@ public class UiToolsTests
 	[Fact]
 	public void MissionsTutorialShowsItsMessageAndSavesTheGroup()
 	{
-		LoggedIn();
+		GameBoot.LogIn();
 		TutorialManager tutorial = TutorialManager.Instance;
 		tutorial.DeleteTutorialComplete("triggered_missions");
 		Assert.False(tutorial.IsGroupComplete("triggered_missions"));
 		// The Missions screen, TutorialDialog and TutorialVeil prefabs are not written: both are built with the children
 		// the code looks up by name, and the screen is opened on the normal layer under its name.
-		GameObject missions = Root("Missions", typeof(ScreenMissions));
-		((Dictionary<string, GameObject>)Field(ScreenManager.Instance, "mScreens"))["Missions"] = missions;
+		GameObject missions = GameBoot.Root("Missions", typeof(ScreenMissions));
+		GameBoot.Screens["Missions"] = missions;
 		UIManager.Instance.addElementToLayer(missions, UIManager.eUILayer.E_NORMAL_UI);
-		GameObject dialog = Root("TutorialDialog");
-		Child(dialog, "MessageBody", typeof(Text));
-		Child(dialog, "Name", typeof(Text));
-		Child(dialog, "InputBlocker", typeof(Image), typeof(CanvasGroup));
-		Child(dialog, "CharacterArtL", typeof(Image));
-		Child(dialog, "CharacterArtR", typeof(Image));
-		Child(dialog, "ButtonSkip");
-		Child(dialog, "TapToContinueLabel");
+		GameObject dialog = GameBoot.Root("TutorialDialog");
+		GameBoot.Child(dialog, "MessageBody", typeof(Text));
+		GameBoot.Child(dialog, "Name", typeof(Text));
+		GameBoot.Child(dialog, "InputBlocker", typeof(Image), typeof(CanvasGroup));
+		GameBoot.Child(dialog, "CharacterArtL", typeof(Image));
+		GameBoot.Child(dialog, "CharacterArtR", typeof(Image));
+		GameBoot.Child(dialog, "ButtonSkip");
+		GameBoot.Child(dialog, "TapToContinueLabel");
 		dialog.AddComponent<TutorialDialog>().reset(null);
-		SetField(typeof(TutorialFactory), "_messageObject", dialog);
-		if (Field(tutorial, "_goVeil") == null) SetField(tutorial, "_goVeil", Root("TutorialVeil"));
+		GameBoot.SetField(typeof(TutorialFactory), "_messageObject", dialog);
+		if (GameBoot.Field(tutorial, "_goVeil") == null) GameBoot.SetField(tutorial, "_goVeil", GameBoot.Root("TutorialVeil"));
 		int start = GameBoot.Log.Length;
 		try
 		{
-			Assert.True(GameBoot.RunUntil(() => GameBoot.Log.IndexOf("Step = triggered_missions_1", start) >= 0, 10), GameBoot.Log.Substring(start));
+			Assert.True(GameBoot.RunUntil(() => GameBoot.Log.IndexOf("Step = triggered_missions_1", start) >= 0, 10), GameBoot.LogSince(start));
 			Assert.Equal("TID_TUTORIAL_MISSIONS", dialog.GetComponent<TutorialDialog>().getConversation().GetSentence()._text);
-			Assert.True(GameBoot.RunUntil(() => tutorial.IsGroupComplete("triggered_missions"), 10), GameBoot.Log.Substring(start));
-			Assert.True(GameBoot.RunUntil(() => GameBoot.Log.IndexOf("tutorial/module/completed", start) >= 0, 10), GameBoot.Log.Substring(start));
+			Assert.True(GameBoot.RunUntil(() => tutorial.IsGroupComplete("triggered_missions"), 10), GameBoot.LogSince(start));
+			Assert.True(GameBoot.RunUntil(() => GameBoot.Log.IndexOf("tutorial/module/completed", start) >= 0, 10), GameBoot.LogSince(start));
 		}
 		finally
 		{
 			ScreenManager.Instance.close(missions);
 			if (dialog != null) UnityEngine.Object.Destroy(dialog);
-			SetField(typeof(TutorialFactory), "_messageObject", null);
+			GameBoot.SetField(typeof(TutorialFactory), "_messageObject", null);
 		}
 	}
 
@@ -424,10 +389,10 @@ public class UiToolsTests
 	public void PopupFadesInAndOutThroughItsUIFX()
 	{
 		GameBoot.Ensure();
-		GameObject popup = Root("FXPopup");
+		GameObject popup = GameBoot.Root("FXPopup");
 		PopupDebug debug = popup.AddComponent<PopupDebug>();
-		SetField(popup.AddComponent<UIFXAppearFade>(), "Time", 0.5f);
-		SetField(popup.AddComponent<UIFXDisappearFade>(), "Time", 0.5f);
+		GameBoot.SetField(popup.AddComponent<UIFXAppearFade>(), "Time", 0.5f);
+		GameBoot.SetField(popup.AddComponent<UIFXDisappearFade>(), "Time", 0.5f);
 		Assert.True(GameBoot.RunUntil(() => popup.GetComponent<CanvasGroup>() != null && popup.GetComponent<CanvasGroup>().alpha > 0f, 5));
 		Assert.True(popup.GetComponent<CanvasGroup>().alpha < 1f);
 		Assert.True(GameBoot.RunUntil(() => !debug.HasAppearingFXs && popup.GetComponent<CanvasGroup>().alpha == 1f, 5));
@@ -443,23 +408,25 @@ public class UiToolsTests
 	{
 		GameBoot.Ensure();
 		bool enabled = GlobalConfiguration.DEBUG_ENABLED;
-		GameObject popup = Root("Cheats");
+		GameObject popup = GameBoot.Root("Cheats");
 		try
 		{
-			Text text = Child(Child(popup, "Actions"), "Text", typeof(CanvasGroup), typeof(Text)).GetComponent<Text>();
+			Text text = GameBoot.Child(GameBoot.Child(popup, "Actions"), "Text", typeof(CanvasGroup), typeof(Text)).GetComponent<Text>();
 			PopupDebug debug = popup.AddComponent<PopupDebug>();
 			debug.configure();
-			GameObject tabGO = Child(popup, "TabCheats");
-			Toggle console = Child(tabGO, "DebugConsole", typeof(Toggle)).GetComponent<Toggle>();
+			GameObject tabGO = GameBoot.Child(popup, "TabCheats");
+			Toggle console = GameBoot.Child(tabGO, "DebugConsole", typeof(Toggle)).GetComponent<Toggle>();
 			TabCheats tab = tabGO.AddComponent<TabCheats>();
 			tab.Parent = debug;
 			GlobalConfiguration.DEBUG_ENABLED = false;
 			tab.configure();
+			// The network thread logs each request it sends: the ones still queued go first.
+			Assert.True(GameBoot.RunUntil(() => ((System.Collections.IList)GameBoot.Field(NetworkManager.SharedInstance, "m_kPendingNetworkRequests")).Count == 0, 10));
 			int start = GameBoot.Log.Length;
 			console.isOn = true;
 			Assert.True(GlobalConfiguration.DEBUG_ENABLED);
 			Assert.Equal("Debug console enabled", text.text);
-			Assert.Contains("Screen <color=#ffffff>Debug</color> has no prefab", GameBoot.Log.Substring(start));
+			Assert.Contains("Screen <color=#ffffff>Debug</color> has no prefab", GameBoot.LogSince(start));
 			for (int i = 0; i <= 100; i++)
 				Debug.TaggedLog("UiToolsTests", i);
 			List<Debug.TMessage> mine = Debug.getMessagesByTag("UiToolsTests");
