@@ -21,7 +21,7 @@ public static class Program
 
 		Stopwatch watch = Stopwatch.StartNew();
 		int frames = (int)(seconds / FRAME);
-		for (int i = 0; i < frames; i++)
+		for (int i = 0; i < frames && !Application.quitRequested; i++)
 		{
 			Player.RunFrame(FRAME);
 			int wait = (int)((i + 1) * FRAME * 1000 - watch.ElapsedMilliseconds);

@@ -11,30 +11,15 @@ public class DefinitionNode
 {
 	private Dictionary<string, string> m_kValues = new Dictionary<string, string>();
 
-	public DefinitionNode()
-	{
-	}
-
 	/// <summary>
-	/// Every attribute becomes a key. A child element holding only text becomes a key too, unless
-	/// an attribute of the same name was already read.
+	/// Every attribute becomes a key.
 	/// </summary>
 	public void LoadFromXml(XmlNode kNode)
 	{
 		m_kValues.Clear();
-		if (kNode.Attributes != null)
+		foreach (XmlAttribute kAttribute in kNode.Attributes)
 		{
-			foreach (XmlAttribute kAttribute in kNode.Attributes)
-			{
-				m_kValues[kAttribute.Name] = kAttribute.Value;
-			}
-		}
-		foreach (XmlNode kChild in kNode.ChildNodes)
-		{
-			if (kChild.NodeType == XmlNodeType.Element && !m_kValues.ContainsKey(kChild.Name))
-			{
-				m_kValues[kChild.Name] = kChild.InnerText;
-			}
+			m_kValues[kAttribute.Name] = kAttribute.Value;
 		}
 	}
 

@@ -1,6 +1,6 @@
 /// <summary>
-/// What a StatBar shows: which creature stat, and how the bar looks (E_SINGLE, E_SINGLE_2 for a
-/// second colour, E_DOUBLE for a comparison bar).
+/// What a StatBar shows: which creature stat. The bar kind the callers give (eStatBarType) is
+/// kept but StatBar does not draw it differently.
 /// </summary>
 public abstract class IStatBarType
 {
@@ -24,11 +24,6 @@ public abstract class IStatBarType
 	}
 
 	protected eStatBarType mBarType = eStatBarType.E_SINGLE;
-
-	public eStatBarType BarType
-	{
-		get { return mBarType; }
-	}
 
 	public abstract CreatureData.eStatType Stat { get; }
 

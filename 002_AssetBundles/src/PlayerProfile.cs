@@ -14,16 +14,12 @@ public class PlayerProfile : IContentManager {
 	/// One entry of SLOT_UPGRADES: Amount is the number of creature slots it gives.
 	/// </summary>
 	public class TSlotUpgrade {
-		private string mSku;
 		private int mAmount;
 
-		private TSlotUpgrade() {}
-		public TSlotUpgrade(string _sku, int _amount) {
-			mSku = _sku;
+		public TSlotUpgrade(int _amount) {
 			mAmount = _amount;
 		}
 
-		public string Sku	{ get { return mSku; } }
 		public int Amount	{ get { return mAmount; } }
 	}
 
@@ -84,7 +80,7 @@ public class PlayerProfile : IContentManager {
 		DefinitionsManager.SharedInstance.GetDefinitions(ContentManager.CATEGORY_SLOT_UPGRADES, ref slots);
 		if (slots.Count > 0) {
 			DefinitionsManager.SharedInstance.SortByProperty(ref slots, "amount", DefinitionsManager.SortType.NUMERIC);
-			mSlotUpgrade = new TSlotUpgrade(slots[0].sku, slots[0].GetAsInt("amount", 0));
+			mSlotUpgrade = new TSlotUpgrade(slots[0].GetAsInt("amount", 0));
 		}
 	}
 

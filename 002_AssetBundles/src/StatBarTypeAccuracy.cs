@@ -3,10 +3,6 @@
 /// </summary>
 public class StatBarTypeAccuracy : IStatBarType
 {
-	public StatBarTypeAccuracy()
-	{
-	}
-
 	public StatBarTypeAccuracy(eStatBarType _type)
 	{
 		mBarType = _type;

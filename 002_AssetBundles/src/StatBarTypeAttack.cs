@@ -3,10 +3,6 @@
 /// </summary>
 public class StatBarTypeAttack : IStatBarType
 {
-	public StatBarTypeAttack()
-	{
-	}
-
 	public StatBarTypeAttack(eStatBarType _type)
 	{
 		mBarType = _type;

@@ -3,10 +3,6 @@
 /// </summary>
 public class StatBarTypeCriticalDamage : IStatBarType
 {
-	public StatBarTypeCriticalDamage()
-	{
-	}
-
 	public StatBarTypeCriticalDamage(eStatBarType _type)
 	{
 		mBarType = _type;

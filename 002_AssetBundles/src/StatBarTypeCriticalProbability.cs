@@ -3,10 +3,6 @@
 /// </summary>
 public class StatBarTypeCriticalProbability : IStatBarType
 {
-	public StatBarTypeCriticalProbability()
-	{
-	}
-
 	public StatBarTypeCriticalProbability(eStatBarType _type)
 	{
 		mBarType = _type;

@@ -3,10 +3,6 @@
 /// </summary>
 public class StatBarTypeDefense : IStatBarType
 {
-	public StatBarTypeDefense()
-	{
-	}
-
 	public StatBarTypeDefense(eStatBarType _type)
 	{
 		mBarType = _type;

@@ -3,10 +3,6 @@
 /// </summary>
 public class StatBarTypeLife : IStatBarType
 {
-	public StatBarTypeLife()
-	{
-	}
-
 	public StatBarTypeLife(eStatBarType _type)
 	{
 		mBarType = _type;

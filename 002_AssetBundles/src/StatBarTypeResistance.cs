@@ -3,10 +3,6 @@
 /// </summary>
 public class StatBarTypeResistance : IStatBarType
 {
-	public StatBarTypeResistance()
-	{
-	}
-
 	public StatBarTypeResistance(eStatBarType _type)
 	{
 		mBarType = _type;

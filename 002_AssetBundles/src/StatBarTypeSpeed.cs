@@ -3,10 +3,6 @@
 /// </summary>
 public class StatBarTypeSpeed : IStatBarType
 {
-	public StatBarTypeSpeed()
-	{
-	}
-
 	public StatBarTypeSpeed(eStatBarType _type)
 	{
 		mBarType = _type;

@@ -18,6 +18,12 @@ internal class TutorialActionLockScrollRects : TutorialAction
 	//------------------------------------------------------------------
 	public override void Execute()
 	{
+		SetScrollRectsEnabled(_uiElement, false);
+	}
+
+	//------------------------------------------------------------------
+	internal static void SetScrollRectsEnabled(string _uiElement, bool _enabled)
+	{
 		UIManager.eUILayer[] layers = { UIManager.eUILayer.E_NORMAL_UI, UIManager.eUILayer.E_TUTORIAL_UI };
 		for(int l = 0; l < layers.Length; l++)
 		{
@@ -33,7 +39,7 @@ internal class TutorialActionLockScrollRects : TutorialAction
 				// Every ScrollRect with that name, instantiated ones included.
 				if (scrolls[i].name == _uiElement || scrolls[i].name == _uiElement + "(Clone)")
 				{
-					scrolls[i].enabled = false;
+					scrolls[i].enabled = _enabled;
 				}
 			}
 		}

@@ -1,6 +1,6 @@
-using UnityEngine;
-using UnityEngine.UI;
-
+/// <summary>
+/// Reverses "lockScrollRects".
+/// </summary>
 internal class TutorialActionUnlockScrollRects : TutorialAction
 {
 	//------------------------------------------------------------------
@@ -18,24 +18,6 @@ internal class TutorialActionUnlockScrollRects : TutorialAction
 	//------------------------------------------------------------------
 	public override void Execute()
 	{
-		UIManager.eUILayer[] layers = { UIManager.eUILayer.E_NORMAL_UI, UIManager.eUILayer.E_TUTORIAL_UI };
-		for(int l = 0; l < layers.Length; l++)
-		{
-			GameObject canvas = UIManager.Instance.getCanvasFromLayer(layers[l]);
-			if(canvas == null)
-			{
-				continue;
-			}
-
-			ScrollRect[] scrolls = canvas.GetComponentsInChildren<ScrollRect>(true);
-			for(int i = 0; i < scrolls.Length; i++)
-			{
-				// Every ScrollRect with that name, instantiated ones included.
-				if (scrolls[i].name == _uiElement || scrolls[i].name == _uiElement + "(Clone)")
-				{
-					scrolls[i].enabled = true;
-				}
-			}
-		}
+		TutorialActionLockScrollRects.SetScrollRectsEnabled(_uiElement, true);
 	}
 }

@@ -8,8 +8,7 @@ namespace UnityEditor
 	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class CustomEditor : Attribute
 	{
-		public CustomEditor(Type inspectedType) { this.inspectedType = inspectedType; }
-		public Type inspectedType { get; private set; }
+		public CustomEditor(Type inspectedType) { }
 	}
 
 	public class Editor : ScriptableObject

@@ -1,7 +1,7 @@
 // Stand-in for the native "Calety" plugin library (libCalety.so) that the game calls through [DllImport("Calety")].
 // zlib calls hand on to the system zlib (gzip streams and reading zip archives, with the traditional zip password).
 // Store: nothing bought, payments not possible. Ads, analytics, Game Center, notifications, permissions, device
-// utilities: they keep what is set and answer not available / not granted / not signed in, with empty values.
+// utilities: they answer not available / not granted / not signed in, with empty values.
 // XMPP chat: plain client that never connects. No native event is raised (the game passes no callback).
 #include <stdint.h>
 #include <stdlib.h>
@@ -12,15 +12,12 @@
 #define EXPORT __attribute__((visibility("default")))
 
 static char *dupstr(const char *s) { return s ? strdup(s) : NULL; }
-static void setstr(char **dst, const char *s) { free(*dst); *dst = dupstr(s); }
 
 // ---------------------------------------------------------------- core
-static void (*g_unityCallback)(const char *);
-static char *g_eventObject, *g_eventMethod;
 EXPORT void CaletyLib_Initialise(void) {}
-EXPORT void UnityInterface_Initialise(void (*cb)(const char *)) { g_unityCallback = cb; }
+EXPORT void UnityInterface_Initialise(void (*cb)(const char *)) {}
 EXPORT void DeltaTimer_Initialise(void) {}
-EXPORT void NativeEventsManager_Initialise(const char *obj, const char *method) { setstr(&g_eventObject, obj); setstr(&g_eventMethod, method); }
+EXPORT void NativeEventsManager_Initialise(const char *obj, const char *method) {}
 
 // ---------------------------------------------------------------- zlib: gzip streams
 static unsigned char *g_lastStream;	// result of the last GZip/UnGZip call, freed by ZLib_FreeLastStreamResult
@@ -234,10 +231,9 @@ EXPORT void ZLib_CloseZipFile(const unsigned char *h)
 }
 
 // ---------------------------------------------------------------- notifications (Android branch)
-static int g_notificationsEnabled;
 EXPORT void Notifications_Initialise(void) {}
 EXPORT void Notifications_Deinitialise(void) {}
-EXPORT void Notifications_SetNotificationsEnabled(int enabled) { g_notificationsEnabled = enabled; }
+EXPORT void Notifications_SetNotificationsEnabled(int enabled) {}
 EXPORT void Notifications_ScheduleNotification(const char *sku, const char *body, const char *action, int timeLeft) {}
 EXPORT void Notifications_CancelNotification(const char *sku) {}
 EXPORT void Notifications_CancelAllNotifications(void) {}
@@ -245,8 +241,7 @@ EXPORT void Notifications_CheckGCMRegistryID(void) {}
 EXPORT void Notifications_SetNotificationIcons(const char *icon, const char *smallIcon, unsigned argb) {}
 
 // ---------------------------------------------------------------- Game Center: never signed in
-static char *g_achievementsJSON;
-EXPORT void GameCenter_Initialise(const char *achievementsJSON) { setstr(&g_achievementsJSON, achievementsJSON); }
+EXPORT void GameCenter_Initialise(const char *achievementsJSON) {}
 EXPORT void GameCenter_Authenticate(void) {}
 EXPORT void GameCenter_Unauthenticate(void) {}
 EXPORT int GameCenter_CheckIfAuthenticated(void) { return 0; }
@@ -262,13 +257,12 @@ EXPORT void GameCenter_RequestLeaderboardScoreAndRank(const char *sku) {}
 EXPORT void GameCenter_ResetAchievements(void) {}
 
 // ---------------------------------------------------------------- XMPP chat: no connection
-static char *g_xmppHost, *g_xmppProxy; static int g_xmppPort, g_xmppProxyPort;
 EXPORT void XMPPClient_Initialise(void) {}
 EXPORT void XMPPClient_Deinitialise(void) {}
-EXPORT void XMPPClient_Connect(const char *host, int port, const char *domain, const char *resource, double pingSec) { setstr(&g_xmppHost, host); g_xmppPort = port; }
+EXPORT void XMPPClient_Connect(const char *host, int port, const char *domain, const char *resource, double pingSec) {}
 EXPORT void XMPPClient_Disconnect(void) {}
 EXPORT void XMPPClient_Reconnect(void) {}
-EXPORT void XMPPClient_SetProxyConnection(const char *url, int port) { setstr(&g_xmppProxy, url); g_xmppProxyPort = port; }
+EXPORT void XMPPClient_SetProxyConnection(const char *url, int port) {}
 EXPORT void XMPPClient_Login(const char *user, const char *password, const char *nick) {}
 EXPORT void XMPPClient_JoinRoom(const char *room, const char *conference) {}
 EXPORT void XMPPClient_LeaveRoom(const char *room, const char *conference) {}
@@ -288,19 +282,12 @@ EXPORT int DeviceUtils_GetDeviceSDK(void) { return 0; }
 EXPORT int DeviceUtils_CheckEmailAccountAvailable(void) { return 0; }
 
 // ---------------------------------------------------------------- store (billing): nothing bought, never paid
-static char **g_storeSKUs; static int g_storeSKUCount; static char *g_storePublicKey;
-EXPORT void Store_Initialise(const char **skus, int count)
-{
-	for (int i = 0; i < g_storeSKUCount; i++) free(g_storeSKUs[i]);
-	free(g_storeSKUs);
-	g_storeSKUs = calloc(count > 0 ? count : 1, sizeof *g_storeSKUs); g_storeSKUCount = count > 0 ? count : 0;
-	for (int i = 0; i < g_storeSKUCount; i++) g_storeSKUs[i] = dupstr(skus[i]);
-}
+EXPORT void Store_Initialise(const char **skus, int count) {}
 EXPORT void Store_Update(void) {}
 EXPORT void Store_RequestProduct(const char *sku) {}
 EXPORT void Store_ConsumeProduct(const char *productData, const char *signature) {}
 EXPORT int Store_CanMakePayments(void) { return 0; }
-EXPORT void Store_onReceivedPublicKey(const char *key) { setstr(&g_storePublicKey, key); }
+EXPORT void Store_onReceivedPublicKey(const char *key) {}
 
 // ---------------------------------------------------------------- Android permissions: not granted
 EXPORT void AndroidPermissions_Initialise(void) {}
@@ -310,8 +297,7 @@ EXPORT void AndroidPermissions_RequestPermission(const char *permission) {}
 EXPORT void AndroidPermissions_OpenPermissionSettings(void) {}
 
 // ---------------------------------------------------------------- analytics and ads: not available
-static char *g_flurryKey, *g_chartBoostId, *g_adColonyId;
-EXPORT void Flurry_Initialise(const char *apiKey, const char *version, const char *userId) { setstr(&g_flurryKey, apiKey); }
+EXPORT void Flurry_Initialise(const char *apiKey, const char *version, const char *userId) {}
 EXPORT void Flurry_StartSession(void) {}
 EXPORT void Flurry_EndSession(void) {}
 EXPORT void Flurry_CacheInterstitial(const char *adSpace) {}
@@ -319,7 +305,7 @@ EXPORT void Flurry_ShowInterstitial(const char *adSpace) {}
 EXPORT int Flurry_LogEvent(const char *name, const char *jsonParams, int timed) { return 0; }	// FlurryEventFailed
 EXPORT void Flurry_EndTimedEvent(const char *name, const char *jsonParams) {}
 
-EXPORT void ChartBoost_Initialise(const char *appId, const char *appSignature) { setstr(&g_chartBoostId, appId); }
+EXPORT void ChartBoost_Initialise(const char *appId, const char *appSignature) {}
 EXPORT void ChartBoost_CacheInterstitial(const char *location) {}
 EXPORT void ChartBoost_CacheMoreApps(const char *location) {}
 EXPORT void ChartBoost_CacheRewardedVideo(const char *location) {}
@@ -327,7 +313,7 @@ EXPORT void ChartBoost_ShowInterstitial(const char *location) {}
 EXPORT void ChartBoost_ShowMoreApps(const char *location) {}
 EXPORT void ChartBoost_ShowRewardedVideo(const char *location) {}
 
-EXPORT void AdColony_Initialise(const char *appId, const char **zoneIds, int zoneCount) { setstr(&g_adColonyId, appId); }
+EXPORT void AdColony_Initialise(const char *appId, const char **zoneIds, int zoneCount) {}
 EXPORT void AdColony_CacheVideoAd(const char *zone) {}
 EXPORT void AdColony_CacheRewardedVideoAd(const char *zone) {}
 EXPORT void AdColony_ShowVideoAd(const char *zone) {}

@@ -23,20 +23,15 @@ namespace GameServer
 	{
 		// The game's own server secret (GameLoop.cs, m_strServerApplicationSecretKey): AES key and IV
 		// (MD5 of it, AESEncryptionVault) and the "sig" of /game requests (ServerManager.CreateSignature).
-		public const string DEFAULT_SECRET = "YOUR_SERVER_SECRET_KEY";
+		private const string SECRET = "YOUR_SERVER_SECRET_KEY";
+		private static readonly byte[] mAesKey = MD5.HashData(Encoding.UTF8.GetBytes(SECRET));
 
 		public int Port { get; private set; }
-		// Sent to the client as config.chat (ManagerChat.login).
-		public string ChatHost = "127.0.0.1";
-		public int ChatPort = 5222;
-		public string ChatDomain = "localhost";
 		public Action<string> Log = Console.WriteLine;
-		// Status of the quality settings answer: 200, or an error status standing for a failing service.
-		public int QualityStatus = 200;
 
 		private class Account
 		{
-			public string Uid, PlatformId, AuthToken, Token = string.Empty, Language = string.Empty, Country = string.Empty;
+			public string Uid, PlatformId, AuthToken, Token = string.Empty;
 			public int Sid, NextId = 1;
 			public long Since, Last, Played;
 			public bool New = true;
@@ -47,9 +42,9 @@ namespace GameServer
 
 		private class BadRequest : Exception { public BadRequest(string m) : base(m) { } }
 
-		private readonly string mSecret, mContentDir;
-		private readonly byte[] mAesKey;
-		private readonly object mLock = new object();
+		// The game's Resources/Content folder, read for a new player's start (first creatures, first difficulty
+		// level) and the prices of the actions; looked for beside the program, then upwards from the working folder.
+		private readonly string mContentDir = FindContentDir();
 		private readonly Dictionary<string, Account> mByPlatformId = new Dictionary<string, Account>();
 		private readonly Dictionary<string, Account> mByUid = new Dictionary<string, Account>();
 		private readonly Dictionary<string, string> mMergePasses = new Dictionary<string, string>();
@@ -57,18 +52,6 @@ namespace GameServer
 		private int mNextUid = 1000, mNextSid;
 		private HttpListener mListener;
 		private Thread mThread;
-
-		/// <summary>
-		/// contentDir is the game's Resources/Content folder, read for a new player's start (first
-		/// creatures, first difficulty level); null looks for it beside the program,
-		/// then upwards from the working folder.
-		/// </summary>
-		public GameServerStandIn(string contentDir = null, string secret = DEFAULT_SECRET)
-		{
-			mSecret = secret;
-			mAesKey = MD5.HashData(Encoding.UTF8.GetBytes(secret));
-			mContentDir = contentDir ?? FindContentDir();
-		}
 
 		#region Listener
 		/// <summary>Port 0 picks a free port; Port tells which.</summary>
@@ -123,20 +106,13 @@ namespace GameServer
 			{
 				if (req.Headers["Content-Encoding"] == "gzip" && raw.Length > 0)
 				{
-					// Only the reports are sent zipped, and their content is only logged: a body that
-					// does not unzip is kept as it came.
-					try
-					{
-						MemoryStream unzipped = new MemoryStream();
-						new GZipStream(new MemoryStream(raw), CompressionMode.Decompress).CopyTo(unzipped);
-						raw = unzipped.ToArray();
-					}
-					catch (InvalidDataException) { }
+					MemoryStream unzipped = new MemoryStream();
+					try { new GZipStream(new MemoryStream(raw), CompressionMode.Decompress).CopyTo(unzipped); }
+					catch (InvalidDataException) { throw new BadRequest("body is not gzip"); }
+					raw = unzipped.ToArray();
 				}
-				lock (mLock)
-				{
-					status = Route(NormalisePath(req.Url.AbsolutePath), HttpUtility.ParseQueryString(req.Url.Query), Encoding.UTF8.GetString(raw), req.Headers, out body, out aes);
-				}
+				// Requests are answered one at a time, on the listener's thread.
+				status = Route(NormalisePath(req.Url.AbsolutePath), HttpUtility.ParseQueryString(req.Url.Query), Encoding.UTF8.GetString(raw), req.Headers, out body, out aes);
 			}
 			catch (BadRequest e) { status = 400; body = Error(400, e.Message); }
 			catch (Exception e) { status = 500; body = Error(500, e.Message); }
@@ -152,10 +128,9 @@ namespace GameServer
 		}
 
 		// An empty domain makes the client ask for "//game"; repeated and trailing slashes are dropped.
-		public static string NormalisePath(string path)
+		private static string NormalisePath(string path)
 		{
-			string p = "/" + string.Join("/", path.Split('/', StringSplitOptions.RemoveEmptyEntries));
-			return p;
+			return "/" + string.Join("/", path.Split('/', StringSplitOptions.RemoveEmptyEntries));
 		}
 		#endregion
 
@@ -167,7 +142,8 @@ namespace GameServer
 			switch (path)
 			{
 				case "/api/aquality/settings":
-					if (QualityStatus != 200) { reply = Error(QualityStatus, "quality settings unavailable"); return QualityStatus; }
+					// No device named, no settings for it: 204 (QualitySettingsManager then runs the performance test).
+					if (string.IsNullOrEmpty(headers["X-Model"])) { reply = string.Empty; return 204; }
 					reply = QualityFor(headers["X-Model"]).ToJsonString();
 					return 200;
 				case "/api/quality/upload":
@@ -201,8 +177,8 @@ namespace GameServer
 					reply = Game(q, body);
 					return 200;
 				case "/assetsLUT":
-					// Same release and deltas as the LUT shipped in Resources/AssetsLUT: no content to download.
-					reply = "{\"urlBase\":\"\",\"deltas\":\"0\",\"revision\":\"0\",\"release\":\"1\",\"assets\":{}}";
+					// The LUT of the content this server holds (Resources/AssetsLUT, beside Content).
+					reply = File.ReadAllText(Path.Combine(mContentDir, "..", "AssetsLUT", "assetsLUT.json"));
 					return 200;
 				case "/api/loading/step":
 					aes = true;
@@ -264,7 +240,7 @@ namespace GameServer
 		private JsonObject QualityFor(string model)
 		{
 			JsonObject stored;
-			if (model != null && mQualityByModel.TryGetValue(model, out stored)) return (JsonObject)stored.DeepClone();
+			if (mQualityByModel.TryGetValue(model, out stored)) return (JsonObject)stored.DeepClone();
 			return new JsonObject { ["qualitySettings"] = "low", ["antiAliasing"] = "false", ["screenFX"] = "false", ["powerSaving"] = "false" };
 		}
 
@@ -291,7 +267,8 @@ namespace GameServer
 				["config"] = new JsonObject
 				{
 					["gameplayActionsEncrypted"] = false,
-					["chat"] = new JsonObject { ["url"] = ChatHost, ["port"] = ChatPort, ["domain"] = ChatDomain }
+					// Sent to ManagerChat.login; the chat plugin stand-in never connects.
+					["chat"] = new JsonObject { ["url"] = "127.0.0.1", ["port"] = 5222, ["domain"] = "localhost" }
 				}
 			};
 			a.Last = now;
@@ -387,12 +364,6 @@ namespace GameServer
 					break;
 				case "profile/name":
 					u["name"] = Str(args["name"]);
-					break;
-				case "profile/language":
-					a.Language = Str(args["language"]);
-					break;
-				case "profile/location":
-					a.Country = Str(args["country"]);
 					break;
 				case "profile/avatar":
 					foreach (KeyValuePair<string, JsonNode> kv in args["avatar"] as JsonObject ?? new JsonObject()) avatar[kv.Key] = kv.Value?.DeepClone();
@@ -693,7 +664,7 @@ namespace GameServer
 
 		#region Encoding
 		// AES-128-CBC with key = IV = MD5(secret), PKCS7, Base64, as AESEncryptionVault does.
-		public string Encrypt(string text)
+		private static string Encrypt(string text)
 		{
 			using (Aes aes = Aes.Create())
 			{
@@ -703,7 +674,7 @@ namespace GameServer
 			}
 		}
 
-		public string Decrypt(string base64)
+		private static string Decrypt(string base64)
 		{
 			if (string.IsNullOrEmpty(base64)) return string.Empty;
 			try
@@ -718,11 +689,11 @@ namespace GameServer
 		}
 
 		// md5hex of the sorted "uid=..&cmd=.." pairs, then the token, then the secret (ServerManager.CreateSignature).
-		public string Signature(string uid, string cmd, string token)
+		private static string Signature(string uid, string cmd, string token)
 		{
 			List<string> pairs = new List<string> { "uid=" + uid, "cmd=" + cmd };
 			pairs.Sort(StringComparer.Ordinal);
-			return Convert.ToHexStringLower(MD5.HashData(Encoding.UTF8.GetBytes(string.Join("&", pairs) + token + mSecret)));
+			return Convert.ToHexStringLower(MD5.HashData(Encoding.UTF8.GetBytes(string.Join("&", pairs) + token + SECRET)));
 		}
 
 		private static string NewToken()

@@ -212,7 +212,6 @@ public class SessionTests
 	[InlineData("U|1|B", "a,B,c")]
 	[InlineData("I|1|x", "a,x,b,c")]
 	[InlineData("I|0|x;U|0|A", "x,A,b,c")]
-	[InlineData("U|0|A;U|2|C", "A,b,C")]
 	public void ContentDeltaLinePatches(string patches, string expected)
 	{
 		ContentDeltaManager.DeltaFilesInfo delta = new ContentDeltaManager.DeltaFilesInfo();

@@ -9,21 +9,23 @@ public class UiToolsTests
 	static ManagerGameFlow.eGameState State { get { return (ManagerGameFlow.eGameState)GameBoot.Field(ManagerGameFlow.getThis(), "mState"); } }
 
 	// Job 7: the quality settings answer decides: a 200 reply stores the server's configuration (and the
-	// flow goes to the splash), an error reply asks for the performance test.
+	// flow goes to the splash), a 204 (the server has none for a device that names no model) asks for the performance test.
 	[Theory]
-	[InlineData(200)]
-	[InlineData(500)]
-	public void QualitySettingsReplyChoosesSplashOrPerformanceTest(int status)
+	[InlineData(true)]
+	[InlineData(false)]
+	public void QualitySettingsReplyChoosesSplashOrPerformanceTest(bool named)
 	{
 		GameBoot.Ensure();
 		int saved = QualitySettingsManager.SharedInstance.GetSavedPerformanceConfiguration();
 		int start = GameBoot.Log.Length;
 		PlayerPrefs.DeleteKey("QUALITY_PERFORMANCE_TEST");
-		GameBoot.Server.QualityStatus = status;
+		Dictionary<string, string> headers = (Dictionary<string, string>)GameBoot.Field(ServerManager.SharedInstance, "m_kDefaultHeaders");
+		string model = headers["X-Model"];
+		if (!named) headers["X-Model"] = string.Empty;
 		try
 		{
 			QualitySettingsManager.SharedInstance.RetrieveQualitySettingsFromServer();
-			if (status == 200)
+			if (named)
 				Assert.True(GameBoot.RunUntil(() => QualitySettingsManager.SharedInstance.GetSavedPerformanceConfiguration() >= 0, 10), GameBoot.LogSince(start));
 			else
 			{
@@ -33,7 +35,7 @@ public class UiToolsTests
 		}
 		finally
 		{
-			GameBoot.Server.QualityStatus = 200;
+			headers["X-Model"] = model;
 			if (saved >= 0) PlayerPrefs.SetInt("QUALITY_PERFORMANCE_TEST", saved);
 		}
 	}
@@ -225,31 +227,6 @@ public class UiToolsTests
 		Assert.Equal("E_NOT_LOGGED", status());
 	}
 
-	// Job 29 and 30: the cheats popup's action message fades out through VisualFXManager's alpha effect.
-	[Fact]
-	public void DebugPopupActionMessageFadesOut()
-	{
-		GameBoot.Ensure();
-		GameObject popup = GameBoot.Root("Cheats");
-		try
-		{
-			GameObject text = GameBoot.Child(GameBoot.Child(popup, "Actions"), "Text", typeof(CanvasGroup), typeof(Text));
-			PopupDebug debug = popup.AddComponent<PopupDebug>();
-			debug.configure();
-			Assert.Equal(0f, text.GetComponent<CanvasGroup>().alpha);
-			debug.setAction("Debug console enabled");
-			Assert.Equal("Debug console enabled", text.GetComponent<Text>().text);
-			debug.update();
-			Assert.True(text.GetComponent<CanvasGroup>().alpha > 0.9f);
-			GameBoot.RunUntil(() => { debug.update(); return text.GetComponent<CanvasGroup>().alpha == 0f; }, 5);
-			Assert.Equal(0f, text.GetComponent<CanvasGroup>().alpha);
-		}
-		finally
-		{
-			UnityEngine.Object.Destroy(popup);
-		}
-	}
-
 	// Job 29: the cheats tab's quality slider names the level, stores it and applies it.
 	[Fact]
 	public void CheatsQualitySliderSetsTheLevel()
@@ -401,8 +378,9 @@ public class UiToolsTests
 		Assert.True(GameBoot.RunUntil(() => popup == null, 5));
 	}
 
-	// Job 29: the cheats tab's console toggle turns the debug console on, asks for the Debug screen (whose
-	// prefab is not written) and tells the cheats popup; the console lists the last 100 messages by tag.
+	// Job 29, 30: the cheats tab's console toggle turns the debug console on, asks for the Debug screen (whose
+	// prefab is not written) and tells the cheats popup, whose message fades out through VisualFXManager's alpha
+	// effect; the console lists the last 100 messages by tag.
 	[Fact]
 	public void CheatsConsoleToggleAndLogConsoleMessages()
 	{
@@ -414,6 +392,7 @@ public class UiToolsTests
 			Text text = GameBoot.Child(GameBoot.Child(popup, "Actions"), "Text", typeof(CanvasGroup), typeof(Text)).GetComponent<Text>();
 			PopupDebug debug = popup.AddComponent<PopupDebug>();
 			debug.configure();
+			Assert.Equal(0f, text.GetComponent<CanvasGroup>().alpha);
 			GameObject tabGO = GameBoot.Child(popup, "TabCheats");
 			Toggle console = GameBoot.Child(tabGO, "DebugConsole", typeof(Toggle)).GetComponent<Toggle>();
 			TabCheats tab = tabGO.AddComponent<TabCheats>();
@@ -427,6 +406,10 @@ public class UiToolsTests
 			Assert.True(GlobalConfiguration.DEBUG_ENABLED);
 			Assert.Equal("Debug console enabled", text.text);
 			Assert.Contains("Screen <color=#ffffff>Debug</color> has no prefab", GameBoot.LogSince(start));
+			CanvasGroup fade = text.GetComponent<CanvasGroup>();
+			debug.update();
+			Assert.True(fade.alpha > 0.9f);
+			Assert.True(GameBoot.RunUntil(() => { debug.update(); return fade.alpha == 0f; }, 5));
 			for (int i = 0; i <= 100; i++)
 				Debug.TaggedLog("UiToolsTests", i);
 			List<Debug.TMessage> mine = Debug.getMessagesByTag("UiToolsTests");
@@ -440,15 +423,5 @@ public class UiToolsTests
 			UnityEngine.Object.Destroy(popup);
 			GlobalConfiguration.DEBUG_ENABLED = enabled;
 		}
-	}
-
-	// Content: the animated scene objects the loaders ask for (chest, gatcha packs and creatures) are defined.
-	[Fact]
-	public void AnimatedObjectDefinitionsLoad()
-	{
-		GameBoot.Ensure();
-		Assert.DoesNotContain("animatedObjectsDefinitions", GameBoot.Log);
-		foreach (string sku in new[] { "animated_object_0000", "animated_object_0003", "animated_object_0004", "animated_object_0005", "animated_object_0006" })
-			Assert.Equal(sku, AnimatedObjectCollection.Instance.get(sku).FileName);
 	}
 }

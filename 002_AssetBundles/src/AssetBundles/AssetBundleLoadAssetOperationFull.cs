@@ -6,8 +6,7 @@ namespace AssetBundles
 	/// <summary>
 	/// Loads one asset from a bundle. Each Update checks the bundle: once it is loaded the asset
 	/// request starts; if the bundle cannot be had the operation ends with m_DownloadingError set
-	/// and a null asset. bIsManifest marks the manifest load, whose bundle is not listed in any
-	/// manifest.
+	/// and a null asset. isManifest (the manifest load) changes nothing here.
 	/// </summary>
 	public class AssetBundleLoadAssetOperationFull : AssetBundleLoadAssetOperation
 	{
@@ -15,7 +14,6 @@ namespace AssetBundles
 		protected string m_AssetName;
 		protected string m_DownloadingError;
 		protected Type m_Type;
-		protected bool m_IsManifest;
 		protected AssetBundleRequest m_Request = null;
 
 		public AssetBundleLoadAssetOperationFull(string bundleName, string assetName, Type type, bool isManifest, AssetBundleManager manager)
@@ -24,7 +22,6 @@ namespace AssetBundles
 			m_AssetBundleName = bundleName;
 			m_AssetName = assetName;
 			m_Type = type;
-			m_IsManifest = isManifest;
 		}
 
 		public override T GetAsset<T>()

@@ -2,7 +2,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -14,17 +13,14 @@ namespace UnityEngine
 		public GameObject gameObject { get { return mGameObject; } }
 		public Transform transform { get { return (object)mGameObject == null ? null : mGameObject.transform; } }
 		public string tag { get { return mGameObject.tag; } set { mGameObject.tag = value; } }
-		public bool CompareTag(string tag) { return mGameObject.tag == tag; }
 		internal override string GetName() { return (object)mGameObject == null ? base.GetName() : mGameObject.name; }
 		internal override void SetName(string value) { if ((object)mGameObject == null) base.SetName(value); else mGameObject.name = value; }
 
 		internal virtual void ResetLife(GameObject owner) { mGameObject = owner; mAwoken = mStarted = mEnableLive = false; mDestroyed = false; }
 
 		public Component GetComponent(Type type) { return mGameObject.GetComponent(type); }
-		public Component GetComponent(string type) { return mGameObject.GetComponent(type); }
 		public T GetComponent<T>() { return mGameObject.GetComponent<T>(); }
 		public T[] GetComponents<T>() { return mGameObject.GetComponents<T>(); }
-		public Component[] GetComponents(Type type) { return mGameObject.GetComponents(type); }
 		public void GetComponents<T>(List<T> results) { mGameObject.GetComponents(results); }
 		public T GetComponentInChildren<T>() { return mGameObject.GetComponentInChildren<T>(false); }
 		public T GetComponentInChildren<T>(bool includeInactive) { return mGameObject.GetComponentInChildren<T>(includeInactive); }
@@ -35,16 +31,14 @@ namespace UnityEngine
 		public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) { mGameObject.GetComponentsInChildren(includeInactive, result); }
 		public void GetComponentsInChildren<T>(List<T> result) { mGameObject.GetComponentsInChildren(false, result); }
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return mGameObject.GetComponentsInChildren(type, includeInactive); }
-		public T GetComponentInParent<T>() { return mGameObject.GetComponentInParent<T>(); }
-		public Component GetComponentInParent(Type type) { return mGameObject.GetComponentInParent(type); }
 		public T[] GetComponentsInParent<T>() { return mGameObject.GetComponentsInParent<T>(false); }
 		public T[] GetComponentsInParent<T>(bool includeInactive) { return mGameObject.GetComponentsInParent<T>(includeInactive); }
 
-		internal override void DestroyNow(bool callbacks)
+		internal override void DestroyNow()
 		{
 			if (mDestroyed) return;
 			if (this is Transform) { Debug.LogError("Destroying the transform component is not allowed."); return; }
-			if (callbacks && this is MonoBehaviour)
+			if (this is MonoBehaviour)
 			{
 				if (mEnableLive) { mEnableLive = false; Player.Send(this, "OnDisable"); }
 				if (mAwoken) Player.Send(this, "OnDestroy");
@@ -75,7 +69,6 @@ namespace UnityEngine
 
 	public class MonoBehaviour : Behaviour
 	{
-		public bool useGUILayout { get; set; }
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			if (routine == null) throw new NullReferenceException("routine is null");
@@ -86,25 +79,8 @@ namespace UnityEngine
 			}
 			return Player.StartCoroutine(this, routine);
 		}
-		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			for (Type t = GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-				foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					if (m.Name == methodName && m.GetParameters().Length == (value == null ? 0 : 1))
-					{
-						Coroutine c = StartCoroutine((IEnumerator)m.Invoke(this, value == null ? null : new[] { value }));
-						if (c != null) c.mMethodName = methodName;
-						return c;
-					}
-			Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
-			return null;
-		}
-		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
-		public void StopCoroutine(IEnumerator routine) { Player.StopCoroutine(this, routine, null); }
-		public void StopCoroutine(string methodName) { Player.StopCoroutine(this, null, methodName); }
-		public void StopAllCoroutines() { Player.StopCoroutinesOf(this); }
-		public static void print(object message) { Debug.Log(message); }
+		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.mDone = true; }
+		public void StopCoroutine(IEnumerator routine) { Player.StopCoroutine(this, routine); }
 	}
 
 	public sealed class GameObject : Object
@@ -136,7 +112,6 @@ namespace UnityEngine
 		public Transform transform { get { return mTransform; } }
 		public int layer { get; set; }
 		public string tag { get; set; } = "Untagged";
-		public bool CompareTag(string tag) { return this.tag == tag; }
 		public bool activeSelf { get { return mActiveSelf; } }
 		public bool activeInHierarchy
 		{
@@ -147,13 +122,11 @@ namespace UnityEngine
 				return (object)p == null || p.mGameObject.activeInHierarchy;
 			}
 		}
-		public bool isStatic { get; set; }
 		internal SceneManagement.SceneData mScene
 		{
 			get { Transform t = mTransform; while ((object)t.mParent != null) t = t.mParent; return t.mGameObject.mSceneData; }
 			set { mSceneData = value; }
 		}
-		public SceneManagement.Scene scene { get { return new SceneManagement.Scene(mScene); } }
 
 		public void SetActive(bool value)
 		{
@@ -229,17 +202,6 @@ namespace UnityEngine
 			return null;
 		}
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in mComponents) if (!c.mDestroyed && c.GetType().Name == type) return c;
-			return null;
-		}
-		public Component[] GetComponents(Type type)
-		{
-			List<Component> r = new List<Component>();
-			foreach (Component c in mComponents) if (!c.mDestroyed && type.IsInstanceOfType(c)) r.Add(c);
-			return r.ToArray();
-		}
 		public T[] GetComponents<T>() { List<T> r = new List<T>(); GetComponents(r); return r.ToArray(); }
 		public void GetComponents<T>(List<T> results)
 		{
@@ -301,7 +263,6 @@ namespace UnityEngine
 				}
 			return null;
 		}
-		public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
 		public T[] GetComponentsInParent<T>(bool includeInactive)
 		{
 			List<T> r = new List<T>();
@@ -330,28 +291,15 @@ namespace UnityEngine
 			}
 			return null;
 		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			GameObject[] all = FindGameObjectsWithTag(tag);
-			return all.Length > 0 ? all[0] : null;
-		}
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			return sAll.FindAll(g => !g.mDestroyed && g.tag == tag && g.activeInHierarchy).ToArray();
-		}
 
-		internal override void DestroyNow(bool callbacks)
+		internal override void DestroyNow()
 		{
 			if (mDestroyed) return;
-			foreach (Transform t in mTransform.mChildren.ToArray()) t.mGameObject.DestroyNow(callbacks);
-			if (callbacks)
-			{
-				foreach (Component c in mComponents.ToArray())
-					if (c is MonoBehaviour && c.mEnableLive && !c.mDestroyed) { c.mEnableLive = false; Player.Send(c, "OnDisable"); }
-				foreach (Component c in mComponents.ToArray())
-					if (c is MonoBehaviour && c.mAwoken && !c.mDestroyed) Player.Send(c, "OnDestroy");
-			}
+			foreach (Transform t in mTransform.mChildren.ToArray()) t.mGameObject.DestroyNow();
+			foreach (Component c in mComponents.ToArray())
+				if (c is MonoBehaviour && c.mEnableLive && !c.mDestroyed) { c.mEnableLive = false; Player.Send(c, "OnDisable"); }
+			foreach (Component c in mComponents.ToArray())
+				if (c is MonoBehaviour && c.mAwoken && !c.mDestroyed) Player.Send(c, "OnDestroy");
 			foreach (Component c in mComponents) { c.mDestroyed = true; Player.StopCoroutinesOf(c); }
 			if ((object)mTransform.mParent != null) mTransform.mParent.mChildren.Remove(mTransform);
 			mTransform.mParent = null;

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Quaternion, Matrix4x4, Rect, Bounds, Ray, RaycastHit, Plane, LayerMask (real math).
+// Stand-in for the Unity engine: Quaternion, Matrix4x4, Rect, Bounds, Ray, RaycastHit, LayerMask (real math).
 using System;
 using System.Collections.Generic;
 
@@ -59,18 +59,11 @@ namespace UnityEngine
 			return new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n);
 		}
 		public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
-		public static float Angle(Quaternion a, Quaternion b)
-		{
-			float d = Math.Min(Math.Abs(Dot(a, b)), 1f);
-			return d > 0.999999f ? 0f : (float)Math.Acos(d) * 2f * Mathf.Rad2Deg;
-		}
 		public static Quaternion Normalize(Quaternion q)
 		{
 			float m = (float)Math.Sqrt(Dot(q, q));
 			return m < 1e-6f ? identity : new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
 		}
-		public Quaternion normalized { get { return Normalize(this); } }
-		public void Normalize() { this = Normalize(this); }
 		public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
 		public static Quaternion LookRotation(Vector3 forward, Vector3 up)
 		{
@@ -124,9 +117,9 @@ namespace UnityEngine
 			Vector3 c = Vector3.Cross(a, b);
 			return Normalize(new Quaternion(c.x, c.y, c.z, 1f + d));
 		}
-		public static Quaternion Slerp(Quaternion a, Quaternion b, float t) { return SlerpUnclamped(a, b, Mathf.Clamp01(t)); }
-		public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
+		public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
 		{
+			t = Mathf.Clamp01(t);
 			float d = Dot(a, b);
 			if (d < 0f) { d = -d; b = new Quaternion(-b.x, -b.y, -b.z, -b.w); }
 			float ka, kb;
@@ -137,24 +130,6 @@ namespace UnityEngine
 				ka = (float)(Math.Sin((1 - t) * th) / s); kb = (float)(Math.Sin(t * th) / s);
 			}
 			return Normalize(new Quaternion(a.x * ka + b.x * kb, a.y * ka + b.y * kb, a.z * ka + b.z * kb, a.w * ka + b.w * kb));
-		}
-		public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
-		{
-			t = Mathf.Clamp01(t);
-			if (Dot(a, b) < 0f) b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-			return Normalize(new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t));
-		}
-		public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegrees)
-		{
-			float a = Angle(from, to);
-			return a == 0f ? to : SlerpUnclamped(from, to, Math.Min(1f, maxDegrees / a));
-		}
-		public void ToAngleAxis(out float angle, out Vector3 axis)
-		{
-			Quaternion q = Normalize(this);
-			angle = 2f * (float)Math.Acos(Mathf.Clamp(q.w, -1f, 1f)) * Mathf.Rad2Deg;
-			float s = (float)Math.Sqrt(1f - q.w * q.w);
-			axis = s < 1e-4f ? Vector3.right : new Vector3(q.x / s, q.y / s, q.z / s);
 		}
 		public void Set(float nx, float ny, float nz, float nw) { x = nx; y = ny; z = nz; w = nw; }
 
@@ -226,9 +201,6 @@ namespace UnityEngine
 		public static Matrix4x4 zero { get { return new Matrix4x4(); } }
 		public static Matrix4x4 identity { get { Matrix4x4 m = new Matrix4x4(); m.m00 = m.m11 = m.m22 = m.m33 = 1f; return m; } }
 		public Vector4 GetColumn(int c) { return new Vector4(this[0, c], this[1, c], this[2, c], this[3, c]); }
-		public Vector4 GetRow(int r) { return new Vector4(this[r, 0], this[r, 1], this[r, 2], this[r, 3]); }
-		public void SetColumn(int c, Vector4 v) { this[0, c] = v.x; this[1, c] = v.y; this[2, c] = v.z; this[3, c] = v.w; }
-		public void SetRow(int r, Vector4 v) { this[r, 0] = v.x; this[r, 1] = v.y; this[r, 2] = v.z; this[r, 3] = v.w; }
 
 		public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
 		{
@@ -243,22 +215,10 @@ namespace UnityEngine
 			return new Vector4(m.m00 * v.x + m.m01 * v.y + m.m02 * v.z + m.m03 * v.w, m.m10 * v.x + m.m11 * v.y + m.m12 * v.z + m.m13 * v.w,
 				m.m20 * v.x + m.m21 * v.y + m.m22 * v.z + m.m23 * v.w, m.m30 * v.x + m.m31 * v.y + m.m32 * v.z + m.m33 * v.w);
 		}
-		public Vector3 MultiplyPoint(Vector3 p)
-		{
-			Vector4 r = this * new Vector4(p.x, p.y, p.z, 1f);
-			float w = r.w == 0f ? 1f : r.w;
-			return new Vector3(r.x / w, r.y / w, r.z / w);
-		}
 		public Vector3 MultiplyPoint3x4(Vector3 p)
 		{
 			return new Vector3(m00 * p.x + m01 * p.y + m02 * p.z + m03, m10 * p.x + m11 * p.y + m12 * p.z + m13, m20 * p.x + m21 * p.y + m22 * p.z + m23);
 		}
-		public Vector3 MultiplyVector(Vector3 v)
-		{
-			return new Vector3(m00 * v.x + m01 * v.y + m02 * v.z, m10 * v.x + m11 * v.y + m12 * v.z, m20 * v.x + m21 * v.y + m22 * v.z);
-		}
-		public static Matrix4x4 Translate(Vector3 v) { Matrix4x4 m = identity; m.m03 = v.x; m.m13 = v.y; m.m23 = v.z; return m; }
-		public static Matrix4x4 Scale(Vector3 v) { Matrix4x4 m = identity; m.m00 = v.x; m.m11 = v.y; m.m22 = v.z; return m; }
 		public static Matrix4x4 Rotate(Quaternion q)
 		{
 			Vector3 c0 = q * Vector3.right, c1 = q * Vector3.up, c2 = q * Vector3.forward;
@@ -273,7 +233,6 @@ namespace UnityEngine
 			m.m03 = pos.x; m.m13 = pos.y; m.m23 = pos.z;
 			return m;
 		}
-		public void SetTRS(Vector3 pos, Quaternion q, Vector3 s) { this = TRS(pos, q, s); }
 		public static Matrix4x4 Perspective(float fov, float aspect, float zNear, float zFar)
 		{
 			float f = 1f / (float)Math.Tan(fov * Mathf.Deg2Rad * 0.5f);
@@ -290,7 +249,6 @@ namespace UnityEngine
 			m.m03 = -(right + left) / (right - left); m.m13 = -(top + bottom) / (top - bottom); m.m23 = -(zFar + zNear) / (zFar - zNear);
 			return m;
 		}
-		public Matrix4x4 transpose { get { Matrix4x4 r = new Matrix4x4(); for (int i = 0; i < 4; i++) for (int j = 0; j < 4; j++) r[i, j] = this[j, i]; return r; } }
 		public Matrix4x4 inverse { get { return Inverse(this); } }
 		public static Matrix4x4 Inverse(Matrix4x4 m)
 		{
@@ -330,7 +288,6 @@ namespace UnityEngine
 		public Rect(Vector2 position, Vector2 size) { mX = position.x; mY = position.y; mW = size.x; mH = size.y; }
 		public Rect(Rect source) { this = source; }
 		public static Rect zero { get { return new Rect(0f, 0f, 0f, 0f); } }
-		public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax) { return new Rect(xmin, ymin, xmax - xmin, ymax - ymin); }
 		public float x { get { return mX; } set { mX = value; } }
 		public float y { get { return mY; } set { mY = value; } }
 		public float width { get { return mW; } set { mW = value; } }
@@ -347,7 +304,6 @@ namespace UnityEngine
 		public void Set(float x, float y, float width, float height) { mX = x; mY = y; mW = width; mH = height; }
 		public bool Contains(Vector2 p) { return p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax; }
 		public bool Contains(Vector3 p) { return Contains((Vector2)p); }
-		public bool Overlaps(Rect o) { return o.xMax > xMin && o.xMin < xMax && o.yMax > yMin && o.yMin < yMax; }
 		public static bool operator ==(Rect a, Rect b) { return a.Equals(b); }
 		public static bool operator !=(Rect a, Rect b) { return !a.Equals(b); }
 		public bool Equals(Rect o) { return mX.Equals(o.mX) && mY.Equals(o.mY) && mW.Equals(o.mW) && mH.Equals(o.mH); }
@@ -362,23 +318,13 @@ namespace UnityEngine
 		public Bounds(Vector3 center, Vector3 size) { mCenter = center; mExtents = size * 0.5f; }
 		public Vector3 center { get { return mCenter; } set { mCenter = value; } }
 		public Vector3 size { get { return mExtents * 2f; } set { mExtents = value * 0.5f; } }
-		public Vector3 extents { get { return mExtents; } set { mExtents = value; } }
 		public Vector3 min { get { return mCenter - mExtents; } set { SetMinMax(value, max); } }
 		public Vector3 max { get { return mCenter + mExtents; } set { SetMinMax(min, value); } }
 		public void SetMinMax(Vector3 min, Vector3 max) { mExtents = (max - min) * 0.5f; mCenter = min + mExtents; }
-		public void Encapsulate(Vector3 p) { SetMinMax(Vector3.Min(min, p), Vector3.Max(max, p)); }
-		public void Encapsulate(Bounds b) { Encapsulate(b.min); Encapsulate(b.max); }
-		public void Expand(float amount) { mExtents += new Vector3(amount, amount, amount) * 0.5f; }
-		public void Expand(Vector3 amount) { mExtents += amount * 0.5f; }
 		public bool Contains(Vector3 p)
 		{
 			Vector3 a = min, b = max;
 			return p.x >= a.x && p.x <= b.x && p.y >= a.y && p.y <= b.y && p.z >= a.z && p.z <= b.z;
-		}
-		public bool Intersects(Bounds o)
-		{
-			Vector3 a = min, b = max, c = o.min, d = o.max;
-			return a.x <= d.x && b.x >= c.x && a.y <= d.y && b.y >= c.y && a.z <= d.z && b.z >= c.z;
 		}
 		public Vector3 ClosestPoint(Vector3 p) { return Vector3.Max(min, Vector3.Min(max, p)); }
 		public float SqrDistance(Vector3 p) { return (ClosestPoint(p) - p).sqrMagnitude; }
@@ -395,34 +341,14 @@ namespace UnityEngine
 		Vector3 mOrigin, mDirection;
 		public Ray(Vector3 origin, Vector3 direction) { mOrigin = origin; mDirection = direction.normalized; }
 		public Vector3 origin { get { return mOrigin; } set { mOrigin = value; } }
-		public Vector3 direction { get { return mDirection; } set { mDirection = value.normalized; } }
 		public Vector3 GetPoint(float distance) { return mOrigin + mDirection * distance; }
 		public override string ToString() { return "Origin: " + mOrigin + ", Dir: " + mDirection; }
 	}
 
 	public struct RaycastHit
 	{
-		public Vector3 point { get; set; }
-		public Vector3 normal { get; set; }
 		public float distance { get; set; }
 		public Transform transform { get; internal set; }
-	}
-
-	public struct Plane
-	{
-		public Vector3 normal { get; set; }
-		public float distance { get; set; }
-		public Plane(Vector3 inNormal, Vector3 inPoint) { normal = inNormal.normalized; distance = -Vector3.Dot(normal, inPoint); }
-		public Plane(Vector3 inNormal, float d) { normal = inNormal.normalized; distance = d; }
-		public float GetDistanceToPoint(Vector3 p) { return Vector3.Dot(normal, p) + distance; }
-		public bool GetSide(Vector3 p) { return GetDistanceToPoint(p) > 0f; }
-		public bool Raycast(Ray ray, out float enter)
-		{
-			float a = Vector3.Dot(ray.direction, normal), b = -Vector3.Dot(ray.origin, normal) - distance;
-			if (Mathf.Approximately(a, 0f)) { enter = 0f; return false; }
-			enter = b / a;
-			return enter > 0f;
-		}
 	}
 
 	public struct LayerMask

@@ -49,10 +49,10 @@ namespace UnityEngine
 		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
 		{
 			if (!Alive(obj)) return;
-			obj.DestroyNow(true);
+			obj.DestroyNow();
 		}
 		/// <summary>Really destroys this object (and for a GameObject its children and components).</summary>
-		internal virtual void DestroyNow(bool callbacks) { mDestroyed = true; }
+		internal virtual void DestroyNow() { mDestroyed = true; }
 
 		public static void DontDestroyOnLoad(Object target)
 		{

@@ -14,34 +14,18 @@ namespace UnityEngine
 		internal float mSeconds;
 		public WaitForSeconds(float seconds) { mSeconds = seconds; }
 	}
-	public sealed class WaitForSecondsRealtime : YieldInstruction
-	{
-		internal float mSeconds;
-		public WaitForSecondsRealtime(float time) { mSeconds = time; }
-	}
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
-
-	public abstract class CustomYieldInstruction : IEnumerator
-	{
-		public abstract bool keepWaiting { get; }
-		public object Current { get { return null; } }
-		public bool MoveNext() { return keepWaiting; }
-		public virtual void Reset() { }
-	}
 
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour mOwner;
 		internal readonly Stack<IEnumerator> mStack = new Stack<IEnumerator>();
 		internal IEnumerator mRoutine;
-		internal string mMethodName;
 		internal bool mDone;
 		internal object mWait;
 		internal float mResumeAt;
 		internal int mLastStep = -1;
 		internal Coroutine() { }
-		internal void Stop() { mDone = true; }
 	}
 
 	public static class Player
@@ -69,32 +53,12 @@ namespace UnityEngine
 			StepCoroutines(false);
 			foreach (MonoBehaviour b in list) if (b.mStarted && Runnable(b)) Send(b, "LateUpdate");
 			StepCoroutines(true);
-			ProcessDestroys(false);
+			ProcessDestroys();
 			sBehaviours.RemoveAll(b => b.mDestroyed);
 			GameObject.sAll.RemoveAll(g => g.mDestroyed);
 			Input.EndFrame();
 		}
 
-		/// <summary>Destroys every object (no callbacks) and clears scenes, time, coroutines and the PlayerPrefs cache.</summary>
-		public static void Reset()
-		{
-			foreach (GameObject g in GameObject.sAll.ToArray()) if (!g.mDestroyed) g.DestroyNow(false);
-			GameObject.sAll.Clear();
-			sBehaviours.Clear();
-			sCoroutines.Clear();
-			sDestroyQueue.Clear();
-			SceneManagement.SceneManager.ResetAll();
-			Resources.ResetCache();
-			Application.ResetQuit();
-			Time.ResetAll();
-			PlayerPrefs.ResetCache();
-			Input.ResetAll();
-		}
-
-		public static void SendApplicationPause(bool paused)
-		{
-			foreach (MonoBehaviour b in sBehaviours.ToArray()) if (!b.mDestroyed && b.mAwoken) Send(b, "OnApplicationPause", paused);
-		}
 		public static void SendApplicationQuit()
 		{
 			foreach (MonoBehaviour b in sBehaviours.ToArray()) if (!b.mDestroyed && b.mAwoken) Send(b, "OnApplicationQuit");
@@ -146,10 +110,10 @@ namespace UnityEngine
 		{
 			foreach (Coroutine c in sCoroutines) if ((object)c.mOwner == owner) c.mDone = true;
 		}
-		internal static void StopCoroutine(MonoBehaviour owner, IEnumerator routine, string method)
+		internal static void StopCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			foreach (Coroutine c in sCoroutines)
-				if ((object)c.mOwner == owner && ((routine != null && c.mRoutine == routine) || (method != null && c.mMethodName == method))) c.mDone = true;
+				if ((object)c.mOwner == owner && c.mRoutine == routine) c.mDone = true;
 		}
 		static void Step(Coroutine c)
 		{
@@ -173,7 +137,6 @@ namespace UnityEngine
 				if (y is Coroutine && ((Coroutine)y).mDone) continue;
 				c.mWait = y;
 				if (y is WaitForSeconds) c.mResumeAt = Time.time + ((WaitForSeconds)y).mSeconds;
-				else if (y is WaitForSecondsRealtime) c.mResumeAt = Time.realtimeSinceStartup + ((WaitForSecondsRealtime)y).mSeconds;
 				return;
 			}
 		}
@@ -183,7 +146,6 @@ namespace UnityEngine
 			if (w is WaitForEndOfFrame) return endOfFrame;
 			if (endOfFrame || c.mLastStep == Time.frameCount) return false;
 			if (w is WaitForSeconds) return Time.time >= c.mResumeAt;
-			if (w is WaitForSecondsRealtime) return Time.realtimeSinceStartup >= c.mResumeAt;
 			if (w is AsyncOperation) return ((AsyncOperation)w).isDone;
 			if (w is Coroutine) return ((Coroutine)w).mDone;
 			if (w is WWW) return ((WWW)w).isDone;
@@ -198,11 +160,11 @@ namespace UnityEngine
 
 		// ---- destroy ----
 		internal static void QueueDestroy(Object obj, float delay) { sDestroyQueue.Add(new KeyValuePair<Object, float>(obj, Time.time + delay)); }
-		static void ProcessDestroys(bool all)
+		static void ProcessDestroys()
 		{
-			List<KeyValuePair<Object, float>> due = sDestroyQueue.FindAll(p => all || p.Value <= Time.time + Time.deltaTime * 0.5f);
+			List<KeyValuePair<Object, float>> due = sDestroyQueue.FindAll(p => p.Value <= Time.time + Time.deltaTime * 0.5f);
 			sDestroyQueue.RemoveAll(p => due.Contains(p));
-			foreach (KeyValuePair<Object, float> p in due) if (!p.Key.mDestroyed) p.Key.DestroyNow(true);
+			foreach (KeyValuePair<Object, float> p in due) if (!p.Key.mDestroyed) p.Key.DestroyNow();
 		}
 	}
 }

@@ -7,11 +7,6 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-	public class PlayerPrefsException : Exception
-	{
-		public PlayerPrefsException(string error) : base(error) { }
-	}
-
 	public static class PlayerPrefs
 	{
 		static readonly object sLock = new object();
@@ -60,7 +55,6 @@ namespace UnityEngine
 		public static string GetString(string key, string defaultValue) { lock (sLock) { Ensure(); string v; return sStrings.TryGetValue(key, out v) ? v : defaultValue; } }
 		public static bool HasKey(string key) { lock (sLock) { Ensure(); return sInts.ContainsKey(key) || sFloats.ContainsKey(key) || sStrings.ContainsKey(key); } }
 		public static void DeleteKey(string key) { lock (sLock) { Ensure(); Remove(key); Write(); } }
-		public static void DeleteAll() { lock (sLock) { Ensure(); sInts.Clear(); sFloats.Clear(); sStrings.Clear(); Write(); } }
 		public static void Save() { lock (sLock) { Ensure(); Write(); } }
 
 		/// <summary>Forgets the values read (the next call reads the file of the current persistentDataPath again).</summary>

@@ -13,10 +13,7 @@ namespace UnityEngine
 	public class TextAsset : Object
 	{
 		byte[] mBytes;
-		public TextAsset() : this("") { }
-		public TextAsset(string text) { mBytes = Encoding.UTF8.GetBytes(text ?? ""); }
 		internal TextAsset(byte[] bytes) { mBytes = bytes; }
-		public byte[] bytes { get { return mBytes; } }
 		public string text
 		{
 			get
@@ -31,11 +28,6 @@ namespace UnityEngine
 	public class ScriptableObject : Object
 	{
 		public ScriptableObject() { }
-		public static ScriptableObject CreateInstance(string className)
-		{
-			Type t = Resources.FindType(className);
-			return t == null ? null : CreateInstance(t);
-		}
 		public static ScriptableObject CreateInstance(Type type)
 		{
 			ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
@@ -49,9 +41,7 @@ namespace UnityEngine
 	public class AsyncOperation : YieldInstruction
 	{
 		bool mDone;
-		internal float mProgress;
 		public bool isDone { get { return mDone; } }
-		public float progress { get { return mDone ? 1f : mProgress; } }
 		public bool allowSceneActivation { get; set; } = true;
 		public int priority { get; set; }
 		public event Action<AsyncOperation> completed;
@@ -72,12 +62,6 @@ namespace UnityEngine
 	public sealed class AssetBundleRequest : AsyncOperation
 	{
 		public Object asset { get { return null; } }
-		public Object[] allAssets { get { return new Object[0]; } }
-	}
-
-	public sealed class AssetBundleCreateRequest : AsyncOperation
-	{
-		public AssetBundle assetBundle { get { return null; } }
 	}
 
 	/// <summary>Plain: no bundle format is read, so loading a bundle gives null and a bundle holds no assets.</summary>
@@ -86,25 +70,18 @@ namespace UnityEngine
 		AssetBundle() { }
 		public static AssetBundle LoadFromFile(string path) { Debug.LogWarning("AssetBundle.LoadFromFile: bundles are not supported (" + path + ")"); return null; }
 		public static AssetBundle LoadFromFile(string path, uint crc) { return LoadFromFile(path); }
-		public static AssetBundle LoadFromMemory(byte[] binary) { return null; }
-		public static AssetBundleCreateRequest LoadFromFileAsync(string path) { AssetBundleCreateRequest r = new AssetBundleCreateRequest(); r.SetDone(); return r; }
 		public Object LoadAsset(string name) { return null; }
-		public Object LoadAsset(string name, Type type) { return null; }
 		public T LoadAsset<T>(string name) where T : Object { return null; }
 		public AssetBundleRequest LoadAssetAsync(string name) { return LoadAssetAsync(name, typeof(Object)); }
 		public AssetBundleRequest LoadAssetAsync(string name, Type type) { AssetBundleRequest r = new AssetBundleRequest(); r.SetDone(); return r; }
 		public AssetBundleRequest LoadAssetAsync<T>(string name) { return LoadAssetAsync(name, typeof(T)); }
 		public bool Contains(string name) { return false; }
-		public string[] GetAllAssetNames() { return new string[0]; }
-		public void Unload(bool unloadAllLoadedObjects) { }
 	}
 
 	public sealed class AssetBundleManifest : Object
 	{
 		AssetBundleManifest() { }
 		public string[] GetAllAssetBundles() { return new string[0]; }
-		public string[] GetAllDependencies(string assetBundleName) { return new string[0]; }
-		public string[] GetDirectDependencies(string assetBundleName) { return new string[0]; }
 	}
 
 	public static class Resources
@@ -143,33 +120,7 @@ namespace UnityEngine
 			return r;
 		}
 
-		public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
-		public static T[] LoadAll<T>(string path) where T : Object { return Array.ConvertAll(LoadAll(path, typeof(T)), o => (T)o); }
-		public static Object[] LoadAll(string path, Type type)
-		{
-			List<Object> r = new List<Object>();
-			string dir = Path.Combine(Root, path ?? "");
-			if (!Directory.Exists(dir)) return r.ToArray();
-			HashSet<string> seen = new HashSet<string>();
-			foreach (string f in Directory.GetFiles(dir, "*", SearchOption.AllDirectories))
-			{
-				string rel = Path.GetRelativePath(Root, f).Replace('\\', '/');
-				int dot = rel.LastIndexOf('.');
-				if (dot > rel.LastIndexOf('/')) rel = rel.Substring(0, dot);
-				if (!seen.Add(rel)) continue;
-				Object o = Load(rel, type);
-				if (o != null && type.IsInstanceOfType(o)) r.Add(o);
-			}
-			return r.ToArray();
-		}
-
 		public static AsyncOperation UnloadUnusedAssets() { AsyncOperation op = new AsyncOperation(); op.SetDone(); return op; }
-		public static void UnloadAsset(Object assetToUnload)
-		{
-			lock (sCache)
-				foreach (string k in new List<string>(sCache.Keys)) if ((object)sCache[k] == assetToUnload) sCache.Remove(k);
-		}
-		internal static void ResetCache() { lock (sCache) sCache.Clear(); }
 
 		static bool IsArt(Type type)
 		{

@@ -11,9 +11,7 @@ namespace UnityEngine.SceneManagement
 	internal sealed class SceneData
 	{
 		public string name;
-		public int buildIndex;
 		public bool isLoaded;
-		public int handle;
 	}
 
 	public struct Scene
@@ -21,12 +19,8 @@ namespace UnityEngine.SceneManagement
 		readonly SceneData mData;
 		internal Scene(SceneData data) { mData = data; }
 		public string name { get { return mData == null ? null : mData.name; } }
-		public string path { get { return mData == null ? "" : "Assets/Scenes/" + mData.name + ".unity"; } }
-		public int buildIndex { get { return mData == null ? -1 : mData.buildIndex; } }
 		public bool isLoaded { get { return mData != null && mData.isLoaded; } }
-		public int handle { get { return mData == null ? 0 : mData.handle; } }
 		public bool IsValid() { return mData != null; }
-		public int rootCount { get { return GetRootGameObjects().Length; } }
 		public GameObject[] GetRootGameObjects()
 		{
 			SceneData d = mData;
@@ -36,7 +30,7 @@ namespace UnityEngine.SceneManagement
 		public static bool operator ==(Scene a, Scene b) { return a.mData == b.mData; }
 		public static bool operator !=(Scene a, Scene b) { return a.mData != b.mData; }
 		public override bool Equals(object o) { return o is Scene && ((Scene)o).mData == mData; }
-		public override int GetHashCode() { return handle; }
+		public override int GetHashCode() { return mData == null ? 0 : mData.GetHashCode(); }
 	}
 
 	public static class SceneManager
@@ -45,19 +39,13 @@ namespace UnityEngine.SceneManagement
 
 		static readonly List<SceneData> sScenes = new List<SceneData>();
 		static readonly List<Pending> sPending = new List<Pending>();
-		static readonly Dictionary<string, int> sBuildIndex = new Dictionary<string, int>();
 		static SceneData sActive, sLoading, sDontDestroy;
-		static int sNextHandle;
 
 		public static event Action<Scene, LoadSceneMode> sceneLoaded;
-		public static event Action<Scene> sceneUnloaded;
-		public static event Action<Scene, Scene> activeSceneChanged;
 
 		static SceneData Make(string name)
 		{
-			int index;
-			if (!sBuildIndex.TryGetValue(name, out index)) sBuildIndex[name] = index = sBuildIndex.Count;
-			return new SceneData { name = name, buildIndex = index, isLoaded = true, handle = ++sNextHandle };
+			return new SceneData { name = name, isLoaded = true };
 		}
 		static SceneData Active
 		{
@@ -71,24 +59,13 @@ namespace UnityEngine.SceneManagement
 		internal static SceneData TargetScene { get { return sLoading ?? Active; } }
 		internal static SceneData DontDestroyScene
 		{
-			get { return sDontDestroy ?? (sDontDestroy = new SceneData { name = "DontDestroyOnLoad", buildIndex = -1, isLoaded = true, handle = ++sNextHandle }); }
+			get { return sDontDestroy ?? (sDontDestroy = new SceneData { name = "DontDestroyOnLoad", isLoaded = true }); }
 		}
 
 		public static int sceneCount { get { SceneData a = Active; return sScenes.Count; } }
-		public static int sceneCountInBuildSettings { get { return sBuildIndex.Count; } }
 		public static Scene GetActiveScene() { return new Scene(Active); }
-		public static bool SetActiveScene(Scene scene)
-		{
-			SceneData d = sScenes.Find(s => new Scene(s) == scene);
-			if (d == null) return false;
-			Scene old = GetActiveScene();
-			sActive = d;
-			Action<Scene, Scene> h = activeSceneChanged; if (h != null) h(old, scene);
-			return true;
-		}
 		public static Scene GetSceneAt(int index) { SceneData a = Active; return new Scene(sScenes[index]); }
 		public static Scene GetSceneByName(string name) { SceneData a = Active; return new Scene(sScenes.Find(s => s.name == name)); }
-		public static Scene GetSceneByBuildIndex(int buildIndex) { SceneData a = Active; return new Scene(sScenes.Find(s => s.buildIndex == buildIndex)); }
 
 		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
 		public static void LoadScene(string sceneName, LoadSceneMode mode) { sPending.Add(new Pending { name = sceneName, mode = mode }); }
@@ -102,7 +79,6 @@ namespace UnityEngine.SceneManagement
 
 		[Obsolete("Use SceneManager.UnloadSceneAsync.")]
 		public static bool UnloadScene(string sceneName) { return Unload(sScenes.Find(s => s.name == sceneName)); }
-		public static bool UnloadScene(Scene scene) { return Unload(sScenes.Find(s => new Scene(s) == scene)); }
 		public static AsyncOperation UnloadSceneAsync(string sceneName)
 		{
 			SceneData d = sScenes.Find(s => s.name == sceneName);
@@ -112,16 +88,14 @@ namespace UnityEngine.SceneManagement
 			op.SetDone();
 			return op;
 		}
-		public static AsyncOperation UnloadSceneAsync(Scene scene) { return scene.IsValid() ? UnloadSceneAsync(scene.name) : null; }
 
 		static bool Unload(SceneData d)
 		{
 			if (d == null || !sScenes.Contains(d)) return false;
-			foreach (GameObject g in new Scene(d).GetRootGameObjects()) g.DestroyNow(true);
+			foreach (GameObject g in new Scene(d).GetRootGameObjects()) g.DestroyNow();
 			d.isLoaded = false;
 			sScenes.Remove(d);
 			if (sActive == d) sActive = sScenes.Count > 0 ? sScenes[0] : null;
-			Action<Scene> h = sceneUnloaded; if (h != null) h(new Scene(d));
 			return true;
 		}
 
@@ -130,7 +104,7 @@ namespace UnityEngine.SceneManagement
 		{
 			foreach (Pending p in sPending.ToArray())
 			{
-				if (p.op != null && !p.op.allowSceneActivation) { p.op.mProgress = 0.9f; continue; }
+				if (p.op != null && !p.op.allowSceneActivation) continue;
 				sPending.Remove(p);
 				DoLoad(p);
 			}
@@ -143,7 +117,6 @@ namespace UnityEngine.SceneManagement
 			SceneData scene = Make(p.name);
 			sScenes.Add(scene);
 			if (p.mode == LoadSceneMode.Single || sActive == null) sActive = scene;
-			Time.LevelLoaded();
 			sLoading = scene;
 			try { Player.RaiseSceneLoading(p.name); }
 			catch (Exception e) { Debug.LogException(e); }
@@ -152,13 +125,6 @@ namespace UnityEngine.SceneManagement
 			Action<Scene, LoadSceneMode> h = sceneLoaded;
 			if (h != null)
 				try { h(new Scene(scene), p.mode); } catch (Exception e) { Debug.LogException(e); }
-		}
-
-		internal static void ResetAll()
-		{
-			sScenes.Clear(); sPending.Clear(); sBuildIndex.Clear();
-			sActive = null; sLoading = null; sDontDestroy = null;
-			sceneLoaded = null; sceneUnloaded = null; activeSceneChanged = null;
 		}
 	}
 }

@@ -10,33 +10,17 @@ namespace UnityEngine
 	{
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; } = 1f / 30f;
-		public static float unscaledTime { get; private set; }
-		public static float unscaledDeltaTime { get; private set; } = 1f / 30f;
 		public static float realtimeSinceStartup { get; private set; }
-		public static float timeSinceLevelLoad { get { return time - sLevelLoadTime; } }
 		public static int frameCount { get; private set; }
 		public static float timeScale { get; set; } = 1f;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float fixedTime { get { return time; } }
-		public static float smoothDeltaTime { get { return deltaTime; } }
-		public static float maximumDeltaTime { get; set; } = 0.3333333f;
-		static float sLevelLoadTime;
 
 		internal static void BeginFrame(float dt)
 		{
 			frameCount++;
-			unscaledDeltaTime = dt;
 			deltaTime = dt * timeScale;
 			time += deltaTime;
-			unscaledTime += dt;
 			realtimeSinceStartup += dt;
-		}
-		internal static void LevelLoaded() { sLevelLoadTime = time; }
-		internal static void ResetAll()
-		{
-			time = unscaledTime = realtimeSinceStartup = sLevelLoadTime = 0f;
-			deltaTime = unscaledDeltaTime = 1f / 30f;
-			frameCount = 0; timeScale = 1f; fixedDeltaTime = 0.02f;
 		}
 	}
 
@@ -46,7 +30,6 @@ namespace UnityEngine
 		LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17
 	}
 	public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
-	public enum SystemLanguage { English = 10, Unknown = 42 }
 
 	public static class Application
 	{
@@ -63,59 +46,36 @@ namespace UnityEngine
 		}
 		public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
 		public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
-		public static string temporaryCachePath { get { string p = Path.Combine(Path.GetTempPath(), "UnityCache"); Directory.CreateDirectory(p); return p; } }
 		public static bool isPlaying { get { return true; } }
-		public static bool isEditor { get { return false; } }
-		public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
-		public static string version { get; set; } = "1.0";
-		public static string unityVersion { get { return "5.6.0f1"; } }
-		public static string productName { get; set; } = "Game";
-		public static string companyName { get; set; } = "";
-		public static string identifier { get; set; } = "";
-		public static string bundleIdentifier { get { return identifier; } }
 		/// <summary>Set when the game asks to quit; the host ends its frame loop.</summary>
 		public static bool quitRequested { get; private set; }
-		public static event Action quitting;
 		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
 		public static void Quit()
 		{
 			Debug.Log("Application.Quit");
 			quitRequested = true;
-			Action h = quitting; if (h != null) h();
 		}
-		internal static void ResetQuit() { quitRequested = false; }
 	}
-
-	public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
 
 	public static class Debug
 	{
 		static readonly object sLock = new object();
 		public static bool isDebugBuild { get { return true; } }
-		static void Write(string level, object message, Object context)
+		static void Write(string level, object message)
 		{
 			string s = message == null ? "Null" : message.ToString();
 			lock (sLock) Console.Out.WriteLine(level == null ? s : level + ": " + s);
 		}
-		public static void Log(object message) { Write(null, message, null); }
-		public static void Log(object message, Object context) { Write(null, message, context); }
-		public static void LogFormat(string format, params object[] args) { Write(null, string.Format(format, args), null); }
-		public static void LogWarning(object message) { Write("Warning", message, null); }
-		public static void LogWarning(object message, Object context) { Write("Warning", message, context); }
-		public static void LogWarningFormat(string format, params object[] args) { Write("Warning", string.Format(format, args), null); }
-		public static void LogError(object message) { Write("Error", message, null); }
-		public static void LogError(object message, Object context) { Write("Error", message, context); }
-		public static void LogErrorFormat(string format, params object[] args) { Write("Error", string.Format(format, args), null); }
-		public static void LogException(Exception exception) { Write("Exception", exception, null); }
-		public static void LogException(Exception exception, Object context) { Write("Exception", exception, context); }
-		public static void Assert(bool condition) { if (!condition) Write("Assertion failed", "", null); }
-		public static void Assert(bool condition, object message) { if (!condition) Write("Assertion failed", message, null); }
-		public static void Assert(bool condition, object message, Object context) { if (!condition) Write("Assertion failed", message, context); }
+		public static void Log(object message) { Write(null, message); }
+		public static void Log(object message, Object context) { Write(null, message); }
+		public static void LogWarning(object message) { Write("Warning", message); }
+		public static void LogWarning(object message, Object context) { Write("Warning", message); }
+		public static void LogError(object message) { Write("Error", message); }
+		public static void LogError(object message, Object context) { Write("Error", message); }
+		public static void LogException(Exception exception) { Write("Exception", exception); }
 		public static void DrawLine(Vector3 start, Vector3 end) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
@@ -130,17 +90,13 @@ namespace UnityEngine
 
 	public class UnityException : Exception
 	{
-		public UnityException() { }
 		public UnityException(string message) : base(message) { }
-		public UnityException(string message, Exception inner) : base(message, inner) { }
 	}
 
 	public struct Resolution
 	{
 		public int width { get; set; }
 		public int height { get; set; }
-		public int refreshRate { get; set; }
-		public override string ToString() { return width + " x " + height + " @ " + refreshRate + "Hz"; }
 	}
 
 	public static class SleepTimeout
@@ -149,55 +105,34 @@ namespace UnityEngine
 		public const int SystemSetting = -2;
 	}
 
-	public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5, Landscape = 3 }
-
 	public static class Screen
 	{
 		public static int width { get; set; } = 1280;
 		public static int height { get; set; } = 720;
-		public static float dpi { get; set; } = 160f;
-		public static bool fullScreen { get; set; }
 		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
-		public static Resolution[] resolutions { get { return new[] { currentResolution }; } }
-		public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; fullScreen = fullscreen; }
-		public static void SetResolution(int w, int h, bool fullscreen, int preferredRefreshRate) { SetResolution(w, h, fullscreen); }
+		public static Resolution currentResolution { get { return new Resolution { width = width, height = height }; } }
+		public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; }
 	}
 
 	public static class SystemInfo
 	{
 		public static bool supportsImageEffects { get { return true; } }
-		public static bool supportsRenderTextures { get { return true; } }
 		public static string deviceModel { get { return "PC"; } }
-		public static string deviceName { get { return Environment.MachineName; } }
-		public static string deviceUniqueIdentifier { get { return "00000000000000000000000000000000"; } }
 		public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
-		public static int systemMemorySize { get { return 4096; } }
-		public static int graphicsMemorySize { get { return 1024; } }
-		public static int processorCount { get { return Environment.ProcessorCount; } }
-		public static string graphicsDeviceName { get { return "Null Device"; } }
 	}
 
 	public static class QualitySettings
 	{
 		public static int vSyncCount { get; set; }
 		public static int pixelLightCount { get; set; } = 4;
-		public static int antiAliasing { get; set; }
-		static int sLevel;
-		public static int GetQualityLevel() { return sLevel; }
-		public static void SetQualityLevel(int index) { sLevel = index; }
-		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { sLevel = index; }
+		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { }
 	}
 
 	public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
 		public TouchPhase phase { get; set; }
-		public int tapCount { get; set; }
 	}
 
 	public enum KeyCode
@@ -215,14 +150,12 @@ namespace UnityEngine
 	{
 		public static Vector3 mousePosition { get; set; }
 		public static bool multiTouchEnabled { get; set; } = true;
-		public static bool touchSupported { get; set; }
 		public static Touch[] touches { get; set; } = new Touch[0];
 		public static int touchCount { get { return touches.Length; } }
 		public static Touch GetTouch(int index) { return touches[index]; }
 		public static readonly HashSet<KeyCode> KeysHeld = new HashSet<KeyCode>(), KeysDown = new HashSet<KeyCode>(), KeysUp = new HashSet<KeyCode>();
 		public static readonly bool[] MouseHeld = new bool[3], MouseDown = new bool[3], MouseUp = new bool[3];
 		public static readonly Dictionary<string, float> Axes = new Dictionary<string, float>();
-		public static bool anyKey { get { return KeysHeld.Count > 0 || MouseHeld[0] || MouseHeld[1] || MouseHeld[2]; } }
 		public static bool GetKey(KeyCode key) { return KeysHeld.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return KeysDown.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return KeysUp.Contains(key); }
@@ -230,35 +163,17 @@ namespace UnityEngine
 		public static bool GetMouseButtonDown(int button) { return button >= 0 && button < 3 && MouseDown[button]; }
 		public static bool GetMouseButtonUp(int button) { return button >= 0 && button < 3 && MouseUp[button]; }
 		public static float GetAxis(string axisName) { float v; return Axes.TryGetValue(axisName, out v) ? v : 0f; }
-		public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
 		/// <summary>Presses and releases last one frame.</summary>
 		internal static void EndFrame()
 		{
 			KeysDown.Clear(); KeysUp.Clear();
 			for (int i = 0; i < 3; i++) MouseDown[i] = MouseUp[i] = false;
 		}
-		internal static void ResetAll()
-		{
-			mousePosition = Vector3.zero; touches = new Touch[0];
-			KeysHeld.Clear(); KeysDown.Clear(); KeysUp.Clear(); Axes.Clear();
-			for (int i = 0; i < 3; i++) MouseHeld[i] = MouseDown[i] = MouseUp[i] = false;
-		}
 	}
 
 	public static class Physics
 	{
-		public const int DefaultRaycastLayers = -5;
-		public const int AllLayers = -1;
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { hitInfo = new RaycastHit(); return false; }
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = new RaycastHit(); return false; }
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) { hitInfo = new RaycastHit(); return false; }
-		public static bool Raycast(Ray ray, float maxDistance) { return false; }
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance) { hitInfo = new RaycastHit(); return false; }
-		public static RaycastHit[] RaycastAll(Ray ray) { return new RaycastHit[0]; }
-		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance) { return new RaycastHit[0]; }
 		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask) { return new RaycastHit[0]; }
 	}
-
-	[Flags]
-	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
 }

@@ -55,7 +55,6 @@ namespace UnityEngine
 			return mChildren[index];
 		}
 		public IEnumerator GetEnumerator() { return mChildren.ToArray().GetEnumerator(); }
-		public void DetachChildren() { foreach (Transform t in mChildren.ToArray()) t.SetParent(null); }
 		public bool IsChildOf(Transform p) { for (Transform t = this; (object)t != null; t = t.mParent) if ((object)t == p) return true; return false; }
 
 		public Transform Find(string n)
@@ -112,9 +111,7 @@ namespace UnityEngine
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 lossyScale { get { return (object)mParent == null ? mLocalScale : Vector3.Scale(mParent.lossyScale, mLocalScale); } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
-		public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
 		public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
-		public void SetPositionAndRotation(Vector3 p, Quaternion r) { position = p; rotation = r; }
 
 		public Matrix4x4 localToWorldMatrix
 		{
@@ -128,15 +125,7 @@ namespace UnityEngine
 		public Vector3 TransformPoint(Vector3 p) { return localToWorldMatrix.MultiplyPoint3x4(p); }
 		public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
 		public Vector3 InverseTransformPoint(Vector3 p) { return worldToLocalMatrix.MultiplyPoint3x4(p); }
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-		public Vector3 TransformVector(Vector3 v) { return localToWorldMatrix.MultiplyVector(v); }
-		public Vector3 InverseTransformVector(Vector3 v) { return worldToLocalMatrix.MultiplyVector(v); }
 
-		public void Translate(Vector3 t) { Translate(t, Space.Self); }
-		public void Translate(Vector3 t, Space relativeTo) { position += relativeTo == Space.World ? t : TransformDirection(t); }
-		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
-		public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
 		public void Rotate(Vector3 eulers, Space relativeTo)
 		{
 			Quaternion q = Quaternion.Euler(eulers);
@@ -197,11 +186,6 @@ namespace UnityEngine
 			get { Vector3 l = localPosition; Vector2 a = AnchorReference(); return new Vector2(l.x - a.x, l.y - a.y); }
 			set { Vector2 a = AnchorReference(); localPosition = new Vector3(value.x + a.x, value.y + a.y, localPosition.z); }
 		}
-		public Vector3 anchoredPosition3D
-		{
-			get { Vector2 a = anchoredPosition; return new Vector3(a.x, a.y, localPosition.z); }
-			set { anchoredPosition = value; localPosition = new Vector3(localPosition.x, localPosition.y, value.z); }
-		}
 		public Rect rect
 		{
 			get
@@ -237,19 +221,5 @@ namespace UnityEngine
 				anchoredPosition += Vector2.Scale(d, mPivot);
 			}
 		}
-		public void GetWorldCorners(Vector3[] corners) { GetLocalCorners(corners); for (int i = 0; i < 4; i++) corners[i] = TransformPoint(corners[i]); }
-		public void GetLocalCorners(Vector3[] corners)
-		{
-			Rect r = rect;
-			corners[0] = new Vector3(r.xMin, r.yMin); corners[1] = new Vector3(r.xMin, r.yMax);
-			corners[2] = new Vector3(r.xMax, r.yMax); corners[3] = new Vector3(r.xMax, r.yMin);
-		}
-		public void SetSizeWithCurrentAnchors(Axis axis, float size)
-		{
-			Vector2 s = mSizeDelta;
-			if (axis == Axis.Horizontal) s.x = size; else s.y = size;
-			mSizeDelta = s;
-		}
-		public enum Axis { Horizontal = 0, Vertical = 1 }
 	}
 }

@@ -32,12 +32,6 @@ namespace UnityEngine
 
 		public AnimationState this[string name] { get { return m_States.Find(s => s.name == name); } }
 
-		public void AddClip(AnimationClip clip, string newName)
-		{
-			m_States.RemoveAll(s => s.name == newName);
-			m_States.Add(new AnimationState(clip, newName));
-		}
-
 		// Plays the default clip's state from its start, stopping the others.
 		public bool Play()
 		{

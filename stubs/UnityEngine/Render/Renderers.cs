@@ -148,7 +148,6 @@ namespace UnityEngine
 		private bool m_Playing;
 
 		public MainModule main { get { return new MainModule(this); } }
-		public bool isPlaying { get { return m_Playing; } }
 
 		public void Play() { m_Playing = true; }
 		public void Stop() { m_Playing = false; }
