@@ -173,8 +173,7 @@ public class TrackingManager
 	private void FlushLogs()
 	{
 		double dOldest = TimeUtils.NowDouble() - m_kConfig.m_iMaxCachedLoggedDays * 86400.0;
-		// ManagerGameFlow.getThis needs its GameFlowManager object, which tests may not have.
-		bool bCanSend = GameObject.Find("GameFlowManager") != null && ManagerGameFlow.getThis().IsLogged;
+		bool bCanSend = ManagerGameFlow.getThis().IsLogged;
 		JSONArray kKept = new JSONArray();
 		for (int i = 0; i < m_kLogs.Count; ++i)
 		{
