@@ -240,4 +240,51 @@ public class EconomyTests
 		Assert.Equal(after, Profile.getCurrency(Currency.eType.E_ENERGY));
 		Assert.Equal(keepsFilling, rate.SecondsLeft > rate.MaxSeconds - 60);
 	}
+	// Job 24: the trade screen (opened as E_TRADE_SYSTEM does) lists the trade manager's offers and its filter tabs.
+	[Fact]
+	public void TradeScreenListsTheOffersOfTheTradeManager()
+	{
+		GameBoot.LogIn();
+		const string items = "UI/Screens/ScreenTradeSystem Items/";
+		GameObject screen = new GameObject("TradeSystem");
+		foreach (string name in new[] { "Scroll", "FilterScroll" })
+		{
+			GameBoot.Child(screen, name + "Start");
+			GameBoot.Child(screen, name + "End").transform.localPosition = new Vector3(1000, -100, 0);
+		}
+		screen.AddComponent<ScreenTradeSystem>();
+		GameBoot.Prime("UI/Screens/ScreenTradeSystem", screen);
+		GameObject bar = new GameObject("ScreenNavigationBar");
+		GameBoot.Child(bar, "Title", typeof(Text));
+		bar.AddComponent<ScreenNavigationBar>();
+		GameBoot.Prime("UI/Prefabs/Navigation/NavigationBars/ScreenNavigationBar", bar);
+		GameObject item = new GameObject("TradeItem", typeof(RectTransform));
+		foreach (string name in new[] { "PlayerName", "TimeRemaining" }) GameBoot.Child(item, name, typeof(Text));
+		item.AddComponent<ScreenTradeSystemTradeItem>();
+		GameBoot.Prime(items + "ScreenTradeSystemTradeItem", item);
+		GameObject filter = new GameObject("Filter", typeof(RectTransform));
+		GameBoot.Child(filter, "Button", typeof(Image), typeof(Button));
+		GameBoot.Child(filter, "Text", typeof(Text));
+		filter.AddComponent<ScreenTradeSystemOffersFilter>();
+		GameBoot.Prime(items + "ScreenTradeSystemOffersFilter", filter);
+		try
+		{
+			GameObject go = ScreenManager.Instance.enqueue("TradeSystem");
+			GameBoot.RunFor(0.1);
+			Assert.Equal("Trade", go.transform.Find("ScreenNavigationBar(Clone)/Title").GetComponent<Text>().text);
+			ScreenTradeSystemTradeItem[] offers = go.GetComponentsInChildren<ScreenTradeSystemTradeItem>();
+			Assert.Equal(ManagerTrades.getThis().CountOffersToReceive, offers.Length);
+			Assert.Equal(new[] { "Mirela", "Osko" }, Array.ConvertAll(offers, o => o.transform.Find("PlayerName").GetComponent<Text>().text));
+			Assert.Equal(TimeUtils.GetHMS((long)ManagerTrades.getThis().getOfferToReceiveAt(0).LeftTime), offers[0].transform.Find("TimeRemaining").GetComponent<Text>().text);
+			ScreenTradeSystemOffersFilter[] filters = go.GetComponentsInChildren<ScreenTradeSystemOffersFilter>();
+			Assert.Equal(new[] { ScreenTradeSystemOffersFilter.eType.E_RECOMENDED, ScreenTradeSystemOffersFilter.eType.E_RANK, ScreenTradeSystemOffersFilter.eType.E_TIME_REMAINING }, Array.ConvertAll(filters, f => f.Type));
+			filters[1].transform.Find("Button").GetComponent<Button>().onClick.Invoke();
+			Assert.Equal(new[] { "tab-inactive-up", "tab-active-up", "tab-inactive-up" }, Array.ConvertAll(filters, f => f.transform.Find("Button").GetComponent<Image>().sprite.name));
+		}
+		finally
+		{
+			ScreenManager.Instance.close("TradeSystem");
+			GameBoot.Unprime();
+		}
+	}
 }

@@ -310,4 +310,68 @@ public class PvpSimEditorTests
 			foreach (string id in CreatureManager.Instance.ObtainedSkus.FindAll(id => !before.Contains(id))) CreatureManager.Instance.removeCreature(id);
 		}
 	}
+	// The simulator popup and its tabs as their prefabs hold them (tabs placed between Tab1TopLeft/BottomRight).
+	static void PrimeSimulator()
+	{
+		GameObject root = new GameObject("GameplaySim");
+		GameBoot.Child(GameBoot.Child(root, "Title"), "Text", typeof(Text));
+		foreach (string name in new[] { "Play", "Common", "Enemies", "Allies" }) GameBoot.Child(root, name, typeof(Button));
+		GameObject area = GameBoot.Child(root, "Area");
+		GameBoot.Child(area, "Tab1TopLeft").transform.localPosition = new Vector3(0, 100, 0);
+		GameBoot.Child(area, "Tab1BottomRight").transform.localPosition = new Vector3(100, 0, 0);
+		root.AddComponent<PopupGameplaySim>();
+		GameBoot.Prime("UI/Popups/PopupGameplaySim", root);
+		GameObject level = new GameObject("TabLevelConfiguration", typeof(RectTransform));
+		foreach (string name in new[] { "RegionDropdown", "LevelDropdown", "DifficultyDropdown" }) GameBoot.Child(level, name, typeof(Dropdown));
+		GameBoot.Child(level, "Iterations", typeof(CanvasGroup));
+		level.AddComponent<TabLevelConfiguration>();
+		GameBoot.Prime("UI/Tabs/TabLevelConfiguration", level);
+		GameObject selection = new GameObject("TabCreatureSelection", typeof(RectTransform));
+		GameBoot.Child(selection, "Allies", typeof(Text));
+		foreach (string name in new[] { "ScrollStart", "ScrollEnd", "SelectedStart", "SelectedEnd" }) GameBoot.Child(selection, name);
+		GameBoot.Child(selection, "ScrollEnd").transform.localPosition = GameBoot.Child(selection, "SelectedEnd").transform.localPosition = new Vector3(100, -100, 0);
+		selection.AddComponent<TabCreatureSelection>();
+		GameBoot.Prime("UI/Tabs/TabCreatureSelection", selection);
+		GameObject card = new GameObject("TabCreatureSelectionCard", typeof(RectTransform));
+		GameBoot.Child(GameBoot.Child(card, "Add", typeof(Button)), "Text", typeof(Text));
+		GameBoot.Child(card, "Level", typeof(InputField));
+		card.AddComponent<TabCreatureSelectionCard>();
+		GameBoot.Prime("UI/DebugTabs/TabCreatureSelection Items/TabCreatureSelectionCard", card);
+	}
+
+	// Job 13: an ally and an enemy added from the simulator's tabs, Play starts the chosen level's battle with them.
+	[Fact]
+	public void SimulatorPlayStartsTheBattleWithTheChosenCreatures()
+	{
+		GameBoot.LogIn();
+		GameBoot.StartBattleWorld(true);
+		PrimeSimulator();
+		try
+		{
+			GameObject go = PopupManager.Instance.enqueue("GameplaySim", "GameplaySim", string.Empty, UIManager.eUILayer.E_DEBUG_UI);
+			TabCreatureSelection[] tabs = go.GetComponentsInChildren<TabCreatureSelection>();
+			TabLevelConfiguration level = go.GetComponentInChildren<TabLevelConfiguration>();
+			Assert.Equal(2, tabs.Length);
+			Assert.True(level.Done);
+			// The first card of each list: its Add button selects the creature.
+			foreach (TabCreatureSelection tab in tabs)
+				Find(tab, "Add").GetComponent<Button>().onClick.Invoke();
+			TabCreatureSelection allies = Array.Find(tabs, t => Find(t, "Allies").GetComponent<Text>().text == "Allies");
+			TabCreatureSelection enemies = Array.Find(tabs, t => t != allies);
+			string ally = Assert.Single(allies.Avatars), enemy = Assert.Single(enemies.Avatars);
+			go.GetComponent<PopupGameplaySim>().update();
+			Button play = Find(go.GetComponent<PopupGameplaySim>(), "Play").GetComponent<Button>();
+			Assert.True(play.interactable);
+			play.onClick.Invoke();
+			Scene scene = null;
+			Assert.True(GameBoot.RunUntil(() => ScreenManager.Instance.exists("UI") && (scene = ScreenManager.Instance.enqueue("UI").GetComponent<ScreenUI>().GameScene) != null && scene.Allies.Count > 0 && scene.CurrentSceneConfig.CurrentScenario.levelLoaded(), 10), GameBoot.Log);
+			Assert.Equal(level.LevelSku, scene.CurrentSceneConfig.LevelSku);
+			Assert.Equal(new[] { ally }, scene.Allies.ConvertAll(a => a.GetComponent<Creature>().CreatureSku));
+			Assert.Equal(new[] { enemy }, scene.Enemies.ConvertAll(e => e.GetComponent<Creature>().CreatureSku));
+		}
+		finally
+		{
+			GameBoot.EndBattleWorld();
+		}
+	}
 }
