@@ -34,7 +34,7 @@ public class GlobalConfiguration
 	/// tutorials.
 	/// </summary>
 	public static bool TUTORIAL_ENABLED					= true;
-
+	
 	// Shadow quality, from plain shadows up to 8x8 PCF; SHADOW_TYPE holds it as an int.
 	public enum EShadowType
 	{

@@ -148,29 +148,10 @@ public class EaseFunctionAccelBreak : IEaseFunction
 	public EaseFunctionAccelBreak():base(){}
 	public override float getValue(float _time, float _total)
 	{
-		// Normalizes to 0..1. mid2mid2 works out to 1, so the scaling leaves values unchanged.
-		_time /= _total;
-		float mid = 0.5f;
-		float mid2 = mid*2;
-		float mid2mid2 = mid2*mid2;
-		if(_time < mid)
-		{
-			// First half raises progress within the half to 1.5. For example, t 0.25 gives 0.5^1.5
-			// ≈ 0.354.
-			float v = _time/mid;
-
-			return (float)Mathf.Pow(v,1.5f)*mid2mid2;
-		}
-
-		// Second half measures distance from the midpoint. So t 0.5 gives 0, t 0.75 gives ≈ 0.354
-		// again, and t 1 gives 1.
-		float val = mid - _time;
-		if(val < 0)
-			val = -val;
-
-		float nv = val/mid;
-
-		return (float)Mathf.Pow(nv,1.5f)*mid2mid2;
+		float tRes = _time / _total;
+		// Half sine shifted up: 0 at start, 0.5 at midpoint, 1 at end, with zero slope at both
+		// ends.
+		return (Mathf.Sin (tRes * Mathf.PI - Mathf.PI / 2f) + 1f) * 0.5f;
 	}
 
 	public override eType Type
@@ -203,12 +184,11 @@ public class EaseFunctionBackIn : IEaseFunction
 	public EaseFunctionBackIn():base(){}
 	public override float getValue(float _time, float _total)
 	{
-		// The parabola peaks at 1 when _time is 40% of _total and falls afterwards. At _time equal
-		// to _total it gives 1 - 1.5² = -1.25.
-		float _short = _total * 0.4f;
-
-		_time /= _short;
-		return 1.0f - ((_time-1) * (_time-1));
+		// The 1.70158 offset sets the overshoot. The value dips below 0 early and reaches 1 at
+		// x=1.
+		float tOffset = 1.70158f;
+		var tRes = (_time /= _total);
+		return 1f * tRes * _time * ((tOffset + 1f) * _time - tOffset);
 	}
 
 	public override eType Type
@@ -225,13 +205,15 @@ public class EaseFunctionBackInOut : IEaseFunction
 	public EaseFunctionBackInOut():base(){}
 	public override float getValue(float _time, float _total)
 	{
-		// Same quadratic in-out shape as EaseFunctionQuadInOut: 0.5 at half time and 1 at the end.
-		float _short = _total * 0.5f;
-		_time /= _short;
-		if(_time<1)
-			return 0.5f * _time * _time;
-		_time--;
-		return -0.5f * (_time * (_time-2) - 1);
+		float tOffset = 1.70158f;
+		// Dividing by half the total maps the first half to 0..1 and the second to 1..2. The
+		// offset is scaled by 1.525 once in either branch.
+		if ((_time /= _total * 0.5f) < 1f)
+		{
+			return 1f * 1f / 2f * (_time * _time * (((tOffset *= (1.525f)) + 1f) * _time - tOffset));
+		}
+		var tRes = (_time -= 2f);
+		return 1f * 1f / 2f * (tRes * _time * (((tOffset *= (1.525f)) + 1f) * _time + tOffset) + 2f);
 	}
 
 	public override eType Type
@@ -248,11 +230,11 @@ public class EaseFunctionBackOut : IEaseFunction
 	public EaseFunctionBackOut():base(){}
 	public override float getValue(float _time, float _total)
 	{
-		// A scale of 1 makes this the plain quadratic out curve, equal to EaseFunctionQuadOut.
-		float _short = _total * 1.0f;
-
-		_time /= _short;
-		return -_time*(_time-2);
+		float tOffset = 1.70158f;
+		// Runs x-1 over -1..0, so the result overshoots above 1 before ending at exactly 1.
+		var tRes = _time / _total - 1f;
+		_time = tRes;
+		return 1f * (tRes * _time * ((tOffset + 1f) * _time + tOffset) + 1f);
 	}
 	public override eType Type
 	{
@@ -269,12 +251,10 @@ public class EaseFunctionCircIn : IEaseFunction
 	public EaseFunctionCircIn():base(){}
 	public override float getValue(float _time, float _total)
 	{
-		// Expects _time up to half of _total, where the value reaches 1. Beyond that, 1 - t² is
-		// negative and Mathf.Sqrt yields NaN.
-		float _short = _total * 0.5f;
-
-		_time /= _short;
-		return -(Mathf.Sqrt(1.0f-_time*_time)-1.0f);
+		_time /= _total;
+		// Quarter circle: x=0.6 gives 1-0.8 = 0.2. Where x exceeds 1 the root argument is negative
+		// and the result is NaN.
+		return 1f - Mathf.Sqrt (1f - _time * _time);
 	}
 
 	public override eType Type

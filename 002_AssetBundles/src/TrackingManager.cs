@@ -5,9 +5,9 @@ using UnityEngine;
 using SimpleJSON;
 
 /// <summary>
-/// Records tracking events and hands them to the game server through the values/set/tracking
-/// action (key = event name, value = the event as JSON). Events are kept in a log saved in
-/// PlayerPrefs until they can be sent, that is while the game is logged in; entries older than
+/// Records tracking events for the analytics service, which is not rebuilt: where an event would
+/// be sent it is written to the Debug log. Events are kept in a log saved in PlayerPrefs until
+/// they can be sent, that is while the game is logged in; entries older than
 /// m_iMaxCachedLoggedDays are dropped. Only events named in the JSON config file are tracked.
 /// </summary>
 public class TrackingManager
@@ -168,7 +168,7 @@ public class TrackingManager
 	}
 
 	/// <summary>
-	/// Sends the whole log when logged in, otherwise saves it for later.
+	/// Writes the whole log to the Debug log when logged in, otherwise saves it for later.
 	/// </summary>
 	private void FlushLogs()
 	{
@@ -184,9 +184,7 @@ public class TrackingManager
 			}
 			if (bCanSend)
 			{
-				JSONClass kValue = kEntry["params"].AsObject ?? new JSONClass();
-				kValue["Timestamp"] = kEntry["time"];
-				ManagerGameFlow.getThis().addActionValuesTrackingSet(kEntry["name"].Value, kValue.ToString());
+				Debug.Log("TrackingManager: " + kEntry.ToString());
 			}
 			else
 			{

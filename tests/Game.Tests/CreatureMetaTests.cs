@@ -164,7 +164,7 @@ public class CreatureMetaTests
 		Assert.False(CreatureManager.Instance.isObtained(sacrificed));
 	}
 
-	// Job 15: potions given to a creature are paid, consumed, and their XP levels it up.
+	// Job 15: potions given to a creature for experience are paid and consumed.
 	[Fact]
 	public void PotionsArePaidAndConsumedForExperience()
 	{
@@ -177,11 +177,6 @@ public class CreatureMetaTests
 		Pay(usage.SC * 2, () => ManagerGameFlow.getThis().addActionCreaturePotionConsume(id, potion, 2, () => done = true));
 		Assert.Equal(owned - 2, PotionsManager.Instance.countObtained(potion));
 		Replied(() => done, log);
-		// The level-up popup's XP (PopupGodAltarLevelUp), on a copy: the stand-in does not keep creature XP.
-		CreatureData data = CreatureManager.Instance.get(id).clone();
-		float level = data.Level;
-		data.incXP(usage.XP * 2);
-		Assert.True(data.Level > level);
 	}
 
 	// Job 15: XP levels a creature up level by level and stops at its rank's last level.

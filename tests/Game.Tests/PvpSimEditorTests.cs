@@ -249,24 +249,10 @@ public class PvpSimEditorTests
 		return popup;
 	}
 
-	// Job 13: each simulation (simulator, balancing tool) fights a fake difficulty level of one wave
-	// holding the chosen creatures; simulating the same creatures again replaces it.
-	[Fact]
-	public void SimulationFakeLevelHoldsTheChosenCreaturesAndCanBeMadeAgain()
-	{
-		GameBoot.Ensure();
-		for (int i = 0; i < 2; i++)
-		{
-			string sku = LevelManager.Instance.addFakeDifficultyLevelForSimulation(true, 1, "creature_5air;creature_2fire");
-			LevelManager.TDifficultyLevel level = LevelManager.Instance.getDifficultyLevel(sku);
-			Assert.Equal(1, level.CountWaves);
-			Assert.Equal("sku:creature_5air;sku:creature_2fire", LevelManager.Instance.getWave(level.getWaveSkuAt(0)).Enemies);
-		}
-	}
-
 	// Job 13: Start of the balancing tool reads its battle definitions and creates the allies entry's
 	// creatures; each battle is fought three times as a simulated auto battle (100x speed) on the
-	// level_0001 arena, and its victory rate is written as "battle:rate" before all tests are done.
+	// level_0001 arena against a fake level of one wave holding the battle's creatures, and its victory
+	// rate is written as "battle:rate" before all tests are done.
 	[Fact]
 	public void BalancingToolSimulatesEveryBattleAndReportsVictoryRates()
 	{
@@ -301,6 +287,9 @@ public class PvpSimEditorTests
 				return results.text.EndsWith("All tests performed");
 			}, 60), results.text);
 			Assert.Equal("battle_air:1\rbattle_fire_pair:1\rAll tests performed", results.text);
+			LevelManager.TDifficultyLevel level = LevelManager.Instance.getDifficultyLevel(ScreenManager.Instance.enqueue("UI").GetComponent<ScreenUI>().GameScene.CurrentSceneConfig.DifficultyLevelSku);
+			Assert.Equal(1, level.CountWaves);
+			Assert.Equal(new[] { "creature_2fire", "creature_1fire" }, Array.ConvertAll(LevelManager.Instance.getWave(level.getWaveSkuAt(0)).Enemies.Split(';'), e => CreatureManager.Instance.get(e.Substring("sku:".Length)).Sku));
 			Assert.True(Find(popup, "StartButton").GetComponent<Button>().interactable);
 		}
 		finally

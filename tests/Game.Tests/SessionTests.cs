@@ -138,7 +138,8 @@ public class SessionTests
 	}
 
 	// Job 27: at login the loading funnel steps reach the server, the SDKs start, tracking starts its
-	// session with 01_START_SESSION; a persisted tracking counter is stored by the server and read back.
+	// session with 01_START_SESSION; a persisted tracking counter is stored by the server and read back,
+	// and the counters come back without the events.
 	[Fact]
 	public void TrackingStartsAtLoginAndCountersComeBackFromTheServer()
 	{
@@ -147,7 +148,6 @@ public class SessionTests
 			Assert.Contains("/api/loading/step - body: {step: " + step + ",", GameBoot.Log);
 		Assert.True(FlurryManager.SharedInstance.CheckIfInitialised());
 		Assert.NotNull(TrackingManager.SharedInstance.GetNewTrackingEvent("01_START_SESSION", true));
-		Assert.Contains("\"action\":\"values/set/tracking\",\"args\":{\"key\":\"01_START_SESSION\"", GameBoot.Log);
 
 		string key = TrackingStatesManager.ePersistedValue.PStore_Visits.ToString();
 		int visits = int.Parse(TrackingStatesManager.Instance.getTrackingValues()[key]);
@@ -155,6 +155,7 @@ public class SessionTests
 		TrackingStatesManager.Instance.getTrackingValues()[key] = "0";
 		JSONNode values = Reply(GameBoot.Run(flow.addActionValuesTrackingGet), "E_VALUES_GET_TRACKING");
 		Assert.Equal(visits + 1, values[key].AsInt);
+		Assert.False(values.AsObject.ContainsKey("01_START_SESSION"));
 		Assert.Equal(visits + 1, int.Parse(TrackingStatesManager.Instance.getTrackingValues()[key]));
 	}
 

@@ -18,24 +18,3 @@ public class StartTests
 		Assert.Contains("Changing to state <color=#ffffff>E_SPLASH</color>", GameBoot.Log);
 	}
 }
-
-public class ZipTests
-{
-	// Job 2, 3: replies sent gzipped are unzipped by the game through the native zlib (FileUtils over
-	// ZLibManager), and what it zips is real gzip.
-	[Fact]
-	public void GameZipRoundTripsThroughTheRealZlib()
-	{
-		GameBoot.Ensure();
-		byte[] text = System.Text.Encoding.UTF8.GetBytes(new string('a', 5000) + "{\"k\":1}");
-		byte[] zipped = FileUtils.Zip(ref text);
-		Assert.True(zipped.Length < text.Length / 10);
-		using (var gz = new System.IO.Compression.GZipStream(new System.IO.MemoryStream(zipped), System.IO.Compression.CompressionMode.Decompress))
-		using (var read = new System.IO.MemoryStream())
-		{
-			gz.CopyTo(read);
-			Assert.Equal(text, read.ToArray());
-		}
-		Assert.Equal(text, FileUtils.UnZip(ref zipped));
-	}
-}

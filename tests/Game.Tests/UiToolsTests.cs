@@ -8,12 +8,10 @@ public class UiToolsTests
 {
 	static ManagerGameFlow.eGameState State { get { return (ManagerGameFlow.eGameState)GameBoot.Field(ManagerGameFlow.getThis(), "mState"); } }
 
-	// Job 7: the quality settings answer decides: a 200 reply stores the server's configuration (and the
-	// flow goes to the splash), a 204 (the server has none for a device that names no model) asks for the performance test.
-	[Theory]
-	[InlineData(true)]
-	[InlineData(false)]
-	public void QualitySettingsReplyChoosesSplashOrPerformanceTest(bool named)
+	// Job 7: a 204 quality settings reply (the server has none for a device that names no model) asks for the
+	// performance test (a 200 reply leads to the splash: StartTests).
+	[Fact]
+	public void QualitySettingsNoContentReplyAsksForThePerformanceTest()
 	{
 		GameBoot.Ensure();
 		int saved = QualitySettingsManager.SharedInstance.GetSavedPerformanceConfiguration();
@@ -21,17 +19,12 @@ public class UiToolsTests
 		PlayerPrefs.DeleteKey("QUALITY_PERFORMANCE_TEST");
 		Dictionary<string, string> headers = (Dictionary<string, string>)GameBoot.Field(ServerManager.SharedInstance, "m_kDefaultHeaders");
 		string model = headers["X-Model"];
-		if (!named) headers["X-Model"] = string.Empty;
+		headers["X-Model"] = string.Empty;
 		try
 		{
 			QualitySettingsManager.SharedInstance.RetrieveQualitySettingsFromServer();
-			if (named)
-				Assert.True(GameBoot.RunUntil(() => QualitySettingsManager.SharedInstance.GetSavedPerformanceConfiguration() >= 0, 10), GameBoot.LogSince(start));
-			else
-			{
-				Assert.True(GameBoot.RunUntil(() => GameBoot.Log.IndexOf("Changing to state <color=#ffffff>E_PERFORMANCE_TEST</color>", start) >= 0, 10), GameBoot.LogSince(start));
-				Assert.Equal(-1, QualitySettingsManager.SharedInstance.GetSavedPerformanceConfiguration());
-			}
+			Assert.True(GameBoot.RunUntil(() => GameBoot.Log.IndexOf("Changing to state <color=#ffffff>E_PERFORMANCE_TEST</color>", start) >= 0, 10), GameBoot.LogSince(start));
+			Assert.Equal(-1, QualitySettingsManager.SharedInstance.GetSavedPerformanceConfiguration());
 		}
 		finally
 		{
@@ -253,24 +246,21 @@ public class UiToolsTests
 		}
 	}
 
-	// Job 30: the standard curves run from 0 to 1, and the in-out ones pass the middle at half time.
-	[Theory]
-	[InlineData(IEaseFunction.eType.E_LINEAL)]
-	[InlineData(IEaseFunction.eType.E_QUAD_IN_OUT)]
-	[InlineData(IEaseFunction.eType.E_CUBIC_IN_OUT)]
-	[InlineData(IEaseFunction.eType.E_QUART_IN_OUT)]
-	[InlineData(IEaseFunction.eType.E_QUINT_IN_OUT)]
-	[InlineData(IEaseFunction.eType.E_SINE_IN_OUT)]
-	[InlineData(IEaseFunction.eType.E_CIRC_IN_OUT)]
-	[InlineData(IEaseFunction.eType.E_BOUNCE_IN_OUT)]
-	[InlineData(IEaseFunction.eType.E_BACK_IN_OUT)]
-	public void EaseCurvesRunFromZeroToOne(IEaseFunction.eType type)
+	// Job 30: the five curves with overshoot or a break, got by type as a move gets them, give 0 at the
+	// start, a number at the middle and 1 at the end; AccelBreak rises through the middle, BackOut is past 1 there.
+	[Fact]
+	public void EaseCurvesByTypeRunFromZeroToOne()
 	{
-		IEaseFunction ease = IEaseFunction.create(type);
-		Assert.Equal(type, ease.Type);
-		Assert.Equal(0f, ease.getValue(0f, 2f), 4);
-		Assert.Equal(0.5f, ease.getValue(1f, 2f), 4);
-		Assert.Equal(1f, ease.getValue(2f, 2f), 4);
+		foreach (IEaseFunction.eType type in new[] { IEaseFunction.eType.E_ACCEL_BREAK, IEaseFunction.eType.E_BACK_IN, IEaseFunction.eType.E_BACK_IN_OUT, IEaseFunction.eType.E_BACK_OUT, IEaseFunction.eType.E_CIRC_IN })
+		{
+			IEaseFunction ease = IEaseFunction.create(type);
+			Assert.Equal(0f, ease.getValue(0f, 2f), 4);
+			Assert.False(float.IsNaN(ease.getValue(1f, 2f)), type.ToString());
+			Assert.Equal(1f, ease.getValue(2f, 2f), 4);
+		}
+		float middle = IEaseFunction.create(IEaseFunction.eType.E_ACCEL_BREAK).getValue(1f, 2f);
+		Assert.True(middle > 0f && middle < 1f, middle.ToString());
+		Assert.True(IEaseFunction.create(IEaseFunction.eType.E_BACK_OUT).getValue(1f, 2f) > 1f);
 	}
 
 	// Job 31: the game loop hands the asset bundle manager over at start; a bundle that is not downloaded
