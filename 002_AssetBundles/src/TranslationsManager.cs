@@ -20,12 +20,14 @@ public class TranslationsManager
 	public enum eLanguage
 	{
 		E_ENGLISH,
+		E_SPANISH,
 		E_COUNT
 	}
 
 	public enum eISO
 	{
-		en
+		en,
+		es
 	}
 
 	//------------------------------------------------------------------------//

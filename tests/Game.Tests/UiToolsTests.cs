@@ -155,15 +155,20 @@ public class UiToolsTests
 		}
 	}
 
-	// Job 8: picking the language already in use, or the list terminator, stores nothing.
+	// Job 8: picking another language in the popup stores its code, and the game's texts come in it once the
+	// game starts again (ManagerQualitySettings.startGame); the language in use, or the list terminator, stores nothing.
 	[Theory]
-	[InlineData(TranslationsManager.eLanguage.E_ENGLISH)]
-	[InlineData(TranslationsManager.eLanguage.E_COUNT)]
-	public void LanguageRowKeepsTheStoredLanguage(TranslationsManager.eLanguage language)
+	[InlineData(TranslationsManager.eLanguage.E_SPANISH, "es", "Sí")]
+	[InlineData(TranslationsManager.eLanguage.E_ENGLISH, "xx", "Yes")]
+	[InlineData(TranslationsManager.eLanguage.E_COUNT, "xx", "Yes")]
+	public void LanguageRowStoresTheChosenLanguage(TranslationsManager.eLanguage language, string stored, string yes)
 	{
 		GameBoot.Ensure();
 		string iso = PersistenceManager.Instance.ISOLanguage;
 		GameObject popup = new GameObject("LanguageSelection");
+		ManagerQualitySettings quality = ManagerQualitySettings.getThis();
+		object qualityState = GameBoot.Field(quality, "mState");
+		ManagerGameFlow.eGameState state = State;
 		try
 		{
 			PopupLanguageSelection selection = popup.AddComponent<PopupLanguageSelection>();
@@ -174,12 +179,20 @@ public class UiToolsTests
 			item.setLanguageChangeCallback((Action<TranslationsManager.eLanguage>)Delegate.CreateDelegate(typeof(Action<TranslationsManager.eLanguage>), selection, "__languageChangedCallback"));
 			PersistenceManager.Instance.ISOLanguage = "xx";
 			check.onClick.Invoke();
-			Assert.Equal("xx", PersistenceManager.Instance.ISOLanguage);
+			Assert.Equal(stored, PersistenceManager.Instance.ISOLanguage);
+			// The game starts again (from the splash, so the flow stays): the stored language is set then.
+			GameBoot.SetField(ManagerGameFlow.getThis(), "mState", ManagerGameFlow.eGameState.E_SPLASH);
+			GameBoot.SetField(quality, "mState", Enum.ToObject(qualityState.GetType(), 0)); // E_INIT
+			quality.startGame();
+			Assert.Equal(yes, TranslationsManager.Instance.get("TID_YES"));
 		}
 		finally
 		{
 			UnityEngine.Object.Destroy(popup);
 			PersistenceManager.Instance.ISOLanguage = iso;
+			TranslationsManager.Instance.setLanguageFromISOString(iso);
+			GameBoot.SetField(quality, "mState", qualityState);
+			GameBoot.SetField(ManagerGameFlow.getThis(), "mState", state);
 		}
 	}
 
