@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using SimpleJSON;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 // Jobs 15-18: god altar (evolve, rank up, skill up, level up), runes, teams and avatar, rewards.
@@ -253,18 +254,74 @@ public class CreatureMetaTests
 		Assert.Null(RuneManager.Instance.getRune(rune));
 	}
 
-	// Job 16: a rune upgrade is paid, rolled on the client, and its outcome kept by the server.
+	// Job 16: the runes screen's power-up button opens the RunePowerup popup (built as its prefab would be);
+	// each power up pays the upgrade's price, rolls on the client and raises the level on success, and the
+	// server agrees; short of soft currency it offers the shop and sends nothing. Close goes back to the runes.
 	[Fact]
 	public void RuneUpgradeOutcomeIsKept()
 	{
-		int log = Start("scVictory:1000");
+		Start("scVictory:1000");
 		string rune = ((TProcessedRewardRune)Win("rune:pattern_runes_1", 1)[0]).ID.ToString();
-		RuneManager.TRune data = RuneManager.Instance.getRune(rune);
-		bool? success = null;
-		Pay(RuneManager.Instance.getRuneUpgradeAtLevelAndRarity(data.Level, data.RaritySku).SC, () => ManagerGameFlow.getThis().addActionRuneUpgrade(rune, (ok, value, stat) => success = ok));
-		Replied(() => success != null, log);
-		GameBoot.Resync();
-		Assert.Equal(success == true ? 2 : 1, RuneManager.Instance.getRune(rune).Level);
+		ManagerGameFlow flow = ManagerGameFlow.getThis();
+		object state = GameBoot.Field(flow, "mState");
+		GameObject screen = new GameObject(ScreenCharacterRunes.SCREEN_NAME, typeof(ScreenCharacterRunes));
+		GameBoot.Screens[ScreenCharacterRunes.SCREEN_NAME] = screen;
+		GameObject prefab = new GameObject("PopupRunePowerup", typeof(PopupRunePowerup));
+		GameBoot.Child(prefab, "RuneAnchor", typeof(RawImage));
+		foreach (string name in new[] { "ButtonPowerup", "ButtonClose" })
+			GameBoot.Child(prefab, name, typeof(Button));
+		GameBoot.Child(prefab, "Amount", typeof(Text));
+		UIFXAlpha fx = GameBoot.Child(GameBoot.Child(prefab, "Powerup", typeof(PopupRunePowerupPowerupComponent)), "Glow", typeof(CanvasGroup), typeof(UIFXAlpha)).GetComponent<UIFXAlpha>();
+		fx.TriggerName = "LevelUp";
+		fx.FXTime = 60f;
+		GameBoot.Prime("UI/Popups/PopupRunePowerup", prefab);
+		GameBoot.SetField(flow, "mState", ManagerGameFlow.eGameState.E_CHARACTER_MANAGEMENT_RUNES);
+		try
+		{
+			GameBoot.Call(screen.GetComponent<ScreenCharacterRunes>(), "__callbackWhenPowerup", rune);
+			GameObject popup = PopupManager.Instance.get("RunePowerup");
+			for (int i = 0; i < 2; i++)
+			{
+				RuneManager.TRune data = RuneManager.Instance.getRune(rune);
+				int level = data.Level, price = RuneManager.Instance.getRuneUpgradeAtLevelAndRarity(level, data.RaritySku).SC;
+				float sc = PlayerProfile.Instance.getCurrency(Currency.eType.E_SOFT);
+				Assert.Equal(price.ToString(), popup.transform.Find("Amount").GetComponent<Text>().text);
+				int log = GameBoot.Log.Length;
+				popup.transform.Find("ButtonPowerup").GetComponent<Button>().onClick.Invoke();
+				Replied(() => GameBoot.LogSince(log).Contains("rune/upgrade") && flow.hasPendingActions(), log);
+				bool success = GameBoot.LogSince(log).Contains("\"success\":true");
+				Assert.True(success || level > 1, "level 1 always levels up");
+				Assert.Equal(level + (success ? 1 : 0), RuneManager.Instance.getRune(rune).Level);
+				Assert.Equal(success, TutorialFactory.GetCondition("isRuneLevelUpAnimationPlaying", "true").IsMet());
+				popup.GetComponent<PopupRunePowerup>().stopTrigger("LevelUp");
+				Assert.Equal(sc - price, PlayerProfile.Instance.getCurrency(Currency.eType.E_SOFT));
+			}
+			int levelBefore = RuneManager.Instance.getRune(rune).Level;
+			float scBefore = PlayerProfile.Instance.getCurrency(Currency.eType.E_SOFT);
+			PlayerProfile.Instance.setCurrency(Currency.eType.E_SOFT, 0);
+			int from = GameBoot.Log.Length;
+			popup.transform.Find("ButtonPowerup").GetComponent<Button>().onClick.Invoke();
+			Assert.True(GameBoot.RunUntil(() => GameBoot.LogSince(from).Contains("Popup <color=#ffffff>DialogConfirmGoToShop</color> has no prefab"), 5));
+			GameBoot.Settle();
+			Assert.DoesNotContain("rune/upgrade", GameBoot.LogSince(from));
+			Assert.Equal(levelBefore, RuneManager.Instance.getRune(rune).Level);
+			PlayerProfile.Instance.setCurrency(Currency.eType.E_SOFT, scBefore);
+			popup.transform.Find("ButtonClose").GetComponent<Button>().onClick.Invoke();
+			Assert.Equal(ManagerGameFlow.eGameState.E_CHARACTER_MANAGEMENT_RUNES, GameBoot.Field(flow, "mState"));
+			GameBoot.Resync();
+			Assert.Equal(levelBefore, RuneManager.Instance.getRune(rune).Level);
+			Assert.Equal(scBefore, PlayerProfile.Instance.getCurrency(Currency.eType.E_SOFT));
+		}
+		finally
+		{
+			GameBoot.SetField(flow, "mState", state);
+			PopupManager.Instance.closeAll();
+			GameBoot.Screens.Remove(ScreenCharacterRunes.SCREEN_NAME);
+			UnityEngine.Object.Destroy(screen);
+			GameBoot.Unprime();
+			UnityEngine.Object.Destroy(prefab);
+			GameBoot.Resync();
+		}
 	}
 
 	// Job 17: the picked team is saved per team slot and only creatures still owned come back, in order.
