@@ -142,7 +142,8 @@ public class BattleTests : IDisposable
 	}
 
 	// Job 9: heal gives amount + percentage of the caster's max life to each living creature of its side; a buff
-	// raises its side's attack by its percentage; a creature brought to 0 dies and leaves the alive count.
+	// raises its side's attack by its percentage; a creature brought to 0 dies and leaves the alive count; a passive
+	// acts and a debuff lands.
 	[Fact]
 	public void HealBuffAndDeathApplyToTheTeams()
 	{
@@ -162,6 +163,17 @@ public class BattleTests : IDisposable
 		Cast(C(scene.Allies, 0), 0, null, water);
 		Assert.True(water.IsDead);
 		Assert.Equal(1, scene.Enemies.FindAll(go => !go.GetComponent<Creature>().IsDead).Count);
+
+		// The second wave's creature_4earth answers an attack with its counter-attack passive, and its crush's defence
+		// debuff gets past the ally's resistance roll.
+		scene.restart(1);
+		Creature earth = C(scene.Enemies, 0), ally = C(scene.Allies, 0);
+		float allyLife = ally.Life;
+		Cast(ally, 0, null, earth);
+		Assert.True(ally.Life < allyLife, ally.Life + " " + allyLife);
+		UnityEngine.Random.InitState(7);
+		for (int i = 0; i < 10 && !ally.hasDebuffs("decreaseDefense"); i++) Cast(earth, 1, null, ally);
+		Assert.True(ally.hasDebuffs("decreaseDefense"));
 	}
 
 	// Job 9: the turn order gives the first turns to the fastest fighters.

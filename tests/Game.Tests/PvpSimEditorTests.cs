@@ -193,7 +193,7 @@ public class PvpSimEditorTests
 
 	// Job 12: the PVP main screen starts matchmaking and shows the defense tab; a creature tapped into
 	// a holder is saved as defender on the server, and the versus-me selection gets the player's own
-	// team as the enemy.
+	// team as the enemy; its battle runs from pvp/battle/start to pvp/battle/end.
 	[Fact]
 	public void PvpDefenseIsSavedAndVersusMeGetsOwnTeamAsEnemy()
 	{
@@ -230,9 +230,49 @@ public class PvpSimEditorTests
 		selection.AddComponent<ScreenCharacterSelectionPVP>().configure(true.ToString());
 		Assert.True(GameBoot.RunUntil(() => flow.hasPendingActions() && PVPManager.Instance.EnemyInfo != null, 20), GameBoot.Log);
 		Assert.Equal(CreatureManager.Instance.ObtainedSkus, PVPManager.Instance.EnemyInfo.Enemies.Keys);
-		UnityEngine.Object.Destroy(selection);
-		UnityEngine.Object.Destroy(screen.gameObject);
-		UnityEngine.Object.Destroy(card.gameObject);
+
+		// With the creature in a holder (as its setUp leaves it), Start sends pvp/battle/start and its reply starts the
+		// battle on the PVP level against the defenders; fought (the enemies kept at 1 life) to the victory, whose loot
+		// popup sends pvp/battle/end.
+		GameObject holder = new GameObject("CreatureHolder", typeof(CreatureHolder));
+		GameBoot.SetField(holder.GetComponent<CreatureHolder>(), "mWithStats", true);
+		GameBoot.SetField(holder.GetComponent<CreatureHolder>(), "mSku", id);
+		GameBoot.SetField(selection.GetComponent<ScreenCharacterSelectionPVP>(), "mGOHolders", new List<GameObject> { holder });
+		GameBoot.StartBattleWorld(true);
+		GameBoot.Prime("UI/Popups/PopupVictoryLootPVP", new GameObject("PopupVictoryLootPVP", typeof(PopupVictoryLootPVP)));
+		object state = GameBoot.Field(flow, "mState");
+		GameBoot.SetField(flow, "mState", ManagerGameFlow.eGameState.E_ARENA_SELECT);
+		int log = GameBoot.Log.Length;
+		try
+		{
+			Find(selection.GetComponent<ScreenCharacterSelectionPVP>(), "Start").GetComponent<Button>().onClick.Invoke();
+			Scene scene = null;
+			Assert.True(GameBoot.RunUntil(() => ScreenManager.Instance.exists("UI") && (scene = ScreenManager.Instance.enqueue("UI").GetComponent<ScreenUI>().GameScene) != null && scene.Allies.Count > 0, 20), GameBoot.LogSince(log));
+			Assert.Contains("\"action\":\"pvp/battle/start\",\"args\":{\"versusMe\":true", GameBoot.LogSince(log));
+			Assert.Equal(PVPManager.LEVEL_SKU, scene.CurrentSceneConfig.LevelSku);
+			// At the first turn that waits for them, the player taps Auto.
+			Assert.True(GameBoot.RunUntil(() => GameBoot.Field(scene, "_mCurrentState").ToString() == "E_WAIT_FOR_SELECTION", 20), GameBoot.LogSince(log));
+			ScreenManager.Instance.enqueue("UI").transform.Find("Auto").GetComponent<Button>().onClick.Invoke();
+			Assert.True(GameBoot.RunUntil(() =>
+			{
+				foreach (GameObject e in scene.Enemies)
+				{
+					Creature c = e.GetComponent<Creature>();
+					if (!c.IsDead && c.Life > 1f) c.changeLife(1f - c.Life, Creature.eLifeAddType.E_BY_POISON);
+				}
+				return GameBoot.Log.IndexOf("\"action\":\"pvp/battle/end\",\"ares\"", log) >= 0 && flow.hasPendingActions();
+			}, 60), GameBoot.LogSince(log));
+			Assert.Equal(ManagerGameFlow.eGameState.E_VICTORY, GameBoot.Field(flow, "mState"));
+		}
+		finally
+		{
+			GameBoot.EndBattleWorld();
+			GameBoot.SetField(flow, "mState", state);
+			UnityEngine.Object.Destroy(holder);
+			UnityEngine.Object.Destroy(selection);
+			UnityEngine.Object.Destroy(screen.gameObject);
+			UnityEngine.Object.Destroy(card.gameObject);
+		}
 	}
 
 	// The balancing popup as its prefab holds it.
@@ -310,7 +350,8 @@ public class PvpSimEditorTests
 			foreach (string id in CreatureManager.Instance.ObtainedSkus.FindAll(id => !before.Contains(id))) CreatureManager.Instance.removeCreature(id);
 		}
 	}
-	// The simulator popup and its tabs as their prefabs hold them (tabs placed between Tab1TopLeft/BottomRight).
+	// The simulator popup, its tabs and its result popup as their prefabs hold them (tabs placed between
+	// Tab1TopLeft/BottomRight).
 	static void PrimeSimulator()
 	{
 		GameObject root = new GameObject("GameplaySim");
@@ -337,15 +378,27 @@ public class PvpSimEditorTests
 		GameBoot.Child(card, "Level", typeof(InputField));
 		card.AddComponent<TabCreatureSelectionCard>();
 		GameBoot.Prime("UI/DebugTabs/TabCreatureSelection Items/TabCreatureSelectionCard", card);
+		GameObject result = new GameObject("GameplaySimResult");
+		GameObject resultArea = GameBoot.Child(result, "Area");
+		GameBoot.Child(resultArea, "Tab1TopLeft").transform.localPosition = new Vector3(0, 100, 0);
+		GameBoot.Child(resultArea, "Tab1BottomRight").transform.localPosition = new Vector3(100, 0, 0);
+		result.AddComponent<PopupGameplaySimResult>();
+		GameBoot.Prime("UI/Popups/PopupGameplaySimResult", result);
+		GameObject results = new GameObject("TabResults", typeof(RectTransform));
+		GameBoot.Child(results, "Text", typeof(Text));
+		results.AddComponent<TabResults>();
+		GameBoot.Prime("UI/Tabs/TabResults", results);
 	}
 
-	// Job 13: an ally and an enemy added from the simulator's tabs, Play starts the chosen level's battle with them.
+	// Job 13: an ally and an enemy added from the simulator's tabs, Play starts the chosen level's battle with them;
+	// in the several-battles mode Play fights the ally against the simulator's creature and counts the outcome.
 	[Fact]
 	public void SimulatorPlayStartsTheBattleWithTheChosenCreatures()
 	{
 		GameBoot.LogIn();
 		GameBoot.StartBattleWorld(true);
 		PrimeSimulator();
+		float speed = GlobalConfiguration.SPEED_MULTIPLIER;
 		try
 		{
 			GameObject go = PopupManager.Instance.enqueue("GameplaySim", "GameplaySim", string.Empty, UIManager.eUILayer.E_DEBUG_UI);
@@ -368,9 +421,31 @@ public class PvpSimEditorTests
 			Assert.Equal(level.LevelSku, scene.CurrentSceneConfig.LevelSku);
 			Assert.Equal(new[] { ally }, scene.Allies.ConvertAll(a => a.GetComponent<Creature>().CreatureSku));
 			Assert.Equal(new[] { enemy }, scene.Enemies.ConvertAll(e => e.GetComponent<Creature>().CreatureSku));
+
+			// The several-battles mode fights the chosen ally against the simulator's creature_0024 in a simulated
+			// battle and counts its outcome in the result popup (its enemy kept at 1 life: the ally wins).
+			PopupManager.Instance.close(go);
+			go = PopupManager.Instance.enqueue("GameplaySim", "GameplaySim", PopupGameplaySim.eMode.E_MULTIPLE_BATTLES.ToString(), UIManager.eUILayer.E_DEBUG_UI);
+			Find(go.GetComponentInChildren<TabCreatureSelection>(), "Add").GetComponent<Button>().onClick.Invoke();
+			Find(go.GetComponent<PopupGameplaySim>(), "Play").GetComponent<Button>().onClick.Invoke();
+			Text results = Find(PopupManager.Instance.get("GameplaySimResult").GetComponent<PopupGameplaySimResult>(), "Text").GetComponent<Text>();
+			HashSet<string> fought = new HashSet<string>();
+			Assert.True(GameBoot.RunUntil(() =>
+			{
+				foreach (GameObject e in ScreenManager.Instance.enqueue("UI").GetComponent<ScreenUI>().GameScene.Enemies)
+				{
+					Creature c = e.GetComponent<Creature>();
+					fought.Add(c.CreatureSku);
+					if (!c.IsDead && c.Life > 1f) c.changeLife(1f - c.Life, Creature.eLifeAddType.E_BY_POISON);
+				}
+				return results.text != string.Empty;
+			}, 30), GameBoot.Log);
+			Assert.Equal(new[] { "creature_0024" }, fought);
+			Assert.Equal("Wins: 1 | Loses: 0", results.text);
 		}
 		finally
 		{
+			GlobalConfiguration.SPEED_MULTIPLIER = speed;
 			GameBoot.EndBattleWorld();
 		}
 	}

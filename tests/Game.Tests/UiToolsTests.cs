@@ -9,7 +9,7 @@ public class UiToolsTests
 	static ManagerGameFlow.eGameState State { get { return (ManagerGameFlow.eGameState)GameBoot.Field(ManagerGameFlow.getThis(), "mState"); } }
 
 	// Job 7: the quality settings answer decides: a 200 reply stores the server's configuration (and the
-	// flow goes to the splash), a 204 (the server has none for a device that names no model) asks for the performance test.
+	// flow goes to the splash), a 204 (the server has none for a device that names no model) runs the performance test.
 	[Theory]
 	[InlineData(true)]
 	[InlineData(false)]
@@ -29,8 +29,29 @@ public class UiToolsTests
 				Assert.True(GameBoot.RunUntil(() => QualitySettingsManager.SharedInstance.GetSavedPerformanceConfiguration() >= 0, 10), GameBoot.LogSince(start));
 			else
 			{
-				Assert.True(GameBoot.RunUntil(() => GameBoot.Log.IndexOf("Changing to state <color=#ffffff>E_PERFORMANCE_TEST</color>", start) >= 0, 10), GameBoot.LogSince(start));
-				Assert.Equal(-1, QualitySettingsManager.SharedInstance.GetSavedPerformanceConfiguration());
+				// From the init state the test runs on its level, with the allies its wave names, to a saved configuration.
+				object state = GameBoot.Field(ManagerGameFlow.getThis(), "mState");
+				bool powerSaving = GlobalConfiguration.POWER_SAVING_MODE;
+				GameBoot.SetField(ManagerGameFlow.getThis(), "mState", ManagerGameFlow.eGameState.E_INIT);
+				GameBoot.StartBattleWorld(true);
+				try
+				{
+					Assert.True(GameBoot.RunUntil(() => GameBoot.Log.IndexOf("Changing to state <color=#ffffff>E_PERFORMANCE_TEST</color>", start) >= 0, 10), GameBoot.LogSince(start));
+					Assert.Equal(-1, QualitySettingsManager.SharedInstance.GetSavedPerformanceConfiguration());
+					// The scenario's arena holds the model the test waits for.
+					Assert.True(GameBoot.RunUntil(() => GameObject.Find("Arena") != null, 10), GameBoot.LogSince(start));
+					GameBoot.Child(GameObject.Find("Arena"), "Model");
+					Scene scene = ScreenManager.Instance.enqueue("UI").GetComponent<ScreenUI>().GameScene;
+					Assert.Equal(new[] { "creature_1fire", "creature_4earth" }, scene.Allies.ConvertAll(a => a.GetComponent<Creature>().CreatureSku));
+					Assert.True(GameBoot.RunUntil(() => QualitySettingsManager.SharedInstance.GetSavedPerformanceConfiguration() >= 0, 40), GameBoot.LogSince(start));
+				}
+				finally
+				{
+					GameBoot.EndBattleWorld();
+					GameBoot.SetField(ManagerGameFlow.getThis(), "mState", state);
+					PerformanceTestManager.mInstance = null;
+					QualitySettingsManager.SharedInstance.SetPerformanceConfiguration(saved, true, powerSaving);
+				}
 			}
 		}
 		finally
