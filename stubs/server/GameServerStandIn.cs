@@ -38,6 +38,8 @@ namespace GameServer
 			public JsonObject Universe, Tracking = new JsonObject();
 			public JsonArray Inbox = new JsonArray();
 			public int NextLetter = 1;
+			// When each free offer (FreebiesManager: "gatchaItem", "gatchaCreature", "lottery") is free again, in ms.
+			public Dictionary<string, long> FreeAt = new Dictionary<string, long>();
 		}
 
 		private class BadRequest : Exception { public BadRequest(string m) : base(m) { } }
@@ -334,9 +336,9 @@ namespace GameServer
 		#region Game actions
 		/// <summary>
 		/// The reply ("ares") to one game action. Fields the client checks are only sent where they
-		/// follow from the request or from this player's recorded state. Soft currency is sent only by
-		/// the creature and rune actions whose check needs it, from the prices and reported rewards this
-		/// server follows; gains the client never reports (city buildings, quests) it cannot know.
+		/// follow from the request or from this player's recorded state. Currencies are sent only by the
+		/// actions whose check reads them, from the prices and rewards this server follows (the content's
+		/// and those the client reports); gains the client never reports (city buildings, quests) it cannot know.
 		/// </summary>
 		private JsonObject Action(Account a, string name, JsonObject args)
 		{
@@ -345,12 +347,20 @@ namespace GameServer
 			switch (name)
 			{
 				case "universe":
+				{
 					// Daily missions reset at the next local midnight, as the client counts it (TimeUtils).
 					((JsonObject)u["dailyMissions"])["timeLeft"] = (long)(DateTime.Today.AddDays(1) - DateTime.Now).TotalMilliseconds;
+					// The free offers' timers: milliseconds until each is free again (FreebiesManager.loadPersistence).
+					JsonObject freebies = new JsonObject();
+					foreach (KeyValuePair<string, long> f in a.FreeAt) freebies[f.Key] = Math.Max(0, f.Value - DateTimeOffset.UtcNow.ToUnixTimeMilliseconds());
+					profile["freebies"] = freebies;
 					return (JsonObject)u.DeepClone();
+				}
 				case "daily/grant":
 				case "achievement/grant":
 					AddOnce((JsonArray)u[name == "daily/grant" ? "dailyMissions" : "achievements"]["completed"], Str(args["sku"]));
+					// The collected mission's rewards are granted (ScreenMissionsItemCompleted.__reload, source dmi).
+					Rewards(profile, Definition(name == "daily/grant" ? "dailyMissionsDefinitions" : "achievementsGameDefinitions", Str(args["sku"])).GetValueOrDefault("rewards", string.Empty), 1, t => true);
 					break;
 				case "daily/reload":
 					u["dailyMissions"] = new JsonObject { ["progress"] = new JsonObject(), ["completed"] = new JsonArray() };
@@ -390,21 +400,36 @@ namespace GameServer
 					bool special = name == "dungeon/special/end";
 					if (Bool(args["success"]))
 						AddOnce((JsonArray)pve[special ? "specialDungeonsLevels" : "dungeonsDifficultyLevels"], Str(args[special ? "dungeonLevel" : "dungeonDifficultyLevel"]));
-					JsonArray newCreatures = new JsonArray(), newRunes = new JsonArray();
+					JsonArray newCreatures = new JsonArray(), newRunes = new JsonArray(), team = args["creatures"] as JsonArray ?? new JsonArray();
 					HashSet<string> seenCreatures = new HashSet<string>(), seenRunes = new HashSet<string>();
+					int xp = 0;
 					foreach (JsonNode r in args["rewards"] as JsonArray ?? new JsonArray())
 					{
 						string type = Str(r?["type"]), id = Str(r?["id"]);
 						if (type == "creature" && seenCreatures.Add(id)) newCreatures.Add(NewEntity(a, creatures, Str(r["sku"]), id));
 						else if (type == "rune" && seenRunes.Add(id)) newRunes.Add(NewEntity(a, runes, Str(r["sku"]), id));
-						else if (type == "scVictory" || type == "scWave") Sc(profile, Int(r["quantity"]));
-						else if (type == "book") profile["books"] = Int(profile["books"]) + Int(r["quantity"]);
-						else if (type == "evolutionItem") Count(profile, "evolveItems", Str(r["sku"]), Int(r["quantity"]));
-						else if (type == "potion") Count(profile, "potions", Definitions("xpPotionsDefinitions").FirstOrDefault(d => d.GetValueOrDefault("type") == Str(r["size"]))?["sku"] ?? Str(r["size"]), Int(r["quantity"]));
+						else if (type == "xpVictory" || type == "xpWave") xp += Int(r["quantity"]);
+						else if (r != null) Credit(profile, type, Str(r["sku"] ?? r["size"]), Int(r["quantity"]));
 					}
-					// The battle's creatures (the team's ids) come back as they are; a sku not owned is captured.
-					if (name != "dungeon/instant")
-						foreach (JsonNode c in args["creatures"] as JsonArray ?? new JsonArray()) newCreatures.Add(Find(creatures, Str(c))?.DeepClone() ?? NewEntity(a, creatures, Str(c), null));
+					if (name == "dungeon/instant")
+					{
+						// The tickets were spent (PopupTickets); a plain sc reward sends no record (TProcessedRewardSC),
+						// so its part is the level's rewardsInstant sc times the tickets.
+						Credit(profile, "instantTicket", null, -Int(args["tickets"]));
+						Rewards(profile, Definition("difficultyLevelsDefinitions", Str(args["dungeonDifficultyLevel"])).GetValueOrDefault("rewardsInstant", string.Empty), Int(args["tickets"]), t => t == "sc");
+						JsonObject instant = Currencies(profile, "sc", "instantTicket");
+						instant["creatures"] = newCreatures;
+						instant["runes"] = newRunes;
+						return instant;
+					}
+					// The battle's creatures (the team's ids) come back as they are, each with its equal share of the
+					// victory and wave XP the loot popup's bars give it (UIRewardsHelper.getXPReward); a sku not owned is captured.
+					foreach (JsonNode c in team)
+					{
+						JsonObject mine = Find(creatures, Str(c));
+						if (mine != null) AddXp(mine, xp / team.Count);
+						newCreatures.Add(mine?.DeepClone() ?? NewEntity(a, creatures, Str(c), null));
+					}
 					return new JsonObject { ["creatures"] = newCreatures, ["runes"] = newRunes };
 				}
 				case "gatcha/chest":
@@ -412,10 +437,22 @@ namespace GameServer
 					JsonArray newRunes = new JsonArray();
 					foreach (JsonNode r in args["rewards"] as JsonArray ?? new JsonArray())
 						if (Str(r?["type"]) == "rune") newRunes.Add(NewEntity(a, runes, Str(r["sku"]), Str(r["id"])));
-					return new JsonObject { ["runes"] = newRunes };
+						else if (r != null) Credit(profile, Str(r["type"]), Str(r["sku"]), Int(r["quantity"]));
+					// A chest that is not free was bought at its size's scPrice (ScreenGatchaCreatureHolder.__buy); a free
+					// one is free again in 8 hours.
+					string size = Definition("gatchaItemDefinitions", Str(args["gatchaSKU"])).GetValueOrDefault("chestType", string.Empty);
+					JsonObject reply = Sc(profile, Bool(args["isFree"]) ? 0 : -Num(Definitions("gatchaChestPricesDefinitions").FirstOrDefault(d => d.GetValueOrDefault("size") == size) ?? new Dictionary<string, string>(), "scPrice"));
+					reply["runes"] = newRunes;
+					if (Bool(args["isFree"])) reply["freebies"] = Freebie(a, "gatchaItem", 8 * 3600000L);
+					return reply;
 				}
 				case "gatcha/stone":
-					return new JsonObject { ["creatures"] = new JsonArray(NewEntity(a, creatures, Str(args["creatureSKU"]), Str(args["creatureId"]))) };
+				{
+					JsonObject reply = new JsonObject { ["creatures"] = new JsonArray(NewEntity(a, creatures, Str(args["creatureSKU"]), Str(args["creatureId"]))) };
+					// A free stone is free again the next day.
+					if (Bool(args["isFree"])) reply["freebies"] = Freebie(a, "gatchaCreature", (long)(DateTime.Today.AddDays(1) - DateTime.Now).TotalMilliseconds);
+					return reply;
+				}
 				case "creature/favourite":
 				{
 					JsonObject c = Find(creatures, Str(args["id"]));
@@ -487,6 +524,9 @@ namespace GameServer
 					string sku = Str(args["sku"]);
 					int quantity = Int(args["quantity"]);
 					if (Int(profile["potions"]?[sku]) >= quantity) Count(profile, "potions", sku, -quantity);
+					// Their XP levels the creature up (PopupGodAltarLevelUp.__levelUpDone).
+					JsonObject c = Find(creatures, Str(args["creatureId"]));
+					if (c != null) AddXp(c, Num(Definition("xpPotionsDefinitions", sku), "xp") * quantity);
 					JsonObject reply = Sc(profile, -Num(Definition("xpPotionsDefinitions", sku), "sc") * quantity);
 					reply["potions"] = profile["potions"]?.DeepClone() ?? new JsonObject();
 					return reply;
@@ -513,20 +553,44 @@ namespace GameServer
 					Remove(runes, Str(args["id"]));
 					return Sc(profile, Num(sell, "sc"));
 				}
+				case "lottery/start":
+					// A play that is not free was paid with the lottery's hcToRetry (PopupLottery.__play).
+					if (!Bool(args["isFree"])) Credit(profile, "hc", null, -Num(Definition("dailyLotteryDefinitions", Str(args["lotterySku"])), "hcToRetry"));
+					break;
 				case "lottery/end":
+				{
 					// Energy won at the lottery is not credited by the client (UIRewardsHelper.getRewards,
 					// source dlo): it is sent as a gift letter of the inbox, credited when collected.
-					if (Str(args["reward"]) == "energy" && Int(args["amount"]) > 0)
+					if (Str(args["reward"]) != "energy") Credit(profile, Str(args["reward"]), null, Int(args["amount"]));
+					else if (Int(args["amount"]) > 0)
 					{
 						long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
 						a.Inbox.Add(new JsonObject { ["id"] = "gift#" + a.NextLetter++, ["src"] = "dlo", ["type"] = "energy", ["qty"] = Int(args["amount"]), ["creation"] = now, ["validUntil"] = now + 7L * 86400000 });
 					}
-					break;
+					// The lottery is free again the next day.
+					JsonObject reply = Currencies(profile, "sc", "hc");
+					reply["freebies"] = Freebie(a, "lottery", (long)(DateTime.Today.AddDays(1) - DateTime.Now).TotalMilliseconds);
+					return reply;
+				}
 				case "inbox/getall":
 					return new JsonObject { ["inbox"] = a.Inbox.DeepClone() };
 				case "inbox/collect":
+				{
+					// The letter's quantity of its type is credited (InboxTray.Letter.collect, source inb).
+					JsonObject letter = Find(a.Inbox, Str(args["id"]));
+					if (letter != null) Credit(profile, Str(letter["type"]), null, Int(letter["qty"]));
 					Remove(a.Inbox, Str(args["id"]));
 					break;
+				}
+				case "shop/purchase":
+				{
+					// The item's price was spent (ShopManager.inGameBuy) and its rewards are granted from the shop
+					// (ShopManager.applyRewards, source shp: no energy).
+					Dictionary<string, string> item = Definition("shopItemsDefinitions", Str(args["itemSku"]));
+					Credit(profile, item.GetValueOrDefault("priceType", string.Empty), null, -Num(item, "price"));
+					Rewards(profile, item.GetValueOrDefault("rewards", string.Empty), 1, t => t != "energy");
+					return Currencies(profile, "sc", "instantTicket");
+				}
 				case "pvp/defenders":
 					((JsonObject)u["pvpData"])["defenders"] = args["defenders"]?.DeepClone() ?? new JsonArray();
 					break;
@@ -555,6 +619,63 @@ namespace GameServer
 		{
 			if (profile[key] == null) profile[key] = new JsonObject();
 			profile[key][sku] = Int(profile[key][sku]) + change;
+		}
+
+		// Credits a reward of one of the client's types (IUIReward) as UIRewardsHelper.getRewards and the gatcha
+		// chest's rolls grant it: currencies, books, evolution items of the sku, potions of the size (the sku of
+		// "potion", else the type's: "smallPotion" ...).
+		private void Credit(JsonObject profile, string type, string sku, int quantity)
+		{
+			JsonObject currencies = (JsonObject)profile["currencies"];
+			if (type == "sc" || type == "scVictory" || type == "scWave") Sc(profile, quantity);
+			else if (type == "hc" || type == "energy" || type == "instantTicket") currencies[type] = Int(currencies[type]) + quantity;
+			else if (type == "book") profile["books"] = Int(profile["books"]) + quantity;
+			else if (type.EndsWith("volutionItem")) Count(profile, "evolveItems", sku, quantity);
+			else if (type.EndsWith("otion"))
+			{
+				string size = type == "potion" ? sku : type.Replace("Potion", string.Empty);
+				Count(profile, "potions", Definitions("xpPotionsDefinitions").FirstOrDefault(d => d.GetValueOrDefault("type") == size)?["sku"] ?? size, quantity);
+			}
+		}
+
+		// Credits, times times, the plain amounts of a reward string of the content ("type:amount[,probability]"
+		// between ';') whose type is taken, as UIRewardsHelper.getRewardsDict (E_BOTH) and getRewards grant them.
+		private void Rewards(JsonObject profile, string rewards, int times, Func<string, bool> taken)
+		{
+			foreach (string[] entry in rewards.Split(';').Select(e => e.Split(':')))
+			{
+				int amount;
+				if (entry.Length == 2 && taken(entry[0]) && int.TryParse(entry[1].Split(',')[0], out amount)) Credit(profile, entry[0], null, amount * times);
+			}
+		}
+
+		// The profile's currencies of these names, as the replies' checks read them.
+		private static JsonObject Currencies(JsonObject profile, params string[] names)
+		{
+			JsonObject reply = new JsonObject();
+			foreach (string n in names) reply[n] = Int(profile["currencies"][n]);
+			return reply;
+		}
+
+		// Starts a free offer's timer; gives {key: ms left} for the reply's "freebies".
+		private static JsonObject Freebie(Account a, string key, long ms)
+		{
+			a.FreeAt[key] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + ms;
+			return new JsonObject { [key] = ms };
+		}
+
+		// Adds XP as CreatureData.incXP does: the creature levels up while its XP reaches its level's end in its
+		// rank's column of xpNeededDefinitions (one definition a level), and stops at the rank's maxLevelByRank.
+		private void AddXp(JsonObject c, double xp)
+		{
+			int rank = c["rank"] == null ? Math.Max(1, Num(Definition("creaturesDefinitions", Str(c["sku"])), "rank")) : Int(c["rank"]);
+			int last = Num(Definition("rankUpConstantsDefinitions", "rank_" + rank), "maxLevelByRank"), level = Math.Max(1, Int(c["level"]));
+			List<int> ends = Definitions("xpNeededDefinitions").Take(last).Select(d => Num(d, "rank" + rank)).ToList();
+			if (level >= last) return;
+			xp += Dbl(c["xp"]);
+			while (level < last && xp >= ends.ElementAtOrDefault(level - 1)) level++;
+			c["level"] = level;
+			c["xp"] = level >= last ? Math.Min(xp, ends.ElementAtOrDefault(last - 2)) : xp;
 		}
 
 		// The definition with this sku of Resources/Content/<file>.xml (the first one for a null sku); empty when none.

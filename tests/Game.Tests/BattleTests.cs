@@ -85,10 +85,12 @@ public class BattleTests : IDisposable
 	}
 
 	// Job 9: each cleared wave brings the next with survivors healed by its incLifeAfterFinish %, and clearing the last
-	// one is a victory whose loot is rolled and sent with dungeon/end.
+	// one is a victory whose loot is rolled and sent with dungeon/end; a new login restores the team's XP won.
 	[Fact]
 	public void ClearedWavesAdvanceHealSurvivorsAndVictorySendsDungeonEnd()
 	{
+		GameBoot.LogIn();
+		GameBoot.Resync();
 		int log = GameBoot.Log.Length;
 		Scene scene = Play("level_1_1", "dl_1_1", false, true);
 		Assert.True(GameBoot.RunUntil(() => State(scene) == "E_WAIT_FOR_SELECTION", 20), State(scene));
@@ -110,6 +112,19 @@ public class BattleTests : IDisposable
 		Assert.Equal(1, scene.CurrentSceneConfig.Wave);
 		Assert.Contains("Percentage: 10</color>", GameBoot.LogSince(log));
 		Assert.Contains("\"action\":\"dungeon/end\",\"args\":{\"dungeonDifficultyLevel\":\"dl_1_1\"", GameBoot.LogSince(log));
+		// The loot popup's XP bars (PopupVictoryDefeatLootCreaureXP, whose prefab is not built) give each of the team
+		// its share of the XP won.
+		long share = 0, avatarXP = 0;
+		UIRewardsHelper.getXPReward((List<IProcessedReward>)GameBoot.Field(UnityEngine.Object.FindObjectOfType<PopupVictoryLoot>(), "mRewards"), ref share, ref avatarXP, scene.SelectedAllies.Count + 1);
+		Dictionary<string, CreatureData> shown = new Dictionary<string, CreatureData>();
+		foreach (string id in scene.SelectedAllies)
+		{
+			shown[id] = CreatureManager.Instance.get(id).clone();
+			shown[id].incXP(share);
+		}
+		GameBoot.Resync();
+		foreach (var c in shown)
+			Assert.Equal((c.Value.Level, c.Value.XP), (CreatureManager.Instance.get(c.Key).Level, CreatureManager.Instance.get(c.Key).XP));
 	}
 
 	// Element counters of the content (elementsDefinitions): attacker element -> defender element.

@@ -177,6 +177,12 @@ public class CreatureMetaTests
 		Pay(usage.SC * 2, () => ManagerGameFlow.getThis().addActionCreaturePotionConsume(id, potion, 2, () => done = true));
 		Assert.Equal(owned - 2, PotionsManager.Instance.countObtained(potion));
 		Replied(() => done, log);
+		// The popup's XP animation (PopupGodAltarLevelUp.__levelUpDone) gives the creature the potions' XP; a new
+		// login restores the level and XP it shows.
+		CreatureData shown = CreatureManager.Instance.get(id);
+		shown.incXP(usage.XP * 2);
+		GameBoot.Resync();
+		Assert.Equal((shown.Level, shown.XP), (CreatureManager.Instance.get(id).Level, CreatureManager.Instance.get(id).XP));
 		// The level-up popup's XP (PopupGodAltarLevelUp), on a copy: the stand-in does not keep creature XP.
 		CreatureData data = CreatureManager.Instance.get(id).clone();
 		float level = data.Level;

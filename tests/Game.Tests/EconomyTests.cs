@@ -23,11 +23,13 @@ public class EconomyTests
 		StoreManager.SharedInstance.onNativeEventStore("{\"EVENT_TYPE\":\"EventTypeStore\",\"EVENT_NAME\":\"" + name + "\"" + (paramsJson == null ? "" : ",\"EVENT_PARAMS\":" + paramsJson) + "}");
 	}
 
-	// Job 19: an item priced in hard currency: E_SPEND, the player confirms, shop/purchase, rewards granted.
+	// Job 19: an item priced in hard currency: E_SPEND, the player confirms, shop/purchase, rewards granted; a new
+	// login restores them.
 	[Fact]
 	public void InGamePurchaseSpendsThePriceAndGrantsTheItem()
 	{
 		GameBoot.LogIn();
+		GameBoot.Resync();
 		float hc = Profile.getCurrency(Currency.eType.E_HARD), sc = Profile.getCurrency(Currency.eType.E_SOFT);
 		int start = GameBoot.Log.Length;
 		ShopManager.Instance.buy(ShopManager.Instance.get("shop_sc_1"));
@@ -38,6 +40,8 @@ public class EconomyTests
 		Assert.Contains("\"action\":\"shop/purchase\",\"args\":{\"itemSku\":\"shop_sc_1\"}", GameBoot.LogSince(start));
 		Assert.Equal(hc - 10, Profile.getCurrency(Currency.eType.E_HARD));
 		Assert.Equal(sc + 1000, Profile.getCurrency(Currency.eType.E_SOFT));
+		GameBoot.Resync();
+		Assert.Equal((hc - 10, sc + 1000), (Profile.getCurrency(Currency.eType.E_HARD), Profile.getCurrency(Currency.eType.E_SOFT)));
 	}
 
 	// Job 19: a price the player cannot pay asks to go to the shop, spends nothing and buys nothing.
@@ -94,11 +98,12 @@ public class EconomyTests
 	}
 
 	// Job 20: the free small chest rolls five rows, adds the rolled runes (the server records the same
-	// ones) and starts the 8 hour timer.
+	// ones) and starts the 8 hour timer; a new login restores what it gave and the timer.
 	[Fact]
 	public void FreeChestGrantsItsRollsAndStartsTheTimer()
 	{
 		GameBoot.LogIn();
+		GameBoot.Resync();
 		FreebiesManager.Instance.setRemainingTime(FreebiesManager.eType.E_GATCHA_CHEST, 0);
 		int runes = RuneManager.Instance.CountObtained, start = GameBoot.Log.Length;
 		SimpleJSON.JSONArray rolled = null;
@@ -112,10 +117,16 @@ public class EconomyTests
 		Assert.Contains("\"action\":\"gatcha/chest\"", GameBoot.LogSince(start));
 		Assert.False(FreebiesManager.Instance.isFree(FreebiesManager.eType.E_GATCHA_CHEST));
 		Assert.InRange(FreebiesManager.Instance.getRemainingTime(FreebiesManager.eType.E_GATCHA_CHEST), 8 * 3600 - 60, 8 * 3600);
+		(float energy, int potions) = (Profile.getCurrency(Currency.eType.E_ENERGY), PotionsManager.Instance.CountObtained);
+		// The new login's device keeps no timer.
+		FreebiesManager.Instance.setRemainingTime(FreebiesManager.eType.E_GATCHA_CHEST, 0);
+		GameBoot.Resync();
+		Assert.Equal((energy, potions, runes + rolledRunes), (Profile.getCurrency(Currency.eType.E_ENERGY), PotionsManager.Instance.CountObtained, RuneManager.Instance.CountObtained));
+		Assert.InRange(FreebiesManager.Instance.getRemainingTime(FreebiesManager.eType.E_GATCHA_CHEST), 8 * 3600 - 60, 8 * 3600);
 	}
 
 	// Job 20: the free stone gives a creature of the stone's ranks under the id the screen took, and is
-	// free again only the next day.
+	// free again only the next day, after a new login too.
 	[Fact]
 	public void FreeStoneGivesACreature()
 	{
@@ -130,14 +141,20 @@ public class EconomyTests
 		Assert.Equal(creatures + 1, CreatureManager.Instance.CountObtained);
 		Assert.Contains("{\"id\":\"" + id + "\",\"sku\":\"" + sku + "\"}", GameBoot.Log);
 		Assert.False(FreebiesManager.Instance.isFree(FreebiesManager.eType.E_GATCHA_STONE));
+		long left = FreebiesManager.Instance.getRemainingTime(FreebiesManager.eType.E_GATCHA_STONE);
+		// The new login's device keeps no timer.
+		FreebiesManager.Instance.setRemainingTime(FreebiesManager.eType.E_GATCHA_STONE, 0);
+		GameBoot.Resync();
+		Assert.InRange(FreebiesManager.Instance.getRemainingTime(FreebiesManager.eType.E_GATCHA_STONE), left - 60, left + 60);
 	}
 
 	// Job 20: the lottery's free play starts a round; the prize sent with lottery/end is granted and the
-	// next play costs hard currency, asked for before anything is sent.
+	// next play costs hard currency, asked for before anything is sent; a new login restores the prize and timer.
 	[Fact]
 	public void LotteryFreePlayThenPrizeThenPaidPlay()
 	{
 		GameBoot.LogIn();
+		GameBoot.Resync();
 		FreebiesManager.Instance.setRemainingTime(FreebiesManager.eType.E_LOTTERY, 0);
 		GameObject popup = new GameObject("Lottery");
 		GameObject play = GameBoot.Child(GameBoot.Child(popup, "StartView", typeof(CanvasGroup)), "ButtonPlayFree", typeof(CanvasGroup), typeof(Button));
@@ -161,13 +178,21 @@ public class EconomyTests
 		Settle();
 		Assert.DoesNotContain("lottery/start", GameBoot.LogSince(start));
 		UnityEngine.Object.Destroy(popup);
+		long left = FreebiesManager.Instance.getRemainingTime(FreebiesManager.eType.E_LOTTERY);
+		// The new login's device keeps no timer.
+		FreebiesManager.Instance.setRemainingTime(FreebiesManager.eType.E_LOTTERY, 0);
+		GameBoot.Resync();
+		Assert.Equal(sc + 500, Profile.getCurrency(Currency.eType.E_SOFT));
+		Assert.InRange(FreebiesManager.Instance.getRemainingTime(FreebiesManager.eType.E_LOTTERY), left - 60, left + 60);
 	}
 
-	// Job 21: winning three dungeons completes "daily_win_3"; collecting it sends daily/grant.
+	// Job 21: winning three dungeons completes "daily_win_3"; collecting it sends daily/grant and grants its sc, which
+	// a new login restores.
 	[Fact]
 	public void DailyMissionProgressesAndIsCollected()
 	{
 		GameBoot.LogIn();
+		GameBoot.Resync();
 		IMission mission = MissionsManager.Instance.get("daily_win_3")[0];
 		MissionsManager.Instance.resetMissions();
 		for (int i = 0; i < 2; i++) MissionsManager.Instance.winPVE(IMission.eDungeonType.E_NORMAL, "region_1");
@@ -178,11 +203,20 @@ public class EconomyTests
 		GameObject row = new GameObject("Row");
 		GameObject collect = GameBoot.Child(row, "ButtonCollect", typeof(Button));
 		row.AddComponent<ScreenMissionsItemCompleted>().configure(mission);
+		// The row's Missions screen, which grants the rewards once the grant is answered (its tabs are not built).
+		GameObject screen = new GameObject("Missions");
+		GameBoot.SetField(screen.AddComponent<ScreenMissions>(), "mButtonGroup", new ButtonGroup(null, null));
+		GameBoot.Screens["Missions"] = screen;
+		float sc = Profile.getCurrency(Currency.eType.E_SOFT);
 		int start = GameBoot.Log.Length;
 		collect.GetComponent<Button>().onClick.Invoke();
 		Settle();
 		Assert.Contains("\"action\":\"daily/grant\",\"args\":{\"sku\":\"daily_win_3\"}", GameBoot.LogSince(start));
 		Assert.Contains("Removing action E_DAILY_GRANT", GameBoot.LogSince(start));
+		Assert.Equal(sc + 300, Profile.getCurrency(Currency.eType.E_SOFT));
+		GameBoot.Resync();
+		Assert.Equal(sc + 300, Profile.getCurrency(Currency.eType.E_SOFT));
+		ScreenManager.Instance.close(screen);
 		UnityEngine.Object.Destroy(row);
 	}
 

@@ -30,11 +30,12 @@ public class PvpSimEditorTests
 	}
 
 	// Job 14: two instant runs of a level spend 2 tickets and twice its energy, and dungeon/instant
-	// brings the rolled rewards (sc) to the reward popup.
+	// brings the rolled rewards (sc) to the reward popup; a new login restores the tickets and sc.
 	[Fact]
 	public void TicketsSkipSpendsTicketsAndEnergyAndGrantsRewards()
 	{
 		ManagerGameFlow flow = GameBoot.LogIn();
+		GameBoot.Resync();
 		PlayerProfile profile = PlayerProfile.Instance;
 		profile.setCurrency(Currency.eType.E_TICKETS, 3);
 		profile.setCurrency(Currency.eType.E_ENERGY, 30);
@@ -51,6 +52,8 @@ public class PvpSimEditorTests
 		// rewardsInstant "sc:150", rolled for both runs and granted when the action applies.
 		Assert.Equal(sc + 300, profile.getCurrency(Currency.eType.E_SOFT));
 		Assert.Contains(UIRewardsHelper.sTempRewards, r => r is TProcessedRewardSC);
+		GameBoot.Resync();
+		Assert.Equal((1f, sc + 300), (profile.getCurrency(Currency.eType.E_TICKETS), profile.getCurrency(Currency.eType.E_SOFT)));
 		UnityEngine.Object.Destroy(popup.gameObject);
 	}
 

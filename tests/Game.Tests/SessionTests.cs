@@ -159,12 +159,13 @@ public class SessionTests
 	}
 
 	// Job 22, 26: energy won at the lottery comes as an inbox gift (not credited at once); the inbox call
-	// fetches it and lights the inbox badge; collecting it from its row credits the energy, removes the
-	// letter on both sides and the badge goes off.
+	// fetches it and lights the inbox badge; collecting it from its row credits the energy (a new login
+	// restores it), removes the letter on both sides and the badge goes off.
 	[Fact]
 	public void LotteryEnergyGiftIsFetchedIntoTheInboxAndCollected()
 	{
 		ManagerGameFlow flow = GameBoot.LogIn();
+		GameBoot.Resync();
 		GameObject badge = new GameObject("InboxButton");
 		GameObject mark = GameBoot.Child(badge, "Notification", typeof(CanvasGroup));
 		mark.GetComponent<CanvasGroup>().alpha = 0f;
@@ -196,6 +197,9 @@ public class SessionTests
 			Assert.Equal(expected, PlayerProfile.Instance.getCurrency(Currency.eType.E_ENERGY));
 			UnityEngine.Object.Destroy(row);
 		}
+		float collected = PlayerProfile.Instance.getCurrency(Currency.eType.E_ENERGY);
+		GameBoot.Resync();
+		Assert.Equal(collected, PlayerProfile.Instance.getCurrency(Currency.eType.E_ENERGY));
 
 		InboxManager.Instance.Timer.needCallInbox();
 		Player.RunFrame(61f);
