@@ -178,6 +178,12 @@ public class CreatureMetaTests
 		Pay(usage.SC * 2, () => ManagerGameFlow.getThis().addActionCreaturePotionConsume(id, potion, 2, () => done = true));
 		Assert.Equal(owned - 2, PotionsManager.Instance.countObtained(potion));
 		Replied(() => done, log);
+		// The popup's XP animation (PopupGodAltarLevelUp.__levelUpDone) gives the creature the potions' XP; a new
+		// login restores the level and XP it shows.
+		CreatureData shown = CreatureManager.Instance.get(id);
+		shown.incXP(usage.XP * 2);
+		GameBoot.Resync();
+		Assert.Equal((shown.Level, shown.XP), (CreatureManager.Instance.get(id).Level, CreatureManager.Instance.get(id).XP));
 	}
 
 	// Job 15: XP levels a creature up level by level and stops at its rank's last level.
