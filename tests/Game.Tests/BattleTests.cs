@@ -90,7 +90,6 @@ public class BattleTests : IDisposable
 	public void ClearedWavesAdvanceHealSurvivorsAndVictorySendsDungeonEnd()
 	{
 		GameBoot.LogIn();
-		GameBoot.Resync();
 		int log = GameBoot.Log.Length;
 		Scene scene = Play("level_1_1", "dl_1_1", false, true);
 		Assert.True(GameBoot.RunUntil(() => State(scene) == "E_WAIT_FOR_SELECTION", 20), State(scene));

@@ -22,7 +22,6 @@ public class CreatureMetaTests
 	static int Start(string _rewards)
 	{
 		GameBoot.LogIn();
-		GameBoot.Resync();
 		int log = GameBoot.Log.Length;
 		Win(_rewards, 1);
 		return log;

@@ -29,7 +29,6 @@ public class EconomyTests
 	public void InGamePurchaseSpendsThePriceAndGrantsTheItem()
 	{
 		GameBoot.LogIn();
-		GameBoot.Resync();
 		float hc = Profile.getCurrency(Currency.eType.E_HARD), sc = Profile.getCurrency(Currency.eType.E_SOFT);
 		int start = GameBoot.Log.Length;
 		ShopManager.Instance.buy(ShopManager.Instance.get("shop_sc_1"));
@@ -103,7 +102,6 @@ public class EconomyTests
 	public void FreeChestGrantsItsRollsAndStartsTheTimer()
 	{
 		GameBoot.LogIn();
-		GameBoot.Resync();
 		FreebiesManager.Instance.setRemainingTime(FreebiesManager.eType.E_GATCHA_CHEST, 0);
 		int runes = RuneManager.Instance.CountObtained, start = GameBoot.Log.Length;
 		SimpleJSON.JSONArray rolled = null;
@@ -154,7 +152,6 @@ public class EconomyTests
 	public void LotteryFreePlayThenPrizeThenPaidPlay()
 	{
 		GameBoot.LogIn();
-		GameBoot.Resync();
 		FreebiesManager.Instance.setRemainingTime(FreebiesManager.eType.E_LOTTERY, 0);
 		GameObject popup = new GameObject("Lottery");
 		GameObject play = GameBoot.Child(GameBoot.Child(popup, "StartView", typeof(CanvasGroup)), "ButtonPlayFree", typeof(CanvasGroup), typeof(Button));
@@ -192,7 +189,6 @@ public class EconomyTests
 	public void DailyMissionProgressesAndIsCollected()
 	{
 		GameBoot.LogIn();
-		GameBoot.Resync();
 		IMission mission = MissionsManager.Instance.get("daily_win_3")[0];
 		MissionsManager.Instance.resetMissions();
 		for (int i = 0; i < 2; i++) MissionsManager.Instance.winPVE(IMission.eDungeonType.E_NORMAL, "region_1");

@@ -58,9 +58,9 @@ public static partial class GameBoot
 	// Runs frames for that long.
 	public static void RunFor(double seconds) { RunUntil(() => false, seconds); }
 
-	// Logs in and restores the universe the way the splash does (ScreenSplash: addActionLogin, done at
-	// E_LOGGED, then addActionUniverse), once per run; the Login blocker screen the flow opens with its first
-	// action is built as its prefab would be. Then runs until no action waits for its reply.
+	// Logs in the way the splash does (ScreenSplash: addActionLogin, done at E_LOGGED), once per run, and
+	// restores the universe (addActionUniverse), so each test starts from the server's state; the Login blocker
+	// screen the flow opens with its first action is built as its prefab would be.
 	public static ManagerGameFlow LogIn()
 	{
 		Ensure();
@@ -70,9 +70,8 @@ public static partial class GameBoot
 		{
 			flow.addActionLogin();
 			Assert.True(RunUntil(() => flow.IsLogged && flow.hasPendingActions(), 20), Log);
-			Resync();
 		}
-		Settle();
+		Resync();
 		return flow;
 	}
 

@@ -35,7 +35,6 @@ public class PvpSimEditorTests
 	public void TicketsSkipSpendsTicketsAndEnergyAndGrantsRewards()
 	{
 		ManagerGameFlow flow = GameBoot.LogIn();
-		GameBoot.Resync();
 		PlayerProfile profile = PlayerProfile.Instance;
 		profile.setCurrency(Currency.eType.E_TICKETS, 3);
 		profile.setCurrency(Currency.eType.E_ENERGY, 30);

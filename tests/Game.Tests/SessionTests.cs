@@ -166,7 +166,6 @@ public class SessionTests
 	public void LotteryEnergyGiftIsFetchedIntoTheInboxAndCollected()
 	{
 		ManagerGameFlow flow = GameBoot.LogIn();
-		GameBoot.Resync();
 		GameObject badge = new GameObject("InboxButton");
 		GameObject mark = GameBoot.Child(badge, "Notification", typeof(CanvasGroup));
 		mark.GetComponent<CanvasGroup>().alpha = 0f;
