@@ -340,6 +340,79 @@ public class AEEditorManager : MonoBehaviour
 	}
 
 	/// <summary>
+	/// Buttons of the main model selection menu: 0 actions list, 1 model settings, 2 model
+	/// decorations, 3 background scene selector. The first three need a model.
+	/// </summary>
+	public void onPressedMenuButton(int iIndex)
+	{
+		if (m_kCurrentlyEditingModel == null && iIndex != 3)
+		{
+			return;
+		}
+
+		ShowMenu("UI/AEMainModelSelectionMenu", false);
+
+		switch (iIndex)
+		{
+			case 0:
+				{
+					GameObject kMenu = ShowMenu("UI/AEActionsListMenu", true);
+					if (kMenu != null)
+					{
+						kMenu.GetComponent<AEActionsListMenuLogic>().DoubleCheckShowing(m_strCurrentlyEditingModelElement.Length == 0);
+					}
+					s_eEditorState = EEditorState.E_EDITOR_STATE_ACTIONS_LIST;
+					break;
+				}
+			case 1:
+				{
+					GameObject kMenu = ShowMenu("UI/AEEditModelMenu", true);
+					if (kMenu != null)
+					{
+						kMenu.GetComponent<AEEditModelMenuLogic>().DoubleCheckShowing();
+					}
+					s_eEditorState = EEditorState.E_EDITOR_STATE_EDIT_MODEL;
+					break;
+				}
+			case 2:
+				{
+					GameObject kMenu = ShowMenu("UI/AEEditModelDecorationsMenu", true);
+					if (kMenu != null)
+					{
+						kMenu.GetComponent<AEEditModelDecorationsMenuLogic>().DoubleCheckShowing();
+					}
+					s_eEditorState = EEditorState.E_EDITOR_STATE_EDIT_MODEL_DECORATIONS;
+					break;
+				}
+			case 3:
+				{
+					GameObject kMenu = ShowMenu("UI/AESceneSelectorMenu", true);
+					if (kMenu != null)
+					{
+						kMenu.GetComponent<AESceneSelectorMenuLogic>().DoubleCheckShowing();
+					}
+					s_eEditorState = EEditorState.E_EDITOR_STATE_SELECT_SCENE;
+					break;
+				}
+		}
+	}
+
+	private static GameObject ShowMenu(string strMenu, bool bShow)
+	{
+		GameObject kMenu = GameObject.Find(strMenu);
+		if (kMenu)
+		{
+			Canvas[] arrCanvas = kMenu.transform.GetComponentsInChildren<Canvas>();
+			for (int i = 0; i < arrCanvas.Length; ++i)
+			{
+				SetGUICollidersEnable(arrCanvas[i], bShow);
+				arrCanvas[i].enabled = bShow;
+			}
+		}
+		return kMenu;
+	}
+
+	/// <summary>
 	/// true: the model goes to the anchor used with a loaded background scene; false: back to the
 	/// editor's own stage.
 	/// </summary>

@@ -125,10 +125,18 @@ public class PvpSimEditorTests
 		GameBoot.Prime(model, prefab);
 		GameBoot.Prime(folder + "/AETestSpark", new GameObject("AETestSpark"));
 		AEEditorManager editor = new GameObject("AEEditorManager").AddComponent<AEEditorManager>();
+		GameObject ui = new GameObject("UI");
+		GameBoot.Child(GameBoot.Child(ui, "AEMainModelSelectionMenu"), "Canvas", typeof(Canvas));
+		Canvas listCanvas = GameBoot.Child(GameBoot.Child(ui, "AEActionsListMenu"), "Canvas", typeof(Canvas)).GetComponent<Canvas>();
+		listCanvas.enabled = false;
 		AnimatorManager played = null;
 		try
 		{
 			Assert.True(AEEditorManager.IsInActionsEditor());
+			// The main menu's actions list button is refused before a model is picked.
+			editor.onPressedMenuButton(0);
+			Assert.Equal(AEEditorManager.EEditorState.E_EDITOR_STATE_SELECT_MODEL, AEEditorManager.s_eEditorState);
+			Assert.False(listCanvas.enabled);
 			editor.SelectModel(model, data);
 			Assert.True(editor.m_kCurrentlyEventsControllerOverlay.m_bIsAEGameEventsController);
 			CharacterAction action = editor.m_kCurrentlyEditingActions.AddAction("Punch");
@@ -160,6 +168,7 @@ public class PvpSimEditorTests
 		finally
 		{
 			if (editor) UnityEngine.Object.DestroyImmediate(editor.gameObject);
+			UnityEngine.Object.DestroyImmediate(ui);
 			UnityEngine.Object.DestroyImmediate(editor.m_kPlayerAnchor);
 			editor.m_pRivals.ForEach(UnityEngine.Object.DestroyImmediate);
 			if (played != null) played.destroy();
