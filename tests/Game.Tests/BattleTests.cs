@@ -76,6 +76,15 @@ public class BattleTests : IDisposable
 		Assert.Contains(C(scene.Enemies, 0).CreatureSku, wave.Enemies);
 		// At the first turn that waits for them, the player taps Auto.
 		Assert.True(GameBoot.RunUntil(() => State(scene) == "E_WAIT_FOR_SELECTION", 20), State(scene));
+		// The fire ally's blaze (cast until its poison gets past the boss's resistance): one tick of the poison takes
+		// its amount times the boss's total life.
+		Creature fire = scene.Allies.Find(go => go.GetComponent<Creature>().Element == "fire").GetComponent<Creature>(), boss = C(scene.Enemies, 0);
+		UnityEngine.Random.InitState(7);
+		for (int i = 0; i < 10 && !boss.hasPoison(); i++) Cast(fire, 1, null, boss);
+		float life = boss.Life, poison = boss.getPoisonDamage();
+		Assert.Equal(fire.getSpellAt(1).SpellIngredients[1].Amount, poison);
+		boss.updateSpells();
+		Assert.Equal(life + poison * boss.TotalLife, boss.Life, 1);
 		UI.transform.Find("Auto").GetComponent<Button>().onClick.Invoke();
 		Assert.True(UI.AutoMode);
 		ManagerGameFlow flow = ManagerGameFlow.getThis();
