@@ -379,6 +379,8 @@ namespace GameServer
 					foreach (KeyValuePair<string, JsonNode> kv in args["avatar"] as JsonObject ?? new JsonObject()) avatar[kv.Key] = kv.Value?.DeepClone();
 					break;
 				case "avatar/sethouse":
+					// A house that is not the free first pick was paid with the prices' hcChangeHouse (ScreenAvatarSkillEdit.__changeHouse).
+					if (!Bool(args["initHouse"])) Credit(profile, "hc", null, -Num(Definition("avatarProgressionPricesDefinitions", null), "hcChangeHouse"));
 					avatar["magicHouse"] = Str(args["magicHouse"]);
 					break;
 				case "avatar/levelup":
@@ -538,6 +540,8 @@ namespace GameServer
 					// The upgrade's softCurrency for the rune's level and rarity is spent before the roll.
 					Dictionary<string, string> upgrade = Definitions("runeUpgradeDefinitions").FirstOrDefault(d => d.GetValueOrDefault("rarity") == RuneRarity(r) && Num(d, "level") == (r?["level"] == null ? 1 : Int(r["level"]))) ?? new Dictionary<string, string>();
 					if (r != null && Bool(args["success"])) r["level"] = (r["level"] == null ? 1 : Int(r["level"])) + 1;
+					// The secondary stat a success rolled (at levels 3, 6 ...) is kept with the rune's stats.
+					if (r != null && Bool(args["success"]) && args["statName"] != null) AddRuneStat(r, Str(args["statName"]), (float)Dbl(args["statValue"]));
 					return Sc(profile, -Num(upgrade, "softCurrency"));
 				}
 				case "creature/rune/destroy":
@@ -693,6 +697,34 @@ namespace GameServer
 		private string RuneRarity(JsonObject rune)
 		{
 			return rune == null ? string.Empty : Definition("runeDefinitions", Str(rune["sku"])).GetValueOrDefault("rarity", string.Empty);
+		}
+
+		// Adds a value to the rune's "stats" ({name: [values]}, as RuneManager.__addRune reads them). That loading
+		// replaces all of the rune's secondary stats, so the first value added comes after its definition's
+		// secondaryStats, each at its rank 1 value for the rarity (TRune).
+		private void AddRuneStat(JsonObject rune, string name, float value)
+		{
+			if (rune["stats"] == null)
+			{
+				rune["stats"] = new JsonObject();
+				foreach (string s in Definition("runeDefinitions", Str(rune["sku"])).GetValueOrDefault("secondaryStats", string.Empty).Split(',', StringSplitOptions.RemoveEmptyEntries))
+					AddRuneStat(rune, s, RuneStatAtRank1(s, RuneRarity(rune)));
+			}
+			if (rune["stats"][name] == null) rune["stats"][name] = new JsonArray();
+			((JsonArray)rune["stats"][name]).Add(value);
+		}
+
+		// The middle of a secondary stat's rank 1 range ("rarity:min,max;...") as TRuneSecondaryStat.getValueAtRankAndRarity
+		// (fast) takes it: the bounds are scaled by ten until both reach 1, and the middle is taken in whole numbers.
+		private float RuneStatAtRank1(string stat, string rarity)
+		{
+			string range = Definitions("runeSecondaryStatDefinitions").FirstOrDefault(d => d.GetValueOrDefault("statName") == stat)?.GetValueOrDefault("statValueRank1") ?? string.Empty;
+			string[] bounds = range.Split(';').Select(p => p.Split(':')).FirstOrDefault(p => p.Length == 2 && p[0] == rarity)?[1].Split(',') ?? new string[0];
+			if (bounds.Length != 2) return 0;
+			double min = Dbl(bounds[0]), max = Dbl(bounds[1]), m = min, M = max, mult = 1.0;
+			while ((m < 1.0 || M < 1.0) && m > 0 && M > 0) { mult *= 10.0; m *= 10.0; M *= 10.0; }
+			int low = (int)(min * mult);
+			return (float)((low + ((int)(max * mult) - low) / 2) / mult);
 		}
 
 		// Records a creature or rune under the client's id (or a new one) and returns {id, sku}.

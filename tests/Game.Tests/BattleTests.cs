@@ -262,22 +262,33 @@ public class BattleTests : IDisposable
 	public void AvatarHouseChangeSetsTheHouse()
 	{
 		ManagerGameFlow flow = GameBoot.LogIn();
-		int log = GameBoot.Log.Length;
-		int tab = MagicHouseManager.Instance.getMagicHouseAt(0).Sku == AvatarManager.Instance.HouseSku ? 1 : 0;
-		string house = MagicHouseManager.Instance.getMagicHouseAt(tab).Sku;
-		bool free = AvatarManager.Instance.HouseSku == string.Empty;
-		float hc = PlayerProfile.Instance.getCurrency(Currency.eType.E_HARD);
-		bool done = false;
-		if (free)
-			flow.addActionAvatarSetHouse(house, () => done = true);
-		else
+		// A new player's first pick is free, so the house is changed twice: the second change is paid, with hard
+		// currency won at a dungeon's end.
+		GameBoot.Run(() => flow.addActionDungeonEnd(string.Empty, 1, false, UIRewardsHelper.getRewardsDict("hc:" + AvatarManager.Instance.HCPerHouseChange, IUIReward.eVictoryType.E_WIN, 1, 1), new string[0], null));
+		GameBoot.LogIn();
+		for (int i = 0; i < 2; i++)
 		{
-			flow.changeState(ManagerGameFlow.eGameState.E_SPEND, () => flow.addActionAvatarSetHouse(house, () => done = true), Currency.nameEnumToStr(Currency.eType.E_HARD) + ":" + AvatarManager.Instance.HCPerHouseChange, "", "", "", "", "");
-			GameBoot.RunFor(0.2);
-			GameBoot.AnswerSpend(true);
+			int log = GameBoot.Log.Length;
+			int tab = MagicHouseManager.Instance.getMagicHouseAt(0).Sku == AvatarManager.Instance.HouseSku ? 1 : 0;
+			string house = MagicHouseManager.Instance.getMagicHouseAt(tab).Sku;
+			bool free = AvatarManager.Instance.HouseSku == string.Empty;
+			float hc = PlayerProfile.Instance.getCurrency(Currency.eType.E_HARD);
+			bool done = false;
+			if (free)
+				flow.addActionAvatarSetHouse(house, () => done = true);
+			else
+			{
+				flow.changeState(ManagerGameFlow.eGameState.E_SPEND, () => flow.addActionAvatarSetHouse(house, () => done = true), Currency.nameEnumToStr(Currency.eType.E_HARD) + ":" + AvatarManager.Instance.HCPerHouseChange, "", "", "", "", "");
+				GameBoot.RunFor(0.2);
+				GameBoot.AnswerSpend(true);
+			}
+			Assert.True(GameBoot.RunUntil(() => done && GameBoot.Log.IndexOf("\"action\":\"avatar/sethouse\",\"ares\"", log) >= 0, 20), GameBoot.LogSince(log));
+			Assert.Equal(house, AvatarManager.Instance.HouseSku);
+			Assert.Equal(free ? hc : hc - AvatarManager.Instance.HCPerHouseChange, PlayerProfile.Instance.getCurrency(Currency.eType.E_HARD));
 		}
-		Assert.True(GameBoot.RunUntil(() => done && GameBoot.Log.IndexOf("\"action\":\"avatar/sethouse\",\"ares\"", log) >= 0, 20), GameBoot.LogSince(log));
-		Assert.Equal(house, AvatarManager.Instance.HouseSku);
-		Assert.Equal(free ? hc : hc - AvatarManager.Instance.HCPerHouseChange, PlayerProfile.Instance.getCurrency(Currency.eType.E_HARD));
+		// A new login restores the house and the hard currency the game showed.
+		string kept = AvatarManager.Instance.HouseSku + ":" + PlayerProfile.Instance.getCurrency(Currency.eType.E_HARD);
+		GameBoot.LogIn();
+		Assert.Equal(kept, AvatarManager.Instance.HouseSku + ":" + PlayerProfile.Instance.getCurrency(Currency.eType.E_HARD));
 	}
 }

@@ -255,12 +255,13 @@ public class CreatureMetaTests
 	}
 
 	// Job 16: the runes screen's power-up button opens the RunePowerup popup (built as its prefab would be);
-	// each power up pays the upgrade's price, rolls on the client and raises the level on success, and the
-	// server agrees; short of soft currency it offers the shop and sends nothing. Close goes back to the runes.
+	// each power up pays the upgrade's price, rolls on the client and raises the level on success (from level 3 with
+	// a secondary stat), and the server agrees; short of soft currency it offers the shop and sends nothing. Close
+	// goes back to the runes, and a new login restores the rune and the soft currency.
 	[Fact]
 	public void RuneUpgradeOutcomeIsKept()
 	{
-		Start("scVictory:1000");
+		Start("scVictory:5000");
 		string rune = ((TProcessedRewardRune)Win("rune:pattern_runes_1", 1)[0]).ID.ToString();
 		ManagerGameFlow flow = ManagerGameFlow.getThis();
 		object state = GameBoot.Field(flow, "mState");
@@ -280,7 +281,7 @@ public class CreatureMetaTests
 		{
 			GameBoot.Call(screen.GetComponent<ScreenCharacterRunes>(), "__callbackWhenPowerup", rune);
 			GameObject popup = PopupManager.Instance.get("RunePowerup");
-			for (int i = 0; i < 2; i++)
+			while (RuneManager.Instance.getRune(rune).Level < 4)
 			{
 				RuneManager.TRune data = RuneManager.Instance.getRune(rune);
 				int level = data.Level, price = RuneManager.Instance.getRuneUpgradeAtLevelAndRarity(level, data.RaritySku).SC;
@@ -297,6 +298,9 @@ public class CreatureMetaTests
 				Assert.Equal(sc - price, PlayerProfile.Instance.getCurrency(Currency.eType.E_SOFT));
 			}
 			int levelBefore = RuneManager.Instance.getRune(rune).Level;
+			Func<string> stats = () => { RuneManager.TRune r = RuneManager.Instance.getRune(rune); return r.CountSecondaryStats + ":" + string.Join(";", r.getSecondaryStats().Select(s => s.Key + "=" + r.getSecStatValue(s.Key))); };
+			string statsBefore = stats();
+			Assert.Equal(RuneManager.Instance.getRune(rune).CountInitialSecondaryStats + 1, RuneManager.Instance.getRune(rune).CountSecondaryStats);
 			float scBefore = PlayerProfile.Instance.getCurrency(Currency.eType.E_SOFT);
 			PlayerProfile.Instance.setCurrency(Currency.eType.E_SOFT, 0);
 			int from = GameBoot.Log.Length;
@@ -308,9 +312,10 @@ public class CreatureMetaTests
 			PlayerProfile.Instance.setCurrency(Currency.eType.E_SOFT, scBefore);
 			popup.transform.Find("ButtonClose").GetComponent<Button>().onClick.Invoke();
 			Assert.Equal(ManagerGameFlow.eGameState.E_CHARACTER_MANAGEMENT_RUNES, GameBoot.Field(flow, "mState"));
-			GameBoot.Resync();
+			GameBoot.LogIn();
 			Assert.Equal(levelBefore, RuneManager.Instance.getRune(rune).Level);
 			Assert.Equal(scBefore, PlayerProfile.Instance.getCurrency(Currency.eType.E_SOFT));
+			Assert.Equal(statsBefore, stats());
 		}
 		finally
 		{
