@@ -594,6 +594,13 @@ namespace GameServer
 				case "pvp/defenders":
 					((JsonObject)u["pvpData"])["defenders"] = args["defenders"]?.DeepClone() ?? new JsonArray();
 					break;
+				case "pvp/battle/end":
+					// Against the player's own defence nothing is won (ManagerGameFlowActionGameActionPVPBattleEnd); else the
+					// sku's victory or defeat rewards are granted as the loot popups grant them (PopupVictoryLootPVP,
+					// PopupDefeatLootPVP: E_BOTH).
+					if (Bool(args["versusMe"])) break;
+					Rewards(profile, Definition("pvpBattleRewardDefinitions", Str(args["sku"])).GetValueOrDefault(Bool(args["success"]) ? "rewardVictory" : "rewardDefeat", string.Empty), 1, t => true);
+					return Currencies(profile, "sc", "rankingPoint", "reputationPoint");
 				case "pvp/info":
 				{
 					Account other;
@@ -628,7 +635,7 @@ namespace GameServer
 		{
 			JsonObject currencies = (JsonObject)profile["currencies"];
 			if (type == "sc" || type == "scVictory" || type == "scWave") Sc(profile, quantity);
-			else if (type == "hc" || type == "energy" || type == "instantTicket") currencies[type] = Int(currencies[type]) + quantity;
+			else if (type == "hc" || type == "energy" || type == "instantTicket" || type == "rankingPoint" || type == "reputationPoint") currencies[type] = Int(currencies[type]) + quantity;
 			else if (type == "book") profile["books"] = Int(profile["books"]) + quantity;
 			else if (type.EndsWith("volutionItem")) Count(profile, "evolveItems", sku, quantity);
 			else if (type.EndsWith("otion"))

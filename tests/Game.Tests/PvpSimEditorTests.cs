@@ -195,7 +195,7 @@ public class PvpSimEditorTests
 
 	// Job 12: the PVP main screen starts matchmaking and shows the defense tab; a creature tapped into
 	// a holder is saved as defender on the server, and the versus-me selection gets the player's own
-	// team as the enemy; its battle runs from pvp/battle/start to pvp/battle/end.
+	// team as the enemy; its battle runs from pvp/battle/start to pvp/battle/end, whose win the server keeps.
 	[Fact]
 	public void PvpDefenseIsSavedAndVersusMeGetsOwnTeamAsEnemy()
 	{
@@ -240,6 +240,7 @@ public class PvpSimEditorTests
 		GameBoot.SetField(holder.GetComponent<CreatureHolder>(), "mWithStats", true);
 		GameBoot.SetField(holder.GetComponent<CreatureHolder>(), "mSku", id);
 		GameBoot.SetField(selection.GetComponent<ScreenCharacterSelectionPVP>(), "mGOHolders", new List<GameObject> { holder });
+		float sc = PlayerProfile.Instance.getCurrency(Currency.eType.E_SOFT);
 		GameBoot.StartBattleWorld(true);
 		GameBoot.Prime("UI/Popups/PopupVictoryLootPVP", new GameObject("PopupVictoryLootPVP", typeof(PopupVictoryLootPVP)));
 		object state = GameBoot.Field(flow, "mState");
@@ -252,6 +253,10 @@ public class PvpSimEditorTests
 			Assert.True(GameBoot.RunUntil(() => ScreenManager.Instance.exists("UI") && (scene = ScreenManager.Instance.enqueue("UI").GetComponent<ScreenUI>().GameScene) != null && scene.Allies.Count > 0, 20), GameBoot.LogSince(log));
 			Assert.Contains("\"action\":\"pvp/battle/start\",\"args\":{\"versusMe\":true", GameBoot.LogSince(log));
 			Assert.Equal(PVPManager.LEVEL_SKU, scene.CurrentSceneConfig.LevelSku);
+			// Its end is reported as a battle against another player (the flags of a Start not of the test), whose
+			// win grants pvp_rewards' sc:200.
+			GameBoot.SetField(scene, "mIsPVPAutoBattle", false);
+			GameBoot.SetField(scene, "mIsPVPBattle", true);
 			// At the first turn that waits for them, the player taps Auto.
 			Assert.True(GameBoot.RunUntil(() => GameBoot.Field(scene, "_mCurrentState").ToString() == "E_WAIT_FOR_SELECTION", 20), GameBoot.LogSince(log));
 			ScreenManager.Instance.enqueue("UI").transform.Find("Auto").GetComponent<Button>().onClick.Invoke();
@@ -265,6 +270,7 @@ public class PvpSimEditorTests
 				return GameBoot.Log.IndexOf("\"action\":\"pvp/battle/end\",\"ares\"", log) >= 0 && flow.hasPendingActions();
 			}, 60), GameBoot.LogSince(log));
 			Assert.Equal(ManagerGameFlow.eGameState.E_VICTORY, GameBoot.Field(flow, "mState"));
+			Assert.Equal(sc + 200, PlayerProfile.Instance.getCurrency(Currency.eType.E_SOFT));
 		}
 		finally
 		{
@@ -275,6 +281,9 @@ public class PvpSimEditorTests
 			UnityEngine.Object.Destroy(screen.gameObject);
 			UnityEngine.Object.Destroy(card.gameObject);
 		}
+		// The server kept it: a new login shows the sc the game showed.
+		GameBoot.LogIn();
+		Assert.Equal(sc + 200, PlayerProfile.Instance.getCurrency(Currency.eType.E_SOFT));
 	}
 
 	// The balancing popup as its prefab holds it.
