@@ -1049,7 +1049,7 @@ public class GatchaManager : IContentManager {
 		if( definedEnergyItems != null ) {
 			foreach( KeyValuePair<string, DefinitionNode> kvp in definedEnergyItems ) {
 				if( kvp.Value.Has("quantity10") && kvp.Value.Has("quantity20") && kvp.Value.Has("quantity30") ) {
-					this.mEnergies.Add( kvp.Key, new TEnergyProbability( (float)kvp.Value.GetAsInt("quantity10", 0), (float)kvp.Value.GetAsInt("quantity20", 0), (float)kvp.Value.GetAsInt("quantity30", 0) ) );
+					this.mEnergies.Add( kvp.Key, new TEnergyProbability( kvp.Value.GetAsFloat("quantity10", 0f), kvp.Value.GetAsFloat("quantity20", 0f), kvp.Value.GetAsFloat("quantity30", 0f) ) );
 				}
 			}
 		}

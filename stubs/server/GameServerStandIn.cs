@@ -611,6 +611,12 @@ namespace GameServer
 					if (!mByUid.TryGetValue(Str(args["userId"]), out other)) break;
 					JsonObject o = (JsonObject)other.Universe.DeepClone(), enemy = new JsonObject { ["userId"] = other.Uid };
 					foreach (string key in new[] { "name", "creatures", "runes", "avatar", "profile", "pvpData" }) enemy[key] = o[key]?.DeepClone();
+					// The client fights every creature sent (TPVPEnemyInfo, SceneConfig.setUp), and the arena places 1 to 5
+					// (SceneManager.__setEnemiesAnchors): the defence team with its runes, or without one the first five.
+					List<string> team = (o["pvpData"]?["defenders"] as JsonArray ?? new JsonArray()).Select(Str).ToList();
+					List<JsonNode> fighters = ((JsonArray)o["creatures"]).Where(c => team.Count == 0 || team.Contains(Str(c["id"]))).Take(5).ToList();
+					enemy["creatures"] = new JsonArray(fighters.Select(c => c.DeepClone()).ToArray());
+					enemy["runes"] = new JsonArray(((JsonArray)o["runes"]).Where(r => fighters.Any(c => Str(c["id"]) == Str(r["creature"]))).Select(r => r.DeepClone()).ToArray());
 					return enemy;
 				}
 			}

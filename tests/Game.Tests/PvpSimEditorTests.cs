@@ -203,12 +203,19 @@ public class PvpSimEditorTests
 	}
 
 	// Job 12: the PVP main screen starts matchmaking and shows the defense tab; a creature tapped into
-	// a holder is saved as defender on the server, and the versus-me selection gets the player's own
-	// team as the enemy; its battle runs from pvp/battle/start to pvp/battle/end, whose win the server keeps.
+	// a holder is saved as defender on the server, and the selection of a battle against another player
+	// gets that defence as the enemy; its battle runs from pvp/battle/start to pvp/battle/end, whose win
+	// (pvp_rewards' sc:200) the server keeps.
 	[Fact]
 	public void PvpDefenseIsSavedAndVersusMeGetsOwnTeamAsEnemy()
 	{
 		ManagerGameFlow flow = GameBoot.LogIn();
+		// A player of six creatures or more, more than the arena places (the stones give them).
+		while (CreatureManager.Instance.CountObtained < 6)
+		{
+			flow.addActionGatchaStone(IDManager.Instance.generateNewID(IDManager.eKeyType.E_CREATURES).ToString(), "stone_small", false, false, (i, s) => CreatureManager.Instance.addCreature(i, s));
+			GameBoot.Settle();
+		}
 		ScreenPVPMain screen = PvpMainScreen();
 		Assert.True(GameBoot.RunUntil(() => (ManagerConfigurePVPBattle.eStatus)GameBoot.Field(ManagerConfigurePVPBattle.getThis(), "mStatus") == ManagerConfigurePVPBattle.eStatus.E_FINISHED, 20), GameBoot.Log);
 		Assert.Equal(1f, Find(screen, "SetDefense").GetComponent<CanvasGroup>().alpha);
@@ -233,14 +240,14 @@ public class PvpSimEditorTests
 		Assert.True(GameBoot.RunUntil(() => flow.hasPendingActions() && PVPManager.Instance.DefenseCreatures.Count > 0, 20), GameBoot.Log);
 		Assert.Equal(new[] { id }, PVPManager.Instance.DefenseCreatures);
 
-		// "Test defense" opens the versus-me selection, which asks the server for the player's own
-		// PVP data as the enemy's: the same creatures and defenders.
+		// The selection of a battle against another player asks the server for the PVP data the enemy
+		// is made of (the player's own, as the screen asks it): the defence team, not all creatures.
 		GameObject selection = new GameObject("CharacterSelectionPVP");
 		GameBoot.Child(selection, "Start", typeof(Button));
 		GameBoot.Child(selection, "Auto", typeof(Button));
-		selection.AddComponent<ScreenCharacterSelectionPVP>().configure(true.ToString());
+		selection.AddComponent<ScreenCharacterSelectionPVP>().configure(false.ToString());
 		Assert.True(GameBoot.RunUntil(() => flow.hasPendingActions() && PVPManager.Instance.EnemyInfo != null, 20), GameBoot.Log);
-		Assert.Equal(CreatureManager.Instance.ObtainedSkus, PVPManager.Instance.EnemyInfo.Enemies.Keys);
+		Assert.Equal(new[] { id }, PVPManager.Instance.EnemyInfo.Enemies.Keys);
 
 		// With the creature in a holder (as its setUp leaves it), Start sends pvp/battle/start and its reply starts the
 		// battle on the PVP level against the defenders; fought (the enemies kept at 1 life) to the victory, whose loot
@@ -260,12 +267,8 @@ public class PvpSimEditorTests
 			Find(selection.GetComponent<ScreenCharacterSelectionPVP>(), "Start").GetComponent<Button>().onClick.Invoke();
 			Scene scene = null;
 			Assert.True(GameBoot.RunUntil(() => ScreenManager.Instance.exists("UI") && (scene = ScreenManager.Instance.enqueue("UI").GetComponent<ScreenUI>().GameScene) != null && scene.Allies.Count > 0, 20), GameBoot.LogSince(log));
-			Assert.Contains("\"action\":\"pvp/battle/start\",\"args\":{\"versusMe\":true", GameBoot.LogSince(log));
+			Assert.Contains("\"action\":\"pvp/battle/start\",\"args\":{\"versusMe\":false", GameBoot.LogSince(log));
 			Assert.Equal(PVPManager.LEVEL_SKU, scene.CurrentSceneConfig.LevelSku);
-			// Its end is reported as a battle against another player (the flags of a Start not of the test), whose
-			// win grants pvp_rewards' sc:200.
-			GameBoot.SetField(scene, "mIsPVPAutoBattle", false);
-			GameBoot.SetField(scene, "mIsPVPBattle", true);
 			// At the first turn that waits for them, the player taps Auto.
 			Assert.True(GameBoot.RunUntil(() => GameBoot.Field(scene, "_mCurrentState").ToString() == "E_WAIT_FOR_SELECTION", 20), GameBoot.LogSince(log));
 			ScreenManager.Instance.enqueue("UI").transform.Find("Auto").GetComponent<Button>().onClick.Invoke();
