@@ -610,7 +610,7 @@ namespace GameServer
 					Account other;
 					if (!mByUid.TryGetValue(Str(args["userId"]), out other)) break;
 					JsonObject o = (JsonObject)other.Universe.DeepClone(), enemy = new JsonObject { ["userId"] = other.Uid };
-					foreach (string key in new[] { "name", "creatures", "runes", "avatar", "profile", "pvpData" }) enemy[key] = o[key]?.DeepClone();
+					foreach (string key in new[] { "name", "avatar", "profile", "pvpData" }) enemy[key] = o[key]?.DeepClone();
 					// The client fights every creature sent (TPVPEnemyInfo, SceneConfig.setUp), and the arena places 1 to 5
 					// (SceneManager.__setEnemiesAnchors): the defence team with its runes, or without one the first five.
 					List<string> team = (o["pvpData"]?["defenders"] as JsonArray ?? new JsonArray()).Select(Str).ToList();
