@@ -660,7 +660,7 @@ public class AEActionsListMenuLogic : MonoBehaviour
             case 2:
                 {
                     //Delete Action
-                    DeleteActionInList(m_strCurrentTextFieldActionName);
+                    DeleteActionInList(m_strCurrentSelectedActionName);
 
                     break;
                 }
