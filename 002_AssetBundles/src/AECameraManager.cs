@@ -38,8 +38,8 @@ public class AECameraManager : MonoBehaviour
 
     public void Initialise()
     {
-        // The flag is static, so only the first instance ever runs setup; later calls, including
-        // the one after lazy creation, do nothing.
+        // The flag is static and is cleared when the instance is destroyed, so each instance runs
+        // setup once; later calls, including the one after lazy creation, do nothing.
         if (!s_bInitialised)
         {
             GameObject pSceneCamerasObject = GameObject.Find("Scene Cameras");
@@ -295,6 +295,15 @@ public class AECameraManager : MonoBehaviour
     void Start()
 	{
 	}
+
+
+    void OnDestroy()
+    {
+        if (s_pInstance == this)
+        {
+            s_bInitialised = false;
+        }
+    }
 
 
 	void Update()
