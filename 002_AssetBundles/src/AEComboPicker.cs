@@ -175,6 +175,8 @@ public class AEComboPicker : MonoBehaviour
 			}
 		}
 		m_fCurrentScrollBarHeight = 0.0f;
+		m_iCurrentColumn = 0;
+		m_strLastItemSeparator = string.Empty;
 	}
 
 	public int GetCount() {
