@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using SimpleJSON;
 
@@ -111,11 +112,10 @@ public class DecorationBehaviourFaceToCamera : IDecorationBehaviour
         if (pivotValues != null && pivotValues.Length > 0)
         {
             string[] pivotValueSplited = pivotValues.Split(',');
-            // Pivot Position must hold three comma-separated numbers. float.Parse follows the
-            // current culture's decimal separator.
-            m_kPivotPosition.x = float.Parse(pivotValueSplited[0]);
-            m_kPivotPosition.y = float.Parse(pivotValueSplited[1]);
-            m_kPivotPosition.z = float.Parse(pivotValueSplited[2]);
+            // Pivot Position must hold three comma-separated numbers with a '.' decimal point.
+            m_kPivotPosition.x = float.Parse(pivotValueSplited[0], CultureInfo.InvariantCulture);
+            m_kPivotPosition.y = float.Parse(pivotValueSplited[1], CultureInfo.InvariantCulture);
+            m_kPivotPosition.z = float.Parse(pivotValueSplited[2], CultureInfo.InvariantCulture);
         }
         else
         {
@@ -250,7 +250,7 @@ public class DecorationBehaviourFaceToCamera : IDecorationBehaviour
 
                 // Radius is a fraction of the footprint. Radius 0.5 with a footprint of 2 moves
                 // the decoration 1 unit toward the camera.
-                m_kNewPosition = kDir * m_fRadius * m_fRadiusSize;
+                m_kNewPosition += kDir * m_fRadius * m_fRadiusSize;
 
                 m_kDecorationGO.transform.position += m_kNewPosition;
             }
@@ -333,9 +333,9 @@ public class DecorationBehaviourOrbit : IDecorationBehaviour
         if (pivotValues != null && pivotValues.Length > 0)
         {
             string[] pivotValueSplited = pivotValues.Split(',');
-            m_kPivotPosition.x = float.Parse(pivotValueSplited[0]);
-            m_kPivotPosition.y = float.Parse(pivotValueSplited[1]);
-            m_kPivotPosition.z = float.Parse(pivotValueSplited[2]);
+            m_kPivotPosition.x = float.Parse(pivotValueSplited[0], CultureInfo.InvariantCulture);
+            m_kPivotPosition.y = float.Parse(pivotValueSplited[1], CultureInfo.InvariantCulture);
+            m_kPivotPosition.z = float.Parse(pivotValueSplited[2], CultureInfo.InvariantCulture);
         }
         else
         {
@@ -496,9 +496,9 @@ public class DecorationBehaviourStatic : IDecorationBehaviour
         if (pivotValues != null && pivotValues.Length > 0)
         {
             string[] pivotValueSplited = pivotValues.Split(',');
-            m_kPivotPosition.x = float.Parse(pivotValueSplited[0]);
-            m_kPivotPosition.y = float.Parse(pivotValueSplited[1]);
-            m_kPivotPosition.z = float.Parse(pivotValueSplited[2]);
+            m_kPivotPosition.x = float.Parse(pivotValueSplited[0], CultureInfo.InvariantCulture);
+            m_kPivotPosition.y = float.Parse(pivotValueSplited[1], CultureInfo.InvariantCulture);
+            m_kPivotPosition.z = float.Parse(pivotValueSplited[2], CultureInfo.InvariantCulture);
         }
         else
         {
