@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using System;
 using System.Collections;
+using System.Globalization;
 using SimpleJSON;
 
 /// <summary>
@@ -512,9 +513,9 @@ public class AEEditDecorationMenuLogic : MonoBehaviour {
             {
                 m_strCurrentDecorationPosition = (string)kObj["Pivot Position"];
                 string[] strValues = m_strCurrentDecorationPosition.Split(',');
-                AE3DAxis.s_kGlobalPosition.x = float.Parse(strValues[0]);
-                AE3DAxis.s_kGlobalPosition.y = float.Parse(strValues[1]);
-                AE3DAxis.s_kGlobalPosition.z = float.Parse(strValues[2]);
+                AE3DAxis.s_kGlobalPosition.x = float.Parse(strValues[0], CultureInfo.InvariantCulture);
+                AE3DAxis.s_kGlobalPosition.y = float.Parse(strValues[1], CultureInfo.InvariantCulture);
+                AE3DAxis.s_kGlobalPosition.z = float.Parse(strValues[2], CultureInfo.InvariantCulture);
             }
 
             for (int i = 0; i < m_kParamsGO.Length; ++i)
@@ -674,9 +675,9 @@ public class AEEditDecorationMenuLogic : MonoBehaviour {
                 string strValues = string.Empty;
                 // The pivot is saved as "x,y,z" with three decimals, e.g. (1,0.5,-2) becomes
                 // "1.000,0.500,-2.000". SetCurrentDecorationEditingIdx splits it back on commas.
-                strValues += AE3DAxis.s_kGlobalPosition.x.ToString("F3") + ",";
-                strValues += AE3DAxis.s_kGlobalPosition.y.ToString("F3") + ",";
-                strValues += AE3DAxis.s_kGlobalPosition.z.ToString("F3");
+                strValues += AE3DAxis.s_kGlobalPosition.x.ToString("F3", CultureInfo.InvariantCulture) + ",";
+                strValues += AE3DAxis.s_kGlobalPosition.y.ToString("F3", CultureInfo.InvariantCulture) + ",";
+                strValues += AE3DAxis.s_kGlobalPosition.z.ToString("F3", CultureInfo.InvariantCulture);
                 m_strCurrentDecorationPosition = strValues;
                 CheckCurrentDecorationChanges();
                 AE3DAxis.s_b3DAxisHasChanged = false;
