@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 /// <summary>
 /// Timeline effect that drives the scene camera for one event, either from a named clip on the
@@ -102,7 +103,7 @@ public readonly Vector3 c_kDefaultProportionsSize = new Vector3(42.7f, 20.8f, 85
 		{
 			// Expects "x,y,z"; fewer than three parts or a non-numeric part throws here.
 			string[] astrCameraInitPos = strCameraInitPos.Split( new char[] { ',' } );
-			m_kCameraInitPos = new Vector3( float.Parse(astrCameraInitPos[0]), float.Parse(astrCameraInitPos[1]), float.Parse(astrCameraInitPos[2]) );
+			m_kCameraInitPos = new Vector3( float.Parse(astrCameraInitPos[0], CultureInfo.InvariantCulture), float.Parse(astrCameraInitPos[1], CultureInfo.InvariantCulture), float.Parse(astrCameraInitPos[2], CultureInfo.InvariantCulture) );
 		}
 		else
 		{
@@ -359,7 +360,7 @@ public readonly Vector3 c_kDefaultProportionsSize = new Vector3(42.7f, 20.8f, 85
 									strCameraOffsetTransformInitPos = "0.0,0.0,0.0";
 								}
 								string[] astrCameraOffsetTransformInitPos = strCameraOffsetTransformInitPos.Split( new char[] { ',' } );
-								m_kInterpolateInitPosition = new Vector3( float.Parse(astrCameraOffsetTransformInitPos[0]), float.Parse(astrCameraOffsetTransformInitPos[1]), float.Parse(astrCameraOffsetTransformInitPos[2]) );
+								m_kInterpolateInitPosition = new Vector3( float.Parse(astrCameraOffsetTransformInitPos[0], CultureInfo.InvariantCulture), float.Parse(astrCameraOffsetTransformInitPos[1], CultureInfo.InvariantCulture), float.Parse(astrCameraOffsetTransformInitPos[2], CultureInfo.InvariantCulture) );
 
 								string strCameraOffsetTransformInitRot = (string)m_kEventJSONData[ "CameraOffsetTransformInitRot" ];
 								if (strCameraOffsetTransformInitRot==null || (strCameraOffsetTransformInitRot!=null && strCameraOffsetTransformInitRot.Length == 0))
@@ -367,7 +368,7 @@ public readonly Vector3 c_kDefaultProportionsSize = new Vector3(42.7f, 20.8f, 85
 									strCameraOffsetTransformInitRot = "0.0,270.0,0.0";
 								}
 								string[] astrCameraOffsetTransformInitRot = strCameraOffsetTransformInitRot.Split( new char[] { ',' } );
-								m_kInterpolateInitRotation = Quaternion.Euler( new Vector3( float.Parse(astrCameraOffsetTransformInitRot[0]), float.Parse(astrCameraOffsetTransformInitRot[1]), float.Parse(astrCameraOffsetTransformInitRot[2]) ) );
+								m_kInterpolateInitRotation = Quaternion.Euler( new Vector3( float.Parse(astrCameraOffsetTransformInitRot[0], CultureInfo.InvariantCulture), float.Parse(astrCameraOffsetTransformInitRot[1], CultureInfo.InvariantCulture), float.Parse(astrCameraOffsetTransformInitRot[2], CultureInfo.InvariantCulture) ) );
 
 								string strCameraOffsetTransformEndPos = (string)m_kEventJSONData[ "CameraOffsetTransformEndPos" ];
 								if (strCameraOffsetTransformEndPos==null || (strCameraOffsetTransformEndPos!=null && strCameraOffsetTransformEndPos.Length == 0))
@@ -375,7 +376,7 @@ public readonly Vector3 c_kDefaultProportionsSize = new Vector3(42.7f, 20.8f, 85
 									strCameraOffsetTransformEndPos = "0.0,0.0,0.0";
 								}
 								string[] astrCameraOffsetTransformEndPos = strCameraOffsetTransformEndPos.Split( new char[] { ',' } );
-								m_kInterpolateEndPosition = new Vector3( float.Parse(astrCameraOffsetTransformEndPos[0]), float.Parse(astrCameraOffsetTransformEndPos[1]), float.Parse(astrCameraOffsetTransformEndPos[2]) );
+								m_kInterpolateEndPosition = new Vector3( float.Parse(astrCameraOffsetTransformEndPos[0], CultureInfo.InvariantCulture), float.Parse(astrCameraOffsetTransformEndPos[1], CultureInfo.InvariantCulture), float.Parse(astrCameraOffsetTransformEndPos[2], CultureInfo.InvariantCulture) );
 
 								string strCameraOffsetTransformEndRot = (string)m_kEventJSONData[ "CameraOffsetTransformEndRot" ];
 								if (strCameraOffsetTransformEndRot==null || (strCameraOffsetTransformEndRot!=null && strCameraOffsetTransformEndRot.Length == 0))
@@ -383,7 +384,7 @@ public readonly Vector3 c_kDefaultProportionsSize = new Vector3(42.7f, 20.8f, 85
 									strCameraOffsetTransformEndRot = "0.0,270.0,0.0";
 								}
 								string[] astrCameraOffsetTransformEndRot = strCameraOffsetTransformEndRot.Split( new char[] { ',' } );
-								m_kInterpolateEndRotation = Quaternion.Euler( new Vector3( float.Parse(astrCameraOffsetTransformEndRot[0]), float.Parse(astrCameraOffsetTransformEndRot[1]), float.Parse(astrCameraOffsetTransformEndRot[2]) ) );
+								m_kInterpolateEndRotation = Quaternion.Euler( new Vector3( float.Parse(astrCameraOffsetTransformEndRot[0], CultureInfo.InvariantCulture), float.Parse(astrCameraOffsetTransformEndRot[1], CultureInfo.InvariantCulture), float.Parse(astrCameraOffsetTransformEndRot[2], CultureInfo.InvariantCulture) ) );
 
 								// Overwrites the local position and rotation set at attach time
 								// with the configured start offset.
