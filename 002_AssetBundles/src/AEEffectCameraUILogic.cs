@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 public class AEEffectCameraUILogic : IAEEffectUILogic
@@ -385,7 +386,7 @@ public class AEEffectCameraUILogic : IAEEffectUILogic
                 // Each stored value must hold exactly three comma-separated numbers. Fewer parts
                 // throw an IndexOutOfRangeException, and non-numeric text throws from float.Parse.
                 string[] strXSplit = strX.Split(',');
-                Vector3 vPos = new Vector3(float.Parse(strXSplit[0]), float.Parse(strXSplit[1]), float.Parse(strXSplit[2]));
+                Vector3 vPos = new Vector3(float.Parse(strXSplit[0], CultureInfo.InvariantCulture), float.Parse(strXSplit[1], CultureInfo.InvariantCulture), float.Parse(strXSplit[2], CultureInfo.InvariantCulture));
 
                 string strR = (string)AEEditorManager.SharedInstance.m_kCurrentlyEditingTimeLineEvent.m_kEventJSONData["CameraOffsetTransformInitRot"];
                 if (strR == null || strR.Length == 0)
@@ -395,7 +396,7 @@ public class AEEffectCameraUILogic : IAEEffectUILogic
                     strR = "0.0,270.0,0.0";
                 }
                 string[] strRSplit = strR.Split(',');
-                Quaternion qRot = Quaternion.Euler(new Vector3(float.Parse(strRSplit[0]), float.Parse(strRSplit[1]), float.Parse(strRSplit[2])));
+                Quaternion qRot = Quaternion.Euler(new Vector3(float.Parse(strRSplit[0], CultureInfo.InvariantCulture), float.Parse(strRSplit[1], CultureInfo.InvariantCulture), float.Parse(strRSplit[2], CultureInfo.InvariantCulture)));
 
                 s_kCurrentAEEffectCameraBlenderObject.transform.localPosition = vPos;
                 s_kCurrentAEEffectCameraBlenderObject.transform.localRotation = qRot;
@@ -406,16 +407,16 @@ public class AEEffectCameraUILogic : IAEEffectUILogic
                 // "F1" rounds to one decimal. For example 1.26 is saved as "1.3", so a reload can
                 // shift the object slightly.
                 string strPosition = string.Empty;
-                strPosition += s_kCurrentAEEffectCameraBlenderObject.transform.localPosition.x.ToString("F1") + ",";
-                strPosition += s_kCurrentAEEffectCameraBlenderObject.transform.localPosition.y.ToString("F1") + ",";
-                strPosition += s_kCurrentAEEffectCameraBlenderObject.transform.localPosition.z.ToString("F1");
+                strPosition += s_kCurrentAEEffectCameraBlenderObject.transform.localPosition.x.ToString("F1", CultureInfo.InvariantCulture) + ",";
+                strPosition += s_kCurrentAEEffectCameraBlenderObject.transform.localPosition.y.ToString("F1", CultureInfo.InvariantCulture) + ",";
+                strPosition += s_kCurrentAEEffectCameraBlenderObject.transform.localPosition.z.ToString("F1", CultureInfo.InvariantCulture);
 
                 string strRotation = string.Empty;
                 // eulerAngles returns values from 0 to 360. A -90 rotation is therefore saved as
                 // "270.0".
-                strRotation += s_kCurrentAEEffectCameraBlenderObject.transform.localRotation.eulerAngles.x.ToString("F1") + ",";
-                strRotation += s_kCurrentAEEffectCameraBlenderObject.transform.localRotation.eulerAngles.y.ToString("F1") + ",";
-                strRotation += s_kCurrentAEEffectCameraBlenderObject.transform.localRotation.eulerAngles.z.ToString("F1");
+                strRotation += s_kCurrentAEEffectCameraBlenderObject.transform.localRotation.eulerAngles.x.ToString("F1", CultureInfo.InvariantCulture) + ",";
+                strRotation += s_kCurrentAEEffectCameraBlenderObject.transform.localRotation.eulerAngles.y.ToString("F1", CultureInfo.InvariantCulture) + ",";
+                strRotation += s_kCurrentAEEffectCameraBlenderObject.transform.localRotation.eulerAngles.z.ToString("F1", CultureInfo.InvariantCulture);
 
                 AEEditorManager.SharedInstance.m_kCurrentlyEditingTimeLineEvent.m_kEventJSONData["CameraOffsetTransformInitPos"] = strPosition;
                 AEEditorManager.SharedInstance.m_kCurrentlyEditingTimeLineEvent.m_kEventJSONData["CameraOffsetTransformInitRot"] = strRotation;
@@ -446,7 +447,7 @@ public class AEEffectCameraUILogic : IAEEffectUILogic
                     strX = "0.0,0.0,0.0";
                 }
                 string[] strXSplit = strX.Split(',');
-                Vector3 vPos = new Vector3(float.Parse(strXSplit[0]), float.Parse(strXSplit[1]), float.Parse(strXSplit[2]));
+                Vector3 vPos = new Vector3(float.Parse(strXSplit[0], CultureInfo.InvariantCulture), float.Parse(strXSplit[1], CultureInfo.InvariantCulture), float.Parse(strXSplit[2], CultureInfo.InvariantCulture));
 
                 string strR = (string)AEEditorManager.SharedInstance.m_kCurrentlyEditingTimeLineEvent.m_kEventJSONData["CameraOffsetTransformEndRot"];
                 if (strR == null || strR.Length == 0)
@@ -454,7 +455,7 @@ public class AEEffectCameraUILogic : IAEEffectUILogic
                     strR = "0.0,270.0,0.0";
                 }
                 string[] strRSplit = strR.Split(',');
-                Quaternion qRot = Quaternion.Euler(new Vector3(float.Parse(strRSplit[0]), float.Parse(strRSplit[1]), float.Parse(strRSplit[2])));
+                Quaternion qRot = Quaternion.Euler(new Vector3(float.Parse(strRSplit[0], CultureInfo.InvariantCulture), float.Parse(strRSplit[1], CultureInfo.InvariantCulture), float.Parse(strRSplit[2], CultureInfo.InvariantCulture)));
 
                 s_kCurrentAEEffectCameraBlenderObject.transform.localPosition = vPos;
                 s_kCurrentAEEffectCameraBlenderObject.transform.localRotation = qRot;
@@ -463,14 +464,14 @@ public class AEEffectCameraUILogic : IAEEffectUILogic
             else
             {
                 string strPosition = string.Empty;
-                strPosition += s_kCurrentAEEffectCameraBlenderObject.transform.localPosition.x.ToString("F1") + ",";
-                strPosition += s_kCurrentAEEffectCameraBlenderObject.transform.localPosition.y.ToString("F1") + ",";
-                strPosition += s_kCurrentAEEffectCameraBlenderObject.transform.localPosition.z.ToString("F1");
+                strPosition += s_kCurrentAEEffectCameraBlenderObject.transform.localPosition.x.ToString("F1", CultureInfo.InvariantCulture) + ",";
+                strPosition += s_kCurrentAEEffectCameraBlenderObject.transform.localPosition.y.ToString("F1", CultureInfo.InvariantCulture) + ",";
+                strPosition += s_kCurrentAEEffectCameraBlenderObject.transform.localPosition.z.ToString("F1", CultureInfo.InvariantCulture);
 
                 string strRotation = string.Empty;
-                strRotation += s_kCurrentAEEffectCameraBlenderObject.transform.localRotation.eulerAngles.x.ToString("F1") + ",";
-                strRotation += s_kCurrentAEEffectCameraBlenderObject.transform.localRotation.eulerAngles.y.ToString("F1") + ",";
-                strRotation += s_kCurrentAEEffectCameraBlenderObject.transform.localRotation.eulerAngles.z.ToString("F1");
+                strRotation += s_kCurrentAEEffectCameraBlenderObject.transform.localRotation.eulerAngles.x.ToString("F1", CultureInfo.InvariantCulture) + ",";
+                strRotation += s_kCurrentAEEffectCameraBlenderObject.transform.localRotation.eulerAngles.y.ToString("F1", CultureInfo.InvariantCulture) + ",";
+                strRotation += s_kCurrentAEEffectCameraBlenderObject.transform.localRotation.eulerAngles.z.ToString("F1", CultureInfo.InvariantCulture);
 
                 AEEditorManager.SharedInstance.m_kCurrentlyEditingTimeLineEvent.m_kEventJSONData["CameraOffsetTransformEndPos"] = strPosition;
                 AEEditorManager.SharedInstance.m_kCurrentlyEditingTimeLineEvent.m_kEventJSONData["CameraOffsetTransformEndRot"] = strRotation;
@@ -560,7 +561,7 @@ public class AEEffectCameraUILogic : IAEEffectUILogic
         string[] vCameraInitPos = strCameraInitPos.Split(',');
         // The 3D axis is placed at the stored camera start before Update starts saving its changes
         // back.
-        AE3DAxis.Set3DAxisForCameraActive(true, new Vector3(float.Parse(vCameraInitPos[0]), float.Parse(vCameraInitPos[1]), float.Parse(vCameraInitPos[2])), bIsModelAround);
+        AE3DAxis.Set3DAxisForCameraActive(true, new Vector3(float.Parse(vCameraInitPos[0], CultureInfo.InvariantCulture), float.Parse(vCameraInitPos[1], CultureInfo.InvariantCulture), float.Parse(vCameraInitPos[2], CultureInfo.InvariantCulture)), bIsModelAround);
 
         if (AEEditorManager.SharedInstance.m_kCurrentlyEditingTimeLineEvent.m_kEventJSONData["CameraOffsetTransformInitPos"] == null)
         {
@@ -931,9 +932,9 @@ public class AEEffectCameraUILogic : IAEEffectUILogic
         if (AE3DAxis.s_b3DAxisHasChanged == true)
         {
             string strCameraInitPos = string.Empty;
-            strCameraInitPos += AE3DAxis.s_kGlobalPosition.x.ToString("F3") + ",";
-            strCameraInitPos += AE3DAxis.s_kGlobalPosition.y.ToString("F3") + ",";
-            strCameraInitPos += AE3DAxis.s_kGlobalPosition.z.ToString("F3");
+            strCameraInitPos += AE3DAxis.s_kGlobalPosition.x.ToString("F3", CultureInfo.InvariantCulture) + ",";
+            strCameraInitPos += AE3DAxis.s_kGlobalPosition.y.ToString("F3", CultureInfo.InvariantCulture) + ",";
+            strCameraInitPos += AE3DAxis.s_kGlobalPosition.z.ToString("F3", CultureInfo.InvariantCulture);
             AEEditorManager.SharedInstance.m_kCurrentlyEditingTimeLineEvent.m_kEventJSONData["CameraInitPos"] = strCameraInitPos;
 
             AEEditorManager.SharedInstance.m_kCurrentlyEditingTimeLineEvent.m_kAssignedActionsDataEvent.m_strAEEffectJSONData = AEEditorManager.SharedInstance.m_kCurrentlyEditingTimeLineEvent.m_kEventJSONData.ToString();
