@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using SimpleJSON;
+using System.Globalization;
 
 
 #pragma warning disable 0414
@@ -436,9 +437,9 @@ public class AEEffectParticle2DUILogic :  IAEEffectUILogic {
 		// SET 3D AXIS
 		//=========================
 		AE3DAxis.Set3DAxisActive(true, 
-		                         new Vector3(float.Parse(strVecOffsetSplit[0]),float.Parse(strVecOffsetSplit[1]),float.Parse(strVecOffsetSplit[2])), 
+		                         new Vector3(float.Parse(strVecOffsetSplit[0], CultureInfo.InvariantCulture),float.Parse(strVecOffsetSplit[1], CultureInfo.InvariantCulture),float.Parse(strVecOffsetSplit[2], CultureInfo.InvariantCulture)), 
 		                         bIsModelAround, bIsBonesAttached, true, 
-		                         new Vector3(float.Parse(strVecRotationSplit[0]),float.Parse(strVecRotationSplit[1]),float.Parse(strVecRotationSplit[2])));
+		                         new Vector3(float.Parse(strVecRotationSplit[0], CultureInfo.InvariantCulture),float.Parse(strVecRotationSplit[1], CultureInfo.InvariantCulture),float.Parse(strVecRotationSplit[2], CultureInfo.InvariantCulture)));
 		
 		// Saved here so that any defaults filled in above are persisted.
 		AEEditorManager.SharedInstance.m_kCurrentlyEditingTimeLineEvent.m_kAssignedActionsDataEvent.m_strAEEffectJSONData = AEEditorManager.SharedInstance.m_kCurrentlyEditingTimeLineEvent.m_kEventJSONData.ToString();
@@ -769,18 +770,18 @@ public class AEEffectParticle2DUILogic :  IAEEffectUILogic {
 				string strVecRotation = string.Empty;
 				// F3 keeps three decimals, for example 1.23456 becomes "1.235", which matches the
 				// stored default format.
-				strVecRotation = strVecRotation + AE3DAxis.s_kGlobalRotation.x.ToString("F3") + ",";
-				strVecRotation = strVecRotation + AE3DAxis.s_kGlobalRotation.y.ToString("F3") + ",";
-				strVecRotation = strVecRotation + AE3DAxis.s_kGlobalRotation.z.ToString("F3");
+				strVecRotation = strVecRotation + AE3DAxis.s_kGlobalRotation.x.ToString("F3", CultureInfo.InvariantCulture) + ",";
+				strVecRotation = strVecRotation + AE3DAxis.s_kGlobalRotation.y.ToString("F3", CultureInfo.InvariantCulture) + ",";
+				strVecRotation = strVecRotation + AE3DAxis.s_kGlobalRotation.z.ToString("F3", CultureInfo.InvariantCulture);
 				
 				AEEditorManager.SharedInstance.m_kCurrentlyEditingTimeLineEvent.m_kEventJSONData["ParticleRotation"] = strVecRotation;
 			}
 			else
 			{
 				string strVecOffset = string.Empty;
-				strVecOffset = strVecOffset + AE3DAxis.s_kGlobalPosition.x.ToString("F3") + ",";
-				strVecOffset = strVecOffset + AE3DAxis.s_kGlobalPosition.y.ToString("F3") + ",";
-				strVecOffset = strVecOffset + AE3DAxis.s_kGlobalPosition.z.ToString("F3");
+				strVecOffset = strVecOffset + AE3DAxis.s_kGlobalPosition.x.ToString("F3", CultureInfo.InvariantCulture) + ",";
+				strVecOffset = strVecOffset + AE3DAxis.s_kGlobalPosition.y.ToString("F3", CultureInfo.InvariantCulture) + ",";
+				strVecOffset = strVecOffset + AE3DAxis.s_kGlobalPosition.z.ToString("F3", CultureInfo.InvariantCulture);
 			
 				AEEditorManager.SharedInstance.m_kCurrentlyEditingTimeLineEvent.m_kEventJSONData["ParticleOffset"] = strVecOffset;
 			}
