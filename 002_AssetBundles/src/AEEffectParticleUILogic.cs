@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using SimpleJSON;
+using System.Globalization;
 
 /// <summary>
 /// Editor panel for a particle effect event; every handler writes its value into the event's JSON
@@ -271,13 +272,12 @@ public class AEEffectParticleUILogic : IAEEffectUILogic
 			AEEditorManager.SharedInstance.m_kCurrentlyEditingTimeLineEvent.m_kEventJSONData["ParticleOffset"] = "0.000,0.000,0.000";
 		}
 		// The offset is stored as "x,y,z" with three decimals (for example "0.250,-1.000,0.000");
-		// float.Parse with no culture will misread it where the decimal separator is a comma, and
-		// fewer than three parts will throw.
+		// it is parsed with the invariant culture, and fewer than three parts will throw.
 		string[] strOffset = ((string)AEEditorManager.SharedInstance.m_kCurrentlyEditingTimeLineEvent.m_kEventJSONData["ParticleOffset"]).Split(new char[] { ',' });
 		
 		// The gizmo is given the saved offset here rather than its global position, so it reopens
 		// where the effect was last placed.
-		AE3DAxis.Set3DAxisActive( true, new Vector3( float.Parse( strOffset[0] ), float.Parse( strOffset[1] ), float.Parse( strOffset[2] ) ), bIsModelAround, bIsBonesAttached, true );
+		AE3DAxis.Set3DAxisActive( true, new Vector3( float.Parse( strOffset[0], CultureInfo.InvariantCulture ), float.Parse( strOffset[1], CultureInfo.InvariantCulture ), float.Parse( strOffset[2], CultureInfo.InvariantCulture ) ), bIsModelAround, bIsBonesAttached, true );
 		
 		AEEditorManager.SharedInstance.m_kCurrentlyEditingTimeLineEvent.m_kAssignedActionsDataEvent.m_strAEEffectJSONData = AEEditorManager.SharedInstance.m_kCurrentlyEditingTimeLineEvent.m_kEventJSONData.ToString();
 		AEEditorManager.SharedInstance.SaveActionsData(false);
@@ -417,9 +417,9 @@ public class AEEffectParticleUILogic : IAEEffectUILogic
 			string strOffset = string.Empty;
 			// "F3" rounds to three decimals, so 0.12345 is stored as "0.123" and small gizmo moves
 			// below 0.0005 are lost.
-			strOffset += AE3DAxis.s_kGlobalPosition.x.ToString( "F3" ) + ",";
-			strOffset += AE3DAxis.s_kGlobalPosition.y.ToString( "F3" ) + ",";
-			strOffset += AE3DAxis.s_kGlobalPosition.z.ToString( "F3" );
+			strOffset += AE3DAxis.s_kGlobalPosition.x.ToString( "F3", CultureInfo.InvariantCulture ) + ",";
+			strOffset += AE3DAxis.s_kGlobalPosition.y.ToString( "F3", CultureInfo.InvariantCulture ) + ",";
+			strOffset += AE3DAxis.s_kGlobalPosition.z.ToString( "F3", CultureInfo.InvariantCulture );
 			AEEditorManager.SharedInstance.m_kCurrentlyEditingTimeLineEvent.m_kEventJSONData["ParticleOffset"] = strOffset;
 
 			AEEditorManager.SharedInstance.m_kCurrentlyEditingTimeLineEvent.m_kAssignedActionsDataEvent.m_strAEEffectJSONData = AEEditorManager.SharedInstance.m_kCurrentlyEditingTimeLineEvent.m_kEventJSONData.ToString();
