@@ -1,5 +1,6 @@
 using UnityEngine;
 using SimpleJSON;
+using System.Globalization;
 
 /// <summary>
 /// 
@@ -143,9 +144,9 @@ public class AEEffectProjectile : IAEEffect
                     string strProjectileOffset = (string)m_kEventJSONData["ProjectileOffset"];
                     string[] strProjectileOffsetSplits = strProjectileOffset.Split(',');
                     Vector3 fOffset = new Vector3(
-                        float.Parse(strProjectileOffsetSplits[0]),
-                        float.Parse(strProjectileOffsetSplits[1]),
-                        float.Parse(strProjectileOffsetSplits[2]));
+                        float.Parse(strProjectileOffsetSplits[0], CultureInfo.InvariantCulture),
+                        float.Parse(strProjectileOffsetSplits[1], CultureInfo.InvariantCulture),
+                        float.Parse(strProjectileOffsetSplits[2], CultureInfo.InvariantCulture));
 
                     // Seems data is valid to create the new projectile
                     m_kRelatedProjectile = m_pProjectilesController.AddProjectile(
