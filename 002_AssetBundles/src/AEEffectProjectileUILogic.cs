@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 
 /// <summary>
@@ -209,7 +210,7 @@ public class AEEffectProjectileUILogic : IAEEffectUILogic {
         // the same way as in onOptionBonesOrigin. Because this runs after the toggles are set, the
         // stored offset replaces the gizmo position those callbacks may have applied.
         AE3DAxis.Set3DAxisActive(true, 
-                                 new Vector3(float.Parse(strProjectileOffsetAxis[0]), float.Parse(strProjectileOffsetAxis[1]), float.Parse(strProjectileOffsetAxis[2])), 
+                                 new Vector3(float.Parse(strProjectileOffsetAxis[0], CultureInfo.InvariantCulture), float.Parse(strProjectileOffsetAxis[1], CultureInfo.InvariantCulture), float.Parse(strProjectileOffsetAxis[2], CultureInfo.InvariantCulture)), 
                                  !bIsBonesOrigin, bIsBonesOrigin, false);
 
         AEEditorManager.SharedInstance.m_kCurrentlyEditingTimeLineEvent.m_kAssignedActionsDataEvent.m_strAEEffectJSONData = AEEditorManager.SharedInstance.m_kCurrentlyEditingTimeLineEvent.m_kEventJSONData.ToString();
@@ -345,9 +346,9 @@ public class AEEffectProjectileUILogic : IAEEffectUILogic {
             string strProjectileOffsetUpdated =  string.Empty;
             // F3 keeps three decimals, so 1.23456 is stored as "1.235". Tiny gizmo moves may
             // therefore save the same text.
-            strProjectileOffsetUpdated += AE3DAxis.s_kGlobalPosition.x.ToString("F3") + ",";
-            strProjectileOffsetUpdated += AE3DAxis.s_kGlobalPosition.y.ToString("F3") + ",";
-            strProjectileOffsetUpdated += AE3DAxis.s_kGlobalPosition.z.ToString("F3");
+            strProjectileOffsetUpdated += AE3DAxis.s_kGlobalPosition.x.ToString("F3", CultureInfo.InvariantCulture) + ",";
+            strProjectileOffsetUpdated += AE3DAxis.s_kGlobalPosition.y.ToString("F3", CultureInfo.InvariantCulture) + ",";
+            strProjectileOffsetUpdated += AE3DAxis.s_kGlobalPosition.z.ToString("F3", CultureInfo.InvariantCulture);
                 
             AEEditorManager.SharedInstance.m_kCurrentlyEditingTimeLineEvent.m_kEventJSONData["ProjectileOffset"] = strProjectileOffsetUpdated;
 
