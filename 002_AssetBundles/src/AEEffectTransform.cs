@@ -180,6 +180,7 @@ public class AEEffectTransform : IAEEffect
             else
             {
                 kLookTargetPosition = kInitPosition;
+                kTargetPosition = kInitPosition;
             }
         }
         
