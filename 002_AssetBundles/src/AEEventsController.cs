@@ -512,7 +512,7 @@ public class AEEventsController : MonoBehaviour
             if (m_kTimeLine[i].m_kAssignedCharacterAction == kAction)
             {
                 // Update action data
-                m_kTimeLine[i].m_fDurationTime = kAction.m_iNeutralActionTimeMS;
+                m_kTimeLine[i].m_fDurationTime = (float)kAction.m_iNeutralActionTimeMS * (1.0f / m_kTimeLine[i].m_fTimeScale);
 
                 // Release, recreate  and reprepare the events
                 m_kTimeLine[i].PrepareTimeLineEvents(kAction, this, m_kTimeLine[i].m_fTimeScale);
