@@ -168,9 +168,10 @@ public class AEParticlesController : MonoBehaviour
 			// in the scene once the current particle is destroyed
 			if(kNewParticle.m_kParticleGO.transform.Find("Particle") != null)
 			{
-				// This assumes that a prefab with a "Particle" child has a ParticleEffectComposer
-				// on its root; otherwise GetComponent returns null and this line throws.
-				CFX_AutoDestructShuriken kParticleAutoDestroy = kNewParticle.m_kParticleGO.GetComponent<ParticleEffectComposer>().GetComponent<CFX_AutoDestructShuriken>();
+				// This expects that a prefab with a "Particle" child has a ParticleEffectComposer
+				// on its root; otherwise no auto destroy component is looked up.
+				ParticleEffectComposer kRootComposer = kNewParticle.m_kParticleGO.GetComponent<ParticleEffectComposer>();
+				CFX_AutoDestructShuriken kParticleAutoDestroy = kRootComposer != null ? kRootComposer.GetComponent<CFX_AutoDestructShuriken>() : null;
 	
 				if(kParticleAutoDestroy != null)
 				{
