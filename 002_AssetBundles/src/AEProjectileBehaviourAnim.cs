@@ -163,7 +163,7 @@ public class AEProjectileBehaviourAnim : IAEProjectileBehaviour
 
                     m_kNewPositionFuture = m_kNewPosition;
 
-                    if (m_kProjectileAnimationProcessing != null)
+                    if (m_kProjectileAnimationProcessing != null && m_kBlenderProjectilePivot != null)
                     {
                         m_kProjectileAnimationProcessing.enabled = true;
                         m_kProjectileAnimationProcessing.weight = 1f;
