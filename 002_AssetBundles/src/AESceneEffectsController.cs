@@ -201,11 +201,14 @@ public class AESceneEffectsController : MonoBehaviour
 				else if (m_strSceneEffectName.CompareTo ("CREATURE_REMOVE_STONE") == 0) 
 				{
 					kSceneEffectsController.SetForRemovingEffect ("CREATURE_SET_STONE");
-					for (int i = 0; i < kModelAffectedMaterials.Count; ++i) 
+					if (!kSceneEffectsController.CheckForEffect ("CREATURE_SET_FROST"))
 					{
-                        SetKeyword(kModelAffectedMaterials[i], "RUNEGUARD_BLEND_TEXTURES", false);
+						for (int i = 0; i < kModelAffectedMaterials.Count; ++i) 
+						{
+	                        SetKeyword(kModelAffectedMaterials[i], "RUNEGUARD_BLEND_TEXTURES", false);
+						}
+						bPlayPsys = true;
 					}
-					bPlayPsys = true;
 				} 
 				else if (m_strSceneEffectName.CompareTo ("CREATURE_REMOVE_FRESNEL_ON") == 0) 
 				{
@@ -396,6 +399,13 @@ public class AESceneEffectsController : MonoBehaviour
 				// values stay in place.
 				if (kSceneEffect.m_strSceneEffectName.CompareTo ("CREATURE_SET_STONE") == 0 && CheckForEffect ("CREATURE_SET_FROST")) 
 				{
+					bSetBlendColor = false;
+				}
+
+				// Stone removed while frost is active leaves frost's blend values in place.
+				if (kSceneEffect.m_strSceneEffectName.CompareTo ("CREATURE_REMOVE_STONE") == 0 && CheckForEffect ("CREATURE_SET_FROST")) 
+				{
+					kSceneEffect.CheckEffectToBeReady(this, ref m_kModelAffectedMaterials);
 					bSetBlendColor = false;
 				}
 
