@@ -247,7 +247,7 @@ public class AETimeLineTrackEvent : MonoBehaviour,  IDragHandler
 
                     }
 
-                    if (eventData.selectedObject.name.Contains("Repeat") == true)
+                    if (eventData.selectedObject.name.Contains("Repeat") == false)
                     {
                         JSONNode jsonData = JSONNode.Parse(m_kAssignedActionsDataEvent.m_strAEEffectJSONData);
 
