@@ -67,9 +67,9 @@ public class AI
 			List<int> spellsToUse = _avatar.getSpellsToUse();
 			if (spellsToUse.Count != 0)
 			{
-				// Unity's integer Random.Range excludes the upper bound, so with 3 spells only
-				// indices 0 and 1 are drawn. With 1 spell the range is (0, 0), which yields 0.
-				int key = Random.Range(0, spellsToUse.Count - 1);
+				// Unity's integer Random.Range excludes the upper bound, so with 3 spells indices
+				// 0, 1 and 2 are drawn. With 1 spell the range is (0, 1), which yields 0.
+				int key = Random.Range(0, spellsToUse.Count);
 				int num2 = 0;
 				bool flag = false;
 				bool flag2 = false;
