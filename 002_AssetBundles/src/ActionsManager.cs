@@ -326,18 +326,18 @@ public class ActionsManager : MonoBehaviour {
 
 
 	/// <summary>
-	/// With no targets, the shared temporary list is cleared and passed on.
+	/// With no targets, a new empty temporary list is passed on.
 	/// </summary>
 	public CharacterAction PlayAction(GameObject kModel, string strActionName, bool bIsCritical, float fTimeScale=1.0f,
 									  float fTimeOffset=0.0f, bool bKillAllPreviousActions=false, bool bOnlyIfNothingIsPlaying=false, int iForcedControllerIdx=-1, string strJSONParams="{}") {
-		m_kTemporaryTargets.Clear();
+		m_kTemporaryTargets = new List<GameObject>();
 		return PlayAction(kModel, m_kTemporaryTargets, strActionName, bIsCritical, fTimeScale,
 		                  fTimeOffset, bKillAllPreviousActions, bOnlyIfNothingIsPlaying, iForcedControllerIdx, strJSONParams);
 	}
 
 	public CharacterAction PlayAction(GameObject kModel, GameObject kTarget, string strActionName, bool bIsCritical, float fTimeScale=1.0f,
 	                                  float fTimeOffset=0.0f, bool bKillAllPreviousActions=false, bool bOnlyIfNothingIsPlaying=false, int iForcedControllerIdx=-1, string strJSONParams="{}") {
-		m_kTemporaryTargets.Clear();
+		m_kTemporaryTargets = new List<GameObject>();
 		m_kTemporaryTargets.Add(kTarget);
 		return PlayAction(kModel, m_kTemporaryTargets, strActionName, bIsCritical, fTimeScale,
 		                  fTimeOffset, bKillAllPreviousActions, bOnlyIfNothingIsPlaying, iForcedControllerIdx, strJSONParams);
