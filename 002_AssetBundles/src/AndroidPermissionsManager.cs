@@ -186,6 +186,8 @@ public class AndroidPermissionsManager : MonoBehaviour
                     {
                         // A denied answer steps the index back one. The next Update adds one
                         // again, so the same permission is checked again instead of being skipped.
+                        if(eButtonAction == eAndroidPermissionAnswer.PERMISSION_ALWAYS_DENIED)
+                            m_kCheckingPermission.m_bSaidNO = true;
                         m_iCheckingPermissionIndex--;
                         m_kCheckingPermission = null;
                     }
