@@ -62,17 +62,16 @@ public class AnimatedObject : MonoBehaviour
 						// The collider bounds are rotated into the root's frame and flattened to
 						// the ground. They are then divided by the model scale because the shadow
 						// is parented under the model.
-						Vector3 center = gameObject.transform.rotation * collider.bounds.center;
+						Vector3 center = collider ? gameObject.transform.rotation * collider.bounds.center : Vector3.zero;
 						center.y = 0f;
-						Vector3 size = collider.bounds.size;
+						Vector3 size = collider ? collider.bounds.size : Vector3.zero;
 						center.x *= 1f / modelGameObject.transform.localScale.x;
 						center.y *= 1f / modelGameObject.transform.localScale.y;
 						center.z *= 1f / modelGameObject.transform.localScale.z;
 						size.x *= 1f / modelGameObject.transform.localScale.x;
 						size.y *= 1f / modelGameObject.transform.localScale.y;
 						size.z *= 1f / modelGameObject.transform.localScale.z;
-						// This check comes after collider.bounds has been read, so a missing
-						// collider fails above and the fallback size is not reached.
+						// A missing collider leaves the bounds unread and takes the fallback size.
 						if (collider)
 						{
 							modifier2.SetDefaultOffsetAndScale(center, size);
