@@ -266,9 +266,8 @@ public class AvatarFaceRenderer : MonoBehaviour
                              new Vector2(_background.width,
                                          _background.height));
 
-        // Forces a square aspect while drawing and restores the saved value at the end, so the
-        // main camera is left as it was.
-        float currentAspect = Camera.main.aspect;
+        // Forces a square aspect while drawing and resets the main camera to its automatic aspect
+        // at the end, so it keeps following the screen.
         Camera.main.aspect = 1.0f;
 
         RenderTexture.active = result;
@@ -304,7 +303,7 @@ public class AvatarFaceRenderer : MonoBehaviour
 
         RenderTexture.active = null;
 
-        Camera.main.aspect = currentAspect;
+        Camera.main.ResetAspect();
     }
 
     /// <summary>

@@ -41,6 +41,8 @@ namespace UnityEngine
 			get { return m_Aspect > 0f ? m_Aspect : (pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 1f); }
 			set { m_Aspect = value; }
 		}
+		// Back to following the target's width over height.
+		public void ResetAspect() { m_Aspect = -1f; }
 
 		// The first enabled camera tagged "MainCamera".
 		public static Camera main
