@@ -647,7 +647,7 @@ public class AvatarManager : IContentManager
 
 	public string Rewards
 	{
-		get { return mAvatarData != null && mAvatarProgression != null && mAvatarData.Level >= 0 && mAvatarData.Level < mAvatarProgression.Count ? mAvatarProgression[mAvatarData.Level - 1].Rewards : string.Empty; }
+		get { return mAvatarData != null && mAvatarProgression != null && mAvatarData.Level >= 1 && mAvatarData.Level <= mAvatarProgression.Count ? mAvatarProgression[mAvatarData.Level - 1].Rewards : string.Empty; }
 	}
 
 	public string HouseSku
@@ -1527,7 +1527,7 @@ public class AvatarManager : IContentManager
 		{
 			for (int row = 1; row <= MaxRow; ++row)
 			{
-				string position = _col + "," + row;
+				string position = _col + "," + _row;
 				foreach (ISpellNode node in mNodes)
 				{
 					if (node.Position == position && node.MagicHouseSku == mAvatarData.HouseSku && node.Apply)
