@@ -394,6 +394,10 @@ public class ButtonModifier : MonoBehaviour
                 Image[] images = GetComponentsInChildren<Image>();
                 foreach (Image image in images)
                 {
+                    if (image.sprite == null)
+                    {
+                        continue;
+                    }
 
                     // Uses the sprite rect size but copies the whole atlas texture data, so this
                     // matches only when the sprite fills its texture.
@@ -422,8 +426,9 @@ public class ButtonModifier : MonoBehaviour
                     Color[] colors3 = ThreadedScale(colors, originalWidth, originalHeight, 340, 120);
                     Color[] colors4 = ThreadedScale(colors1, originalWidth, originalHeight, 340, 120);
 
-                    // Indexes the 340-wide arrays with the source width, so the tint lands
-                    // correctly only when the source is also 340 wide.
+                    // Tints the resampled 340x120 arrays using their own width and height.
+                    width = 340;
+                    height = 120;
                     for (int j = 0; j < width; j++)
                     {
                         for (int k = 0; k < height; k++)
