@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using AOT;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -501,6 +502,8 @@ public class CP2Manager : MonoBehaviour {
 	/// </summary>
 	void Start()
 	{
+		// The persistent manager has no UI; the scene manager starts the plugin.
+		if (this == m_mgrInstance) return;
 		try{CP2Log ("<color=red>Call Start() </color>");}catch(NullReferenceException){Debug.Log("Null Point exception on Start()");}
 		AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 		AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
@@ -703,16 +706,29 @@ public class CP2Manager : MonoBehaviour {
 	[UnmanagedFunctionPointer (CallingConvention.Cdecl)]
 	public delegate void crosspromo_connectivityIssue();
 
+	private static readonly crosspromo_CrossPromoInitialized nativeCrossPromoInitialized = onNativeCrossPromoInitialized;
+	private static readonly crosspromo_connectivityIssue nativeConnectivityIssue = onNativeConnectivityIssue;
+
+	[MonoPInvokeCallback(typeof(crosspromo_CrossPromoInitialized))]
+	private static void onNativeCrossPromoInitialized(){
+		if (crosspromo_CrossPromoInitialized_Event != null) crosspromo_CrossPromoInitialized_Event();
+	}
+
+	[MonoPInvokeCallback(typeof(crosspromo_connectivityIssue))]
+	private static void onNativeConnectivityIssue(){
+		if (crosspromo_connectivityIssue_Event != null) crosspromo_connectivityIssue_Event();
+	}
+
 	/// <summary>
-	/// Stores the delegates in static events before passing them to native code. The static fields
-	/// keep them reachable, so they are not collected while native code holds the pointers.
+	/// Stores the handlers in static events and passes static forwarding callbacks to native code.
+	/// The static fields keep them reachable, so they are not collected while native code holds the pointers.
 	/// </summary>
 	private void subscribeEvents(){
 		crosspromo_CrossPromoInitialized_Event += CrossPromoInitializedEvent;
-		crosspromo_registerCallback_CrossPromoInitialized(crosspromo_CrossPromoInitialized_Event);
+		crosspromo_registerCallback_CrossPromoInitialized(nativeCrossPromoInitialized);
 
 		crosspromo_connectivityIssue_Event += connectivityIssue;		
-		crosspromo_registerCallback_connectivityIssue(crosspromo_connectivityIssue_Event);
+		crosspromo_registerCallback_connectivityIssue(nativeConnectivityIssue);
 		// Also lets the platform client register its own handlers. This goes through Instance, so
 		// on a non-Android platform Instance is null and the call fails.
 		Instance.subscribeEvents();

@@ -264,3 +264,13 @@ namespace UnityEngine
 		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
 	}
 }
+
+namespace AOT
+{
+	// Marks a static method that native code calls back (needed by Unity's ahead-of-time builds); nothing to do here.
+	[AttributeUsage(AttributeTargets.Method)]
+	public sealed class MonoPInvokeCallbackAttribute : Attribute
+	{
+		public MonoPInvokeCallbackAttribute(Type type) { }
+	}
+}
