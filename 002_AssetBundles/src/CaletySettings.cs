@@ -197,6 +197,12 @@ public class CaletySettings : ScriptableObject
 
 		kClone.m_bDontDeleteTrackingLogs = m_bDontDeleteTrackingLogs;
 
+		kClone.m_bAddFacebookSDK = m_bAddFacebookSDK;
+		kClone.m_bAddAdColonySDK = m_bAddAdColonySDK;
+		kClone.m_bAddChartBoostSDK = m_bAddChartBoostSDK;
+		kClone.m_bAddFlurrySDK = m_bAddFlurrySDK;
+		kClone.m_bAddAppsFlyerSDK = m_bAddAppsFlyerSDK;
+
 		return kClone;
 	}
 
