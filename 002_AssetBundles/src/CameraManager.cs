@@ -202,9 +202,9 @@ public class CameraManager : MonoBehaviour
 	
 	public void	Initialise()
 	{
-		// s_bInitialised is static, so only the first instance searches the scene; a later
-		// instance keeps null cameras.
-		if(!s_bInitialised)
+		// s_bInitialised is static, so a later instance searches the scene only while it has
+		// no scene camera yet.
+		if(!s_bInitialised || mSceneCamera == null)
 		{
 			if(GameObject.Find(SceneCam1Name)!=null)
 	       		mSceneCamera = GameObject.Find(SceneCam1Name).GetComponent<Camera>();
