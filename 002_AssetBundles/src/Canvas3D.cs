@@ -165,10 +165,15 @@ public class Canvas3D : MonoBehaviour
 		{
 			// The texture size follows the reference resolution times mScale. Example: 1920x1080
 			// at scale 0.5 gives 960x540.
+			RenderTexture oldRT = mRenderTexture;
 			mRenderTexture = new RenderTexture((int)(UIManager.REFERENCE_RESOLUTION.x * mScale), (int)(UIManager.REFERENCE_RESOLUTION.y * mScale), 24);
 			mGORenderTexture.GetComponent<RectTransform>().sizeDelta = new Vector2(UIManager.REFERENCE_RESOLUTION.x * mScale, UIManager.REFERENCE_RESOLUTION.y * mScale);
 			mGOCamera.GetComponent<Camera>().targetTexture = mRenderTexture;
 			mGORenderTexture.GetComponent<RawImage>().texture = mRenderTexture;
+			if(oldRT != null)
+			{
+				Destroy(oldRT);
+			}
 			__configRT();
 			ManagerMemory.getThis().dirtyCanvas();
 		}
@@ -186,16 +191,15 @@ public class Canvas3D : MonoBehaviour
 		mRenderTexture.filterMode = FilterMode.Bilinear;
 	}
 	/// <summary>
-	/// Takes a fresh layer on every call, but the camera only gets its culling mask on the first
-	/// call.
+	/// Takes a layer and builds the camera and quad on the first call only; later calls just
+	/// re-anchor the quad.
 	/// </summary>
 	public void configure(GameObject _anchor = null)
 	{
 		
-		mLayer = UnusedLayer();
-		
 		if( !mInitialized )
 		{
+			mLayer = UnusedLayer();
 			
 			mInitialized = true;
 			
@@ -276,6 +280,10 @@ public class Canvas3D : MonoBehaviour
 	
 	void OnDestroy()
 	{
+		if(mRenderTexture != null)
+		{
+			Destroy(mRenderTexture);
+		}
 		mRenderTexture = null;
 		if(mGOCamera != null)
 		{
@@ -289,7 +297,7 @@ public class Canvas3D : MonoBehaviour
 		mGOModel = null;
 		
 		// Releases the camera slot so a later instance can reuse it.
-		if(mCamerasUsed != null && mCamerasUsed[mCameraID] == true)
+		if(mInitialized && mCamerasUsed != null && mCamerasUsed[mCameraID] == true)
 		{
 			mCamerasUsed[mCameraID] = false;
 		}
