@@ -542,6 +542,8 @@ public class CharacterHelper
 			strPath += "_";
 			// int.Parse throws on a head value that is not numeric.
 			GameObject headGo = CreateAvatarComplement(kModel, strPath, int.Parse(strAvatarHead));
+			if (headGo != null)
+			{
 			//Blinking:
 			Transform modelT = headGo.transform.Find("Model");
 			CharacterEyeLid kCharacterEyeLid = modelT.gameObject.AddComponent<CharacterEyeLid>();
@@ -558,6 +560,7 @@ public class CharacterHelper
 				{
 					kCharacterEyeLid.SetEyeCloseRenderer(kAnimationRenderer);
 				}
+			}
 			}
 				
 			strPath = "Scene/Avatar/Complements/Overhead/overhead_";
