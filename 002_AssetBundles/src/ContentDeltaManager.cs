@@ -82,6 +82,10 @@ public class ContentDeltaManager : MonoBehaviour
 		public void ProcessDeltaModifiers( string strOriginalContent, out string strOutContent )
 		{
 			strOutContent = string.Empty;
+			for( int iReset = 0 ; iReset < m_kContentLineModifiers.Count ; iReset++ )
+			{
+				m_kContentLineModifiers[ iReset ].m_bProcessed = false;
+			}
 			StringReader kStringReader = new StringReader( strOriginalContent );
 			
 			bool bProcessingAgain = false;
@@ -586,7 +590,7 @@ public class ContentDeltaManager : MonoBehaviour
 				{
 					string strDownloadFolderPath = CONTENT_DELTA_DOWNLOAD_FOLDER;
 					string strDownloadFolder = FileUtils.GetDeviceStoragePath( strDownloadFolderPath, CaletyConstants.DESKTOP_DEVICE_STORAGE_PATH_SIMULATED );
-					string strDeltasFolderPath = CONTENT_DELTA_DOWNLOAD_FOLDER + "/" + pCaletySettings.GetClientBuildVersion() + "/" + m_kLocalDeltaData.m_iDeltasVersion;
+					string strDeltasFolderPath = CONTENT_DELTA_DOWNLOAD_FOLDER + "/" + pCaletySettings.GetClientBuildVersion() + "/" + m_kServerDeltaData.m_iDeltasVersion;
 					string strDownloadedFile = FileUtils.GetDeviceStoragePath( strDeltasFolderPath + "/" + CONTENT_DELTA_DOWNLOADED_FILE, CaletyConstants.DESKTOP_DEVICE_STORAGE_PATH_SIMULATED );
 					
 					// Dummy file to track content actually downloaded when save game is OK for downloaded files
@@ -616,7 +620,7 @@ public class ContentDeltaManager : MonoBehaviour
 					}
 
 					// The deltas of the current deltas version
-					string strDeltasFolder = FileUtils.GetDeviceStoragePath( strDownloadFolderPath + "/" + pCaletySettings.GetClientBuildVersion() + "/" + m_kLocalDeltaData.m_iDeltasVersion, CaletyConstants.DESKTOP_DEVICE_STORAGE_PATH_SIMULATED );
+					string strDeltasFolder = FileUtils.GetDeviceStoragePath( strDownloadFolderPath + "/" + pCaletySettings.GetClientBuildVersion() + "/" + m_kServerDeltaData.m_iDeltasVersion, CaletyConstants.DESKTOP_DEVICE_STORAGE_PATH_SIMULATED );
 					strOutDeltasFolder = strDeltasFolder;
 					if( !Directory.Exists( strDeltasFolder ) )
 					{
@@ -907,7 +911,7 @@ public class ContentDeltaManager : MonoBehaviour
 			CaletySettings pCaletySettings = ( CaletySettings )Resources.Load( "CaletySettings" );
 			if( pCaletySettings != null )
 			{
-				string strDeltasFolderPath = CONTENT_DELTA_DOWNLOAD_FOLDER + "/" + pCaletySettings.GetClientBuildVersion() + "/" + m_kLocalDeltaData.m_iDeltasVersion;
+				string strDeltasFolderPath = CONTENT_DELTA_DOWNLOAD_FOLDER + "/" + pCaletySettings.GetClientBuildVersion() + "/" + m_kServerDeltaData.m_iDeltasVersion;
 				string strDownloadedFile = FileUtils.GetDeviceStoragePath( strDeltasFolderPath + "/" + CONTENT_DELTA_DOWNLOADED_FILE, CaletyConstants.DESKTOP_DEVICE_STORAGE_PATH_SIMULATED );
 				
 				// Dummy file is created to avoid missing tracking of content actually downloaded when save game is executed
