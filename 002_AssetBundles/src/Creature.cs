@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 
@@ -106,7 +107,7 @@ public class Creature : CharacterActions
 			// lifeBarScale is a percentage, so 150 becomes 1.5.
 			if (defaultSKU != string.Empty && lifeBarScaleString != string.Empty && levelString != string.Empty)
 			{
-				_go.GetComponent<Creature>().create(_gameScene, defaultSKU, float.Parse(scaleString), int.Parse(levelString), int.Parse(rankString), float.Parse(lifeBarScaleString) * 0.01f, _id, _total, _isEnemy, multipliers, inBattleType);
+				_go.GetComponent<Creature>().create(_gameScene, defaultSKU, float.Parse(scaleString, CultureInfo.InvariantCulture), int.Parse(levelString), int.Parse(rankString), float.Parse(lifeBarScaleString, CultureInfo.InvariantCulture) * 0.01f, _id, _total, _isEnemy, multipliers, inBattleType);
 			}
 			return;
 		}
@@ -1999,9 +2000,9 @@ public class Creature : CharacterActions
 		{
 			foreach (CreatureActiveSpell spell in mActiveSpells)
 			{
-				if (spell != null)
+				if (spell != null && spell.hasCooldown())
 				{
-					spell.hasCooldown();
+					return true;
 				}
 			}
 		}
@@ -2550,7 +2551,10 @@ public class Creature : CharacterActions
 					// time, and added or removed to match.
 					if (ingredient.appliesTo(this))
 					{
-						addActiveIngredient(ingredient);
+						if (mActiveIngredients == null || !mActiveIngredients.Contains(ingredient))
+						{
+							addActiveIngredient(ingredient);
+						}
 					}
 					else
 					{
