@@ -64,8 +64,8 @@ public class CreatureHolder : MonoBehaviour {
 	private Crono				mCrono;
 	private Crono				mTapCrono;
 	/// <summary>
-	/// Set true by setUp in management and viewer modes. It stops __setXP from collapsing the bar
-	/// again on later calls.
+	/// Set true by setUp in management and viewer modes. On later calls __setXP collapses the bar
+	/// instantly instead of with the animated toggle.
 	/// </summary>
 	private bool				mInitializedOnce;
 	//-----------------------------------------------
@@ -298,15 +298,15 @@ public class CreatureHolder : MonoBehaviour {
 				mGOXP.transform.SetParent(mGOXPAnchor.transform, false);
 				mGOXP.GetComponent<SingleBar>().setUp(BarTypes.eType.E_NONE);				
 
-				if(!_asBar) {
+				if(mInitializedOnce && !_asBar) {
 					mGOXP.GetComponent<SingleBar>().toggle(0.0f);
 				}
 			}
 			if(mGOXP != null && mGOXP.GetComponent<SingleBar>() != null) {
 				mGOXP.GetComponent<SingleBar>().setValue(_xp, _xp/_maxXP);
 			}
-			// When the bar is not wanted, it is toggled once more with the 0.1s duration, on top
-			// of the instant toggle above. After setUp marks mInitializedOnce, this no longer
+			// When the bar is not wanted on the first call, it is toggled with the 0.1s duration
+			// instead of the instant toggle above. After setUp marks mInitializedOnce, this no longer
 			// happens.
 			if(!mInitializedOnce && !_asBar) {
 				toggleStats();
@@ -386,6 +386,7 @@ public class CreatureHolder : MonoBehaviour {
 				} else {
 					// Reached in selection and compare modes only. The listener is added on each
 					// successful setUp.
+					mGOCancelButton.GetComponent<Button>().onClick.RemoveListener(cancel);
 					mGOCancelButton.GetComponent<Button>().onClick.AddListener(cancel);
 				}
 
@@ -460,9 +461,9 @@ public class CreatureHolder : MonoBehaviour {
 		if (mPlusIcons != null && mRuneHoles != null) {
 			for (int i = 0; i < mRuneHoles.Count;++i) {
 				if (mRuneHoles [i].RuneHolder.GetComponent<CreatureHolderRune> ().Empty) {
-					mPlusIcons [i].GetComponent<CanvasGroup> ().alpha = 0.0f;
-				}else {
 					mPlusIcons [i].GetComponent<CanvasGroup> ().alpha = 1.0f;
+				}else {
+					mPlusIcons [i].GetComponent<CanvasGroup> ().alpha = 0.0f;
 				}
 			}
 		}
@@ -789,14 +790,15 @@ public class CreatureHolder : MonoBehaviour {
 		// EVENTS
 		//-----------------------------------------------
 		if(mCallbackTouchRunes != null && UIUtils.hasPressed()) {
-			// The callback can fire once per rune hole for the same press, because the touched
-			// object is checked inside the loop.
+			// The touched object is checked inside the loop, and the loop stops after the first
+			// call, so the callback fires once per press.
 			foreach(CreatureHolder.TRuneHole trh in mRuneHoles){
 				if(trh != null && trh.RuneHolder != null && trh.RuneHolder.GetComponent<CreatureHolderRune>() != null)
 				{
 					GameObject touchedGO = UIUtils.getTouchedUIGO();
 					if(touchedGO.name == "HoleEmpty" || touchedGO.name == "rune") {
 						mCallbackTouchRunes();
+						break;
 					}
 				}	
 			}
