@@ -312,10 +312,10 @@ public class CreatureLifeBar : MonoBehaviour {
 
 		// LIFE BAR
         if (mGOLifeBarGreen != null) {
-			mGOLifeBarGreen.GetComponent<Image>().fillAmount = mCurrentLife * lRatio;
+			mGOLifeBarGreen.GetComponent<Image>().fillAmount = mUpdateToLife * lRatio;
 		}
 		if (mGOLifeBarRed != null) {
-			mGOLifeBarRed.GetComponent<Image>().fillAmount = mCurrentLife * lRatio;
+			mGOLifeBarRed.GetComponent<Image>().fillAmount = mUpdateToLife * lRatio;
 		}
 
 		// SPEED BAR
