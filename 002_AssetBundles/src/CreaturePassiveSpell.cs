@@ -1,6 +1,7 @@
 using UnityEngine;
 
 using System;
+using System.Globalization;
 
 /// <summary>
 /// Class to use with some launch condition spell.
@@ -98,25 +99,25 @@ public class CreaturePassiveSpell : CreatureSpell
 				case Spell.eLaunchCondition.TARGET_HP_ABOVE:
 					if(nextTarget == null)
 						executable = false;
-					else if (nextTarget.Life/nextTarget.TotalLife < float.Parse(conditionValue))
+					else if (nextTarget.Life/nextTarget.TotalLife < float.Parse(conditionValue, CultureInfo.InvariantCulture))
 						executable = false;
 					break;
 				case Spell.eLaunchCondition.TARGET_HP_BELOW:
 					if(nextTarget == null)
 						executable = false;
-					else if (nextTarget.Life/nextTarget.TotalLife > float.Parse(conditionValue))
+					else if (nextTarget.Life/nextTarget.TotalLife > float.Parse(conditionValue, CultureInfo.InvariantCulture))
 						executable = false;
 					break;
 				case Spell.eLaunchCondition.SELF_HP_ABOVE:
 					if(launcher == null)
 						executable = false;
-					else if (launcher.Life/launcher.TotalLife < float.Parse(conditionValue))
+					else if (launcher.Life/launcher.TotalLife < float.Parse(conditionValue, CultureInfo.InvariantCulture))
 						executable = false;
 					break;
 				case Spell.eLaunchCondition.SELF_HP_BELOW:
 					if(launcher == null)
 						executable = false;
-					else if (launcher.Life/launcher.TotalLife > float.Parse(conditionValue))
+					else if (launcher.Life/launcher.TotalLife > float.Parse(conditionValue, CultureInfo.InvariantCulture))
 						executable = false;
 					break;
 				default:
