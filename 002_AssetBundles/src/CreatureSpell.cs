@@ -70,8 +70,9 @@ public class CreatureSpell : Spell
 				}
 				
 				// An index past CountSpells still removes the placeholder, and nothing replaces
-				// it. After removal the loop's ++i skips the element that shifted into i.
+				// it. After removal i steps back so the element that shifted into i is visited.
 				this.mIngredients.RemoveAt(i);
+				--i;
 			}
 		}
 	}
