@@ -90,7 +90,8 @@ public class CreaturesSwitch : MonoBehaviour
         // If either button is missing, no listeners are attached and the labels stay untranslated.
         if (mGOButtonFirst != null && mGOButtonSecond != null)
         {
-            __firstActive(true);
+            mFirstActive = true;
+            __firstActive(mFirstActive);
             // Removing before adding keeps repeated configure calls from stacking duplicate
             // listeners.
             mGOButtonFirst.GetComponent<Button>().onClick.RemoveListener(__first);
