@@ -147,6 +147,9 @@ public class CrossPromo2Android : CP2Interface
 	public delegate void crosspromo_downloadedCompletion(int id_);
 	public static event crosspromo_downloadedCompletion crosspromo_downloadedCompletion_Event;
 
+	// Holds the delegates last handed to the native library so they stay reachable.
+	private static Delegate[] registeredCallbacks;
+
 
 
 	/// <summary>
@@ -401,8 +404,8 @@ public class CrossPromo2Android : CP2Interface
 
 		crosspromo_moreGamesOpened_Event += moreGamesOpenedEvent;
 		// The delegate passed to the native side is whatever the event holds right after the
-		// handler is added, so each handler must be added before its register call. The static
-		// event field keeps that delegate reachable while the native library may still call it.
+		// handler is added, so each handler must be added before its register call. The
+		// registeredCallbacks field keeps those delegates reachable while the native library may still call them.
 		crosspromo_registerCallback_moreGamesOpened (crosspromo_moreGamesOpened_Event);
 		
 		crosspromo_moreGamesClosed_Event += moreGamesClosedEvent;
@@ -437,6 +440,8 @@ public class CrossPromo2Android : CP2Interface
 		
 		crosspromo_interstitialContinuedToURL_Event += interstitialContinuedToURLEvent;
 		crosspromo_registerCallback_interstitialContinuedToURL ( crosspromo_interstitialContinuedToURL_Event );
+
+		registeredCallbacks = new Delegate[] { crosspromo_moreGamesOpened_Event, crosspromo_moreGamesClosed_Event, crosspromo_moreGamesContinuedToURL_Event, crosspromo_noSpaceForNewData_Event, crosspromo_inGameLocation_Event, crosspromo_downloadedCompletion_Event, crosspromo_bannerOpened_Event, crosspromo_bannerContinuedToURL_Event, crosspromo_bannerClosed_Event, crosspromo_interstitialOpened_Event, crosspromo_interstitialClosed_Event, crosspromo_interstitialContinuedToURL_Event };
 
 	}
 
