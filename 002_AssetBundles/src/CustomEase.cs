@@ -172,9 +172,10 @@ public class CustomEase {
                     float postFix = a * Mathf.Pow(2, 10f * (t -= 1)); // this is a fix, again, with post-increment operators
                     return -(postFix * Mathf.Sin((t * d - s) * (2 * Mathf.PI) / p));
                 }   // End case
-            // Unlike the other cases, t is not divided by d here, so the decay 2^(-10t) depends on
-            // raw time units.
+            // As in the other cases, t is divided by d here, so the decay 2^(-10t) runs over
+            // normalised time.
             case EaseType.elasticOut_01: {
+                    t /= d;
                     float p = d * 0.3f;
                     float a = 1f;
                     float s = p / 4f;
