@@ -194,6 +194,7 @@ public class DefinitionsManager
     private void LoadDefinitionFiles()
     {
         m_kDefinitonsMap.Clear();
+        m_skusByCategory.Clear();
 
         if (m_bAvoidDeltaContent == true) 
         {
@@ -305,7 +306,10 @@ public class DefinitionsManager
                 return false;
             }
         }
-        m_skusByCategory[strCategory] = kDefinitionsAdded;
+        if (m_skusByCategory.ContainsKey(strCategory))
+            m_skusByCategory[strCategory].AddRange(kDefinitionsAdded);
+        else
+            m_skusByCategory[strCategory] = kDefinitionsAdded;
         return true;
     }
 
