@@ -20,6 +20,8 @@ public class ExporterSettingsEditor: Editor
 		pTarget.m_ContentXMLFile = EditorGUILayout.ObjectField("Content : ", pTarget.m_ContentXMLFile, typeof(UnityEngine.Object), true);
 		pTarget.m_TrackingEventsXMLFile = EditorGUILayout.ObjectField("TrackingEvents : ", pTarget.m_TrackingEventsXMLFile, typeof(UnityEngine.Object), true);
 		pTarget.m_BattleInfoXMLFile = EditorGUILayout.ObjectField("PvPBattleInfo : ", pTarget.m_BattleInfoXMLFile, typeof(UnityEngine.Object), true);
+		if (GUI.changed)
+			EditorUtility.SetDirty(pTarget);
 		
 		if (GUILayout.Button("Export", EditorStyles.miniButtonRight))
 		{
@@ -52,6 +54,7 @@ public class ExporterSettingsEditor: Editor
 			m_strError += "TrackingEventsXML not set;";
 		}
 		
+		m_bValid = (m_strError == "");
 		if(m_strError == "" )
 		{
 			SmartFoxManager.SharedInstance.m_strOasisURL = pTarget.m_strOASISUrl;

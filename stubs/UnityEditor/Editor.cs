@@ -24,6 +24,12 @@ namespace UnityEditor
 		public static UnityEngine.Object ObjectField(string label, UnityEngine.Object obj, Type objType, bool allowSceneObjects) { return obj; }
 	}
 
+	// No assets are saved here.
+	public static class EditorUtility
+	{
+		public static void SetDirty(UnityEngine.Object target) { }
+	}
+
 	public static class EditorStyles
 	{
 		public static GUIStyle miniButtonRight { get; } = new GUIStyle();

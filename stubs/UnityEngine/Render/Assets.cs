@@ -275,6 +275,8 @@ namespace UnityEngine
 	{
 		public static Color color { get; set; } = Color.white;
 		public static int depth { get; set; }
+		// No inspector: nothing is ever edited.
+		public static bool changed { get; set; }
 		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend, float imageAspect) { }
 	}
 
