@@ -274,6 +274,18 @@ public class FacebookManager : MonoBehaviour
         if (result.Error != null)
         {
             Debug.Log("FacebookDelegate " + m_eCurrentRequest + " Error: " + result.Error);
+
+            if (m_kFacebookListener != null)
+            {
+                if (m_eCurrentRequest == EFacebookRequestType.FB_REQUEST_PUBLISH_IMAGE)
+                {
+                    m_kFacebookListener.onPublishFailed();
+                }
+                else if (m_eCurrentRequest == EFacebookRequestType.FB_REQUEST_FRIENDS)
+                {
+                    m_kFacebookListener.onFriendsReceived();
+                }
+            }
         }
         else
         {
@@ -466,6 +478,11 @@ public class FacebookManager : MonoBehaviour
         if (result.Error != null)
         {
             Debug.Log("FacebookDelegate " + m_eCurrentRequest + " Error: " + result.Error);
+
+            if (m_kFacebookListener != null)
+            {
+                m_kFacebookListener.onPublishFailed();
+            }
         }
         else
         {
@@ -586,8 +603,8 @@ public class FacebookManager : MonoBehaviour
     {
         if (!m_bUseFacebookApp) return;
 
-        // Before init completes, the login is queued; it is retried only once the login state is
-        // logged, which the init callback reaches if a stored token exists.
+        // Before init completes, the login is queued; it is retried once init has completed and
+        // no login or permission prompt is open.
         if (CheckIfInitialised())
         {
             if (m_eLoginState == ELoginState.E_NOT_LOGGED)
@@ -692,13 +709,17 @@ public class FacebookManager : MonoBehaviour
                 m_eCurrentRequest = EFacebookRequestType.FB_REQUEST_PUBLISH_FEED;
 
                 System.Uri link = null;
-                // An empty link is sent as null, but the picture is always parsed, so an empty or
-                // invalid picture string throws UriFormatException.
+                // An empty link or picture is sent as null; an invalid non-empty string throws
+                // UriFormatException.
                 if (strLink.Length > 0)
                 {
                     link = new System.Uri(strLink);
                 }
-                System.Uri picture = new System.Uri(strPicture);
+                System.Uri picture = null;
+                if (!string.IsNullOrEmpty(strPicture))
+                {
+                    picture = new System.Uri(strPicture);
+                }
 
                  FB.FeedShare(
                     toId: string.Empty,
@@ -962,8 +983,9 @@ public class FacebookManager : MonoBehaviour
         float fTime = Time.time * c_fPendingRequestInterval;
         // Queued requests run only once the user is logged in and no login or permission prompt is
         // open, so a request queued before sign-in waits here until the profile callback sets the
-        // logged state.
-        if (IsLoggedIn() && !m_bIsLoggingOrGrantingPermissions && (m_kPendingRequests.Count > 0) 
+        // logged state; a queued login at the head runs as soon as init has completed.
+        if ((IsLoggedIn() || (m_bInitialised && (m_kPendingRequests.Count > 0) && (m_kPendingRequests[0].m_eType == EFacebookRequestType.FB_REQUEST_LOGIN)))
+            && !m_bIsLoggingOrGrantingPermissions && (m_kPendingRequests.Count > 0) 
             && ( (fTime) > m_fLastPendingRequest + c_fPendingRequestInterval))
         {
             // Only the head of the queue is taken per pass, giving first-in, first-out order with
