@@ -331,8 +331,9 @@ public class GILightManager : MonoBehaviour {
 						m_kGICameraPosition.Render();
 					}
 					
-					// Destroy is deferred to the end of the frame, so the clone still exists
-					// during later renders in this loop.
+					// Destroy is deferred to the end of the frame, so the clone is deactivated
+					// first to keep it out of later renders in this loop.
+					kNewLight.SetActive(false);
 					Object.Destroy( kNewLight );
 				}
 				
