@@ -428,6 +428,8 @@ public class GameNotificationsManager
 						}
 	            	}
 
+					this.mNotifications[key].RemoveAll(h => h.needsToRemove());
+
 					// Handlers ignore repeats of their current state, so calling this every tick
 					// does not re-fire callbacks.
 					if(active)
