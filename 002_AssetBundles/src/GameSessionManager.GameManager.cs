@@ -369,13 +369,14 @@ public partial class GameSessionManager : MonoBehaviour
 		lock (m_kMutex)
 		{
             // GenerateActionList empties the list it is given.
+            List<ActionsStack> kDebugActionsStack = new List<ActionsStack>(m_kGamePlayActionsStack);
             JSONNode kActionListJSON = GenerateActionList(m_iActionId, ref m_kGamePlayActionsStack, false, ref iActionCount);
             JSONNode kActionListJSONDebug = null;
 
             if (ServerManager.SharedInstance.GetServerConfig().m_bUseMessagingTracking)
             {
                 int iActionDebugCount = 0;
-                kActionListJSONDebug = GenerateActionList(m_iActionId, ref m_kGamePlayActionsStack, true, ref iActionDebugCount);
+                kActionListJSONDebug = GenerateActionList(m_iActionId, ref kDebugActionsStack, true, ref iActionDebugCount);
             }
 		
 			// The next batch continues the numbering, e.g. base 5 with three numbered actions
