@@ -191,7 +191,13 @@ public class GroundShadowModifierHighQuality : MonoBehaviour
 		m_kShadowMeshFilter.mesh.vertices = vertices;
 		m_kShadowMeshFilter.mesh.RecalculateBounds();
 		
-		// A new texture is made on every call and the old one is not released here.
+		// A new texture is made on every call and the previous one is released first.
+		if( m_kRenderTexture != null )
+		{
+			m_kShadowCamera.targetTexture = null;
+			m_kRenderTexture.Release();
+			Destroy( m_kRenderTexture );
+		}
 		m_kRenderTexture = new RenderTexture( 1024, 1024, 8);
 		m_kRenderTexture.autoGenerateMips = false;
 		m_kRenderTexture.format = RenderTextureFormat.RGHalf;
