@@ -108,10 +108,26 @@ public abstract class ICanvas3D : MonoBehaviour {
             if (mGORenderTexture != null && mGORenderTexture.GetComponent<TactileController>() != null) {
                 Destroy(mGORenderTexture.GetComponent<TactileController>());
             }
+            if (mGORenderTexture != null && mGORenderTexture.GetComponent<RawImage>() != null) {
+                RawImage _iRawImage = mGORenderTexture.GetComponent<RawImage>();
+                Material _mat = _iRawImage.material;
+                if (_mat != null && _mat != _iRawImage.defaultMaterial) {
+                    Destroy(_mat);
+                }
+            }
             if (mGORenderTexture != null) {
                 Destroy(mGORenderTexture);
             }
 
+        }
+
+        if (mRenderTexture != null) {
+            if (mGOCam != null) {
+                mGOCam.targetTexture = null;
+            }
+            mRenderTexture.Release();
+            Destroy(mRenderTexture);
+            mRenderTexture = null;
         }
 
         Canvas3D.UnuseLayer(mLayer);
@@ -287,10 +303,13 @@ public abstract class ICanvas3D : MonoBehaviour {
             int _iHeight = mRenderTexture.height;
             // The new texture keeps the old size and is wired to both the camera and the image
             // before being configured.
+            RenderTexture _oldRenderTexture = mRenderTexture;
             mRenderTexture = new RenderTexture(_iWidth, _iHeight, 24);
             mGOCam.targetTexture = mRenderTexture;
             mGORenderTexture.GetComponent<RawImage>().texture = mRenderTexture;
             __configRT();
+            _oldRenderTexture.Release();
+            Destroy(_oldRenderTexture);
 
 
 
