@@ -25,6 +25,7 @@ public class ICurrency : MonoBehaviour
                 screen = screen.parent;
             }
 
+            if (screen == null) return canBeUsed;
             // first try casting to screen, then popup
             if (screen.GetComponent<IScreen>() != null)
             {
