@@ -481,6 +481,7 @@ public class IScreenMapDetailMap : MonoBehaviour
             GameObject.Destroy( button );
         }
         mGOButtons.Clear();
+        mGOLastActive = null;
         
         // The lookup walks all descendants, including buttons created earlier under these anchors,
         // but only names starting with ButtonLevel_ are configured.
@@ -504,11 +505,14 @@ public class IScreenMapDetailMap : MonoBehaviour
             }
         }
         // Runs after every button is built, so it needs a level whose sku matched the region's
-        // last unlocked one for this difficulty; if none matched, mGOLastActive is still null or
-        // points at a destroyed button from an earlier call.
-        __openInfo( mGOLastActive, mLastActiveSku );
-        __centerButton( mGOLastActive );
-        mGOLastActive.GetComponent <ScreenMapDetailButton>().SetState( ScreenMapDetailButton.EButtonState.E_ACTIVE );
+        // last unlocked one for this difficulty; if none matched, mGOLastActive is null and
+        // nothing is opened or centred.
+        if ( mGOLastActive != null )
+        {
+            __openInfo( mGOLastActive, mLastActiveSku );
+            __centerButton( mGOLastActive );
+            mGOLastActive.GetComponent <ScreenMapDetailButton>().SetState( ScreenMapDetailButton.EButtonState.E_ACTIVE );
+        }
     }  
 
 	public GameObject
