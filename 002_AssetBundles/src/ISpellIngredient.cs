@@ -707,9 +707,9 @@ public abstract class ISpellIngredient
                         }
                         break;
                     // A tapped creature equal to the launcher is excluded; a null tapped creature
-                    // still passes this check and is added.
+                    // picks nothing.
                     case TIngredient.eTarget.E_ONE_MINUS_SELF:
-                        if (!_launcher.IsAvatar && _launcher != _tappedTarget)
+                        if (!_launcher.IsAvatar && _tappedTarget != null && _launcher != _tappedTarget)
                         {
                             targeted.Add(_tappedTarget);
                         }
