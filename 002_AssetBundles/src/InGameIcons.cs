@@ -111,7 +111,7 @@ public class InGameIcons
 						if(amount != 0f && turns != 0)
 						{
 							InGameIconsManager.TIconInfo icon_type = InGameIconsManager.Instance.getBySpell(name);
-							if(icon_type != null)
+							if(icon_type != null && i < mGOIcons.Length)
 							{
 								// The pool index advances only when an icon is filled, so slots
 								// stay contiguous from 0.
@@ -128,7 +128,7 @@ public class InGameIcons
 						if(turns != 0)
 						{
 							InGameIconsManager.TIconInfo icon_type = InGameIconsManager.Instance.getBySpell(name);
-							if(icon_type != null)
+							if(icon_type != null && i < mGOIcons.Length)
 							{
 								mGOIcons[i].GetComponent<Icons>().Enabled = true;
 								mGOIcons[i].GetComponent<Icons>().configure("UI/Prefabs/InGame/Icons Items/" + icon_type.Icon, turns);
