@@ -150,6 +150,9 @@ public class ListCreatureCircularCard : IScrollBoxItem {
 				} else if (asset.name == "Rank") {
 
 					// If there's a rank component, we instantiate it
+					if (mGORank != null) {
+						Destroy (mGORank);
+					}
 					mGORank = (GameObject)Instantiate (Resources.Load (
                         "UI/Prefabs/Screens & Popups/RankCircular"));
 					mGORank.GetComponent<RankCircular>().setUp(mRank);
