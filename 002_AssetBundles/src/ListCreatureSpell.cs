@@ -81,8 +81,9 @@ public class ListCreatureSpell : IScrollBoxItem
 							spell.GetComponent<CanvasGroup>().alpha = 0;
 						} else {
 							// Without a custom picture the background is chosen by element and the
-							// icon by the spell's image path; the icon alpha is not reset here.
+							// icon by the spell's image path; the icon alpha is set back to 1.
 							spellBackground.GetComponent<RawImage>().texture = Resources.Load( "UI/Assets/InGame/In Game Spell/Backgrounds/spell-bg-" + data.Element ) as Texture;
+							spell.GetComponent<CanvasGroup>().alpha = 1;
 							spell.GetComponent<RawImage>().texture = Resources.Load( "UI/Assets/InGame/In Game Spell/Icons/" + SpellManager.Instance.getCreatureSpellCloned( spellSku ).ImagePath ) as Texture;
 						}
 					}
