@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// Singleton that reports each loading step to the server with the time elapsed since the previous
@@ -60,10 +61,10 @@ public class LoadingFunnelManager
 			string text = string.Empty;
 			text += "{";
 			text = text + "step: " + mStep + ",";
-			text = text + "delta: " + mDelta.ToString() + ",";
+			text = text + "delta: " + mDelta.ToString(CultureInfo.InvariantCulture) + ",";
 			text = text + "undo: " + mUndoNeeded.ToString() + ",";
 			text = text + "freshInstall: " + mFreshInstall.ToString() + ",";
-			text = text + "timestamp: " + mUnixTimestamp.ToString() + string.Empty;
+			text = text + "timestamp: " + mUnixTimestamp.ToString(CultureInfo.InvariantCulture) + string.Empty;
 			text += "}";
 			ServerManager.SharedInstance.SendCommand("/api/loading/step", null, text);
 		}
