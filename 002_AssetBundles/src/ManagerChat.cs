@@ -133,6 +133,8 @@ public class ManagerChat : IManager
 			switch (eFailedReason) 
 			{
 			case XMPPManager.EJoinRoomFailedReason.E_FAILED_BEST_ROOM_CMD:
+				XMPPManager.SharedInstance.Disconnect();
+				mStatus = eStatus.E_NOT_LOGGED;
 				break;
 			// A locked room restarts the timed join wait, which is only armed while the state is
 			// E_PREPARING_ROOM.
@@ -146,6 +148,8 @@ public class ManagerChat : IManager
 				__askForMainRoom();
 				break;
 			case XMPPManager.EJoinRoomFailedReason.E_FAILED_NICKNAME_CONFLICT:
+				XMPPManager.SharedInstance.Disconnect();
+				mStatus = eStatus.E_NOT_LOGGED;
 				break;
 			}
 		}
