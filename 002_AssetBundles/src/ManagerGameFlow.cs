@@ -2013,7 +2013,7 @@ public class ManagerGameFlow : MonoBehaviour
 				else if(mTransition.mTo == eGameState.E_ARENA)
 				{
 					PopupManager.Instance.enqueue("DialogConfirmBattleExit", "DialogConfirmBattleExit", mTransition.mParam1 + "," + eGameState.E_ARENA.ToString());
-					mState = eGameState.E_ARENA;
+					mState = eGameState.E_EXIT_BATTLE;
 					lSkipCallbacks = true;
 					__done();
 				}
