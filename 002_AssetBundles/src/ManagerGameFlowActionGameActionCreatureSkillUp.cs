@@ -91,9 +91,9 @@ public class ManagerGameFlowActionGameActionCreatureSkillUp : ManagerGameFlowAct
 	{
 		// missions
 		MissionsManager.Instance.upgradeSpell();
-		// The lookup uses the spell sku. If it finds no creature, only the single spell upgrade
+		// The lookup uses the creature sku. If it finds no creature, only the single spell upgrade
 		// mission is counted.
-		CreatureData creature = CreatureManager.Instance.get(mSpellSku);
+		CreatureData creature = CreatureManager.Instance.get(mCreatureSku);
 		if(creature != null && ! creature.CanSkillUp)
 		{
 			// When the creature can no longer skill up, the all-spells mission also counts the
