@@ -86,6 +86,8 @@ public abstract class ManagerGameFlowActionGameActionPlayableRegionHelper : Mana
 		// These values are used when mRewards is null. When rewards exist, they are re-read below
 		// after the rewards have been granted.
 		this.mSoft = (int)PlayerProfile.Instance.getCurrency(Currency.eType.E_SOFT);
+		this.mReputationPoints = (int)PlayerProfile.Instance.getCurrency(Currency.eType.E_REPUTATION_POINT);
+		this.mRankingPoints = (int)PlayerProfile.Instance.getCurrency(Currency.eType.E_RANKING_POINT);
 		this.mEnergy = (int)PlayerProfile.Instance.getCurrency(Currency.eType.E_ENERGY);
 		this.mHC = (int)PlayerProfile.Instance.getCurrency(Currency.eType.E_HARD);
 		this.mInstantTicket = (int)PlayerProfile.Instance.getCurrency(Currency.eType.E_TICKETS);
@@ -200,11 +202,16 @@ public abstract class ManagerGameFlowActionGameActionPlayableRegionHelper : Mana
 			for (int i = 0; i < keys.Count; i++)
 			{
 				string text = keys[i].ToString().Replace("\"", string.Empty);
-				// The indexer throws if the server reports a sku missing from the local
-				// dictionary, or if the dictionary is null because there were no rewards.
-				if (this.mEvolveItems[text] != jSONNode["evolveItems"][text].AsInt)
+				// A sku missing from the local dictionary, or a null dictionary because there
+				// were no rewards, falls back to the current local count.
+				int num;
+				if (this.mEvolveItems == null || !this.mEvolveItems.TryGetValue(text, out num))
 				{
-					LogManager.Instance.logOoS<int, int>(this.ActionName, "evolution item " + text, this.mEvolveItems[text], jSONNode["evolveItems"][text].AsInt);
+					num = EvolveItemsManager.Instance.countObtainedItem(text);
+				}
+				if (num != jSONNode["evolveItems"][text].AsInt)
+				{
+					LogManager.Instance.logOoS<int, int>(this.ActionName, "evolution item " + text, num, jSONNode["evolveItems"][text].AsInt);
 					result = false;
 				}
 			}
@@ -215,9 +222,14 @@ public abstract class ManagerGameFlowActionGameActionPlayableRegionHelper : Mana
 			for (int j = 0; j < keys2.Count; j++)
 			{
 				string text2 = keys2[j].ToString().Replace("\"", string.Empty);
-				if (this.mPotions[text2] != jSONNode["potions"][text2].AsInt)
+				int num2;
+				if (this.mPotions == null || !this.mPotions.TryGetValue(text2, out num2))
 				{
-					LogManager.Instance.logOoS<int, int>(this.ActionName, "potion " + text2, this.mPotions[text2], jSONNode["potions"][text2].AsInt);
+					num2 = PotionsManager.Instance.countObtained(text2);
+				}
+				if (num2 != jSONNode["potions"][text2].AsInt)
+				{
+					LogManager.Instance.logOoS<int, int>(this.ActionName, "potion " + text2, num2, jSONNode["potions"][text2].AsInt);
 					result = false;
 				}
 			}
