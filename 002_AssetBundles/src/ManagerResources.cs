@@ -36,6 +36,22 @@ public class ManagerResources : MonoBehaviour
     //---------------------------
     private void __apply<T>(ref T _result, Object _loadedItem)
     {
+        if (typeof(T) == typeof(GameObject))
+        {
+            GameObject _go = null;
+            this.__apply(ref _go, _loadedItem);
+            _result = (T)(object)_go;
+        }
+        else if (_result is RawImage)
+        {
+            RawImage _raw = (RawImage)(object)_result;
+            this.__apply(ref _raw, _loadedItem);
+        }
+        else if (_result is Image)
+        {
+            Image _img = (Image)(object)_result;
+            this.__apply(ref _img, _loadedItem);
+        }
     }
     //---------------------------
     private void __apply(ref GameObject _result, Object _loadedItem)
