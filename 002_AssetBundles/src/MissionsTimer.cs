@@ -51,9 +51,9 @@ public class MissionsTimer : MonoBehaviour
 	{
 		if (mTimeStamp < TimeUtils.NowDouble())
 		{
-			// The deadline is moved forward from its old value rather than from now. The reload
+			// The deadline is moved forward from now to the start of the next natural day. The reload
 			// itself is handed to the game flow instead of running here.
-			mTimeStamp += TimeUtils.getRemainingTimeForNextNaturalDay();
+			mTimeStamp = TimeUtils.NowDouble() + TimeUtils.getRemainingTimeForNextNaturalDay();
 			ManagerGameFlow.getThis().addActionDailyReload(__reloadMissions);
 		}
 	}
