@@ -26,8 +26,8 @@ public class NumericUpdater : MonoBehaviour
 
     private bool mDirty;
 
-    // Time in seconds
-    private float mTime = GlobalConfiguration.UPDATE_FRAME_RATE * GlobalConfiguration.UPDATE_FRAME_RATE;
+    // Time in seconds; 0 jumps straight to the target
+    private float mTime = 0;
 
     private bool mEnabled = true;
 
@@ -111,7 +111,7 @@ public class NumericUpdater : MonoBehaviour
     {
         mCurrent = _value;
 
-        mIncrement = Mathf.Abs(mUpdateTo - mCurrent) / ((float)GlobalConfiguration.UPDATE_FRAME_RATE / mTime);
+        mIncrement = Mathf.Abs(mUpdateTo - mCurrent) / ((float)GlobalConfiguration.UPDATE_FRAME_RATE * mTime);
     }
     //--------------------------------------------------------------------------------//
     public void setTime(float _seconds)
