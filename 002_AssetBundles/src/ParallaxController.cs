@@ -280,6 +280,7 @@ public class ParallaxController : MonoBehaviour {
         if (mGOLockedComingSoon != null && mGOLockedComingSoon.ContainsKey(_building))
         {
             // Removing the entry stops __update2D from repositioning that marker.
+            Destroy(mGOLockedComingSoon[_building]);
             mGOLockedComingSoon.Remove(_building);
         }
     }
