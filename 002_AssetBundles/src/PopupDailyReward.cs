@@ -118,9 +118,9 @@ public class PopupDailyReward : IPopup
 
 			if( mGORewardName != null )
 			{
-				// The index here is CurrentDay + 1 while items use i + 1 for day numbers; with
-				// CurrentDay 3 this reads index 4, which is day 5.
-				DailyRewardsManager.TDailyReward nextReward = DailyRewardsManager.Instance.getDailyRewardAt( ( 1 + manager.CurrentDay ) );
+				// The index here is CurrentDay while items use i + 1 for day numbers; with
+				// CurrentDay 3 this reads index 3, which is day 4.
+				DailyRewardsManager.TDailyReward nextReward = DailyRewardsManager.Instance.getDailyRewardAt( manager.CurrentDay );
 				if( nextReward != null )
 				{
 					mGORewardName.GetComponent<Text>().text = TranslationsManager.Instance.get( nextReward.Name );
