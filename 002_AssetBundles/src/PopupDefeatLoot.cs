@@ -124,7 +124,7 @@ public class PopupDefeatLoot : IPopup
 				{
 					if( vt.name == "Text" )
 					{
-						mGOEnergy = t.gameObject;
+						mGOEnergy = vt.gameObject;
 					}
 				}
 			}
