@@ -156,9 +156,9 @@ public class PopupDefeatLootPVP : IPopup
                 {
                     if (goT.name == "Text")
                     {
-                        // Stores the AvailableEnergy object itself rather than its Text child, so
-                        // update() reads the Text component from this object.
-                        mGOEnergy = go.gameObject;
+                        // Stores the Text child of AvailableEnergy, so update() reads the Text
+                        // component from this object.
+                        mGOEnergy = goT.gameObject;
                     }
                 }
             }
