@@ -301,11 +301,11 @@ public class PopupDefeatPrev : IPopup
         {
             GameObject screenUI = ScreenManager.Instance.enqueue("UI");
             ScreenUI screenUIC = screenUI.GetComponent<ScreenUI>();
-            // On wave 0 the retry button is disabled here although retryCallback would treat a
-            // retry as free; its label shows the free text or the currency field is hidden.
+            // On wave 0 the retry button stays enabled, as retryCallback treats a retry as
+            // free; its label shows the free text or the currency field is hidden.
             if (screenUIC.GameScene != null && screenUIC.GameScene.CurrentSceneConfig.Wave == 0)
             {
-                mGORetry.GetComponent<Button>().interactable = false;
+                mGORetry.GetComponent<Button>().interactable = true;
                 Transform[] gosT = mGORetry.GetComponentsInChildren<Transform>();
                 foreach (Transform goT in gosT)
                 {
