@@ -64,9 +64,9 @@ public class PopupGodAltarInfo : IPopup {
             mGOPage.GetComponent<Text>().text = TranslationsManager.Instance.get("TID_NUM_PAGE", (mCurrentPage + 1).ToString(), mNumPages.ToString());
         }
         if(_snap) {
-            // Snapping treats the slide index as the target horizontal position, so it relies on
-            // ScrollEvents to map an index to a position.
-            mGOScroll.GetComponent<ScrollEvents>().TargetHorizontalPosition = _slide;
+            // Snapping maps the slide index to a normalized position, 0 for the first slide and 1
+            // for the last.
+            mGOScroll.GetComponent<ScrollEvents>().TargetHorizontalPosition = mNumPages > 1 ? (float)_slide / (mNumPages - 1) : 0f;
         }
     }
 
@@ -84,9 +84,9 @@ public class PopupGodAltarInfo : IPopup {
 
     public void __scrolLDrag(PointerEventData eventData) {
         if(mGOScroll != null && mGOScroll.GetComponent<ScrollRect>() != null) {
-            // While dragging, the bullet and page label follow the rounded normalized position,
+            // While dragging, the bullet and page label follow the page nearest the normalized position,
             // without snapping, so the user keeps control of the scroll.
-            __setSlide(Mathf.RoundToInt(mGOScroll.GetComponent<ScrollRect>().horizontalNormalizedPosition), false);
+            __setSlide(Mathf.RoundToInt(mGOScroll.GetComponent<ScrollRect>().horizontalNormalizedPosition * Mathf.Max(0, mNumPages - 1)), false);
         }
     }
 
@@ -94,7 +94,7 @@ public class PopupGodAltarInfo : IPopup {
         if(mGOScroll != null && mGOScroll.GetComponent<ScrollRect>() != null) {
             // On release, the same rounded position is used again, but this time the view snaps to
             // it.
-            __setSlide(Mathf.RoundToInt(mGOScroll.GetComponent<ScrollRect>().horizontalNormalizedPosition), true);
+            __setSlide(Mathf.RoundToInt(mGOScroll.GetComponent<ScrollRect>().horizontalNormalizedPosition * Mathf.Max(0, mNumPages - 1)), true);
         }
     }
 
