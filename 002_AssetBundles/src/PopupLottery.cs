@@ -511,6 +511,8 @@ public class PopupLottery : IPopup
                     else if (lCurrentPattern[0] == "retry")
                     {
                         mAmountToRetry = int.Parse(lCurrentPattern[1]);
+                        __configStart(mIsFree);
+                        __configReward(mIsFree);
                     }
                 }
             }
