@@ -147,7 +147,7 @@ public class PopupLotteryScratchImage : MonoBehaviour
 			float scalex = Screen.width  / UIManager.REFERENCE_RESOLUTION.x * 0.5f;
 			float scaley = Screen.height / UIManager.REFERENCE_RESOLUTION.y * 0.5f;
 
-			if(Input.mousePosition.x >= gameObject.transform.position.x - gameObject.GetComponent<RectTransform>().sizeDelta.x * scalex)
+			if(Input.GetMouseButton(0) && Input.mousePosition.x >= gameObject.transform.position.x - gameObject.GetComponent<RectTransform>().sizeDelta.x * scalex)
 			{
 				if(Input.mousePosition.x <= gameObject.transform.position.x + gameObject.GetComponent<RectTransform>().sizeDelta.x * scalex)
 				{
