@@ -172,6 +172,7 @@ public class PopupSwap : IPopup {
 					// checked.
 					__setHoldersEnabled(false);
 					if(lHolder.GetComponent<PopupSwapCreatureHolder>().TouchingArea) {
+						mScrollList.PolicyWhenReleaseElement = ScrollBox.ePolicyWhenReleasedElement.E_RETURN;
 						switch(lHolder.GetComponent<PopupSwapCreatureHolder>().Mode) {
 						case PopupSwapCreatureHolder.eMode.E_DEAD:
 							lHolder.GetComponent<PopupSwapCreatureHolder>().showInfo();
