@@ -225,7 +225,7 @@ public class PopupVictoryLoot : IPopup
 				{
 					if (ts2.name=="Text")
 					{
-						mGOEnergy = t.gameObject;
+						mGOEnergy = ts2.gameObject;
 					}
 				}
 			}
