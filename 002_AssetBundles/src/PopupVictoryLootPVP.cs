@@ -179,7 +179,7 @@ public class PopupVictoryLootPVP : IPopup {
 				Transform[] avaailableEnergyChildren = gameObjectTransform.gameObject.GetComponentsInChildren<Transform>();
 				foreach(Transform go in avaailableEnergyChildren){
 					if( go.name == "Text"){
-						mGOEnergy = gameObjectTransform.gameObject;
+						mGOEnergy = go.gameObject;
 					}
 				}
 			} else if( gameObjectTransform.name == "TooltipAnchor"){
