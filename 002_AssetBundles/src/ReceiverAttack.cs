@@ -91,9 +91,9 @@ public class ReceiverAttack : IReceiver
 			// Retaliation and the hit animation only follow when the target survived this strike.
 			if(!this.mCreature.IsDead)
 			{
-				// Poison, thorn and reflect are read once on hit 0 and reused for the later
-				// strikes of this attack.
-				if(this.mCurrentHit == 0)
+				// Poison, thorn and reflect are read once on the first damaging hit and reused for
+				// the later strikes of this attack.
+				if(this.mCurrentHit == this.mFirstRealHit)
 				{
 					this.mPoisonMail = this.mCreature.getPoisonMail();
 					this.mThornMail  = this.mCreature.getThornMail();
@@ -103,7 +103,7 @@ public class ReceiverAttack : IReceiver
 				// The avatar never takes retaliation.
 				if(this.mAttacker != null && !this.mAttacker.IsAvatar)
 				{
-					if(this.mPoisonMail != null && this.mCurrentHit == 0)
+					if(this.mPoisonMail != null && this.mCurrentHit == this.mFirstRealHit)
 					{
 						ISpellIngredient ingredient = SpellIngredientDebuffNegativePoison.create(mPoisonMail.Amount, this.mPoisonMail.SecTurns);
 						this.mAttacker.IsPlayingAction = true;
@@ -121,7 +121,7 @@ public class ReceiverAttack : IReceiver
 
 					// Thorn fires once per attack, as a fraction of the attacker's total life,
 					// e.g. 200 total with 0.1 costs 20.
-					if(this.mThornMail != null && this.mCurrentHit == 0 && !this.mIsMiss)
+					if(this.mThornMail != null && this.mCurrentHit == this.mFirstRealHit && !this.mIsMiss)
 					{
 						((Creature)this.mAttacker).changeLife(-((Creature)this.mAttacker).TotalLife * this.mThornMail.Amount, global::Creature.eLifeAddType.E_BY_THORN_MAIL);
 						((Creature)this.mAttacker).Anim.tint(AnimatorManager.eTint.E_HIT, 0.5f, 0f, false);
