@@ -66,9 +66,9 @@ public class ReceiverLifeStealInstant : IReceiver
 					
 					if (attackerInfo.hasIncreaseHealingEffects())
 					{
-						// The bonus comes from the drained creature's value, while the check is
-						// made on the attacker.
-						total *= 1 + mCreature.getIncreaseHealingEffectsValue();
+						// The bonus comes from the attacker's value, and the check is made on
+						// the attacker.
+						total *= 1 + attackerInfo.getIncreaseHealingEffectsValue();
 					}
 					
 					// The attacker is healed by the measured loss after the reflect and thorn
