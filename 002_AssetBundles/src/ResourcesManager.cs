@@ -77,7 +77,7 @@ public class ResourcesManager : MonoBehaviour {
         {
             foreach (string strAssetStringExtension in c_kAssetFileExtensions[kAssetTypeIndex])
             {
-                if (strAssetStringExtension.Contains(strAssetExtension))
+                if (strAssetStringExtension == strAssetExtension)
                 {
                     return (EAssetType)kAssetTypeIndex;
                 }
