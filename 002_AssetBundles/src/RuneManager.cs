@@ -187,12 +187,12 @@ public class RuneManager : IContentManager
                             double m = mStatValuePerRank[_rank][_raritySku][0];
                             double M = mStatValuePerRank[_rank][_raritySku][1];
                             double mult = 1.0;
-                            // Scales min and max by ten until both are at least 1, so a fractional
-                            // range can be rolled with integers. Example: min 0.05, max 0.2 gives
-                            // mult 100, so the roll is over 5..20 and the result is divided back
-                            // by 100. A zero or negative bound never reaches 1, so this loop only
-                            // ends when both bounds are positive.
-                            while(m < 1.0 || M < 1.0)
+                            // Scales min and max by ten until each positive bound is at least 1, so
+                            // a fractional range can be rolled with integers. Example: min 0.05, max
+                            // 0.2 gives mult 100, so the roll is over 5..20 and the result is divided
+                            // back by 100. A zero or negative bound never reaches 1, so it does not
+                            // keep the loop going.
+                            while((m > 0.0 && m < 1.0) || (M > 0.0 && M < 1.0))
                             {
                                 mult *= 10.0;
                                 m *= 10.0;
