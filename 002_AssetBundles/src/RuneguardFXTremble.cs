@@ -134,6 +134,10 @@ public class RuneguardFXTremble : MonoBehaviour
                 Graphics.Blit(sourceTexture, destTexture);
             }
         }
+        else
+        {
+            Graphics.Blit(sourceTexture, destTexture);
+        }
     }
 
     void OnValidate()
