@@ -197,13 +197,14 @@ public class Scenario
 			center /= (float)mObjs.Count;
 			combined.transform.localPosition = center;
 
+			Material[] sharedMats = meshRenderer.sharedMaterials;
 			for(int i = 0; i < mMats.Count; i++)
 			{
-				// The sharedMaterials getter returns a copy of the array, so these writes do not
-				// reach the renderer. The only material assigned is mMats[0], through .material.
-				meshRenderer.sharedMaterials[i] = mMats[i];
-				meshRenderer.material = mMats[0];
+				// The sharedMaterials getter returns a copy of the array, so the copy is filled
+				// here and assigned back to the renderer afterwards.
+				sharedMats[i] = mMats[i];
 			}
+			meshRenderer.sharedMaterials = sharedMats;
 
 			int meshCount = 0;
 			foreach(GameObject obj in mObjs)
@@ -260,6 +261,7 @@ public class Scenario
 	string mConfigFile;
 	bool mInitialized;
 	bool mCameraSet;
+	bool mDownloading;
 	/// <summary>
 	/// -1 means no battle position has been chosen yet. startIntro and updateSceneAnchors do
 	/// nothing until a valid wave index is set.
@@ -421,11 +423,15 @@ public class Scenario
 			}
 			
 			// When content comes from an asset bundle, mInitialized becomes true only after the
-			// coroutine runs. Until then, every update starts __init again, which can start
-			// another download coroutine.
+			// coroutine runs. Until then, every update calls __init again, but only one download
+			// coroutine runs at a time.
 			if(AssetBundles.AssetBundleManagerImpl.Instance.IsAssetBundle(assetBundlePath))
 			{
-				ResourcesManager.SharedInstance.StartCoroutine(__downloadResources());
+				if(!mDownloading)
+				{
+					mDownloading = true;
+					ResourcesManager.SharedInstance.StartCoroutine(__downloadResources());
+				}
 			}
 			else
 			{
@@ -461,6 +467,7 @@ public class Scenario
 		else
 		{
 			Debug.Log("<color=red>Error getting asset bundle information = "+assetBundlePath+"\nReason = "+error);
+			mDownloading = false;
 		}
 	}
 	
