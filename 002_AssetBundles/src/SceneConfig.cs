@@ -238,6 +238,8 @@ public class SceneConfig
                     // object left from the previous wave.
                     if (wave.ObjectSku != string.Empty)
                     {
+                        if (_object != null)
+                            GameObject.DestroyImmediate(_object);
                         _object = AnimatedObjectLoader.load4Scene(wave.ObjectSku);
                     }
                     else if (_object != null)
@@ -261,6 +263,8 @@ public class SceneConfig
                     mSpeedDecAfterAttack = wave.DecSpeedAfterAttack;
                     if (wave.ObjectSku != string.Empty)
                     {
+                        if (_object != null)
+                            GameObject.DestroyImmediate(_object);
                         _object = AnimatedObjectLoader.load4Scene(wave.ObjectSku);
                     }
                     else if (_object != null)
