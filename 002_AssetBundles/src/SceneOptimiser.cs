@@ -143,6 +143,11 @@ public class SceneOptimiser : MonoBehaviour
 	/// </summary>
 	public void ReinitializeRenderTexture(bool bForce)
 	{
+		if (m_kRenderTexture != null)
+		{
+			m_kRenderTexture.Release();
+			Destroy(m_kRenderTexture);
+		}
 		m_kRenderTexture = new RenderTexture(Screen.currentResolution.width, Screen.currentResolution.height, 24);
 		m_kRenderTexture.autoGenerateMips = false;
 		m_kRenderTexture.useMipMap = false;
@@ -304,7 +309,7 @@ public class SceneOptimiser : MonoBehaviour
 
 		for (int i = 0; i < m_kSceneSlices.Count; ++i)
 		{
-			bool bIsActive = true;
+			bool bIsActive = false;
 			if (i >= m_iCurrentOptimisedSceneSlice && i < m_iCurrentOptimisedSceneSlice + c_iMaxVisibleSlices)
 			{
 				bIsActive = true;
@@ -613,7 +618,8 @@ public class SceneOptimiser : MonoBehaviour
 					Transform pObjectTransform = pAnimatedObjects.GetChild(i);
 
 					// Lets calculate in which slice is the object
-					int j = Mathf.Abs((int)((pObjectTransform.position.z - m_fWaveRefPointZ) / (m_fWaveDivisionSizeZ * 0.5f)));
+					float fObjectPos = (kArenaModel.localRotation.eulerAngles.y == 270) ? pObjectTransform.position.x : pObjectTransform.position.z;
+					int j = Mathf.Abs((int)((fObjectPos - m_fWaveRefPointZ) / (m_fWaveDivisionSizeZ * 0.5f)));
 					if (j < 0)
 					{
 						j = 0;
@@ -706,7 +712,8 @@ public class SceneOptimiser : MonoBehaviour
 			{
 				// Uses the first ally only. For example, with reference 100, size 50 and z=30,
 				// this gives wave 1, posZ 50, sub-slice |-20/25|=0, so the slice is 2.
-				int iSceneSlice = Mathf.Abs((int)((m_kAllies[0].transform.position.z - m_fWaveRefPointZ) / m_fWaveDivisionSizeZ));
+				float fAllyPos = (m_kCurrentArenaModelTransform.localRotation.eulerAngles.y == 270) ? m_kAllies[0].transform.position.x : m_kAllies[0].transform.position.z;
+				int iSceneSlice = Mathf.Abs((int)((fAllyPos - m_fWaveRefPointZ) / m_fWaveDivisionSizeZ));
 				if (iSceneSlice < 0)
 				{
 					iSceneSlice = 0;
@@ -716,7 +723,7 @@ public class SceneOptimiser : MonoBehaviour
 					iSceneSlice = m_iTotalWaves;
 				}
 				float posZ = m_fWaveRefPointZ - (iSceneSlice * m_fWaveDivisionSizeZ);
-				int iSubsceneSlice = Mathf.Abs((int)((m_kAllies[0].transform.position.z - posZ) / (m_fWaveDivisionSizeZ * 0.5f)));
+				int iSubsceneSlice = Mathf.Abs((int)((fAllyPos - posZ) / (m_fWaveDivisionSizeZ * 0.5f)));
 				if (iSubsceneSlice > 1)
 				{
 					iSubsceneSlice = 1;
