@@ -995,7 +995,7 @@ public partial class Scene	// Retains UI
 									mCreatureSort.resetTurnTime(mNextAttacker);
 									if (AI.getBestMovement (kAlly, Enemies, Allies, this))
 									{
-										mCurrentState = Scene.eGameState.E_WAIT_ALLY_SPELLS_END;
+										mCurrentState = Scene.eGameState.E_PERFORM_ACTION;
 									}
 									else
 									{
