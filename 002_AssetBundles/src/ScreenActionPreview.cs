@@ -392,8 +392,8 @@ public class ScreenActionPreview : IScreen
 
     private void ConfigureOptions()
     {
-        mCreaturesDropdown.ClearOptions();
-        mCreatureElementsDropdown.ClearOptions();
+        mCreaturesDropdown.options.Clear();
+        mCreatureElementsDropdown.options.Clear();
 
         List<string> options = new List<string>();
         List<string> elements = new List<string>();
@@ -436,6 +436,7 @@ public class ScreenActionPreview : IScreen
         mAnimationsCommonDropdown.ClearOptions();
         List<string> animationList = new List<string>();
         List<string> animationCommonList = new List<string>();
+        mAnimationsDictionary.Clear();
         if (mCreatureAnimator != null)
         {
             AEEventsController eventsController = mCreatureAnimator.Prefab.GetComponent<AEEventsController>();
@@ -465,6 +466,10 @@ public class ScreenActionPreview : IScreen
         }
         mAnimationsDropdown.AddOptions(animationList);
         mAnimationsCommonDropdown.AddOptions(animationCommonList);
+        if (!string.IsNullOrEmpty(mAnimationName) && !mAnimationsDictionary.ContainsKey(mAnimationName))
+        {
+            mAnimationName = string.Empty;
+        }
     }
     /// <summary>
     /// An index past the end clears the name, which is how auto-play detects that the list is done.
