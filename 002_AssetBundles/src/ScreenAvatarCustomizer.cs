@@ -316,6 +316,7 @@ public class ScreenAvatarCustomizer : IScreen
 
 	private void __saveAndBack()
 	{
+		__save();
 		ManagerGameFlow.getThis().changeState(ManagerGameFlow.eGameState.E_AVATAR, new Action(this.__backDone), string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty);
 	}
 
