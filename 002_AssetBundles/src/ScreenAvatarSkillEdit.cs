@@ -566,12 +566,13 @@ public class ScreenAvatarSkillEdit : IScreen
                                 if (mTempMagicHouse == AvatarManager.Instance.HouseSku)
                                 {
                                     AvatarManager.glow(node, (mainNode != null) ? mainNode.Image : "", true, true);
+                                    mActions.Add(node, new TAction(TAction.eAction.E_CHOOSE, AvatarManager.Instance.getSkusForColumn(i, mTempMagicHouse), AvatarManager.Instance.getSku(i, j, mTempMagicHouse)));
                                 }
                                 else
                                 {
                                     AvatarManager.disable(node, (mainNode != null) ? mainNode.Image : "");
+                                    mActions.Add(node, new TAction(TAction.eAction.E_INFO_LOCKED, AvatarManager.Instance.getSku(i, j, mTempMagicHouse), AvatarManager.Instance.getSku(i, j, mTempMagicHouse)));
                                 }
-                                mActions.Add(node, new TAction(TAction.eAction.E_CHOOSE, AvatarManager.Instance.getSkusForColumn(i, mTempMagicHouse), AvatarManager.Instance.getSku(i, j, mTempMagicHouse)));
                             }
                             else
                             {
