@@ -333,8 +333,8 @@ public class ScreenCharacterRunesLeftPanel : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Calls __selected for every tab with owned runes, so the last such tab stays selected and
-	/// each earlier list is built and thrown away.
+	/// Calls __selected for the first tab with owned runes, so that tab stays selected and no
+	/// list is built and thrown away.
 	/// </summary>
 	private void __selectFirstTab(){
 		for( int i = 0; i < mRunesFilterTabs.Count; i++ ){
@@ -342,6 +342,7 @@ public class ScreenCharacterRunesLeftPanel : MonoBehaviour {
 			int obtained = RuneManager.Instance.getObtainedByTypeAndShape( mRuneTypeSelected, rs );
 			if( obtained > 0 ){
 				__selected( i );
+				break;
 			}
 		}
 	}
