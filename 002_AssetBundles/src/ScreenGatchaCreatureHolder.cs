@@ -529,7 +529,10 @@ public class ScreenGatchaCreatureHolder : MonoBehaviour
 
             // Moves E_CHANGING_STONE on to E_IDLE_2, so the state machine waits on this load
             // instead of on an animation.
-            nextState();
+            if (mState == eState.E_CHANGING_STONE)
+            {
+                nextState();
+            }
         }
 
         yield return null;
@@ -785,8 +788,9 @@ public class ScreenGatchaCreatureHolder : MonoBehaviour
         mCanvas3D.Camera.transform.localPosition = mDefaultCameraPosition;
         mGOButtonGroup.GetComponent<CanvasGroup>().interactable = true;
         mGOButtonGroup.GetComponent<CanvasGroup>().blocksRaycasts = true;
-        // Setting the free button first changes the stored type, so the following __setType
-        // redraws even when the final type is the same as before the animation.
+        // Marking the slot dirty makes the following setters redraw even when the final type is
+        // the same as before the animation.
+        mDirty = true;
         __setFreeButton();
         __setType();
     }
