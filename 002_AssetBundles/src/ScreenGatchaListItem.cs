@@ -340,7 +340,7 @@ public class ScreenGatchaListItem : IScrollBoxItem
 
 	void __setStatusLocked()
 	{
-		mStatus = eStatus.E_BUYABLE;
+		mStatus = eStatus.E_DISABLED;
 		
 		if (mGOObjectPrice != null &&
 		    mGOObjectAmount != null &&
@@ -348,7 +348,7 @@ public class ScreenGatchaListItem : IScrollBoxItem
 		{
 			__enableGO(mGOObjectPrice, false);
 			__enableGO(mGOObjectAmount, true);
-			__enableGO(mGOLockedIcon, false);
+			__enableGO(mGOLockedIcon, true);
 			__enableGO(mGOTimer, false);
 
 			Transform[] trans = mGOObjectAmount.GetComponentsInChildren<Transform>();
