@@ -277,7 +277,7 @@ public class ScreenGodAltarResultEvolvePanel : IScreenGodAltarResultPanel
 
 					// Preloading the evolved model here avoids a stall when replace() runs at the
 					// peak of the flash.
-					mGOCreatureHolder.GetComponent<CreatureHolder>().preload(_data.FirstEvolutionSku);
+					mGOCreatureHolder.GetComponent<CreatureHolder>().preload(mEvolutionSku);
 				}
 				else if(_child.name == "Flash")
 				{
@@ -340,7 +340,7 @@ public class ScreenGodAltarResultEvolvePanel : IScreenGodAltarResultPanel
 						CreatureData _data = CreatureManager.Instance.get(mSku);
 						if(_data != null)
 						{
-							mGOCreatureHolder.GetComponent<CreatureHolder>().replace(_data.FirstEvolutionSku);
+							mGOCreatureHolder.GetComponent<CreatureHolder>().replace(mEvolutionSku);
 						}
 
 						mState = eState.E_UNFLASHING;
