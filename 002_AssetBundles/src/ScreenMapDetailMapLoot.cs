@@ -468,18 +468,21 @@ public class ScreenMapDetailMapLoot : MonoBehaviour
 				}
 				else if (iter.name == "ButtonClose")
 				{
-					// ButtonClose, ButtonPlay and ButtonInstant add listeners without removing
-					// them first, so each extra setUp call adds another handler to the same click.
+					// ButtonClose, ButtonPlay and ButtonInstant remove listeners before adding
+					// them, so repeated setUp calls keep a single handler per click.
+					iter.GetComponent<Button>().onClick.RemoveListener(back);
 					iter.GetComponent<Button>().onClick.AddListener(back);
 				}
 				else if (iter.name == "ButtonPlay")
 				{
 					mGOButtonPlay = iter.gameObject;
+					mGOButtonPlay.GetComponent<Button>().onClick.RemoveListener(play);
 					mGOButtonPlay.GetComponent<Button>().onClick.AddListener(play);
 				}
 				else if (iter.name == "ButtonInstant")
 				{
 					mGOButtonInstant = iter.gameObject;
+					mGOButtonInstant.GetComponent<Button>().onClick.RemoveListener(playInstant);
 					mGOButtonInstant.GetComponent<Button>().onClick.AddListener(playInstant);
 				}
 				else if (iter.name == "LevelThumb")
@@ -540,9 +543,7 @@ public class ScreenMapDetailMapLoot : MonoBehaviour
 						level = LevelManager.TLevel.eDifficultyLevel.E_EASY;
 					}
 
-					// The callback is invoked directly without a null check and fires again inside
-					// the select method, so listeners see the change twice.
-					mCallbackWhenDifficultyChanges(level);
+					// The select method notifies listeners of the change, when a callback is set.
 					switch (level)
 					{
 					case LevelManager.TLevel.eDifficultyLevel.E_EASY:
