@@ -174,12 +174,18 @@ public class ScreenMapSDDetailMapLoot : MonoBehaviour
 				}
 				else if (t.name == "ButtonClose")
 				{
-					t.GetComponent<Button>().onClick.AddListener(() => back());
+					if (mFirstTime)
+					{
+						t.GetComponent<Button>().onClick.AddListener(() => back());
+					}
 				}
 				else if (t.name == "ButtonPlay")
 				{
 					mGOButtonPlay = t.gameObject;
-					mGOButtonPlay.GetComponent<Button>().onClick.AddListener(() => play());
+					if (mFirstTime)
+					{
+						mGOButtonPlay.GetComponent<Button>().onClick.AddListener(() => play());
+					}
 				}
 				else if (t.name == "LevelThumb")
 				{
