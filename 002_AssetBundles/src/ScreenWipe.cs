@@ -124,6 +124,7 @@ public class ScreenWipe : MonoBehaviour
 
     public IEnumerator CrossFadePro(Camera cam1, Camera cam2, float time)
     {
+        isWorking = true;
         if (!renderTex)
         {
             // Allocated once at the current resolution and reused by later calls.
@@ -136,6 +137,7 @@ public class ScreenWipe : MonoBehaviour
         cam1.targetTexture = null;
         renderTex.Release();
         CameraCleanup(cam1, cam2);
+        isWorking = false;
     }
 
     public IEnumerator CrossFade(Camera cam1, Camera cam2, float time, AnimationCurve _curve)
