@@ -138,7 +138,7 @@ public class ScrollBox : MonoBehaviour
     {
         // Replaces the mask image found by configure with a new Image that uses the sprite loaded
         // from Resources.
-        DestroyImmediate(mMaskImage.gameObject);
+        DestroyImmediate(mMaskImage);
         gameObject.AddComponent<Image>();
         gameObject.GetComponent<Image>().sprite = Resources.Load<Sprite>(_img);
     }
@@ -1031,6 +1031,8 @@ public class ScrollBox : MonoBehaviour
                     }
                     else
                     {
+                        gameObject.transform.localPosition = mOriginalPosition;
+
                         mBlocked = false;
 
                         __unblock();
@@ -1421,6 +1423,7 @@ public class ScrollBox : MonoBehaviour
                     }
                 }
                 mObjects.Remove(_go);
+                mObjectsFirstRowColumn.Remove(_go);
                 // Destroyed at the end of the frame, while the items after it have already been
                 // queued to slide.
                 Destroy(_go);
