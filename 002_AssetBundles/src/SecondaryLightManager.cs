@@ -228,6 +228,7 @@ public class SecondaryLightManager : MonoBehaviour {
 				///////
 				
 				m_kNewPositionTemp4 = Vector3.zero;
+				int iSummedLights = 0;
 
 				for (int index=0; index<m_kInterpolatedLights.Count; ++index) 
 				{
@@ -243,6 +244,7 @@ public class SecondaryLightManager : MonoBehaviour {
 						// Check if we're too close to the floor
 						if (m_kNewPositionTemp3.y >= m_fMinHeightY - m_kInterpolatedLights[index].m_fCurrentLightRange*0.5f) 
 						{
+							iSummedLights++;
 							// Index 0 overwrites instead of adding, so a first light that is
 							// fading out or below the floor test leaves earlier sums in place.
 							if (index == 0) 
@@ -258,9 +260,8 @@ public class SecondaryLightManager : MonoBehaviour {
 				}
 
 				m_kDestPosition = m_kNewPositionTemp4;
-				// Divides by all non-fading lights even if some were skipped by the floor test,
-				// pulling the result toward the origin.
-				m_kDestPosition /= iValidLights;
+				// Divides by the lights that passed the floor test.
+				m_kDestPosition /= Mathf.Max(iSummedLights, 1);
 				
 				// Keeps the merged light at least 2 units above the ground hit.
 				if (m_kDestPosition.y < m_fMinHeightY + 2f) {
