@@ -414,9 +414,9 @@ public class ServerManager : MonoBehaviour
 
     public string ProcessURLWithHTTPS(string strURI)
     {
-        if (strURI.StartsWith("http") && m_kServerConfig.m_bIsUsingHTTPS)
+        if (strURI.StartsWith("http://") && m_kServerConfig.m_bIsUsingHTTPS)
         {
-            return strURI.Replace("http", "https");
+            return "https" + strURI.Substring(4);
         }
         else
         {
