@@ -2,6 +2,7 @@ using UnityEngine;
 using SimpleJSON;
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 
 /// <summary>
 /// Accuracy buff for the caster's own side, set by a flat amount, a percentage, or both, for a
@@ -78,15 +79,15 @@ public class SpellIngredientBuffPositiveIncreaseAccuracy : ISpellIngredient
 
 		// Get all attack params. Percentage-based attack overwrites amount-based attack
 		if(FileUtils.getParam(_params, "amount") != string.Empty) {
-			// float.Parse uses the current culture, so a decimal separator in the data can parse
-			// differently or throw.
-			mAmount = float.Parse(FileUtils.getParam(_params, "amount"));
+			// float.Parse uses the invariant culture, so the data's decimal separator is read the
+			// same on every device.
+			mAmount = float.Parse(FileUtils.getParam(_params, "amount"), CultureInfo.InvariantCulture);
 			// Process config params and skillUps
 			__updateAmount(_skillUps);
 		}
 		if(FileUtils.getParam(_params, "percentage") != string.Empty) {
 			// Both values may be set. Which one wins is decided outside this method.
-			mPercentage = float.Parse(FileUtils.getParam(_params, "percentage"));
+			mPercentage = float.Parse(FileUtils.getParam(_params, "percentage"), CultureInfo.InvariantCulture);
 			// Process config params and skillUps
 			__updatePercentage(_skillUps);
 		}
