@@ -2,6 +2,7 @@ using UnityEngine;
 using SimpleJSON;
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 
 /// <summary>
 /// Attack buff for the caster's own side, set by a flat amount and/or a percentage, for a number of
@@ -78,16 +79,16 @@ public class SpellIngredientBuffPositiveIncreaseAttack : ISpellIngredient
 
 		// Get all attack params. Percentage-based attack overwrites amount-based attack
 		if(FileUtils.getParam(_params, "amount") != string.Empty) {
-			// Skill-ups adjust the amount right after parsing; float.Parse uses the current
+			// Skill-ups adjust the amount right after parsing; float.Parse uses the invariant
 			// culture.
-			mAmount = float.Parse(FileUtils.getParam(_params, "amount"));
+			mAmount = float.Parse(FileUtils.getParam(_params, "amount"), CultureInfo.InvariantCulture);
 			// Process config params and skillUps
 			__updateAmount(_skillUps);
 		}
 		if(FileUtils.getParam(_params, "percentage") != string.Empty) {
 			// The percentage is parsed and adjusted separately from the amount; both may be
 			// stored.
-			mPercentage = float.Parse(FileUtils.getParam(_params, "percentage"));
+			mPercentage = float.Parse(FileUtils.getParam(_params, "percentage"), CultureInfo.InvariantCulture);
 			// Process config params and skillUps
 			__updatePercentage(_skillUps);
 		}
