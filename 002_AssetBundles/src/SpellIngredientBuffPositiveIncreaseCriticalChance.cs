@@ -81,7 +81,7 @@ public class SpellIngredientBuffPositiveIncreaseCriticalChance : ISpellIngredien
 		// Get all attack params. Percentage-based attack overwrites amount-based attack
 		if(FileUtils.getParam(_params, "amount") != string.Empty) {
 			// "percentage" is never read here, so only "amount" can satisfy the check below.
-			mAmount = float.Parse(FileUtils.getParam(_params, "amount"));
+			mAmount = float.Parse(FileUtils.getParam(_params, "amount"), System.Globalization.CultureInfo.InvariantCulture);
 			// Process config params and skillUps
 			__updateAmount(_skillUps);
 		}
