@@ -84,13 +84,13 @@ public class SpellIngredientBuffPositiveShield : ISpellIngredient
 		// A fixed amount is optional here, because a percentage can supply the value instead.
 		if (FileUtils.getParam(_params, EParam.AMOUNT) != string.Empty)
 		{
-			mAmount = float.Parse(FileUtils.getParam(_params, EParam.AMOUNT));
+			mAmount = float.Parse(FileUtils.getParam(_params, EParam.AMOUNT), System.Globalization.CultureInfo.InvariantCulture);
 			__updateAmount(_skillUps);
 		}
 
 		if (FileUtils.getParam(_params, EParam.PERCENTAGE) != string.Empty)
 		{
-			mPercentage = float.Parse(FileUtils.getParam(_params, EParam.PERCENTAGE));
+			mPercentage = float.Parse(FileUtils.getParam(_params, EParam.PERCENTAGE), System.Globalization.CultureInfo.InvariantCulture);
 
 			// Check the base stat
 			if (FileUtils.getParam(_params, EParam.BASE_STAT) != string.Empty)
@@ -218,7 +218,7 @@ public class SpellIngredientBuffPositiveShield : ISpellIngredient
         && ((Creature)_character).hasBlockBuff())
             return false;
         
-        return false;
+        return true;
     }
 
 	#endregion
