@@ -56,7 +56,7 @@ public class SpellIngredientCastPositiveDecreaseCooldown : ISpellIngredient
 	protected override bool __configure(string[] _params, List<ISpellIngredientSkillUp> _skillUps) {
 		string value = FileUtils.getParam(_params, "amount");
 		if (value != string.Empty) {
-			mAmount = float.Parse(value);
+			mAmount = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
 			
 			__updateAmount(_skillUps);
 			return true;
@@ -88,7 +88,7 @@ public class SpellIngredientCastPositiveDecreaseCooldown : ISpellIngredient
 	}
 	
 	/// <summary>
-	/// Returns true while at least one ally has no cooldown. With allies A (cooling) and B (not
+	/// Returns true while at least one ally has a cooldown running. With allies A (cooling) and B (not
 	/// cooling), the count is 1 of 2, so the result is true. An empty ally list counts 0 of 0 and
 	/// gives false.
 	/// </summary>
@@ -103,7 +103,7 @@ public class SpellIngredientCastPositiveDecreaseCooldown : ISpellIngredient
 				++lCoolingDown;
 		}
 
-		return lCoolingDown != targets.Count;
+		return lCoolingDown > 0;
 	}
 
 }
