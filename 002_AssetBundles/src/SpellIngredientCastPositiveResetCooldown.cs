@@ -71,8 +71,8 @@ public class SpellIngredientCastPositiveResetCooldown : ISpellIngredient
 	}
     
 	/// <summary>
-	/// Usable unless every target reports hasCooldown. Example: 3 allies, 3 with a cooldown gives
-	/// false; 3 allies, 2 with a cooldown gives true. An empty target list makes 0 != 0, which
+	/// Usable unless no target reports hasCooldown. Example: 3 allies, 0 with a cooldown gives
+	/// false; 3 allies, 1 with a cooldown gives true. An empty target list makes 0 != 0, which
 	/// gives false.
 	/// </summary>
 	public override bool canUse(CharacterActions _character)
@@ -81,7 +81,7 @@ public class SpellIngredientCastPositiveResetCooldown : ISpellIngredient
 		int totalValids = 0;
 		foreach (GameObject o in targets)
 		{
-			if(o.GetComponent<Creature>().hasCooldown())
+			if(!o.GetComponent<Creature>().hasCooldown())
 			{
 				++ totalValids;
 			}
