@@ -72,7 +72,7 @@ public abstract class SpellIngredientCastRandom : ISpellIngredient
 			// One failed ingredient marks the whole random ingredient unconfigured.
 			for (int i = 0; i < ingredients.Count; ++i)
 			{
-				ingredients[i].configure(paramsSpell[i], _skillUps);
+				ingredients[i].configure(i < paramsSpell.Length ? paramsSpell[i] : string.Empty, _skillUps);
 				mConfigured &= ingredients[i].Configured;
 			}
 
