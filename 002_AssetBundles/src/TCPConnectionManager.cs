@@ -46,6 +46,7 @@ public class TCPConnectionManager : MonoBehaviour
         public double m_iLastOperationTime;
         public bool m_bNeedToUpdateLastOperationTime;
         public Queue<byte> m_kIncomingData = new Queue<byte>();
+        public Queue<MemoryStream> m_kReceivedMessages = new Queue<MemoryStream>();
         public Thread m_kReadSocketThread;
         public char[] m_kCurrentReadData;
 
@@ -179,7 +180,10 @@ public class TCPConnectionManager : MonoBehaviour
                 MemoryStream kMessageStream = new MemoryStream(kTCPConnectionData.m_kIncomingData.ToArray(), 0, iMessageSize);
                 if (kTCPConnectionData.m_kTCPConnectionListener != null)
                 {
-                    kTCPConnectionData.m_kTCPConnectionListener.onReceivedMessage(kMessageStream);
+                    lock (kTCPConnectionData.m_kReceivedMessages)
+                    {
+                        kTCPConnectionData.m_kReceivedMessages.Enqueue(kMessageStream);
+                    }
                 }
 
                 kTCPConnectionData.m_kProtoSize.Clear();
@@ -207,7 +211,8 @@ public class TCPConnectionManager : MonoBehaviour
 
     private void ReadSocketThreadFunc(TCPConnectionData kTCPConnectionData)
     {
-        while (true)
+        TcpClient kSocket = kTCPConnectionData.m_kConnSocket;
+        while (kSocket != null && kTCPConnectionData.m_kConnSocket == kSocket)
         {
             ReadSocket(ref kTCPConnectionData);
             Thread.Sleep(1);
@@ -322,6 +327,11 @@ public class TCPConnectionManager : MonoBehaviour
             }
 
             kTCPConnectionData.m_bSocketReady = false;
+
+            if (kTCPConnectionData.m_kWaitingPlayerThread == null || kTCPConnectionData.m_kWaitingPlayerThread.IsAlive == false)
+            {
+                kTCPConnectionData.m_bSearchingForPlayer = false;
+            }
         }
     }
 
@@ -430,6 +440,28 @@ public class TCPConnectionManager : MonoBehaviour
                 }
                 kTCPConnectionData.m_bNeedToUpdateLastOperationTime = true;
                 kTCPConnectionData.m_bSocketReadyAck = true;
+            }
+
+            while (true)
+            {
+                MemoryStream kMessageStream = null;
+                lock (kTCPConnectionData.m_kReceivedMessages)
+                {
+                    if (kTCPConnectionData.m_kReceivedMessages.Count > 0)
+                    {
+                        kMessageStream = kTCPConnectionData.m_kReceivedMessages.Dequeue();
+                    }
+                }
+
+                if (kMessageStream == null)
+                {
+                    break;
+                }
+
+                if (kTCPConnectionData.m_kTCPConnectionListener != null)
+                {
+                    kTCPConnectionData.m_kTCPConnectionListener.onReceivedMessage(kMessageStream);
+                }
             }
 
             if (kTCPConnectionData.m_bNeedToUpdateLastOperationTime == true)
