@@ -87,7 +87,8 @@ public class TProcessedRewardRune : IProcessedReward
 	{
 		TProcessedRewardRune ret=new TProcessedRewardRune();
 		ret.mSku=mSku;
-		// The clone does not copy the ID, so the copy keeps -1 and generates no new one.
+		// The clone copies the ID and generates no new one.
+		ret.mID=mID;
 		ret.mAmount=mAmount;
 		return ret;
 	}
