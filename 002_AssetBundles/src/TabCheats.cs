@@ -439,6 +439,8 @@ public class TabCheats : ITab
 			// Calling the listener once with the current volume fills the label and writes the
 			// same volume back.
 			__musicListener(GameAudioManager.SharedInstance.globalMusicVolume);
+
+			goSlider.GetComponent<Slider>().value = GameAudioManager.SharedInstance.globalMusicVolume;
 		}
 	}
 
@@ -466,6 +468,8 @@ public class TabCheats : ITab
 				__sfxListener(value);
 			});
 			__sfxListener(GameAudioManager.SharedInstance.globalSfxVolume);
+
+			goSlider.GetComponent<Slider>().value = GameAudioManager.SharedInstance.globalSfxVolume;
 		}
 	}
 
