@@ -91,10 +91,23 @@ public class TabLevelConfiguration : ITab
     //---------------------------------------------------
     private void setLevel(int _level)
     {
-        // The dropdown value arrives here as the index within the region, yet it is used as an
-        // index into the whole level list.
+        // _level is an index into the whole level list.
         mLevel = _level;
         __fillDifficultyLevel();
+    }
+    //---------------------------------------------------
+    private void onLevelOptionSelected(int _option)
+    {
+        string sku = mGOLevelDropdown.GetComponent<Dropdown>().options[_option].text;
+        for (int j = 0, count = LevelManager.Instance.CountLevels; j < count; ++j)
+        {
+            LevelManager.TLevel level = LevelManager.Instance.getLevelAt(j);
+            if (level != null && level.Sku == sku)
+            {
+                setLevel(j);
+                return;
+            }
+        }
     }
     //---------------------------------------------------
     private void setDifficultyLevel(int _difficultyLevel)
@@ -198,7 +211,7 @@ public class TabLevelConfiguration : ITab
             // Listeners are added after the region options, so AddOptions does not trigger
             // setRegion here.
             mGORegionDropdown.GetComponent<Dropdown>().onValueChanged.AddListener(setRegion);
-            mGOLevelDropdown.GetComponent<Dropdown>().onValueChanged.AddListener(setLevel);
+            mGOLevelDropdown.GetComponent<Dropdown>().onValueChanged.AddListener(onLevelOptionSelected);
             mGODifficultyDropdown.GetComponent<Dropdown>().onValueChanged.AddListener(setDifficultyLevel);
 
             // Called directly, because the dropdown already shows 0 and would not raise a change
