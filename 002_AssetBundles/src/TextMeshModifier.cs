@@ -260,6 +260,10 @@ public class TextMeshModifier : BaseMeshEffect {
 
 					//Creating a new Rendertexture to hold text Information
 					if (m_kTargetTexture == null || m_kTargetTexture.width != (int)temp.x || m_kTargetTexture.height != (int)temp.y) {
+						if (m_kTargetTexture != null) {
+							m_kTargetTexture.Release ();
+							Destroy (m_kTargetTexture);
+						}
 						m_kTargetTexture = new RenderTexture ((int)temp.x, (int)temp.y, 16);
 					}
 						
@@ -282,7 +286,8 @@ public class TextMeshModifier : BaseMeshEffect {
 				//Zeroing our Transform Information and Layer for rendering
 				Transform par = transform.parent;
 				int l = this.gameObject.layer;
-				transform.SetParent(rendererCanvas.transform);
+				int sibling = transform.GetSiblingIndex();
+				transform.SetParent(rendererCanvas.transform, false);
 
 				Debug.Log("Current position is : " + m_kBackgroundRawImage.transform.localPosition);
 
@@ -318,7 +323,8 @@ public class TextMeshModifier : BaseMeshEffect {
 				transform.localRotation = localrot;
 				m_kText.alignment = a;
 				this.gameObject.layer = l;
-				transform.SetParent(par);
+				transform.SetParent(par, false);
+				transform.SetSiblingIndex(sibling);
 				// Hides the original text so only the captured image shows.
 				canvasRenderer.SetAlpha (0.0f);
 			}
