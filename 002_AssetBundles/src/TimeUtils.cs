@@ -70,11 +70,12 @@ public class TimeUtils {
     /// Converts seconds to an H:MM:SS string
     /// </summary>
     public static string SecondsToTimeStr( double _seconds ) {
-        System.DateTime target = Now();
+        System.DateTime now = Now();
+        System.DateTime target = now;
         target = target.AddSeconds( _seconds );
 
-        System.TimeSpan result = target - Now();
-        return result.Hours + ":" + result.Minutes.ToString( "00" ) + ":" + result.Seconds.ToString( "00" );
+        System.TimeSpan result = target - now;
+        return ( result.Days * 24 + result.Hours ) + ":" + result.Minutes.ToString( "00" ) + ":" + result.Seconds.ToString( "00" );
     }
 
     /// <summary>
