@@ -129,7 +129,7 @@ public class TooltipManager {
 		/// </summary>
 		public bool update( bool _force = false ) {
 			if ( this.mGOParent != null ) {
-				if ( this.mGOParent.transform.position != this.mLastParentPosition || _force ) {
+				if ( this.mGOTooltip != null && ( this.mGOParent.transform.position != this.mLastParentPosition || _force ) ) {
 					this.__updatePosition();
 				}
 			} else if ( this.mGOParent == null ) {
