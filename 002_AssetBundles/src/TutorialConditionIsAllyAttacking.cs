@@ -20,8 +20,9 @@ internal class TutorialConditionIsAllyAttacking : TutorialCondition
 		if(UIManager.Instance.getCanvasFromLayer(UIManager.eUILayer.E_NORMAL_UI) != null) 
 		{
 			ScreenUI s = UIManager.Instance.getCanvasFromLayer(UIManager.eUILayer.E_NORMAL_UI).GetComponentInChildren<ScreenUI>();
-			// Assumes the battle UI is present whenever the normal canvas is.
-			_scene = s.GameScene;
+			// The battle UI may be absent even when the normal canvas is present.
+			if(s != null)
+				_scene = s.GameScene;
 		}
 	}
 	
