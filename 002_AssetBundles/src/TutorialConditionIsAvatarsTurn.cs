@@ -19,7 +19,8 @@ internal class TutorialConditionIsAvatarsTurn : TutorialCondition
 		if(UIManager.Instance.getCanvasFromLayer(UIManager.eUILayer.E_NORMAL_UI) != null) 
 		{
 			ScreenUI s = UIManager.Instance.getCanvasFromLayer(UIManager.eUILayer.E_NORMAL_UI).GetComponentInChildren<ScreenUI>();
-			_scene = s.GameScene;
+			if(s != null)
+				_scene = s.GameScene;
 		}
 	}
 	
