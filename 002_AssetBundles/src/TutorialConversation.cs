@@ -47,7 +47,7 @@ public class Conversation
     {
         // A speaker is loaded from definitions only the first time its id is seen. A null or empty
         // id adds a sentence with no speaker and no portraits.
-        if (!_speakers.ContainsKey(speakerId) && !string.IsNullOrEmpty(speakerId))
+        if (!string.IsNullOrEmpty(speakerId) && !_speakers.ContainsKey(speakerId))
         {
             Speaker s = new Speaker();
 
