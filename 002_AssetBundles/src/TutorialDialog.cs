@@ -316,11 +316,15 @@ public class TutorialDialog : MonoBehaviour
                         Vector3 v = go.transform.position;
                         v = CameraManager.GetInstance.SceneCamUI.WorldToScreenPoint(v);
                         // When the highlighted object is in the left third of the screen, a
-                        // speaker whose position is ANY moves to the right portrait. The sprite
-                        // set just above is not moved with it.
+                        // speaker whose position is ANY moves to the right portrait, and the
+                        // speaker's sprite moves with it.
                         if (v.x < Screen.width / 3)
                         {
                             SetUniquePortrait(s._position == Sentence.ePosition.LEFT ? true : false);
+                            if (s._position != Sentence.ePosition.LEFT)
+                            {
+                                _portraitR.sprite = sp._picture;
+                            }
                         }
                     }
                 }
