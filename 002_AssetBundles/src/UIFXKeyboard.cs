@@ -30,7 +30,7 @@ public class UIFXKeyboard : MonoBehaviour
         {
             // Keyboard height in pixels converted to reference units. For example, 600 pixels on a
             // 1920 pixel screen with a reference height of 1080 gives 337.5.
-            mTemp.y = TouchScreenKeyboard.area.y * UIManager.REFERENCE_RESOLUTION.y / Screen.height;
+            mTemp.y = TouchScreenKeyboard.area.height * UIManager.REFERENCE_RESOLUTION.y / Screen.height;
             this.gameObject.transform.localPosition = mInitialPos + mTemp;
         }
     }
