@@ -28,6 +28,7 @@ public class UIFXSpriteAnimation : IUIFXTrigger
 	public bool UpdatingAnimation { get{return mUpdating;}}
 	
 	private bool mDone;
+	private bool mLoop;
 	
 	public float Duration
 	{
@@ -96,11 +97,11 @@ public class UIFXSpriteAnimation : IUIFXTrigger
 				ResourceRequest request = null;
 				if(i < 10)
 				{
-					request = Resources.LoadAsync(Path + "0" + i);
+					request = Resources.LoadAsync<Sprite>(Path + "0" + i);
 				}
 				else if(i < 100)
 				{
-					request = Resources.LoadAsync(Path + "" + i);
+					request = Resources.LoadAsync<Sprite>(Path + "" + i);
 				}
 				
 				if(request != null)
@@ -125,6 +126,7 @@ public class UIFXSpriteAnimation : IUIFXTrigger
 	// Use this for initialization
 	void Awake() 
 	{
+		mLoop = Loop;
 		StartCoroutine(__loadImages());
 	}
 	
@@ -138,6 +140,7 @@ public class UIFXSpriteAnimation : IUIFXTrigger
 				mDelayCrono = new Crono(Delay);
 				mUpdating = true;
 				mCurrentFrame = 0;
+				Loop = mLoop;
 			}
 			else if(_trigger == StopTrigger)
 			{
