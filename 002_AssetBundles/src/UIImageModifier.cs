@@ -986,6 +986,7 @@ public class UIImageModifier : MonoBehaviour
 			m_eSecondaryImageState = eState;
 		}
 
+		ProcessImageMaterials();
 		RefreshVisuals();
 	}
 	
