@@ -894,9 +894,9 @@ public class UIManager
                 if (element == _element)
                 {
                     // If the element is a popup with no IScreen anywhere in its parent, this array
-                    // is empty and indexing it throws.
+                    // is empty and the result is false.
                     IScreen[] _lsIScreens = element.transform.parent.GetComponentsInChildren<IScreen>();
-                    return _lsIScreens[_lsIScreens.Length - 1].gameObject == _element;
+                    return _lsIScreens.Length > 0 && _lsIScreens[_lsIScreens.Length - 1].gameObject == _element;
                 }
             }
         }
@@ -915,7 +915,7 @@ public class UIManager
                 {
                     IPopup[] _lsIPopups = element.transform.parent.GetComponentsInChildren<IPopup>();
                     //I know all the elements in the parent are IPopups
-                    return _lsIPopups[_lsIPopups.Length - 1].gameObject == _element;
+                    return _lsIPopups.Length > 0 && _lsIPopups[_lsIPopups.Length - 1].gameObject == _element;
                 }
             }
         }
