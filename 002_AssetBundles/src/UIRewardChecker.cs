@@ -134,26 +134,32 @@ public class UIRewardChecker
 		// {"a":2,"b":3} matches a snapshot of 1 big, 1 medium and 3 small.
 		int count = 0;
 		JSONNode potions = root["potions"];
-		var keys = potions.AsObject.GetKeys();
-		for (int i = 0; i < keys.Count; i++) {
-			// Keys are stripped of quote characters before they are used for lookup again.
-			var tempKey = keys[i].ToString().Replace("\"", string.Empty);
-			count += potions[tempKey].AsInt;
+		if( potions != null )
+		{
+			var keys = potions.AsObject.GetKeys();
+			for (int i = 0; i < keys.Count; i++) {
+				// Keys are stripped of quote characters before they are used for lookup again.
+				var tempKey = keys[i].ToString().Replace("\"", string.Empty);
+				count += potions[tempKey].AsInt;
+			}
+			if(count != (mBigPotions + mMediumPotions + mSmallPotions))
+				result = false;
 		}
-		if(count != (mBigPotions + mMediumPotions + mSmallPotions))
-			result = false;
 
 		count = 0;
-		keys = root["evolveItems"].AsObject.GetKeys();
-		// This loop stops early once result is already false, so the evolve-item total may be
-		// partial. In that case the outcome is still false.
-		for (int i = 0; i < keys.Count && result; i++) 
+		if( root["evolveItems"] != null )
 		{
-			var tempKey = keys[i].ToString().Replace("\"", string.Empty);
-			count += root["evolveItems"][tempKey].AsInt;
+			var keys = root["evolveItems"].AsObject.GetKeys();
+			// This loop stops early once result is already false, so the evolve-item total may be
+			// partial. In that case the outcome is still false.
+			for (int i = 0; i < keys.Count && result; i++) 
+			{
+				var tempKey = keys[i].ToString().Replace("\"", string.Empty);
+				count += root["evolveItems"][tempKey].AsInt;
+			}
+			if(count != (mBigEvoItem + mSmallEvoItem))
+				result = false;
 		}
-		if(count != (mBigEvoItem + mSmallEvoItem))
-			result = false;
 		
 		if( root["creatures"] != null )
 		{
