@@ -1050,12 +1050,15 @@ public class UIRewardsHelper
 						List<string> lShapes = lProfile.ShapeSkus;
 						
 						List<RuneManager.TRune> lShapeRunes = RuneManager.Instance.getRunesByTypeRarityAndShape(lTypeSku, lRarity, lShapes);
-						// When rolling, lShapeRunes must be non-empty, since the index comes from
-						// nextInt(Count). E_BOTH only shows the first match, if any.
+						// When rolling, one match is picked at random, and none is added when there
+						// are no matches. E_BOTH only shows the first match, if any.
 						if(_victoryType != IUIReward.eVictoryType.E_BOTH)
 						{
-							int lRand = RandomMD5.Instance.nextInt(lShapeRunes.Count);
-							lRunes.Add(new TProcessedRewardRune(lShapeRunes[lRand].Sku,true));
+							if(lShapeRunes.Count > 0)
+							{
+								int lRand = RandomMD5.Instance.nextInt(lShapeRunes.Count);
+								lRunes.Add(new TProcessedRewardRune(lShapeRunes[lRand].Sku,true));
+							}
 						}
 						else
 						{
