@@ -207,7 +207,7 @@ public abstract class UIScrollListFilterTypeCreature : IUIScrollListFilterType {
 		GameObject tmpSlot = (GameObject)Instantiate(_elementSlot);
 
 		// Repeat enough times to fill the container.
-		List<string> skus = mOnlyObtained ? CreatureManager.Instance.SorteredObtainedSkus : CreatureManager.Instance.SorteredBasicSkus;
+		List<string> skus = getSKUs;
 		foreach(string sku in skus) {
 			if(showSKU(sku)) {
 				++amountCards;
@@ -321,9 +321,9 @@ public abstract class UIScrollListFilterTypeCreature : IUIScrollListFilterType {
 		// Get element with that sku.
 		if(_box != null) {
 			for(int i = 0; i < _box.Count; ++i) {
-				// Every element in the box is assumed to carry a ListCreatureCircularCard; an
-				// empty slot added by fill has none, so GetComponent returns null there.
-				if(_box.getAt(i).GetComponent<ListCreatureCircularCard>().Sku == _sku) {
+				// An empty slot added by fill has no ListCreatureCircularCard, so GetComponent
+				// returns null there and the slot is skipped.
+				if(_box.getAt(i).GetComponent<ListCreatureCircularCard>() != null && _box.getAt(i).GetComponent<ListCreatureCircularCard>().Sku == _sku) {
 					_box.getAt(i).GetComponent<ListCreatureCircularCard>().Enabled = _enabled;
 					break;
 				}
@@ -342,7 +342,7 @@ public abstract class UIScrollListFilterTypeCreature : IUIScrollListFilterType {
 		// Get element with that sku.
 		if(_box != null) {
 			for(int i = 0; i < _box.Count; ++i) {
-				if(_box.getAt(i).GetComponent<ListCreatureCircularCard>().Sku == _sku) {
+				if(_box.getAt(i).GetComponent<ListCreatureCircularCard>() != null && _box.getAt(i).GetComponent<ListCreatureCircularCard>().Sku == _sku) {
 					return _box.getAt(i).GetComponent<ListCreatureCircularCard>().Enabled;
 				}
 			}
@@ -401,7 +401,7 @@ public abstract class UIScrollListFilterTypeCreature : IUIScrollListFilterType {
 		// Get element with that sku.
 		if(_box != null) {
 			for(int i = 0; i < _box.Count; ++i) {
-				if(_box.getAt(i).GetComponent<ListCreatureCircularCard>().Sku == _sku) {
+				if(_box.getAt(i).GetComponent<ListCreatureCircularCard>() != null && _box.getAt(i).GetComponent<ListCreatureCircularCard>().Sku == _sku) {
 					_box.getAt(i).GetComponent<ListCreatureCircularCard>().State = _state;
 					break;
 				}
@@ -420,7 +420,7 @@ public abstract class UIScrollListFilterTypeCreature : IUIScrollListFilterType {
 		// Get element with that sku.
 		if(_box != null) {
 			for(int i = 0; i < _box.Count; ++i) {
-				if(_box.getAt(i).GetComponent<ListCreatureCircularCard>().Sku == _sku) {
+				if(_box.getAt(i).GetComponent<ListCreatureCircularCard>() != null && _box.getAt(i).GetComponent<ListCreatureCircularCard>().Sku == _sku) {
 					return _box.getAt(i).GetComponent<ListCreatureCircularCard>().State;
 				}
 			}
@@ -481,7 +481,7 @@ public abstract class UIScrollListFilterTypeCreature : IUIScrollListFilterType {
 		// Get element with that sku.
 		if(_box != null) {
 			for(int i = 0; i < _box.Count; ++i) {
-				if(_box.getAt(i).GetComponent<ListCreatureCircularCard>().Sku == _sku) {
+				if(_box.getAt(i).GetComponent<ListCreatureCircularCard>() != null && _box.getAt(i).GetComponent<ListCreatureCircularCard>().Sku == _sku) {
 					return true;
 				}
 			}
@@ -501,7 +501,7 @@ public abstract class UIScrollListFilterTypeCreature : IUIScrollListFilterType {
 		// Get element with that sku.
 		if(_box != null) {
 			for(int i = 0; i < _box.Count; ++i) {
-				if(_box.getAt(i).GetComponent<ListCreatureCircularCard>().Sku == _sku) {
+				if(_box.getAt(i).GetComponent<ListCreatureCircularCard>() != null && _box.getAt(i).GetComponent<ListCreatureCircularCard>().Sku == _sku) {
 					return _box.getAt(i);
 				}
 			}
