@@ -109,10 +109,11 @@ public class UIScrollListFilterTypeCreatureEvolution : UIScrollListFilterTypeCre
 
 						// Get category badge.
 						GameObject category = null;
-						switch(i) {
+						switch(mInverse ? i + 3 - evolutionSkus.Count : i) {
 
 							// Badges go by position: with mInverse the list runs elite first, so
-							// index 0 takes the elite badge and index 2 the baby badge.
+							// position 0 takes the elite badge and position 2 the baby badge, and a
+							// shorter line is shifted so its last card is at position 2.
 							case 0: {
 									if(mInverse) {
 										category = Resources.Load<GameObject>("UI/Prefabs/Lists/CreatureCategoryArt/EliteCreature");
