@@ -78,6 +78,7 @@ public class UIScrollListFilterTypeMapEnemies : UIScrollListFilterTypeMap
 					waves = mSDDifficultyLevel.CountWaves;
 				}
 
+				List<string> shownSkus = new List<string>();
 				for(int i = 0; i < waves; ++i)
 				{
 					string waveSku = string.Empty;
@@ -94,9 +95,9 @@ public class UIScrollListFilterTypeMapEnemies : UIScrollListFilterTypeMap
 					// Empty or null wave skus are skipped.
 					if (waveSku != string.Empty && waveSku != null)
 					{
-						// The sku list is rebuilt for each wave, so duplicates are removed only
-						// within a wave. For example, waves [a,a,b] and [b] produce the cards a,
-						// b, b.
+						// The sku list is rebuilt for each wave and duplicates are removed within
+						// a wave; enemies already shown by an earlier wave are skipped below. For
+						// example, waves [a,a,b] and [b] produce the cards a, b.
 						List<string> skus = new List<string>();
 
 						if (mDifficultyLevel != null)
@@ -134,6 +135,9 @@ public class UIScrollListFilterTypeMapEnemies : UIScrollListFilterTypeMap
 
 						foreach(string sku in skus)
 						{
+						    if (shownSkus.Contains(sku)) continue;
+						    shownSkus.Add(sku);
+
 						    // The loop yields each frame while the prefab loads, so cards show up
 						    // gradually.
 						    ResourceRequest lRequest = Resources.LoadAsync("UI/Prefabs/Lists/ListCreatureCircularCard");
