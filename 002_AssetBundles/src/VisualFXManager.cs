@@ -193,12 +193,12 @@ public class VisualFXManager
     }
 
     /// <summary>
-    /// The start value is the transform's position, reduced to a Vector2, not its current
+    /// The start value is the RectTransform's current
     /// sizeDelta.
     /// </summary>
     public void addSizeDelta(GameObject _parent, float _time, float _delay, IEaseFunction.eType _function, bool _loop, bool _setInitialValueWhenRestart, Vector2 _to, ICrono.eType _type = ICrono.eType.E_FIXED)
     {
-        mVisualFXs.Add(new VisualFXTransformSizeDelta(_parent, _time, _delay, _function, _loop, _setInitialValueWhenRestart, _parent.transform.position, _to, _type));
+        mVisualFXs.Add(new VisualFXTransformSizeDelta(_parent, _time, _delay, _function, _loop, _setInitialValueWhenRestart, _parent.GetComponent<RectTransform>().sizeDelta, _to, _type));
     }
 
     public void addMovementOffset(GameObject _parent, float _time, float _delay, IEaseFunction.eType _function, bool _loop, bool _setInitialValueWhenRestart, Vector3 _offsets, ICrono.eType _type = ICrono.eType.E_FIXED)
