@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Animates the r, g and b of the MeshRenderer material's main colour; alpha comes from mTempColor
+/// Animates the r, g and b of the MeshRenderer material's main colour; alpha is kept from the material
 /// and is never eased.
 /// </summary>
 public class VisualFXMeshRendererMaterialColor : IVisualFX
@@ -61,6 +61,7 @@ public class VisualFXMeshRendererMaterialColor : IVisualFX
             mTempColor.r = mTo.r * mEaseFunction.getValue(_time, _total) + mFrom.r * (1.0f - mEaseFunction.getValue(_time, _total));
             mTempColor.g = mTo.g * mEaseFunction.getValue(_time, _total) + mFrom.g * (1.0f - mEaseFunction.getValue(_time, _total));
             mTempColor.b = mTo.b * mEaseFunction.getValue(_time, _total) + mFrom.b * (1.0f - mEaseFunction.getValue(_time, _total));
+            mTempColor.a = mGOParent.GetComponent<MeshRenderer>().material.color.a;
 
             mGOParent.GetComponent<MeshRenderer>().material.color = mTempColor;
         }
