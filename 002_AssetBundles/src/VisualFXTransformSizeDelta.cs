@@ -18,11 +18,13 @@ public class VisualFXTransformSizeDelta : IVisualFX
 
 	public override void  setInitialValue ()
 	{
-		mInitialValue=mGOParent.transform.position;
+		if (mGOParent.GetComponent<RectTransform>()!=null)
+			mInitialValue=mGOParent.GetComponent<RectTransform>().sizeDelta;
 	}
 	public override  void  resetValue ()
 	{
-		mGOParent.transform.position=mInitialValue;
+		if (mGOParent.GetComponent<RectTransform>()!=null)
+			mGOParent.GetComponent<RectTransform>().sizeDelta=mInitialValue;
 	}
 	public override void  updateValue (float _time,float _total) 
 	{
