@@ -543,6 +543,7 @@ public class XMPPManager : MonoBehaviour
 						{
 							eFailedReason = EJoinRoomFailedReason.E_FAILED_LOCKED_ROOM;
 						}
+						RemoveRoom(strRoomName);
 						
 						if (m_pXMPPListener != null)
 						{
