@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 /// <summary>
 /// Spawns one 3D particle on the affected character through its AEParticlesController: on a bone,
@@ -85,7 +86,7 @@ public class AEEffectParticle : IAEEffect
 					// The panel always writes the offset as "x,y,z".
 					string strParticleOffset = (string)m_kEventJSONData[ "ParticleOffset" ];
 					string[] aOffset = strParticleOffset.Split( new char[] { ',' } );
-					Vector3 particleOffset = new Vector3( float.Parse(aOffset[0]), float.Parse(aOffset[1]), float.Parse(aOffset[2]) );
+					Vector3 particleOffset = new Vector3( float.Parse(aOffset[0], CultureInfo.InvariantCulture), float.Parse(aOffset[1], CultureInfo.InvariantCulture), float.Parse(aOffset[2], CultureInfo.InvariantCulture) );
 
 					m_kRelatedParticle = m_pParticlesController.AddParticle(m_kAffectedGO, strParticlePath, particleOffset, fParticleScale, bIsModelAround, bIsIgnoringParentRotation, strBoneSelected, Vector3.zero, false, m_kAssignedEvent.m_kAssignedTimeLineAction.m_kAssignedCharacterAction.m_strAssignedGameAction);
 
