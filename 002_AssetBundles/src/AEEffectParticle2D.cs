@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 /// <summary>
 /// Spawns one particle on the affected character through its AEParticlesController. Creation is
@@ -103,14 +104,14 @@ public class AEEffectParticle2D : IAEEffect
 					// Unlike the rotation, ParticleOffset is required; a missing or malformed
 					// value throws.
 					string[] aOffset = strParticleOffset.Split( new char[] { ',' } );
-					Vector3 particleOffset = new Vector3( float.Parse(aOffset[0]), float.Parse(aOffset[1]), float.Parse(aOffset[2]) );
+					Vector3 particleOffset = new Vector3( float.Parse(aOffset[0], CultureInfo.InvariantCulture), float.Parse(aOffset[1], CultureInfo.InvariantCulture), float.Parse(aOffset[2], CultureInfo.InvariantCulture) );
 					
 					string strParticleEulerRot = (string)m_kEventJSONData[ "ParticleRotation" ];
 					Vector3 vect3EulerRot = Vector3.zero;
 					if (strParticleEulerRot != null && strParticleEulerRot.Length>0)
 					{
 						string[] aRot = strParticleEulerRot.Split( new char[] { ',' } );
-						vect3EulerRot = new Vector3( float.Parse(aRot[0]), float.Parse(aRot[1]), float.Parse(aRot[2]) );
+						vect3EulerRot = new Vector3( float.Parse(aRot[0], CultureInfo.InvariantCulture), float.Parse(aRot[1], CultureInfo.InvariantCulture), float.Parse(aRot[2], CultureInfo.InvariantCulture) );
 					}
 					
 					bool bFlipX = m_kEventJSONData[ "FlipX" ].AsBool;
