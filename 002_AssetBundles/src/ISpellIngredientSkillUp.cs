@@ -61,26 +61,26 @@ public abstract class ISpellIngredientSkillUp
 			{
 				if (valuesSplit[0] == "amount")
 				{
-					// float.Parse uses the current culture, so a decimal separator that differs
-					// from the data's may throw or misread.
-					_skills.Add(new SpellIngredientSkillUpAmount(upIdx, float.Parse(valuesSplit[1]), _tid, _suffix));
+					// float.Parse uses the invariant culture, so the data's decimal separator is read the
+					// same on every device.
+					_skills.Add(new SpellIngredientSkillUpAmount(upIdx, float.Parse(valuesSplit[1], System.Globalization.CultureInfo.InvariantCulture), _tid, _suffix));
 				}
 				else if (valuesSplit[0] == "percentage")
 				{
-					_skills.Add(new SpellIngredientSkillUpPercentage(upIdx, float.Parse(valuesSplit[1]), _tid, _suffix));
+					_skills.Add(new SpellIngredientSkillUpPercentage(upIdx, float.Parse(valuesSplit[1], System.Globalization.CultureInfo.InvariantCulture), _tid, _suffix));
 				}
 				else if (valuesSplit[0] == "prob")
 				{
-					_skills.Add(new SpellIngredientSkillUpProbability(upIdx,  float.Parse(valuesSplit[1]), _tid, _suffix));
+					_skills.Add(new SpellIngredientSkillUpProbability(upIdx,  float.Parse(valuesSplit[1], System.Globalization.CultureInfo.InvariantCulture), _tid, _suffix));
 				}
 				else if (valuesSplit[0] == "turns")
 				{
 					// "turns" without an index (-1) extends the whole effect; with an index it
 					// becomes a per-spell turn bonus for that index.
 					if (upIdx == -1)
-						_skills.Add(new SpellIngredientSkillUpTurns(upIdx, float.Parse(valuesSplit[1]), _tid, _suffix));
+						_skills.Add(new SpellIngredientSkillUpTurns(upIdx, float.Parse(valuesSplit[1], System.Globalization.CultureInfo.InvariantCulture), _tid, _suffix));
 					else
-						_skills.Add(new SpellIngredientSkillUpSpellTurns(upIdx, float.Parse(valuesSplit[1]), _tid, _suffix));
+						_skills.Add(new SpellIngredientSkillUpSpellTurns(upIdx, float.Parse(valuesSplit[1], System.Globalization.CultureInfo.InvariantCulture), _tid, _suffix));
 				}
 			}
 		}
