@@ -53,7 +53,7 @@ public class SpellIngredientAttackAttack : ISpellIngredient
 		// Checking required parameters
 		if(FileUtils.getParam(_params, "amount") != string.Empty)
 		{
-			mAmount = float.Parse(FileUtils.getParam(_params, "amount"));
+			mAmount = float.Parse(FileUtils.getParam(_params, "amount"), System.Globalization.CultureInfo.InvariantCulture);
 		}
 		else
 		{
