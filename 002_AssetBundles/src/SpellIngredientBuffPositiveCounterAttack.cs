@@ -55,7 +55,7 @@ public class SpellIngredientBuffPositiveCounterAttack : ISpellIngredient
 		if(FileUtils.getParam(_params, "turns") != string.Empty && FileUtils.getParam(_params, "amount") != string.Empty)
 		{
 			mTurns = int.Parse(FileUtils.getParam(_params, "turns"));
-			mAmount = float.Parse(FileUtils.getParam(_params, "amount"));
+			mAmount = float.Parse(FileUtils.getParam(_params, "amount"), System.Globalization.CultureInfo.InvariantCulture);
 			__updateTurns(_skillUps);
 			__updateAmount(_skillUps);
 			return true;
