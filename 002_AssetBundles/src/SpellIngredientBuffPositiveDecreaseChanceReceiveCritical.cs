@@ -63,7 +63,7 @@ public class SpellIngredientBuffPositiveDecreaseChanceReceiveCritical : ISpellIn
 
         if (FileUtils.getParam(_params, "amount") != string.Empty)
         {
-            mAmount = float.Parse(FileUtils.getParam(_params, "amount"));
+            mAmount = float.Parse(FileUtils.getParam(_params, "amount"), System.Globalization.CultureInfo.InvariantCulture);
 			__updateAmount(_skillUps);
         }
 
