@@ -79,14 +79,14 @@ public class SpellIngredientBuffPositiveIncreaseCriticalDamage : ISpellIngredien
 		// Get all attack params. Percentage-based attack overwrites amount-based attack
 		if(FileUtils.getParam(_params, "amount") != string.Empty) {
 			// The amount is adjusted by skill-ups right after it is read; float.Parse uses the
-			// current culture.
-			mAmount = float.Parse(FileUtils.getParam(_params, "amount"));
+			// invariant culture.
+			mAmount = float.Parse(FileUtils.getParam(_params, "amount"), System.Globalization.CultureInfo.InvariantCulture);
 			// Process config params and skillUps
 			__updateAmount(_skillUps);
 		}
 		if(FileUtils.getParam(_params, "percentage") != string.Empty) {
 			// The percentage is read and adjusted separately; both values may end up set.
-			mPercentage = float.Parse(FileUtils.getParam(_params, "percentage"));
+			mPercentage = float.Parse(FileUtils.getParam(_params, "percentage"), System.Globalization.CultureInfo.InvariantCulture);
 			// Process config params and skillUps
 			__updatePercentage(_skillUps);
 		}
