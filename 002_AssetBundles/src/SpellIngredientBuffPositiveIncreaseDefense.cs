@@ -98,14 +98,14 @@ public class SpellIngredientBuffPositiveIncreaseDefense : ISpellIngredient
             return false;
         if (FileUtils.getParam(_params, "amount") != string.Empty)
         {
-            mAmount = float.Parse(FileUtils.getParam(_params, "amount"));
+            mAmount = float.Parse(FileUtils.getParam(_params, "amount"), System.Globalization.CultureInfo.InvariantCulture);
             __updateAmount(_skillUps);
         }
         // Amount and percentage are each optional, and each skill-up adjustment runs only for a
         // value that is present.
         if (FileUtils.getParam(_params, "percentage") != string.Empty)
         {
-            mPercentage = float.Parse(FileUtils.getParam(_params, "percentage"));
+            mPercentage = float.Parse(FileUtils.getParam(_params, "percentage"), System.Globalization.CultureInfo.InvariantCulture);
             __updatePercentage(_skillUps);
         }
         // At least one of the two must be non-zero, or the buff would change nothing; a value of 0
