@@ -88,7 +88,7 @@ public class SpellIngredientBuffPositiveIncreaseHealingEffects : ISpellIngredien
     {
         if (FileUtils.getParam(_params, "amount") != string.Empty && FileUtils.getParam(_params, "turns") != string.Empty)
         {
-            mAmount = float.Parse(FileUtils.getParam(_params, "amount"));
+            mAmount = float.Parse(FileUtils.getParam(_params, "amount"), System.Globalization.CultureInfo.InvariantCulture);
             mTurns = int.Parse(FileUtils.getParam(_params, "turns"));
             // Skill-ups are applied after both base values are parsed, so they adjust the data
             // values and not defaults.
