@@ -94,14 +94,14 @@ public class SpellIngredientBuffPositiveIncreaseSpeed : ISpellIngredient
             return false;
         if (FileUtils.getParam(_params, "amount") != string.Empty)
         {
-            mAmount = float.Parse(FileUtils.getParam(_params, "amount"));
+            mAmount = float.Parse(FileUtils.getParam(_params, "amount"), System.Globalization.CultureInfo.InvariantCulture);
             __updateAmount(_skillUps);
         }
         // Percentage is optional like amount; the skill-up update runs only when the value is
         // given.
         if (FileUtils.getParam(_params, "percentage") != string.Empty)
         {
-            mPercentage = float.Parse(FileUtils.getParam(_params, "percentage"));
+            mPercentage = float.Parse(FileUtils.getParam(_params, "percentage"), System.Globalization.CultureInfo.InvariantCulture);
             __updatePercentage(_skillUps);
         }
         // Unlike the other stat buffs, this one logs before it rejects an entry with no effective
