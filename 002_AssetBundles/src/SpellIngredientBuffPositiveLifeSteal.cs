@@ -55,7 +55,7 @@ public class SpellIngredientBuffPositiveLifeSteal : ISpellIngredient
 		if( FileUtils.getParam( _params, "amount" ) != string.Empty
 			&&	FileUtils.getParam( _params, "turns" ) != string.Empty )
 		{
-			mAmount	=	float.Parse( FileUtils.getParam( _params, "amount") );
+			mAmount	=	float.Parse( FileUtils.getParam( _params, "amount"), System.Globalization.CultureInfo.InvariantCulture );
 			mTurns	=	int.Parse( FileUtils.getParam( _params, "turns" ) );
 
 			// Skill-ups are applied after the base values are read, so they adjust the data values
