@@ -84,7 +84,7 @@ public class SpellIngredientBuffPositivePhoenixSoul : ISpellIngredient
     {
         if (FileUtils.getParam(_params, "amount") != string.Empty && FileUtils.getParam(_params, "turns") != string.Empty)
         {
-            mAmount = float.Parse(FileUtils.getParam(_params, "amount"));
+            mAmount = float.Parse(FileUtils.getParam(_params, "amount"), System.Globalization.CultureInfo.InvariantCulture);
             mTurns = int.Parse(FileUtils.getParam(_params, "turns"));
             // Skill-ups are applied to the parsed base values.
             __updateAmount(_skillUps);
