@@ -86,12 +86,12 @@ public class SpellIngredientBuffPositivePoisonMail : ISpellIngredient
     {
         if (FileUtils.getParam(_params, "amount") != string.Empty && FileUtils.getParam(_params, "turns") != string.Empty && FileUtils.getParam(_params, "poisonTurns") != string.Empty && FileUtils.getParam(_params, "amount2") != string.Empty)
         {
-            mAmount = float.Parse(FileUtils.getParam(_params, "amount"));
+            mAmount = float.Parse(FileUtils.getParam(_params, "amount"), System.Globalization.CultureInfo.InvariantCulture);
             mTurns = int.Parse(FileUtils.getParam(_params, "turns"));
             // The second turns and amount get no skill-up update; only the main amount and turns
             // are scaled.
             mSecTurns = int.Parse(FileUtils.getParam(_params, "poisonTurns"));
-            mSecAmount = float.Parse(FileUtils.getParam(_params, "amount2"));
+            mSecAmount = float.Parse(FileUtils.getParam(_params, "amount2"), System.Globalization.CultureInfo.InvariantCulture);
             __updateAmount(_skillUps);
             __updateTurns(_skillUps);
             // The sign flip comes after the skill-up, so the upgrade works on the positive data
