@@ -84,7 +84,7 @@ public class SpellIngredientBuffPositiveProtectiveMark : ISpellIngredient
     {
         if (FileUtils.getParam(_params, "amount") != string.Empty && FileUtils.getParam(_params, "turns") != string.Empty)
         {
-            mAmount = float.Parse(FileUtils.getParam(_params, "amount"));
+            mAmount = float.Parse(FileUtils.getParam(_params, "amount"), System.Globalization.CultureInfo.InvariantCulture);
             // Here the sign flips before the skill-up update, so the update sees a negative value.
             // Poison armour flips afterwards, and the two can scale differently.
             mAmount *= -1;
