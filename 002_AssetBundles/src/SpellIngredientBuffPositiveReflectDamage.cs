@@ -73,7 +73,7 @@ public class SpellIngredientBuffPositiveReflectDamage : ISpellIngredient
 		// returning false.
 		if (FileUtils.getParam(_params, EParam.AMOUNT) != string.Empty && FileUtils.getParam(_params, EParam.TURNS) != string.Empty)
 		{
-			mAmount = float.Parse(FileUtils.getParam(_params, EParam.AMOUNT));
+			mAmount = float.Parse(FileUtils.getParam(_params, EParam.AMOUNT), System.Globalization.CultureInfo.InvariantCulture);
 			mTurns = int.Parse(FileUtils.getParam(_params, EParam.TURNS));
 			// Skill-up adjustments are applied after the base values are parsed, so they modify
 			// the base values rather than being overwritten by them.
