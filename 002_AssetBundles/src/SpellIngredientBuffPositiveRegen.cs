@@ -70,7 +70,7 @@ public class SpellIngredientBuffPositiveRegen : ISpellIngredient
 		// number throws from Parse.
 		if (FileUtils.getParam(_params, EParam.AMOUNT) != string.Empty && FileUtils.getParam(_params, EParam.TURNS) != string.Empty)
 		{
-			mAmount = float.Parse(FileUtils.getParam(_params, EParam.AMOUNT));
+			mAmount = float.Parse(FileUtils.getParam(_params, EParam.AMOUNT), System.Globalization.CultureInfo.InvariantCulture);
 			mTurns = int.Parse(FileUtils.getParam(_params, EParam.TURNS));
 			// Skill-ups are applied after parsing so that they adjust the configured base values.
 			__updateAmount(_skillUps);
