@@ -70,7 +70,7 @@ public class SpellIngredientBuffPositiveThornMail : ISpellIngredient
 		// malformed number throws.
 		if (FileUtils.getParam(_params, EParam.AMOUNT) != string.Empty && FileUtils.getParam(_params, EParam.TURNS) != string.Empty)
 		{
-			mAmount = float.Parse(FileUtils.getParam(_params, EParam.AMOUNT));
+			mAmount = float.Parse(FileUtils.getParam(_params, EParam.AMOUNT), System.Globalization.CultureInfo.InvariantCulture);
 			mTurns = int.Parse(FileUtils.getParam(_params, EParam.TURNS));
 			// Skill-ups adjust the parsed base values, so they must run after parsing.
 			__updateAmount(_skillUps);
