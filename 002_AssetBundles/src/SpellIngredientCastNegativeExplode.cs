@@ -56,7 +56,7 @@ public class SpellIngredientCastNegativeExplode : ISpellIngredient
         // Amount is required, and skill-ups adjust it after it is parsed.
         if (FileUtils.getParam(_params, "amount") != string.Empty)
 		{
-            mAmount = float.Parse( FileUtils.getParam( _params, "amount" ) );
+            mAmount = float.Parse( FileUtils.getParam( _params, "amount" ), System.Globalization.CultureInfo.InvariantCulture );
             __updateAmount( _skillUps);
             return true;
 		}
