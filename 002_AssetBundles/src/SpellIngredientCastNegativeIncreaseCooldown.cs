@@ -58,7 +58,7 @@ public class SpellIngredientCastNegativeIncreaseCooldown : ISpellIngredient
         // Amount is required. Without it, configuration fails.
         if (FileUtils.getParam(_params, "amount") != string.Empty)
 		{
-            mAmount = float.Parse( FileUtils.getParam( _params, "amount" ) );
+            mAmount = float.Parse( FileUtils.getParam( _params, "amount" ), System.Globalization.CultureInfo.InvariantCulture );
             __updateAmount( _skillUps);
             return true;
 		}
