@@ -60,8 +60,8 @@ public class SpellIngredientCastNegativeIncreaseDebuffDuration : ISpellIngredien
 		protected override bool __configure(string[] _params, List<ISpellIngredientSkillUp> _skillUps) {
 			string value = FileUtils.getParam(_params, "amount");
 			if (value != string.Empty) {
-				// float.Parse uses the current culture and throws on text that is not a number.
-				mAmount = float.Parse(value);
+				// float.Parse uses the invariant culture and throws on text that is not a number.
+				mAmount = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
 				
 				__updateAmount(_skillUps);
 				return true;
