@@ -60,7 +60,7 @@ public class SpellIngredientCastNegativeTransferDebuff : ISpellIngredient
 	protected override bool __configure(string[] _params, List<ISpellIngredientSkillUp> _skillUps) {
 		string value = FileUtils.getParam(_params, "amount");
 		if (value != string.Empty) {
-			mAmount = float.Parse(value);
+			mAmount = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
 		} else {
 			Debug.LogError("StealBuff with no Amount!");
 			return false;
