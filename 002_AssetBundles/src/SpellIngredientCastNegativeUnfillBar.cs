@@ -56,7 +56,7 @@ public class SpellIngredientCastNegativeUnfillBar : ISpellIngredient
 	protected override bool __configure(string[] _params, List<ISpellIngredientSkillUp> _skillUps) {
 		string value = FileUtils.getParam(_params, "amount");
 		if (value != string.Empty) {
-			mAmount = float.Parse(value);
+			mAmount = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
 			
 			__updateAmount(_skillUps);
 			// The sign flips after skill-ups, so they scale the positive value first. For example,
