@@ -57,7 +57,7 @@ public class SpellIngredientCastPositiveFillBar : ISpellIngredient
 	protected override bool __configure(string[] _params, List<ISpellIngredientSkillUp> _skillUps) {
 		string value = FileUtils.getParam(_params, "amount");
 		if (value != string.Empty) {
-			mAmount = float.Parse(value);
+			mAmount = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
 			
 			__updateAmount(_skillUps);
 			return true;
