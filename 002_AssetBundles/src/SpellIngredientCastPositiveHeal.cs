@@ -56,7 +56,7 @@ public class SpellIngredientCastPositiveHeal : ISpellIngredient
 	{
 		if (FileUtils.getParam(_params, "amount") != string.Empty)
 		{
-			mAmount = float.Parse(FileUtils.getParam(_params, "amount"));
+			mAmount = float.Parse(FileUtils.getParam(_params, "amount"), System.Globalization.CultureInfo.InvariantCulture);
 			__updateAmount(_skillUps);
 		}
 		
@@ -66,7 +66,7 @@ public class SpellIngredientCastPositiveHeal : ISpellIngredient
 		// launcher.
 		if (FileUtils.getParam(_params, "percentage") != string.Empty)
 		{
-			mPercentage = float.Parse(FileUtils.getParam(_params, "percentage"));
+			mPercentage = float.Parse(FileUtils.getParam(_params, "percentage"), System.Globalization.CultureInfo.InvariantCulture);
 
 			if (FileUtils.getParam(_params, "baseStat") != string.Empty)
 			{
