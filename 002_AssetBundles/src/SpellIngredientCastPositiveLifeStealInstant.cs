@@ -49,7 +49,7 @@ public class SpellIngredientCastPositiveLifeStealInstant : ISpellIngredient
 	{
 		if (FileUtils.getParam(_params, "amount") != string.Empty)
 		{
-			mAmount = float.Parse(FileUtils.getParam(_params, "amount"));
+			mAmount = float.Parse(FileUtils.getParam(_params, "amount"), System.Globalization.CultureInfo.InvariantCulture);
 			__updateAmount(_skillUps);
 			return true;
 		}
