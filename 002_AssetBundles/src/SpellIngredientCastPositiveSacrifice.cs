@@ -46,7 +46,7 @@ public class SpellIngredientCastPositiveSacrifice : ISpellIngredient
 	{
 		if (FileUtils.getParam(_params, "amount") != string.Empty)
 		{
-			mAmount = float.Parse(FileUtils.getParam(_params, "amount"));
+			mAmount = float.Parse(FileUtils.getParam(_params, "amount"), System.Globalization.CultureInfo.InvariantCulture);
 			__updateAmount(_skillUps);
 			return true;
 		}
