@@ -48,7 +48,7 @@ public class SpellIngredientDebuffNegativeBlind : ISpellIngredient
 		if (FileUtils.getParam(_params, "turns") != string.Empty && FileUtils.getParam(_params, "amount") != string.Empty)
 		{
 			mTurns = int.Parse(FileUtils.getParam(_params, "turns"));
-			mAmount = float.Parse(FileUtils.getParam(_params, "amount"));
+			mAmount = float.Parse(FileUtils.getParam(_params, "amount"), System.Globalization.CultureInfo.InvariantCulture);
 			// Turns and amount are each adjusted by skill-ups after both have been parsed.
 			__updateTurns(_skillUps);
 			__updateAmount(_skillUps);
