@@ -126,7 +126,7 @@ public class SpellIngredientDebuffNegativeBomb : ISpellIngredient
 		if(FileUtils.getParam( _params, "turns" ) != string.Empty && FileUtils.getParam(_params, "amount") != string.Empty)
 		{
 			mTurns = int.Parse(FileUtils.getParam( _params, "turns" ));
-			mAmount = float.Parse(FileUtils.getParam(_params, "amount"));
+			mAmount = float.Parse(FileUtils.getParam(_params, "amount"), System.Globalization.CultureInfo.InvariantCulture);
 			// Skill-ups run after both base values have been parsed. The amount is adjusted before
 			// the turns.
 			__updateAmount(_skillUps);
