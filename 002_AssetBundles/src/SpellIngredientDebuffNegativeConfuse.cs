@@ -142,7 +142,7 @@ public class SpellIngredientDebuffNegativeConfuse : ISpellIngredient
         // turns value left assigned.
         if (FileUtils.getParam(_params, "amount") != string.Empty)
         {
-            mAmount = float.Parse(FileUtils.getParam(_params, "amount"));
+            mAmount = float.Parse(FileUtils.getParam(_params, "amount"), System.Globalization.CultureInfo.InvariantCulture);
             __updateAmount(_skillUps);
 		}
 		else
