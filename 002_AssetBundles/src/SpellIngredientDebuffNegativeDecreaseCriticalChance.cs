@@ -139,7 +139,7 @@ public class SpellIngredientDebuffNegativeDecreaseCriticalChance : ISpellIngredi
         // had and the amount has to carry the effect.
         if (FileUtils.getParam(_params, "amount") != string.Empty)
         {
-            mAmount = float.Parse(FileUtils.getParam(_params, "amount"));
+            mAmount = float.Parse(FileUtils.getParam(_params, "amount"), System.Globalization.CultureInfo.InvariantCulture);
             __updateAmount(_skillUps);
         }
 
