@@ -92,12 +92,12 @@ public class SpellIngredientDebuffNegativeDecreaseSpeed : ISpellIngredient {
 			return false;
 			
 		if (FileUtils.getParam(_params, "amount") != string.Empty) {
-			mAmount = float.Parse(FileUtils.getParam(_params, "amount"));
+			mAmount = float.Parse(FileUtils.getParam(_params, "amount"), System.Globalization.CultureInfo.InvariantCulture);
 			__updateAmount(_skillUps);
 		}
 		
 		if (FileUtils.getParam(_params, "percentage") != string.Empty) {
-			mPercentage = float.Parse(FileUtils.getParam(_params, "percentage"));
+			mPercentage = float.Parse(FileUtils.getParam(_params, "percentage"), System.Globalization.CultureInfo.InvariantCulture);
 			__updatePercentage(_skillUps);
 		}
 		
