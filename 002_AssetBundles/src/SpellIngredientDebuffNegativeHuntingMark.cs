@@ -86,7 +86,7 @@ public class SpellIngredientDebuffNegativeHuntingMark : ISpellIngredient {
 	/// </summary>
 	protected override bool __configure(string[] _params, List<ISpellIngredientSkillUp> _skillUps) {
 		if (FileUtils.getParam(_params, "amount") != string.Empty && FileUtils.getParam(_params, "turns") != string.Empty) {
-			mAmount = float.Parse(FileUtils.getParam(_params, "amount"));
+			mAmount = float.Parse(FileUtils.getParam(_params, "amount"), System.Globalization.CultureInfo.InvariantCulture);
 			mTurns = int.Parse(FileUtils.getParam(_params, "turns"));
 			// The amount is not negated here, unlike the stat decrease debuffs, and a zero amount
 			// is accepted.
