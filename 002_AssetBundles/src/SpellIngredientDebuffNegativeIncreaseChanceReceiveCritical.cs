@@ -94,7 +94,7 @@ public class SpellIngredientDebuffNegativeIncreaseChanceReceiveCritical : ISpell
 			return false;
 			
 		if (FileUtils.getParam(_params, "amount") != string.Empty) {
-			mAmount = float.Parse(FileUtils.getParam(_params, "amount"));
+			mAmount = float.Parse(FileUtils.getParam(_params, "amount"), System.Globalization.CultureInfo.InvariantCulture);
 			__updateAmount(_skillUps);
 		}
 		
