@@ -61,7 +61,7 @@ public class SpellIngredientDebuffNegativePoison : ISpellIngredient
 		if( FileUtils.getParam( _params, "amount" ) != string.Empty
 			&&	FileUtils.getParam( _params, "turns" ) != string.Empty )
 		{
-			mAmount	=	float.Parse( FileUtils.getParam( _params, "amount") );
+			mAmount	=	float.Parse( FileUtils.getParam( _params, "amount"), System.Globalization.CultureInfo.InvariantCulture );
 			mTurns	=	int.Parse( FileUtils.getParam( _params, "turns" ) );
 
 			// Skill-ups run on the positive data value before the sign flip below, so increases
