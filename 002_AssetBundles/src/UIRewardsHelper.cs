@@ -618,16 +618,16 @@ public class UIRewardsHelper
 								switch(type)
 								{
 								case IUIReward.eRewardType.E_POTION:
-									lRewardsDictPatterns[lStrings[0]].Add( new TRewardPotion(reward[0],float.Parse( reward[1] )) );
+									lRewardsDictPatterns[lStrings[0]].Add( new TRewardPotion(reward[0],float.Parse( reward[1], System.Globalization.CultureInfo.InvariantCulture )) );
 									break;
 								case IUIReward.eRewardType.E_RUNE:
-									lRewardsDictPatterns[lStrings[0]].Add( new TRewardRune(reward[0],float.Parse( reward[1] )) );
+									lRewardsDictPatterns[lStrings[0]].Add( new TRewardRune(reward[0],float.Parse( reward[1], System.Globalization.CultureInfo.InvariantCulture )) );
 									break;
 								case IUIReward.eRewardType.E_CREATURE:
-									lRewardsDictPatterns[lStrings[0]].Add( new TRewardCreature(reward[0],float.Parse( reward[1] )) );
+									lRewardsDictPatterns[lStrings[0]].Add( new TRewardCreature(reward[0],float.Parse( reward[1], System.Globalization.CultureInfo.InvariantCulture )) );
 									break;
 								case IUIReward.eRewardType.E_EVOLUTION_ITEM:
-									lRewardsDictPatterns[lStrings[0]].Add( new TRewardEvolutionItem(reward[0],float.Parse( reward[1] )) );
+									lRewardsDictPatterns[lStrings[0]].Add( new TRewardEvolutionItem(reward[0],float.Parse( reward[1], System.Globalization.CultureInfo.InvariantCulture )) );
 									break;
 								}
 							}
@@ -680,7 +680,7 @@ public class UIRewardsHelper
 							{
 								if(type == IUIReward.eRewardType.E_GATCHA_STONE_PART)
 								{
-									lRewardsDictGatcha[lStrings[0]].Add( new TRewardGatchaStonePart(reward[0],int.Parse(reward[1]),float.Parse(reward[2])) );
+									lRewardsDictGatcha[lStrings[0]].Add( new TRewardGatchaStonePart(reward[0],int.Parse(reward[1]),float.Parse(reward[2], System.Globalization.CultureInfo.InvariantCulture)) );
 								}
 							}
 							else if(reward.Length == 2)
@@ -688,13 +688,13 @@ public class UIRewardsHelper
 								switch(type)
 								{
 								case IUIReward.eRewardType.E_BIG_GATCHA_STONE_PART:
-									lRewardsDictGatcha[lStrings[0]].Add( new TRewardGatchaStonePart(GatchaManager.Instance.getStonePartSku(GatchaManager.eRewardSize.E_BIG),int.Parse(reward[0]),float.Parse(reward[1])) );
+									lRewardsDictGatcha[lStrings[0]].Add( new TRewardGatchaStonePart(GatchaManager.Instance.getStonePartSku(GatchaManager.eRewardSize.E_BIG),int.Parse(reward[0]),float.Parse(reward[1], System.Globalization.CultureInfo.InvariantCulture)) );
 									break;
 								case IUIReward.eRewardType.E_MEDIUM_GATCHA_STONE_PART:
-									lRewardsDictGatcha[lStrings[0]].Add( new TRewardGatchaStonePart(GatchaManager.Instance.getStonePartSku(GatchaManager.eRewardSize.E_MEDIUM),int.Parse(reward[0]),float.Parse(reward[1])) );
+									lRewardsDictGatcha[lStrings[0]].Add( new TRewardGatchaStonePart(GatchaManager.Instance.getStonePartSku(GatchaManager.eRewardSize.E_MEDIUM),int.Parse(reward[0]),float.Parse(reward[1], System.Globalization.CultureInfo.InvariantCulture)) );
 									break;
 								case IUIReward.eRewardType.E_SMALL_GATCHA_STONE_PART:
-									lRewardsDictGatcha[lStrings[0]].Add( new TRewardGatchaStonePart(GatchaManager.Instance.getStonePartSku(GatchaManager.eRewardSize.E_SMALL),int.Parse(reward[0]),float.Parse(reward[1])) );
+									lRewardsDictGatcha[lStrings[0]].Add( new TRewardGatchaStonePart(GatchaManager.Instance.getStonePartSku(GatchaManager.eRewardSize.E_SMALL),int.Parse(reward[0]),float.Parse(reward[1], System.Globalization.CultureInfo.InvariantCulture)) );
 									break;
 								case IUIReward.eRewardType.E_GATCHA_STONE_PART:
 									lRewardsDictGatcha[lStrings[0]].Add( new TRewardGatchaStonePart(reward[0],int.Parse(reward[1]),100) );
@@ -748,28 +748,28 @@ public class UIRewardsHelper
 								switch(type)
 								{
 								case IUIReward.eRewardType.E_BOOK:
-									lRewardsDictAmount[lStrings[0]].Add( new TRewardBook(int.Parse( reward[0] ),float.Parse( reward[1] )) );
+									lRewardsDictAmount[lStrings[0]].Add( new TRewardBook(int.Parse( reward[0] ),float.Parse( reward[1], System.Globalization.CultureInfo.InvariantCulture )) );
 									break;
 								case IUIReward.eRewardType.E_HC:
-									lRewardsDictAmount[lStrings[0]].Add( new TRewardHC(int.Parse( reward[0] ),float.Parse( reward[1] )) );
+									lRewardsDictAmount[lStrings[0]].Add( new TRewardHC(int.Parse( reward[0] ),float.Parse( reward[1], System.Globalization.CultureInfo.InvariantCulture )) );
 									break;
 								case IUIReward.eRewardType.E_INSTANT_TICKET:
-									lRewardsDictAmount[lStrings[0]].Add( new TRewardInstantTicket(int.Parse( reward[0] ),float.Parse( reward[1] )));
+									lRewardsDictAmount[lStrings[0]].Add( new TRewardInstantTicket(int.Parse( reward[0] ),float.Parse( reward[1], System.Globalization.CultureInfo.InvariantCulture )));
 									break;
 								case IUIReward.eRewardType.E_ENERGY:
-									lRewardsDictAmount[lStrings[0]].Add( new TRewardEnergy(int.Parse( reward[0] ),float.Parse( reward[1] )));
+									lRewardsDictAmount[lStrings[0]].Add( new TRewardEnergy(int.Parse( reward[0] ),float.Parse( reward[1], System.Globalization.CultureInfo.InvariantCulture )));
 									break;
 								case IUIReward.eRewardType.E_SC:
-									lRewardsDictAmount[lStrings[0]].Add( new TRewardSC(int.Parse( reward[0] ),float.Parse( reward[1] )));
+									lRewardsDictAmount[lStrings[0]].Add( new TRewardSC(int.Parse( reward[0] ),float.Parse( reward[1], System.Globalization.CultureInfo.InvariantCulture )));
 									break;
 								case IUIReward.eRewardType.E_REPUTATION_POINT:
-									lRewardsDictAmount[lStrings[0]].Add( new TRewardReputationPoint(int.Parse( reward[0] ),float.Parse( reward[1] )));
+									lRewardsDictAmount[lStrings[0]].Add( new TRewardReputationPoint(int.Parse( reward[0] ),float.Parse( reward[1], System.Globalization.CultureInfo.InvariantCulture )));
 									break;
 								case IUIReward.eRewardType.E_RANKING_POINT:
-									lRewardsDictAmount[lStrings[0]].Add( new TRewardRankingPoint(int.Parse( reward[0] ),float.Parse( reward[1] )));
+									lRewardsDictAmount[lStrings[0]].Add( new TRewardRankingPoint(int.Parse( reward[0] ),float.Parse( reward[1], System.Globalization.CultureInfo.InvariantCulture )));
 									break;
 								case IUIReward.eRewardType.E_PASS_POINT:
-									lRewardsDictAmount[lStrings[0]].Add( new TRewardPassPoint(int.Parse( reward[0] ),float.Parse( reward[1] )));
+									lRewardsDictAmount[lStrings[0]].Add( new TRewardPassPoint(int.Parse( reward[0] ),float.Parse( reward[1], System.Globalization.CultureInfo.InvariantCulture )));
 									break;
 								}
 							}
