@@ -373,9 +373,8 @@ public partial class Scene
 			if (probabilityAndValue.Length != 2)
 				continue;
 
-			// float.Parse follows the current culture and throws on malformed text; a decimal
-			// comma in a locale would change how the value reads.
-			float probability = float.Parse (probabilityAndValue[1]);
+			// float.Parse reads the data's decimal point in any locale and throws on malformed text.
+			float probability = float.Parse (probabilityAndValue[1], System.Globalization.CultureInfo.InvariantCulture);
 			float rand = UnityEngine.Random.Range (0.0f, 100.0f);		// We still use 0-100 for non-haves
 			
 			// Probability is a percent. A value of 25 gives a hit when the roll in 0..100 is 25 or
@@ -410,7 +409,7 @@ public partial class Scene
 			if (probabilityAndValue.Length != 2)
 				continue;
 			
-			float probability = float.Parse (probabilityAndValue[1]);
+			float probability = float.Parse (probabilityAndValue[1], System.Globalization.CultureInfo.InvariantCulture);
 			float rand = UnityEngine.Random.Range (0.0f, 100.0f);		// We still use 0-100 for non-haves
 			
 			if (rand <= probability) 
@@ -438,7 +437,7 @@ public partial class Scene
 			if (probabilityAndValue.Length != 2)
 				continue;
 			
-			float probability = float.Parse(probabilityAndValue[1]);
+			float probability = float.Parse(probabilityAndValue[1], System.Globalization.CultureInfo.InvariantCulture);
 			float rand = UnityEngine.Random.Range(0.0f, 100.0f);		// We still use 0-100 for non-haves
 
 			if (rand <= probability) 
@@ -470,7 +469,7 @@ public partial class Scene
 			if (probabilityAndValue.Length != 3)
 				continue;
 			
-			float probability = float.Parse(probabilityAndValue[2]);
+			float probability = float.Parse(probabilityAndValue[2], System.Globalization.CultureInfo.InvariantCulture);
 			float rand = UnityEngine.Random.Range(0.0f, 100.0f);		// We still use 0-100 for non-haves
 			
 			if (rand <= probability) 
@@ -505,7 +504,7 @@ public partial class Scene
 			if (attribute[0] == Currency.nameEnumToStr(Currency.eType.E_HARD))
 			{
 				
-				float probability = float.Parse (probabilityAndValue[1]);
+				float probability = float.Parse (probabilityAndValue[1], System.Globalization.CultureInfo.InvariantCulture);
 				float rand = UnityEngine.Random.Range (0.0f, 100.0f);		// We still use 0-100 for non-haves
 				
 				if (rand <= probability) 
@@ -516,7 +515,7 @@ public partial class Scene
 			else if (attribute[0] == Currency.nameEnumToStr(Currency.eType.E_ENERGY))
 			{
 				
-				float probability = float.Parse (probabilityAndValue[1]);
+				float probability = float.Parse (probabilityAndValue[1], System.Globalization.CultureInfo.InvariantCulture);
 				float rand = UnityEngine.Random.Range (0.0f, 100.0f);		// We still use 0-100 for non-haves
 				
 				if (rand <= probability) 
@@ -549,7 +548,7 @@ public partial class Scene
 			if (probabilityAndValue.Length != 2)
 				continue;
 			
-			float probability = float.Parse (probabilityAndValue[1]);
+			float probability = float.Parse (probabilityAndValue[1], System.Globalization.CultureInfo.InvariantCulture);
 			float rand = UnityEngine.Random.Range (0.0f, 100.0f);		// We still use 0-100 for non-haves
 			
 			if (rand <= probability) 
