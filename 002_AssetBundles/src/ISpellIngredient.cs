@@ -487,7 +487,7 @@ public abstract class ISpellIngredient
             {
                 // Skill-up bonuses add to the parsed value, so 0.6 plus a 0.2 bonus gives 0.8.
                 // Nothing caps the sum at 1; any value of 1 or more always fires.
-                mProbability = float.Parse(FileUtils.getParam(_parsedParams, "prob"));
+                mProbability = float.Parse(FileUtils.getParam(_parsedParams, "prob"), System.Globalization.CultureInfo.InvariantCulture);
                 __updateProbability(_skillUps);
             }
         }
@@ -768,12 +768,12 @@ public abstract class ISpellIngredient
         {
             // Life is divided by TotalLife, so "hp" is a fraction of full life, for example 0.5
             // for half. A creature at 40 of 100 life gives 0.4 and passes HP_BELOW_X with hp 0.5.
-            return ((creature.Life / creature.TotalLife) > float.Parse(FileUtils.getParam(_parsedParams, "hp")));
+            return ((creature.Life / creature.TotalLife) > float.Parse(FileUtils.getParam(_parsedParams, "hp"), System.Globalization.CultureInfo.InvariantCulture));
         }
 
         if (mStatus.Equals(eStatusCondition.HP_BELOW_X))
         {
-            return ((creature.Life / creature.TotalLife) < float.Parse(FileUtils.getParam(_parsedParams, "hp")));
+            return ((creature.Life / creature.TotalLife) < float.Parse(FileUtils.getParam(_parsedParams, "hp"), System.Globalization.CultureInfo.InvariantCulture));
         }
 
         if (mStatus.Equals(eStatusCondition.HAS_BUFF))
@@ -807,10 +807,10 @@ public abstract class ISpellIngredient
             case Spell.eLaunchCondition.TARGET_HP_ABOVE:
                 // The hp cases use the tapped creature without a null check, so a spell with these
                 // conditions needs a tapped creature.
-                return ((mAction.mTargetedTarget.Life / mAction.mTargetedTarget.TotalLife) >= float.Parse(FileUtils.getParam(_parsedParams, "hp")));
+                return ((mAction.mTargetedTarget.Life / mAction.mTargetedTarget.TotalLife) >= float.Parse(FileUtils.getParam(_parsedParams, "hp"), System.Globalization.CultureInfo.InvariantCulture));
 
             case Spell.eLaunchCondition.TARGET_HP_BELOW:
-                return ((mAction.mTargetedTarget.Life / mAction.mTargetedTarget.TotalLife) <= float.Parse(FileUtils.getParam(_parsedParams, "hp")));
+                return ((mAction.mTargetedTarget.Life / mAction.mTargetedTarget.TotalLife) <= float.Parse(FileUtils.getParam(_parsedParams, "hp"), System.Globalization.CultureInfo.InvariantCulture));
 
             case Spell.eLaunchCondition.TARGET_HAS_BUFF_DEBUFF:
                 return (mAction.mTargetedTarget != null && (mAction.mTargetedTarget.hasBuffs(FileUtils.getParam(_parsedParams, "effect")) || mAction.mTargetedTarget.hasDebuffs(FileUtils.getParam(_parsedParams, "effect"))));
@@ -1256,9 +1256,9 @@ public abstract class ISpellIngredient
                         return;
                     }
 
-                    // float.Parse uses the current culture and throws on text it cannot read, so
-                    // amounts in the data must match that format.
-                    float incAmount = float.Parse(sIncAmount);
+                    // float.Parse reads the data's decimal point in any locale and throws on text it
+                    // cannot read.
+                    float incAmount = float.Parse(sIncAmount, System.Globalization.CultureInfo.InvariantCulture);
 
                     string sBaseStat = FileUtils.getParam(_params, "incBase");
 
