@@ -101,7 +101,7 @@ public class RuneManager : IContentManager
 				string[] separated = rv.Split(new char[] { ':' });
 				if(separated.Length == 2)
 				{
-					mInitialValueBySku.Add(separated[0], float.Parse(separated[1]));
+					mInitialValueBySku.Add(separated[0], float.Parse(separated[1], System.Globalization.CultureInfo.InvariantCulture));
 				}
 			}
 
@@ -113,7 +113,7 @@ public class RuneManager : IContentManager
 				string[] separated = rv.Split(new char[] { ':' });
 				if(separated.Length == 2)
 				{
-					mProgressionValue.Add(separated[0], float.Parse(separated[1]));
+					mProgressionValue.Add(separated[0], float.Parse(separated[1], System.Globalization.CultureInfo.InvariantCulture));
 				}
 			}
 		}
@@ -161,7 +161,7 @@ public class RuneManager : IContentManager
 						string[] minAndMax = separated[1].Split(new char[] { ',' });
 						if(minAndMax.Length == 2)
 						{
-							mStatValuePerRank[mStatValuePerRank.Count - 1].Add(separated[0], new double[] { double.Parse(minAndMax[0]), double.Parse(minAndMax[1]) } );
+							mStatValuePerRank[mStatValuePerRank.Count - 1].Add(separated[0], new double[] { double.Parse(minAndMax[0], System.Globalization.CultureInfo.InvariantCulture), double.Parse(minAndMax[1], System.Globalization.CultureInfo.InvariantCulture) } );
 						}
 					}
 				}
