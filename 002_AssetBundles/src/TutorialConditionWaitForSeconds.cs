@@ -16,7 +16,7 @@ internal class TutorialConditionWaitForSeconds : TutorialCondition
 	//------------------------------------------------------------------
 	public TutorialConditionWaitForSeconds(string seconds)
 	{
-		_seconds = float.Parse(seconds);
+		_seconds = float.Parse(seconds, System.Globalization.CultureInfo.InvariantCulture);
 	}
 	
 	//------------------------------------------------------------------
