@@ -51,7 +51,7 @@ public class CreatureData
 					eStatType type = keyValue.Length == 2 ? strToStatType(keyValue[0]) : eStatType.unknown;
 					if(type != eStatType.unknown)
 					{
-						mValues[(int)type] = float.Parse(keyValue[1]);
+						mValues[(int)type] = float.Parse(keyValue[1], System.Globalization.CultureInfo.InvariantCulture);
 					}
 				}
 			}
