@@ -411,7 +411,7 @@ public class ShopManager : IContentManager
 			string[] nav = str.Split(':');
 			if(nav.Length == 2 && Currency.nameEnumToStr(_type) == nav[0])
 			{
-				return float.Parse(nav[1]);
+				return float.Parse(nav[1], System.Globalization.CultureInfo.InvariantCulture);
 			}
 		}
 		return 0.0f;		
