@@ -376,11 +376,10 @@ public class AEEditDecorationMenuLogic : MonoBehaviour {
 
                 string[] strValues = tmpValue.Split(',');
                 // Each param value is "Default,Min,Max,bFloating", e.g. "199.0,0.00,1000.0,True".
-                // Fewer than four comma parts throws here, and float.Parse uses the current
-                // culture.
-                float fDefaultValue = float.Parse(strValues[0]);
-                float fMinValue = float.Parse(strValues[1]);
-                float fMaxValue = float.Parse(strValues[2]);
+                // Fewer than four comma parts throws here.
+                float fDefaultValue = float.Parse(strValues[0], System.Globalization.CultureInfo.InvariantCulture);
+                float fMinValue = float.Parse(strValues[1], System.Globalization.CultureInfo.InvariantCulture);
+                float fMaxValue = float.Parse(strValues[2], System.Globalization.CultureInfo.InvariantCulture);
                 bool bIsFloating = bool.Parse(strValues[3]);
 
 
