@@ -2647,7 +2647,7 @@ public class Creature : CharacterActions
 					Anim.tint(AnimatorManager.eTint.E_HIT, 0.5f);
 					if (mActiveIngredients[i].TargetCharacter != null && !mActiveIngredients[i].TargetCharacter.IsDead)
 					{
-						if (hasIncreaseHealingEffects())
+						if (mActiveIngredients[i].TargetCharacter.hasIncreaseHealingEffects())
 						{
 							life *= 1f + mActiveIngredients[i].TargetCharacter.getIncreaseHealingEffectsValue();
 						}
