@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
@@ -162,6 +163,23 @@ public class BattleTests : IDisposable
 				bool critical = Math.Abs(damage - expected * ally.getTotalCriticalDamage() / 100f) < 0.05f * expected;
 				Assert.True(plain || critical, ally.Element + ">" + enemy.Element + " damage " + damage + " expected " + expected);
 			}
+	}
+
+	// Spell data is written with '.' decimals; a device whose locale writes a decimal comma reads the same strength.
+	[Fact]
+	public void SpellAmountsReadTheSameUnderACommaLocale()
+	{
+		GameBoot.Ensure();
+		CultureInfo saved = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			ISpellIngredient attack = SpellIngredientBuffPositiveIncreaseAttack.getValidIngredient(false, new ISpellIngredient.TIngredient("increaseAttack", "all"));
+			attack.configure("turns:2,amount:1.5,percentage:0.3", new List<ISpellIngredientSkillUp>());
+			Assert.Equal(1.5f, (float)GameBoot.Field(attack, "mAmount"));
+			Assert.Equal(0.3f, (float)GameBoot.Field(attack, "mPercentage"));
+		}
+		finally { CultureInfo.CurrentCulture = saved; }
 	}
 
 	// Job 9: heal gives amount + percentage of the caster's max life to each living creature of its side; a buff

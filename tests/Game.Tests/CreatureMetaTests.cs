@@ -329,6 +329,16 @@ public class CreatureMetaTests
 		}
 	}
 
+	// A secondary stat whose range starts at zero is rolled inside its bounds (the roll used to never end).
+	[Fact]
+	public void SecondaryStatRangeFromZeroIsRolled()
+	{
+		RuneManager.TRuneSecondaryStat stat = new RuneManager.TRuneSecondaryStat("speed", new List<string> { "rarity_1:0,0.03" });
+		System.Threading.Tasks.Task<float> roll = System.Threading.Tasks.Task.Run(() => stat.getValueAtRankAndRarity(1, "rarity_1", true));
+		Assert.True(roll.Wait(5000), "the roll never ends");
+		Assert.InRange(roll.Result, 0f, 0.03f);
+	}
+
 	// Job 17: the picked team is saved per team slot and only creatures still owned come back, in order.
 	[Fact]
 	public void TeamKeepsOwnedCreaturesInOrder()
@@ -373,5 +383,21 @@ public class CreatureMetaTests
 		avatar.Head = string.Empty;
 		GameBoot.Resync();
 		Assert.Equal(saved, avatar.GenreStr + avatar.Head + avatar.Overhead + UIUtils.colortoHexStr(avatar.SkinColor) + UIUtils.colortoHexStr(avatar.HairColor));
+	}
+
+	// The avatar at its top level hands out that level's rewards (the last progression entry).
+	[Fact]
+	public void TopLevelAvatarHasItsLevelsRewards()
+	{
+		GameBoot.LogIn();
+		AvatarManager avatar = AvatarManager.Instance;
+		int level = avatar.Level;
+		try
+		{
+			avatar.Level = avatar.MaxLevel;
+			Assert.NotEqual(string.Empty, avatar.Rewards);
+			Assert.Equal(avatar.getLevel(avatar.MaxLevel).Rewards, avatar.Rewards);
+		}
+		finally { avatar.Level = level; }
 	}
 }

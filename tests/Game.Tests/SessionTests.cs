@@ -225,4 +225,20 @@ public class SessionTests
 		delta.ProcessDeltaModifiers("a\nb\nc", out result);
 		Assert.Equal(expected.Replace(",", Environment.NewLine), result);
 	}
+
+	// With HTTPS on, an address is moved to https once: one already on https stays, and only its scheme changes.
+	[Fact]
+	public void HttpsAddressIsNotRewrittenTwice()
+	{
+		GameBoot.Ensure();
+		ServerManager.ServerConfig config = ServerManager.SharedInstance.GetServerConfig();
+		bool https = config.m_bIsUsingHTTPS;
+		config.m_bIsUsingHTTPS = true;
+		try
+		{
+			Assert.Equal("https://cdn.example/a", ServerManager.SharedInstance.ProcessURLWithHTTPS("https://cdn.example/a"));
+			Assert.Equal("https://cdn.example/http/a", ServerManager.SharedInstance.ProcessURLWithHTTPS("http://cdn.example/http/a"));
+		}
+		finally { config.m_bIsUsingHTTPS = https; }
+	}
 }
