@@ -1112,34 +1112,34 @@ public class CreatureManager : IContentManager
 
 	public int numCreaturesByRank(int _rank)
 	{
-		int num = 0;
+		int count = 0;
 		if(mObtainedCreatures != null)
 		{			
 			foreach(KeyValuePair<string, CreatureData> pair in mObtainedCreatures)
 			{
 				if(pair.Value.Rank == _rank)
 				{
-					num++;
+					count++;
 				}
 			}		
 		}	
-		return num;
+		return count;
 	}
 
 	public int numCreaturesByElement(string _element)
 	{
-		int num = 0;
+		int count = 0;
 		if(mObtainedCreatures != null)
 		{			
 			foreach(KeyValuePair<string, CreatureData> pair in mObtainedCreatures)
 			{
 				if(pair.Value.Element == _element)
 				{
-					num++;
+					count++;
 				}
 			}		
 		}	
-		return num;
+		return count;
 	}
 
 	/// <summary>
@@ -1150,14 +1150,14 @@ public class CreatureManager : IContentManager
 	{
 		if(mObtainedCreatures != null)
 		{	
-			int num = 0;
+			int sameRankCount = 0;
 			foreach(KeyValuePair<string, CreatureData> pair in mObtainedCreatures)
 			{
 				if(pair.Value.Rank == _rank)
 				{
-					num++;
+					sameRankCount++;
 				}
-				if(num > _rank)
+				if(sameRankCount > _rank)
 				{
 					return true;
 				}
@@ -1174,14 +1174,14 @@ public class CreatureManager : IContentManager
 	{
 		if(mObtainedCreatures != null)
 		{	
-			int num = 0;
+			int sameElementCount = 0;
 			foreach(KeyValuePair<string, CreatureData> pair in mObtainedCreatures)
 			{
 				if(pair.Value.Element == _element)
 				{
-					num++;
+					sameElementCount++;
 				}
-				if(num == 4)
+				if(sameElementCount == 4)
 				{
 					return true;
 				}
