@@ -81,12 +81,12 @@ public class ManagerGameFlowActionGameActionCreatureRuneDecouple : ManagerGameFl
 
 	protected override bool __check(string _response)
 	{
-		JSONNode jSONNode = JSON.Parse(_response);
+		JSONNode jsonServer = JSON.Parse(_response);
 		// A missing "sc" field counts as a match. Only a present, differing value is reported as
 		// out of sync.
-		if (jSONNode["sc"] != null && this.mSoft != jSONNode["sc"].AsInt)
+		if (jsonServer["sc"] != null && this.mSoft != jsonServer["sc"].AsInt)
 		{
-			LogManager.Instance.logOoS<int, int>(this.ActionName, "sc", this.mSoft, jSONNode["sc"].AsInt);
+			LogManager.Instance.logOoS<int, int>(this.ActionName, "sc", this.mSoft, jsonServer["sc"].AsInt);
 			return false;
 		}
 		return true;
