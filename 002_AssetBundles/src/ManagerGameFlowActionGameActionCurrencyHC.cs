@@ -71,12 +71,12 @@ public class ManagerGameFlowActionGameActionCurrencyHC : ManagerGameFlowActionGa
 
 	protected override bool __check(string _response)
 	{
-		JSONNode jSONNode = JSON.Parse(_response);
+		JSONNode jsonServer = JSON.Parse(_response);
 		// If the building was missing, mHard stays 0, so any nonzero server "hc" is reported as
 		// out of sync.
-		if (jSONNode["hc"] != null && this.mHard != jSONNode["hc"].AsInt)
+		if (jsonServer["hc"] != null && this.mHard != jsonServer["hc"].AsInt)
 		{
-			LogManager.Instance.logOoS<int, int>(this.ActionName, "hc", this.mHard, jSONNode["hc"].AsInt);
+			LogManager.Instance.logOoS<int, int>(this.ActionName, "hc", this.mHard, jsonServer["hc"].AsInt);
 			return false;
 		}
 		return true;
