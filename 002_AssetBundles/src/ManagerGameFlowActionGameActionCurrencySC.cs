@@ -70,12 +70,12 @@ public class ManagerGameFlowActionGameActionCurrencySC : ManagerGameFlowActionGa
 
 	protected override bool __check(string _response)
 	{
-		JSONNode jSONNode = JSON.Parse(_response);
+		JSONNode jsonServer = JSON.Parse(_response);
 		// If the building was missing, mSoft stays 0, so any nonzero server "sc" is reported as
 		// out of sync.
-		if (jSONNode["sc"] != null && this.mSoft != jSONNode["sc"].AsInt)
+		if (jsonServer["sc"] != null && this.mSoft != jsonServer["sc"].AsInt)
 		{
-			LogManager.Instance.logOoS<int, int>(this.ActionName, "sc", this.mSoft, jSONNode["sc"].AsInt);
+			LogManager.Instance.logOoS<int, int>(this.ActionName, "sc", this.mSoft, jsonServer["sc"].AsInt);
 			return false;
 		}
 		return true;
