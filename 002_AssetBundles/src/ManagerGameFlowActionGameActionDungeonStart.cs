@@ -97,17 +97,17 @@ public class ManagerGameFlowActionGameActionDungeonStart : ManagerGameFlowAction
 
 	protected override bool __check(string _response)
 	{
-		JSONNode jSONNode = JSON.Parse(_response);
+		JSONNode jsonServer = JSON.Parse(_response);
 		// Hard currency is checked before energy, and the method returns on the first mismatch, so
 		// at most one value is logged.
-		if (jSONNode["hc"] != null && jSONNode["hc"].AsInt != this.mHC)
+		if (jsonServer["hc"] != null && jsonServer["hc"].AsInt != this.mHC)
 		{
-			LogManager.Instance.logOoS<int, int>(this.ActionName, "hc", this.mHC, jSONNode["hc"].AsInt);
+			LogManager.Instance.logOoS<int, int>(this.ActionName, "hc", this.mHC, jsonServer["hc"].AsInt);
 			return false;
 		}
-		if (jSONNode["energy"] != null && jSONNode["energy"].AsInt != this.mEnergy)
+		if (jsonServer["energy"] != null && jsonServer["energy"].AsInt != this.mEnergy)
 		{
-			LogManager.Instance.logOoS<int, int>(this.ActionName, "energy", this.mEnergy, jSONNode["energy"].AsInt);
+			LogManager.Instance.logOoS<int, int>(this.ActionName, "energy", this.mEnergy, jsonServer["energy"].AsInt);
 			return false;
 		}
 		return true;
