@@ -43,35 +43,35 @@ public class TextModifier : MonoBehaviour {
     /// length, so the char array never needs resizing.
     /// </summary>
     private void __updateText(params char[] _splitter) {
-        string[] temp = mText.text.Split(_splitter);
+        string[] pieces = mText.text.Split(_splitter);
 
         int j = 0;
-        char[] array = mText.text.ToCharArray();
-        foreach (string str in temp) {
+        char[] chars = mText.text.ToCharArray();
+        foreach (string piece in pieces) {
             // An empty piece means two separators sit side by side; skipping one position keeps j
             // on the next piece.
-            if (str.Length == 0) {
+            if (piece.Length == 0) {
                 j += 1;
                 continue;
             }
 
             string newString = string.Empty;
 
-            string str1 = str.Substring(0, 1);
-            str1 = str1.ToUpper();
-            string str2 = str.Substring(1);
-            str2 = str2.ToLower();
+            string firstLetter = piece.Substring(0, 1);
+            firstLetter = firstLetter.ToUpper();
+            string rest = piece.Substring(1);
+            rest = rest.ToLower();
 
-            newString = str1 + str2;
+            newString = firstLetter + rest;
             
             //a partir do a, atualiza os caracteres.
             for (int i = 0; i < newString.Length; i++) {
-                array[j + i] = newString[i];
+                chars[j + i] = newString[i];
             }
             // The +1 steps over the separator that Split removed.
-            j += str.Length + 1;
+            j += piece.Length + 1;
         }
-        mText.text = new string(array);
+        mText.text = new string(chars);
     }
 
     private void __updateText() {
@@ -89,12 +89,12 @@ public class TextModifier : MonoBehaviour {
                     if (mText.text.Length == 0)
                         break;
 
-                    string str1 = mText.text.Substring(0, 1);
-                    str1 = str1.ToUpper();
-                    string str2 = mText.text.Substring(1);
-                    str2 = str2.ToLower();
+                    string firstLetter = mText.text.Substring(0, 1);
+                    firstLetter = firstLetter.ToUpper();
+                    string rest = mText.text.Substring(1);
+                    rest = rest.ToLower();
 
-                    mText.text = str1 + str2;
+                    mText.text = firstLetter + rest;
                     break;
                 }
             case eStyle.CAMEL_CASE:
@@ -105,10 +105,10 @@ public class TextModifier : MonoBehaviour {
                     if (mText.text.Length == 0)
                         break;
                     //FIRST ONLY
-                    string str1 = mText.text.Substring(0, 1);
-                    str1 = str1.ToUpper();
-                    string str2 = mText.text.Substring(1);
-                    mText.text = str1 + str2;
+                    string firstLetter = mText.text.Substring(0, 1);
+                    firstLetter = firstLetter.ToUpper();
+                    string rest = mText.text.Substring(1);
+                    mText.text = firstLetter + rest;
                     break;
                 }
         }
