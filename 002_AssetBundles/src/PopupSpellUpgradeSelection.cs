@@ -106,13 +106,13 @@ public class PopupSpellUpgradeSelection : IPopup
 		{
 			// enqueue is called only when the screen exists, so it picks up the open skill screen
 			// to reload it.
-			GameObject gameObject = ScreenManager.Instance.enqueue("AvatarSkillEdit", string.Empty, UIManager.eUILayer.E_NORMAL_UI);
-			if (gameObject != null)
+			GameObject skillEditObject = ScreenManager.Instance.enqueue("AvatarSkillEdit", string.Empty, UIManager.eUILayer.E_NORMAL_UI);
+			if (skillEditObject != null)
 			{
-				ScreenAvatarSkillEdit component = gameObject.GetComponent<ScreenAvatarSkillEdit>();
-				if (component != null)
+				ScreenAvatarSkillEdit skillEdit = skillEditObject.GetComponent<ScreenAvatarSkillEdit>();
+				if (skillEdit != null)
 				{
-					component.reload();
+					skillEdit.reload();
 				}
 			}
 		}
@@ -143,9 +143,9 @@ public class PopupSpellUpgradeSelection : IPopup
 		// nothing.
 		if (_option >= 0 && _option < this.mElements.Count)
 		{
-			foreach (GameObject current in this.mElements)
+			foreach (GameObject element in this.mElements)
 			{
-				this.__select(current, false);
+				this.__select(element, false);
 			}
 			this.__select(this.mElements[_option], true);
 			this.mSelectedItem = _option;
@@ -174,46 +174,46 @@ public class PopupSpellUpgradeSelection : IPopup
 					}
 					else if (transform.name == "UpgradeAnchor")
 					{
-						string text = string.Empty;
-						string[] array = mainNode.Position.Split(new char[]
+						string direction = string.Empty;
+						string[] position = mainNode.Position.Split(new char[]
 						{
 							','
 						});
-						int num = int.Parse(array[0]);
-						int num2 = int.Parse(array[1]);
+						int column = int.Parse(position[0]);
+						int row = int.Parse(position[1]);
 						// Same prefab rule as the detail popup: column 6 is Up; in row 1 even
 						// columns are Down; in other rows odd columns are Down.
-						if (num == 6)
+						if (column == 6)
 						{
-							text = "Up";
+							direction = "Up";
 						}
-						else if (num2 == 1)
+						else if (row == 1)
 						{
-							if (num % 2 == 0)
+							if (column % 2 == 0)
 							{
-								text = "Down";
+								direction = "Down";
 							}
 							else
 							{
-								text = "Up";
+								direction = "Up";
 							}
 						}
-						else if (num % 2 != 0)
+						else if (column % 2 != 0)
 						{
-							text = "Down";
+							direction = "Down";
 						}
 						else
 						{
-							text = "Up";
+							direction = "Up";
 						}
-						GameObject gameObject = Resources.Load<GameObject>("UI/Popups/PopupSpellUpgradeDetail Items/PopupSpellUpgradeDetailUpgrade" + text);
-						if (gameObject != null)
+						GameObject upgradePrefab = Resources.Load<GameObject>("UI/Popups/PopupSpellUpgradeDetail Items/PopupSpellUpgradeDetailUpgrade" + direction);
+						if (upgradePrefab != null)
 						{
-							GameObject gameObject2 = UnityEngine.Object.Instantiate<GameObject>(gameObject);
-							if (gameObject2 != null)
+							GameObject upgrade = UnityEngine.Object.Instantiate<GameObject>(upgradePrefab);
+							if (upgrade != null)
 							{
-								gameObject2.transform.SetParent(transform, false);
-								AvatarManager.setupSpell(gameObject2, _sku, false, false);
+								upgrade.transform.SetParent(transform, false);
+								AvatarManager.setupSpell(upgrade, _sku, false, false);
 							}
 						}
 					}
@@ -230,7 +230,7 @@ public class PopupSpellUpgradeSelection : IPopup
 			{
 				this.mElements = new List<GameObject>();
 			}
-			int num = 0;
+			int skuIndex = 0;
 			Transform[] componentsInChildren = this.mSelected.GetComponentsInChildren<Transform>();
 			for (int i = 0; i < componentsInChildren.Length; i++)
 			{
@@ -262,9 +262,9 @@ public class PopupSpellUpgradeSelection : IPopup
 					});
 					// A third slot with only two skus keeps its listener but gets no element, so
 					// clicking it is ignored by __select.
-					if (num < this.mSkus.Count)
+					if (skuIndex < this.mSkus.Count)
 					{
-						this.__configureElement(transform.gameObject, this.mSkus[num++]);
+						this.__configureElement(transform.gameObject, this.mSkus[skuIndex++]);
 						if (_createElements)
 						{
 							this.mElements.Add(transform.gameObject);
@@ -281,26 +281,24 @@ public class PopupSpellUpgradeSelection : IPopup
 		// or under two skus, leaves the popup unconfigured.
 		if (_params != string.Empty)
 		{
-			string[] array = _params.Split(new char[]
+			string[] parts = _params.Split(new char[]
 			{
 				','
 			});
-			if (array.Length == 2)
+			if (parts.Length == 2)
 			{
-				this.mSelectedSku = array[1];
-				string[] array2 = array[0].Split(new char[]
+				this.mSelectedSku = parts[1];
+				string[] skus = parts[0].Split(new char[]
 				{
 					';'
 				});
-				if (array2.Length > 1)
+				if (skus.Length > 1)
 				{
-					this.mAmount = array2.Length;
+					this.mAmount = skus.Length;
 					this.mSkus = new List<string>();
-					string[] array3 = array2;
-					for (int i = 0; i < array3.Length; i++)
+					for (int i = 0; i < skus.Length; i++)
 					{
-						string item = array3[i];
-						this.mSkus.Add(item);
+						this.mSkus.Add(skus[i]);
 					}
 					this.mSelected = null;
 					Transform[] componentsInChildren = base.gameObject.GetComponentsInChildren<Transform>();
@@ -321,12 +319,12 @@ public class PopupSpellUpgradeSelection : IPopup
 						}
 						else if (transform.name == "Selection2")
 						{
-							CanvasGroup component = transform.GetComponent<CanvasGroup>();
+							CanvasGroup canvasGroup = transform.GetComponent<CanvasGroup>();
 							// Only the group matching the sku count is shown and accepts input;
 							// with four or more skus neither group is selected.
-							component.alpha = ((this.mAmount != 2) ? 0f : 1f);
-							component.interactable = (this.mAmount == 2);
-							component.blocksRaycasts = (this.mAmount == 2);
+							canvasGroup.alpha = ((this.mAmount != 2) ? 0f : 1f);
+							canvasGroup.interactable = (this.mAmount == 2);
+							canvasGroup.blocksRaycasts = (this.mAmount == 2);
 							if (this.mAmount == 2)
 							{
 								this.mSelected = transform.gameObject;
@@ -334,10 +332,10 @@ public class PopupSpellUpgradeSelection : IPopup
 						}
 						else if (transform.name == "Selection3")
 						{
-							CanvasGroup component2 = transform.GetComponent<CanvasGroup>();
-							component2.alpha = ((this.mAmount != 3) ? 0f : 1f);
-							component2.interactable = (this.mAmount == 3);
-							component2.blocksRaycasts = (this.mAmount == 3);
+							CanvasGroup canvasGroup = transform.GetComponent<CanvasGroup>();
+							canvasGroup.alpha = ((this.mAmount != 3) ? 0f : 1f);
+							canvasGroup.interactable = (this.mAmount == 3);
+							canvasGroup.blocksRaycasts = (this.mAmount == 3);
 							if (this.mAmount == 3)
 							{
 								this.mSelected = transform.gameObject;
