@@ -417,18 +417,18 @@ public class PopupDialogSystemMessage : IPopup
         {
             this.close();
             GameObject mergePopup = PopupManager.Instance.enqueue("Merge", "Merge", string.Empty, UIManager.eUILayer.E_SYSTEM_MESSAGES_UI);
-            PopupMerge component = mergePopup.GetComponent<PopupMerge>();
-            component.setTab(PopupMerge.eTab.E_MERGE_2_ACCOUNTS);
-            component.setAccounts(GameSessionManager.SharedInstance.GetMergeLocalAccount(), GameSessionManager.SharedInstance.GetMergeOnlineAccount());
+            PopupMerge merge = mergePopup.GetComponent<PopupMerge>();
+            merge.setTab(PopupMerge.eTab.E_MERGE_2_ACCOUNTS);
+            merge.setAccounts(GameSessionManager.SharedInstance.GetMergeLocalAccount(), GameSessionManager.SharedInstance.GetMergeOnlineAccount());
             return;
         }
         if (typeMessage == PopupDialogSystemMessage.eType.E_MERGE_LOCAL_CONFIRM)
         {
             this.close();
             GameObject mergePopup = PopupManager.Instance.enqueue("Merge", "Merge", string.Empty, UIManager.eUILayer.E_SYSTEM_MESSAGES_UI);
-            PopupMerge component2 = mergePopup.GetComponent<PopupMerge>();
-            component2.setTab(PopupMerge.eTab.E_MERGE_2_ACCOUNTS);
-            component2.setAccounts(GameSessionManager.SharedInstance.GetMergeLocalAccount(), GameSessionManager.SharedInstance.GetMergeOnlineAccount());
+            PopupMerge merge = mergePopup.GetComponent<PopupMerge>();
+            merge.setTab(PopupMerge.eTab.E_MERGE_2_ACCOUNTS);
+            merge.setAccounts(GameSessionManager.SharedInstance.GetMergeLocalAccount(), GameSessionManager.SharedInstance.GetMergeOnlineAccount());
             return;
         }
 
@@ -494,10 +494,10 @@ public class PopupDialogSystemMessage : IPopup
     /// </summary>
     private void __enabled(GameObject _go, bool _enabled)
     {
-        CanvasGroup component = _go.GetComponent<CanvasGroup>();
-        component.alpha = ((!_enabled) ? 0f : 1f);
-        component.interactable = _enabled;
-        component.blocksRaycasts = _enabled;
+        CanvasGroup canvasGroup = _go.GetComponent<CanvasGroup>();
+        canvasGroup.alpha = ((!_enabled) ? 0f : 1f);
+        canvasGroup.interactable = _enabled;
+        canvasGroup.blocksRaycasts = _enabled;
     }
 
     /// <summary>
@@ -557,19 +557,19 @@ public class PopupDialogSystemMessage : IPopup
     /// </summary>
     public void setButtonTextAndDelegate(PopupDialogSystemMessage.ePopupButton _ePopupButton, string _strButtonText, UnityAction _pButtonDelegate = null, bool bForceDelegateForCloseButton = false)
     {
-        int num = (int)this.c_iTabByType[(int)this.mType];
+        int tabIndex = (int)this.c_iTabByType[(int)this.mType];
         PopupDialogSystemMessage.PopupButton popupButton = null;
 
         switch (_ePopupButton)
         {
             case PopupDialogSystemMessage.ePopupButton.E_BUTTON_POSITIVE:
-                popupButton = this.mGOButtonYes[num];
+                popupButton = this.mGOButtonYes[tabIndex];
                 break;
             case PopupDialogSystemMessage.ePopupButton.E_BUTTON_NEGATIVE:
-                popupButton = this.mGOButtonNo[num];
+                popupButton = this.mGOButtonNo[tabIndex];
                 break;
             case PopupDialogSystemMessage.ePopupButton.E_BUTTON_OTHER:
-                popupButton = this.mGOButtonOther[num];
+                popupButton = this.mGOButtonOther[tabIndex];
                 break;
         }
 
@@ -620,10 +620,9 @@ public class PopupDialogSystemMessage : IPopup
         // GetComponentsInChildren includes inactive children only if asked, so layouts disabled in
         // the prefab are not found.
         Transform[] componentsInChildren = base.gameObject.GetComponentsInChildren<Transform>();
-        Transform[] array = componentsInChildren;
-        for (int i = 0; i < array.Length; i++)
+        for (int i = 0; i < componentsInChildren.Length; i++)
         {
-            Transform transform = array[i];
+            Transform transform = componentsInChildren[i];
             if (transform.name == "TabConfirmation1Button")
             {
                 this.mGOConfirmation1ButtonTab = transform.gameObject;
