@@ -61,7 +61,7 @@ public class BattleTests : IDisposable
 
 	static Creature C(List<GameObject> side, int i) { return side[i].GetComponent<Creature>(); }
 
-	// Job 9, 10 (and the loader mend): play sends dungeon/start, the loader hands the enemy avatar on, the wave's
+	// Play sends dungeon/start, the loader hands the enemy avatar on, the wave's
 	// enemies and the team are built, and the auto battle (AI on both sides) is fought to its end: the losers all dead.
 	[Fact]
 	public void PlayStartsTheDungeonAndTheAutoBattleIsFoughtToAnEnd()
@@ -94,7 +94,7 @@ public class BattleTests : IDisposable
 		Assert.All(losers, go => Assert.True(go.GetComponent<Creature>().IsDead));
 	}
 
-	// Job 9: each cleared wave brings the next with survivors healed by its incLifeAfterFinish %, and clearing the last
+	// Each cleared wave brings the next with survivors healed by its incLifeAfterFinish %, and clearing the last
 	// one is a victory whose loot is rolled and sent with dungeon/end; a new login restores the team's XP won.
 	[Fact]
 	public void ClearedWavesAdvanceHealSurvivorsAndVictorySendsDungeonEnd()
@@ -144,7 +144,7 @@ public class BattleTests : IDisposable
 			: pair == "fire>water" || pair == "water>air" || pair == "earth>fire" || pair == "air>earth" ? 0.7f : 1f;
 	}
 
-	// Job 9: an ally's attack on an enemy is attack x element counter x amount, reduced by 1000/(1000+3 defence),
+	// An ally's attack on an enemy is attack x element counter x amount, reduced by 1000/(1000+3 defence),
 	// and a critical multiplies it by the critical damage %.
 	[Fact]
 	public void AttackDamageFollowsCounterDefenceAndCritical()
@@ -182,7 +182,7 @@ public class BattleTests : IDisposable
 		finally { CultureInfo.CurrentCulture = saved; }
 	}
 
-	// Job 9: heal gives amount + percentage of the caster's max life to each living creature of its side; a buff
+	// Heal gives amount + percentage of the caster's max life to each living creature of its side; a buff
 	// raises its side's attack by its percentage; a creature brought to 0 dies and leaves the alive count; a passive
 	// acts and a debuff lands.
 	[Fact]
@@ -217,7 +217,7 @@ public class BattleTests : IDisposable
 		Assert.True(ally.hasDebuffs("decreaseDefense"));
 	}
 
-	// Job 9: the turn order gives the first turns to the fastest fighters.
+	// The turn order gives the first turns to the fastest fighters.
 	[Fact]
 	public void TurnOrderFollowsSpeed()
 	{
@@ -237,7 +237,7 @@ public class BattleTests : IDisposable
 		}
 	}
 
-	// Job 10: the AI picks a spell and a living opponent for a creature; a heal is a choice only while a friend is
+	// The AI picks a spell and a living opponent for a creature; a heal is a choice only while a friend is
 	// below the heal threshold (50% life).
 	[Fact]
 	public void AIChoosesHealOnlyWhenAFriendIsLow()
@@ -263,7 +263,7 @@ public class BattleTests : IDisposable
 		Assert.Contains(1, low);
 	}
 
-	// Job 11: in E_LAUNCH_AVATAR_SPELL the ally avatar casts the chosen spell on the chosen enemy and its gauge
+	// In E_LAUNCH_AVATAR_SPELL the ally avatar casts the chosen spell on the chosen enemy and its gauge
 	// restarts.
 	[Fact]
 	public void AvatarSpellLaunchedByTheBattleHitsTheChosenEnemy()
@@ -282,7 +282,7 @@ public class BattleTests : IDisposable
 		Assert.Equal(0f, scene.getAvatarProgress(), 2);
 	}
 
-	// Job 11: the avatar skills screen's house change (ScreenAvatarSkillEdit.__changeHouse): the first house is
+	// The avatar skills screen's house change (ScreenAvatarSkillEdit.__changeHouse): the first house is
 	// free, a later one spends hard currency first; avatar/sethouse makes it the avatar's house. (The screen's own
 	// refresh needs its prefab's children, so the test makes the call the screen makes.)
 	[Fact]

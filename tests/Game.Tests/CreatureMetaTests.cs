@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 15-18: god altar (evolve, rank up, skill up, level up), runes, teams and avatar, rewards.
+// God altar (evolve, rank up, skill up, level up), runes, teams and avatar, rewards.
 public class CreatureMetaTests
 {
 	// Wins rewards the way a finished dungeon hands them out (rolled, granted, reported with dungeon/end),
@@ -32,7 +32,7 @@ public class CreatureMetaTests
 		return string.Join(";", _rewards.Select(r => r.Type + ":" + r.Amount));
 	}
 
-	// Job 18: a reward string is parsed (E_BOTH: nothing rolled) and granted to the player.
+	// A reward string is parsed (E_BOTH: nothing rolled) and granted to the player.
 	[Fact]
 	public void RewardStringIsGrantedToThePlayer()
 	{
@@ -49,7 +49,7 @@ public class CreatureMetaTests
 		GameBoot.Resync();
 	}
 
-	// Job 18: victory entries count on a win, wave entries only on a loss at their own wave.
+	// Victory entries count on a win, wave entries only on a loss at their own wave.
 	[Theory]
 	[InlineData(IUIReward.eVictoryType.E_WIN, 2, "E_SC_VICTORY:100")]
 	[InlineData(IUIReward.eVictoryType.E_LOOSE, 2, "E_SC_WAVE:30;E_XP_WAVE:5")]
@@ -60,7 +60,7 @@ public class CreatureMetaTests
 		Assert.Equal(_expected, Describe(UIRewardsHelper.getRewardsDict("scVictory:100;scWave:2,30;xpWave:2,5", _outcome, _wave)));
 	}
 
-	// Job 18: a creature pattern rolls one of its creatures on a win and lists them all with E_BOTH.
+	// A creature pattern rolls one of its creatures on a win and lists them all with E_BOTH.
 	[Fact]
 	public void CreaturePatternRollsOneCandidate()
 	{
@@ -72,7 +72,7 @@ public class CreatureMetaTests
 		Assert.Equal(candidates, all.Select(r => ((TProcessedRewardCreature)r).Sku));
 	}
 
-	// Job 18: rewards sent by the server come back as processed rewards; empty and unknown entries are dropped.
+	// Rewards sent by the server come back as processed rewards; empty and unknown entries are dropped.
 	[Fact]
 	public void ServerRewardsAreRebuiltFromJson()
 	{
@@ -97,7 +97,7 @@ public class CreatureMetaTests
 		Assert.DoesNotContain("DialogSystemMessage", GameBoot.LogSince(_logFrom));
 	}
 
-	// Job 15: rank up a creature by sacrificing another, paid in soft currency; the result panel raises
+	// Rank up a creature by sacrificing another, paid in soft currency; the result panel raises
 	// the rank, the server's reply agrees on the currency and keeps the new rank.
 	[Fact]
 	public void RankUpSacrificesAndRaisesTheRank()
@@ -119,7 +119,7 @@ public class CreatureMetaTests
 		Assert.Equal(sc - 1000, PlayerProfile.Instance.getCurrency(Currency.eType.E_SOFT));
 	}
 
-	// Job 15: evolving pays the pattern's price, spends its items and swaps the creature keeping its progress.
+	// Evolving pays the pattern's price, spends its items and swaps the creature keeping its progress.
 	[Fact]
 	public void EvolveSpendsThePatternAndKeepsProgress()
 	{
@@ -141,7 +141,7 @@ public class CreatureMetaTests
 		Assert.Equal(small - 5, EvolveItemsManager.Instance.countObtainedItem("evo_fire_small"));
 	}
 
-	// Job 15: skill up sacrifices a creature and a book; the spell's level is kept by the server.
+	// Skill up sacrifices a creature and a book; the spell's level is kept by the server.
 	[Fact]
 	public void SkillUpRaisesTheSpellAndSpendsTheSacrifice()
 	{
@@ -164,7 +164,7 @@ public class CreatureMetaTests
 		Assert.False(CreatureManager.Instance.isObtained(sacrificed));
 	}
 
-	// Job 15: potions given to a creature for experience are paid and consumed.
+	// Potions given to a creature for experience are paid and consumed.
 	[Fact]
 	public void PotionsArePaidAndConsumedForExperience()
 	{
@@ -185,7 +185,7 @@ public class CreatureMetaTests
 		Assert.Equal((shown.Level, shown.XP), (CreatureManager.Instance.get(id).Level, CreatureManager.Instance.get(id).XP));
 	}
 
-	// Job 15: XP levels a creature up level by level and stops at its rank's last level.
+	// XP levels a creature up level by level and stops at its rank's last level.
 	[Fact]
 	public void ExperienceStopsAtTheRanksLastLevel()
 	{
@@ -202,7 +202,7 @@ public class CreatureMetaTests
 		Assert.Equal(data.MaxXPForRank, data.XP);
 	}
 
-	// Job 16: engrave a rune, ungrave it (paid), then sell it; the server follows each step.
+	// Engrave a rune, ungrave it (paid), then sell it; the server follows each step.
 	[Fact]
 	public void RuneIsEngravedUngravedAndSold()
 	{
@@ -237,7 +237,7 @@ public class CreatureMetaTests
 		Assert.Equal(sc + price, PlayerProfile.Instance.getCurrency(Currency.eType.E_SOFT));
 	}
 
-	// Job 16: engraving over two runes of the same shape destroys the chosen one (PopupRuneEngrave).
+	// Engraving over two runes of the same shape destroys the chosen one (PopupRuneEngrave).
 	[Fact]
 	public void DestroyingAnEngravedRuneFreesItsSlot()
 	{
@@ -254,7 +254,7 @@ public class CreatureMetaTests
 		Assert.Null(RuneManager.Instance.getRune(rune));
 	}
 
-	// Job 16: the runes screen's power-up button opens the RunePowerup popup (built as its prefab would be);
+	// The runes screen's power-up button opens the RunePowerup popup (built as its prefab would be);
 	// each power up pays the upgrade's price, rolls on the client and raises the level on success (from level 3 with
 	// a secondary stat), and the server agrees; short of soft currency it offers the shop and sends nothing. Close
 	// goes back to the runes, and a new login restores the rune and the soft currency.
@@ -339,7 +339,7 @@ public class CreatureMetaTests
 		Assert.InRange(roll.Result, 0f, 0.03f);
 	}
 
-	// Job 17: the picked team is saved per team slot and only creatures still owned come back, in order.
+	// The picked team is saved per team slot and only creatures still owned come back, in order.
 	[Fact]
 	public void TeamKeepsOwnedCreaturesInOrder()
 	{
@@ -362,7 +362,7 @@ public class CreatureMetaTests
 		finally { teams.LastUsedTeam = last; }
 	}
 
-	// Job 17: the customised avatar (what ScreenAvatarCustomizer.__save sets, from the presets) is sent
+	// The customised avatar (what ScreenAvatarCustomizer.__save sets, from the presets) is sent
 	// with profile/avatar and comes back at the next universe load.
 	[Fact]
 	public void CustomisedAvatarIsSavedAndRestored()

@@ -23,7 +23,7 @@ public class EconomyTests
 		StoreManager.SharedInstance.onNativeEventStore("{\"EVENT_TYPE\":\"EventTypeStore\",\"EVENT_NAME\":\"" + name + "\"" + (paramsJson == null ? "" : ",\"EVENT_PARAMS\":" + paramsJson) + "}");
 	}
 
-	// Job 19: an item priced in hard currency: E_SPEND, the player confirms, shop/purchase, rewards granted; a new
+	// An item priced in hard currency: E_SPEND, the player confirms, shop/purchase, rewards granted; a new
 	// login restores them.
 	[Fact]
 	public void InGamePurchaseSpendsThePriceAndGrantsTheItem()
@@ -43,7 +43,7 @@ public class EconomyTests
 		Assert.Equal((hc - 10, sc + 1000), (Profile.getCurrency(Currency.eType.E_HARD), Profile.getCurrency(Currency.eType.E_SOFT)));
 	}
 
-	// Job 19: a price the player cannot pay asks to go to the shop, spends nothing and buys nothing.
+	// A price the player cannot pay asks to go to the shop, spends nothing and buys nothing.
 	[Fact]
 	public void InGamePurchaseWithoutEnoughCurrencyOffersTheShopInstead()
 	{
@@ -63,7 +63,7 @@ public class EconomyTests
 		finally { Profile.setCurrency(Currency.eType.E_HARD, hc); }
 	}
 
-	// Job 19: real money. The store lists its products, but the billing stand-in cannot take payments, so
+	// Real money. The store lists its products, but the billing stand-in cannot take payments, so
 	// nothing is requested and the shop stays blocked; a purchase the store reports is refused by the
 	// server's check (/api/googlePayment/apply answers 402), discarded, and never granted.
 	[Fact]
@@ -96,7 +96,7 @@ public class EconomyTests
 		finally { ShopManager.Instance.Blocked = false; }
 	}
 
-	// Job 20: the free small chest rolls five rows, adds the rolled runes (the server records the same
+	// The free small chest rolls five rows, adds the rolled runes (the server records the same
 	// ones) and starts the 8 hour timer; a new login restores what it gave and the timer.
 	[Fact]
 	public void FreeChestGrantsItsRollsAndStartsTheTimer()
@@ -123,7 +123,7 @@ public class EconomyTests
 		Assert.InRange(FreebiesManager.Instance.getRemainingTime(FreebiesManager.eType.E_GATCHA_CHEST), 8 * 3600 - 60, 8 * 3600);
 	}
 
-	// Job 20: the free stone gives a creature of the stone's ranks under the id the screen took, and is
+	// The free stone gives a creature of the stone's ranks under the id the screen took, and is
 	// free again only the next day, after a new login too.
 	[Fact]
 	public void FreeStoneGivesACreature()
@@ -146,7 +146,7 @@ public class EconomyTests
 		Assert.InRange(FreebiesManager.Instance.getRemainingTime(FreebiesManager.eType.E_GATCHA_STONE), left - 60, left + 60);
 	}
 
-	// Job 20: the lottery's free play starts a round; the prize sent with lottery/end is granted and the
+	// The lottery's free play starts a round; the prize sent with lottery/end is granted and the
 	// next play costs hard currency, asked for before anything is sent; a new login restores the prize and timer.
 	[Fact]
 	public void LotteryFreePlayThenPrizeThenPaidPlay()
@@ -183,7 +183,7 @@ public class EconomyTests
 		Assert.InRange(FreebiesManager.Instance.getRemainingTime(FreebiesManager.eType.E_LOTTERY), left - 60, left + 60);
 	}
 
-	// Job 21: winning three dungeons completes "daily_win_3"; collecting it sends daily/grant and grants its sc, which
+	// Winning three dungeons completes "daily_win_3"; collecting it sends daily/grant and grants its sc, which
 	// a new login restores.
 	[Fact]
 	public void DailyMissionProgressesAndIsCollected()
@@ -216,7 +216,7 @@ public class EconomyTests
 		UnityEngine.Object.Destroy(row);
 	}
 
-	// Job 21: when the day ends the timer sends daily/reload and the daily missions start again.
+	// When the day ends the timer sends daily/reload and the daily missions start again.
 	[Fact]
 	public void DailyResetReloadsMissions()
 	{
@@ -234,7 +234,7 @@ public class EconomyTests
 		Assert.InRange(TimeSpan.Parse(MissionsManager.Instance.getReloadTime()).TotalSeconds, TimeUtils.getRemainingTimeForNextNaturalDay() - 5, TimeUtils.getRemainingTimeForNextNaturalDay() + 1);
 	}
 
-	// Job 24: a quest keeps its team busy for its time; the team-back popup then pays its currencies.
+	// A quest keeps its team busy for its time; the team-back popup then pays its currencies.
 	[Fact]
 	public void QuestRunsItsTimeThenPaysOut()
 	{
@@ -253,7 +253,7 @@ public class EconomyTests
 		Assert.Equal(energy + 5, Profile.getCurrency(Currency.eType.E_ENERGY));
 	}
 
-	// Job 24: when the energy building fills it pays its 30 energy up to the avatar's refill cap (32);
+	// When the energy building fills it pays its 30 energy up to the avatar's refill cap (32);
 	// below the cap it starts filling again, at the cap it stops.
 	[Theory]
 	[InlineData(1, 31, true)]
@@ -270,7 +270,7 @@ public class EconomyTests
 		Assert.Equal(after, Profile.getCurrency(Currency.eType.E_ENERGY));
 		Assert.Equal(keepsFilling, rate.SecondsLeft > rate.MaxSeconds - 60);
 	}
-	// Job 24: the trade screen (opened as E_TRADE_SYSTEM does) lists the trade manager's offers and its filter tabs.
+	// The trade screen (opened as E_TRADE_SYSTEM does) lists the trade manager's offers and its filter tabs.
 	[Fact]
 	public void TradeScreenListsTheOffersOfTheTradeManager()
 	{

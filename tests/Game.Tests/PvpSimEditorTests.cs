@@ -29,7 +29,7 @@ public class PvpSimEditorTests
 		return null;
 	}
 
-	// Job 14: two instant runs of a level spend 2 tickets and twice its energy, and dungeon/instant
+	// Two instant runs of a level spend 2 tickets and twice its energy, and dungeon/instant
 	// brings the rolled rewards (sc) to the reward popup; a new login restores the tickets and sc.
 	[Fact]
 	public void TicketsSkipSpendsTicketsAndEnergyAndGrantsRewards()
@@ -56,7 +56,7 @@ public class PvpSimEditorTests
 		UnityEngine.Object.Destroy(popup.gameObject);
 	}
 
-	// Job 14: the runs offered are bounded by both tickets and energy (dl_1_2 costs 4 energy a run).
+	// The runs offered are bounded by both tickets and energy (dl_1_2 costs 4 energy a run).
 	[Theory]
 	[InlineData(5, 13, 3)]
 	[InlineData(2, 40, 2)]
@@ -71,7 +71,7 @@ public class PvpSimEditorTests
 		UnityEngine.Object.Destroy(popup.gameObject);
 	}
 
-	// Job 14: without a ticket nothing is spent and no instant run is sent (the shop is offered).
+	// Without a ticket nothing is spent and no instant run is sent (the shop is offered).
 	[Fact]
 	public void TicketsWithoutTicketsSpendNothing()
 	{
@@ -110,7 +110,7 @@ public class PvpSimEditorTests
 		return receiver;
 	}
 
-	// Job 28: the editor picks a model, an action with a particle and a hit event is added and saved;
+	// The editor picks a model, an action with a particle and a hit event is added and saved;
 	// the game's own loader reads the saved ActionsData back, and the action, played by its game action
 	// name through ActionsManager.PlayAction, shows the particle and lands its hit through
 	// CharacterHitManager.consume.
@@ -202,7 +202,7 @@ public class PvpSimEditorTests
 		return screen;
 	}
 
-	// Job 12: the PVP main screen starts matchmaking and shows the defense tab; a creature tapped into
+	// The PVP main screen starts matchmaking and shows the defense tab; a creature tapped into
 	// a holder is saved as defender on the server, and the selection of a battle against another player
 	// gets that defence as the enemy; its battle runs from pvp/battle/start to pvp/battle/end, whose win
 	// (pvp_rewards' sc:200) the server keeps.
@@ -312,7 +312,7 @@ public class PvpSimEditorTests
 		return popup;
 	}
 
-	// Job 13: Start of the balancing tool reads its battle definitions and creates the allies entry's
+	// Start of the balancing tool reads its battle definitions and creates the allies entry's
 	// creatures; each battle is fought three times as a simulated auto battle (100x speed) on the
 	// level_0001 arena against a fake level of one wave holding the battle's creatures, and its victory
 	// rate is written as "battle:rate" before all tests are done.
@@ -402,7 +402,7 @@ public class PvpSimEditorTests
 		GameBoot.Prime("UI/Tabs/TabResults", results);
 	}
 
-	// Job 13: an ally and an enemy added from the simulator's tabs, Play starts the chosen level's battle with them;
+	// An ally and an enemy added from the simulator's tabs, Play starts the chosen level's battle with them;
 	// in the several-battles mode Play fights the ally against the simulator's creature and counts the outcome.
 	[Fact]
 	public void SimulatorPlayStartsTheBattleWithTheChosenCreatures()

@@ -37,7 +37,7 @@ public class SessionTests
 		return JSON.Parse(log.Substring(from, log.IndexOf('\n', from) - from));
 	}
 
-	// Job 2, 3: login (auth, session, asset list and content deltas, customizer) ends logged in, and the
+	// Login (auth, session, asset list and content deltas, customizer) ends logged in, and the
 	// universe the server stand-in sends is applied to the profile and the creatures.
 	[Fact]
 	public void LoginEndsLoggedInAndTheUniverseRestoresTheProfile()
@@ -58,7 +58,7 @@ public class SessionTests
 			Assert.Equal((string)c["sku"], CreatureManager.Instance.get(c["id"]).Sku);
 	}
 
-	// Job 5: dungeon/start then dungeon/end (rolled rewards of the level, one captured creature) go to
+	// Dungeon/start then dungeon/end (rolled rewards of the level, one captured creature) go to
 	// the server and back with the client's reply checks passing; the server keeps the new creatures.
 	[Fact]
 	public void DungeonStartAndEndRoundTripPassTheReplyChecks()
@@ -84,7 +84,7 @@ public class SessionTests
 		PopupManager.Instance.close(popup);
 	}
 
-	// Job 5: a reply whose hc or energy differs from the client's goes to the out-of-sync path (openOOS:
+	// A reply whose hc or energy differs from the client's goes to the out-of-sync path (openOOS:
 	// the out-of-sync message is shown); a matching one does not.
 	[Theory]
 	[InlineData("hc", 1, true)]
@@ -110,7 +110,7 @@ public class SessionTests
 		PopupManager.Instance.close(popup);
 	}
 
-	// Job 6: settings, the id counters and the login key written through PersistenceManager, IDManager
+	// Settings, the id counters and the login key written through PersistenceManager, IDManager
 	// and GameSessionManager are read back after the engine's prefs cache is dropped (an app restart).
 	[Fact]
 	public void SettingsAndProgressKeysSurviveARestart()
@@ -137,7 +137,7 @@ public class SessionTests
 		p.Notifications = notifications;
 	}
 
-	// Job 27: at login the loading funnel steps reach the server, the SDKs start, tracking starts its
+	// At login the loading funnel steps reach the server, the SDKs start, tracking starts its
 	// session with 01_START_SESSION; a persisted tracking counter is stored by the server and read back,
 	// and the counters come back without the events.
 	[Fact]
@@ -159,7 +159,7 @@ public class SessionTests
 		Assert.Equal(visits + 1, int.Parse(TrackingStatesManager.Instance.getTrackingValues()[key]));
 	}
 
-	// Job 22, 26: energy won at the lottery comes as an inbox gift (not credited at once); the inbox call
+	// Energy won at the lottery comes as an inbox gift (not credited at once); the inbox call
 	// fetches it and lights the inbox badge; collecting it from its row credits the energy (a new login
 	// restores it), removes the letter on both sides and the badge goes off.
 	[Fact]
@@ -210,7 +210,7 @@ public class SessionTests
 		UnityEngine.Object.Destroy(badge);
 	}
 
-	// Job 3: the line patches of a content delta file: "U|n|text" changes line n, "I|n|text" inserts
+	// The line patches of a content delta file: "U|n|text" changes line n, "I|n|text" inserts
 	// before it, both on one line insert then change it; lines are counted in the original file.
 	[Theory]
 	[InlineData("U|1|B", "a,B,c")]

@@ -3,7 +3,7 @@ using Xunit;
 
 public class StartTests
 {
-	// Job 1, 3, 4, 7: Init scene -> init flow -> Main -> GameLoop (definitions parsed, server configured,
+	// Init scene -> init flow -> Main -> GameLoop (definitions parsed, server configured,
 	// managers created) -> quality settings answered by the server -> the splash screen is asked for.
 	[Fact]
 	public void StartReachesTheSplashWithDefinitionsAndQualitySettings()

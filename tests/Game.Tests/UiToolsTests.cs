@@ -8,7 +8,7 @@ public class UiToolsTests
 {
 	static ManagerGameFlow.eGameState State { get { return (ManagerGameFlow.eGameState)GameBoot.Field(ManagerGameFlow.getThis(), "mState"); } }
 
-	// Job 7: a 204 quality settings reply (the server has none for a device that names no model) runs the
+	// A 204 quality settings reply (the server has none for a device that names no model) runs the
 	// performance test to a saved configuration (a 200 reply leads to the splash: StartTests).
 	[Fact]
 	public void QualitySettingsNoContentReplyAsksForThePerformanceTest()
@@ -54,7 +54,7 @@ public class UiToolsTests
 		}
 	}
 
-	// Job 7: the performance test measures each quality configuration (frames over 4 s at double game speed),
+	// The performance test measures each quality configuration (frames over 4 s at double game speed),
 	// stops below a threshold, keeps the best passed configuration and moves on to the splash.
 	[Fact]
 	public void PerformanceTestMeasuresAndSelectsAConfiguration()
@@ -89,7 +89,7 @@ public class UiToolsTests
 		}
 	}
 
-	// Job 7: the last threshold passed wins, and a worst device (below 15 FPS at level 0) turns power saving on.
+	// The last threshold passed wins, and a worst device (below 15 FPS at level 0) turns power saving on.
 	[Theory]
 	[InlineData(new float[] { 40, 30, 20, 50, 10 }, 3, false)]
 	[InlineData(new float[] { 12, 20, 0, 0, 0 }, 0, true)]
@@ -113,7 +113,7 @@ public class UiToolsTests
 		}
 	}
 
-	// Job 8: from the splash the legal terms are asked for; OK stores the acceptance and returns to the splash.
+	// From the splash the legal terms are asked for; OK stores the acceptance and returns to the splash.
 	[Fact]
 	public void LegalTermsAcceptedReturnToTheSplash()
 	{
@@ -144,7 +144,7 @@ public class UiToolsTests
 		}
 	}
 
-	// Job 8: the settings popup shows one tab at a time.
+	// The settings popup shows one tab at a time.
 	[Fact]
 	public void SettingsPopupShowsOneTabAtATime()
 	{
@@ -169,7 +169,7 @@ public class UiToolsTests
 		}
 	}
 
-	// Job 8: picking another language in the popup stores its code, and the game's texts come in it once the
+	// Picking another language in the popup stores its code, and the game's texts come in it once the
 	// game starts again (ManagerQualitySettings.startGame); the language in use, or the list terminator, stores nothing.
 	[Theory]
 	[InlineData(TranslationsManager.eLanguage.E_SPANISH, "es", "Sí")]
@@ -210,7 +210,7 @@ public class UiToolsTests
 		}
 	}
 
-	// Job 23: friend requests become friends (local data).
+	// Friend requests become friends (local data).
 	[Fact]
 	public void FriendRequestBecomesAFriend()
 	{
@@ -225,7 +225,7 @@ public class UiToolsTests
 		Assert.Contains(friends.FriendsIDs, k => friends.getFriend(k).Name == name);
 	}
 
-	// Job 23: chat login takes the chat server from the auth config; the plugin stand-in never connects, so
+	// Chat login takes the chat server from the auth config; the plugin stand-in never connects, so
 	// nothing is joined; once the plugin reports a connection the best room comes from the game server's
 	// "chat" command, and a message said there comes back into the chat list.
 	[Fact]
@@ -254,7 +254,7 @@ public class UiToolsTests
 		Assert.Equal("E_NOT_LOGGED", status());
 	}
 
-	// Job 29: the cheats tab's quality slider names the level, stores it and applies it.
+	// The cheats tab's quality slider names the level, stores it and applies it.
 	[Fact]
 	public void CheatsQualitySliderSetsTheLevel()
 	{
@@ -280,7 +280,7 @@ public class UiToolsTests
 		}
 	}
 
-	// Job 30: the five curves with overshoot or a break, got by type as a move gets them, give 0 at the
+	// The five curves with overshoot or a break, got by type as a move gets them, give 0 at the
 	// start, a number at the middle and 1 at the end; AccelBreak rises through the middle, BackOut is past 1 there.
 	[Fact]
 	public void EaseCurvesByTypeRunFromZeroToOne()
@@ -297,7 +297,7 @@ public class UiToolsTests
 		Assert.True(IEaseFunction.create(IEaseFunction.eType.E_BACK_OUT).getValue(1f, 2f) > 1f);
 	}
 
-	// Job 31: the game loop hands the asset bundle manager over at start; a bundle that is not downloaded
+	// The game loop hands the asset bundle manager over at start; a bundle that is not downloaded
 	// is reported, and an asset load from it ends with nothing.
 	[Fact]
 	public void AssetBundleManagerIsSetAndReportsMissingBundles()
@@ -313,7 +313,7 @@ public class UiToolsTests
 		Assert.Null(op.GetAsset<GameObject>());
 	}
 
-	// Job 32: Export with inputs missing lists every missing one; with all set it reads both XML files and
+	// Export with inputs missing lists every missing one; with all set it reads both XML files and
 	// hands the server address to the exporter.
 	[Fact]
 	public void ExporterSettingsExportChecksItsInputs()
@@ -342,7 +342,7 @@ public class UiToolsTests
 		}
 	}
 
-	// Job 25: the "triggered_missions" steps of tutorialDefinitions run through TutorialManager: on the
+	// The "triggered_missions" steps of tutorialDefinitions run through TutorialManager: on the
 	// Missions screen out of battle the guide's dialog shows its message, two seconds later it is hidden
 	// and the group is saved on the server (tutorial/module/completed), and the group counts as complete.
 	[Fact]
@@ -384,7 +384,7 @@ public class UiToolsTests
 		}
 	}
 
-	// Job 30: a popup's UIFX fade runs on appear (alpha 0 to 1, then idle) and on close (1 to 0), after which
+	// A popup's UIFX fade runs on appear (alpha 0 to 1, then idle) and on close (1 to 0), after which
 	// the popup is removed.
 	[Fact]
 	public void PopupFadesInAndOutThroughItsUIFX()
@@ -402,7 +402,7 @@ public class UiToolsTests
 		Assert.True(GameBoot.RunUntil(() => popup == null, 5));
 	}
 
-	// Job 29, 30: the cheats tab's console toggle turns the debug console on, asks for the Debug screen (whose
+	// The cheats tab's console toggle turns the debug console on, asks for the Debug screen (whose
 	// prefab is not written) and tells the cheats popup, whose message fades out through VisualFXManager's alpha
 	// effect; the console lists the last 100 messages by tag.
 	[Fact]
