@@ -19,50 +19,50 @@ public class AnimatedObject : MonoBehaviour
 	/// </summary>
 	public static GameObject CreateAnimatedObject(GameObject pGO, ActionsData kActionsData, string strLayer, bool bCreateShadow = true)
 	{
-		GameObject gameObject = null;
+		GameObject animatedGO = null;
 		if (pGO != null)
 		{
-			gameObject = pGO;
-			AEEventsController controller = gameObject.AddComponent<AEEventsController>();
-			gameObject.AddComponent<AEParticlesController>();
-			gameObject.AddComponent<AEProjectilesController>();
-			gameObject.AddComponent<AETrailsController>();
-			gameObject.AddComponent<AEDecorationsController>();
-			gameObject.AddComponent<AESceneEffectsController>();
+			animatedGO = pGO;
+			AEEventsController controller = animatedGO.AddComponent<AEEventsController>();
+			animatedGO.AddComponent<AEParticlesController>();
+			animatedGO.AddComponent<AEProjectilesController>();
+			animatedGO.AddComponent<AETrailsController>();
+			animatedGO.AddComponent<AEDecorationsController>();
+			animatedGO.AddComponent<AESceneEffectsController>();
 			if (kActionsData != null)
 			{
 				controller.SetActionsDataRelated(kActionsData);
 			}
-			GameObject modelGameObject = gameObject.transform.Find("Model").gameObject;
-			CharacterHeightModifier component = modelGameObject.AddComponent<CharacterHeightModifier>();
-			component.IsCreature = false;
+			GameObject modelGameObject = animatedGO.transform.Find("Model").gameObject;
+			CharacterHeightModifier heightModifier = modelGameObject.AddComponent<CharacterHeightModifier>();
+			heightModifier.IsCreature = false;
 			if (bCreateShadow)
 			{
-				GameObject original = null;
-				GameObject obj4 = null;
+				GameObject shadow = null;
+				GameObject shadowPrefab = null;
 				if (!GlobalConfiguration.QUALITY_HIGH_SHADOWS)
 				{
-					obj4 = (GameObject)Resources.Load("Scene/Decorations/GroundShadows/GroundShadows");
+					shadowPrefab = (GameObject)Resources.Load("Scene/Decorations/GroundShadows/GroundShadows");
 				}
-				if (obj4)
+				if (shadowPrefab)
 				{
-					original = Object.Instantiate<GameObject>(obj4);
-					original.GetComponentInChildren<GroundShadowModifier>().enabled = true;
-					if (original.GetComponentInChildren<GroundShadowModifierHighQuality>() != null)
+					shadow = Object.Instantiate<GameObject>(shadowPrefab);
+					shadow.GetComponentInChildren<GroundShadowModifier>().enabled = true;
+					if (shadow.GetComponentInChildren<GroundShadowModifierHighQuality>() != null)
 					{
-						original.GetComponentInChildren<GroundShadowModifierHighQuality>().enabled = false;
+						shadow.GetComponentInChildren<GroundShadowModifierHighQuality>().enabled = false;
 					}
-					original.transform.SetParent(modelGameObject.transform, false);
-					original.transform.localPosition = Vector3.zero;
-					original.transform.localRotation = Quaternion.identity;
-					GroundShadowModifier modifier2 = original.GetComponent<GroundShadowModifier>();
-					if (modifier2)
+					shadow.transform.SetParent(modelGameObject.transform, false);
+					shadow.transform.localPosition = Vector3.zero;
+					shadow.transform.localRotation = Quaternion.identity;
+					GroundShadowModifier shadowModifier = shadow.GetComponent<GroundShadowModifier>();
+					if (shadowModifier)
 					{
 						BoxCollider collider = modelGameObject.GetComponent<BoxCollider>();
 						// The collider bounds are rotated into the root's frame and flattened to
 						// the ground. They are then divided by the model scale because the shadow
 						// is parented under the model.
-						Vector3 center = collider ? gameObject.transform.rotation * collider.bounds.center : Vector3.zero;
+						Vector3 center = collider ? animatedGO.transform.rotation * collider.bounds.center : Vector3.zero;
 						center.y = 0f;
 						Vector3 size = collider ? collider.bounds.size : Vector3.zero;
 						center.x *= 1f / modelGameObject.transform.localScale.x;
@@ -74,19 +74,19 @@ public class AnimatedObject : MonoBehaviour
 						// A missing collider leaves the bounds unread and takes the fallback size.
 						if (collider)
 						{
-							modifier2.SetDefaultOffsetAndScale(center, size);
+							shadowModifier.SetDefaultOffsetAndScale(center, size);
 						}
 						else
 						{
-							modifier2.SetDefaultOffsetAndScale(Vector3.zero, new Vector3(10f, 1f, 10f));
+							shadowModifier.SetDefaultOffsetAndScale(Vector3.zero, new Vector3(10f, 1f, 10f));
 						}
-						controller.SetGroundShadowLogic(modifier2);
+						controller.SetGroundShadowLogic(shadowModifier);
 					}
 				}
 			}
 			UIUtils.setLayer(modelGameObject, strLayer, null, -1, false);
 		}
-		return gameObject;
+		return animatedGO;
 	}
 
 	/// <summary>
@@ -97,11 +97,11 @@ public class AnimatedObject : MonoBehaviour
 		if (AnimatedObjectCollection.Instance.exists(_sku))
 		{
 			this.mData = AnimatedObjectCollection.Instance.get(_sku);
-			GameObject original = Resources.Load("Scene/Objects/" + this.mData.AnimationPath) as GameObject;
+			GameObject prefab = Resources.Load("Scene/Objects/" + this.mData.AnimationPath) as GameObject;
 			ActionsData kActionsData = (ActionsData)Resources.Load("Scene/Objects/" + this.mData.FileName + "/ActionsData/" + AEEditorManager.c_strActionsDataDataFile);
-			if (original != null)
+			if (prefab != null)
 			{
-				this.mObject = CreateAnimatedObject(Object.Instantiate<GameObject>(original), kActionsData, "Models", false);
+				this.mObject = CreateAnimatedObject(Object.Instantiate<GameObject>(prefab), kActionsData, "Models", false);
 				this.mObject.transform.SetParent(base.transform, false);
 			}
 		}
@@ -112,9 +112,9 @@ public class AnimatedObject : MonoBehaviour
 		if (_go != null)
 		{
 			// Walks up the parents, so a deep child of this object counts.
-			for (Transform transform = _go.transform; transform != null; transform = transform.parent)
+			for (Transform ancestor = _go.transform; ancestor != null; ancestor = ancestor.parent)
 			{
-				if (transform == base.transform)
+				if (ancestor == base.transform)
 				{
 					return true;
 				}
