@@ -84,18 +84,18 @@ public class CreatureSort
         {
             // Percentage is of the whole gauge: 25 takes 5 of 20; negative values add fill
             // instead; the result is clamped to 0..20.
-            float val = m_UpdateToTimeInner - (_percentage*TOTAL_TIME*0.01f );
-            if( val < 0 )
+            float fill = m_UpdateToTimeInner - (_percentage*TOTAL_TIME*0.01f );
+            if( fill < 0 )
             {
-                val = 0;
+                fill = 0;
             }
-            else if( val > TOTAL_TIME )
+            else if( fill > TOTAL_TIME )
             {
-                val = TOTAL_TIME;
+                fill = TOTAL_TIME;
             }
             
-            Debug.TaggedLog(DebugTags.GAMEPLAY_TAG, "<b><color=#ff8800>Decrement speed</color></b>: <color=#eeeeee>Percentage: " + _percentage + "</color> <color=#eeeeee>Previous: " + m_UpdateToTimeInner + "</color> <color=#eeeeee>After: " + val + "</color> ");
-            m_UpdateToTimeInner = val;
+            Debug.TaggedLog(DebugTags.GAMEPLAY_TAG, "<b><color=#ff8800>Decrement speed</color></b>: <color=#eeeeee>Percentage: " + _percentage + "</color> <color=#eeeeee>Previous: " + m_UpdateToTimeInner + "</color> <color=#eeeeee>After: " + fill + "</color> ");
+            m_UpdateToTimeInner = fill;
         }
 
 		/// <summary>
@@ -117,13 +117,13 @@ public class CreatureSort
 				
 				// One frame adds deltaTime*50 times the scale, so at 50 fps and scale 1 it adds 1
 				// and an empty gauge needs 20 steps (count 21, as count starts at 1).
-				float cast = Time.deltaTime*50*m_ScaleTurnTime*actionsMultiplier;
+				float step = Time.deltaTime*50*m_ScaleTurnTime*actionsMultiplier;
 				float inner = m_UpdateToTimeInner;
 				
 				// A zero scale or multiplier would make this loop never end.
 				while(inner < TOTAL_TIME)
 				{
-					inner += cast;
+					inner += step;
 					count ++;
 				}
 				
@@ -437,16 +437,16 @@ public class CreatureSort
 	{
 		if (mSpeedCharacters != null)
         {
-            foreach (TSpeedCell item in mSpeedCharacters)
+            foreach (TSpeedCell fromCell in mSpeedCharacters)
             {
-                if (item.Character == _toRemove)
+                if (fromCell.Character == _toRemove)
                 {
-					foreach (TSpeedCell item2 in mSpeedCharacters)
+					foreach (TSpeedCell toCell in mSpeedCharacters)
 		            {
-		                if (item2.Character == _toAdd)
+		                if (toCell.Character == _toAdd)
 		                {
-		                    item.decSpeedPercentage(_percentage);
-						    item2.decSpeedPercentage(-_percentage);
+		                    fromCell.decSpeedPercentage(_percentage);
+						    toCell.decSpeedPercentage(-_percentage);
 							return;
 		                }
 		            }
