@@ -97,32 +97,32 @@ public abstract class ManagerGameFlowActionGameActionPlayableRegionHelper : Mana
 			UIRewardsHelper.trackRewards(this.mRewards, TrackingStatesManager.eWhere.Dungeon);
 			// The rewards are granted here, so every total read after this line includes them.
 			UIRewardsHelper.getRewards(this.mRewards, InboxTray.Letter.eSource.btl, true);
-			Dictionary<int, string> dictionary = new Dictionary<int, string>();
-			UIRewardsHelper.getNumCreaturesReward(this.mRewards, ref dictionary);
+			Dictionary<int, string> newCreatures = new Dictionary<int, string>();
+			UIRewardsHelper.getNumCreaturesReward(this.mRewards, ref newCreatures);
 			// Only distinct creature entries count, taken from the dictionary size, not from the
 			// quantity in each reward.
-			this.mNumCreatures += dictionary.Count;
-			Dictionary<int, string> dictionary2 = new Dictionary<int, string>();
-			UIRewardsHelper.getNumRunesReward(this.mRewards, ref dictionary2);
-			this.mNumRunes += dictionary2.Count;
+			this.mNumCreatures += newCreatures.Count;
+			Dictionary<int, string> newRunes = new Dictionary<int, string>();
+			UIRewardsHelper.getNumRunesReward(this.mRewards, ref newRunes);
+			this.mNumRunes += newRunes.Count;
 			List<string> skus = EvolveItemsManager.Instance.Skus;
 			// The full per-sku counts are captured so that any key the server reports can be
 			// looked up. When mRewards is null, these dictionaries stay null.
 			this.mEvolveItems = new Dictionary<string, int>();
-			foreach (string current in skus)
+			foreach (string evolveItemSku in skus)
 			{
-				this.mEvolveItems.Add(current, EvolveItemsManager.Instance.countObtainedItem(current));
+				this.mEvolveItems.Add(evolveItemSku, EvolveItemsManager.Instance.countObtainedItem(evolveItemSku));
 			}
-			Dictionary<string, int> dictionary3 = new Dictionary<string, int>();
-			UIRewardsHelper.getEvolveItemsReward(this.mRewards, ref dictionary3);
+			Dictionary<string, int> rewardEvolveItems = new Dictionary<string, int>();
+			UIRewardsHelper.getEvolveItemsReward(this.mRewards, ref rewardEvolveItems);
 			skus = PotionsManager.Instance.Skus;
 			this.mPotions = new Dictionary<string, int>();
-			foreach (string current3 in skus)
+			foreach (string potionSku in skus)
 			{
-				this.mPotions.Add(current3, PotionsManager.Instance.countObtained(current3));
+				this.mPotions.Add(potionSku, PotionsManager.Instance.countObtained(potionSku));
 			}
-			Dictionary<string, int> dictionary4 = new Dictionary<string, int>();
-			UIRewardsHelper.getPotionsReward(this.mRewards, ref dictionary4);
+			Dictionary<string, int> rewardPotions = new Dictionary<string, int>();
+			UIRewardsHelper.getPotionsReward(this.mRewards, ref rewardPotions);
 			// Totals are re-read after granting. For example, 100 soft plus a 50 reward gives 150,
 			// which is the value the server must report.
 			this.mSoft = (int)PlayerProfile.Instance.getCurrency(Currency.eType.E_SOFT);
@@ -138,98 +138,98 @@ public abstract class ManagerGameFlowActionGameActionPlayableRegionHelper : Mana
 	protected bool __checkRewards(string _response)
 	{
 		bool result = true;
-		JSONNode jSONNode = JSON.Parse(_response);
+		JSONNode jsonServer = JSON.Parse(_response);
 		// Every field is optional in the reply. All mismatches are logged before returning,
 		// instead of stopping at the first one.
-		if (jSONNode["sc"] != null && this.mSoft != jSONNode["sc"].AsInt)
+		if (jsonServer["sc"] != null && this.mSoft != jsonServer["sc"].AsInt)
 		{
-			LogManager.Instance.logOoS<int, int>(this.ActionName, "sc", this.mSoft, jSONNode["sc"].AsInt);
+			LogManager.Instance.logOoS<int, int>(this.ActionName, "sc", this.mSoft, jsonServer["sc"].AsInt);
 			result = false;
 		}
-		if (jSONNode["books"] != null && this.mBooks != jSONNode["books"].AsInt)
+		if (jsonServer["books"] != null && this.mBooks != jsonServer["books"].AsInt)
 		{
-			LogManager.Instance.logOoS<int, int>(this.ActionName, "books", this.mBooks, jSONNode["books"].AsInt);
+			LogManager.Instance.logOoS<int, int>(this.ActionName, "books", this.mBooks, jsonServer["books"].AsInt);
 			result = false;
 		}
-		if (jSONNode["energy"] != null && this.mEnergy != jSONNode["energy"].AsInt)
+		if (jsonServer["energy"] != null && this.mEnergy != jsonServer["energy"].AsInt)
 		{
-			LogManager.Instance.logOoS<int, int>(this.ActionName, "energy", this.mEnergy, jSONNode["energy"].AsInt);
+			LogManager.Instance.logOoS<int, int>(this.ActionName, "energy", this.mEnergy, jsonServer["energy"].AsInt);
 			result = false;
 		}
-		if (jSONNode["hc"] != null && this.mHC != jSONNode["hc"].AsInt)
+		if (jsonServer["hc"] != null && this.mHC != jsonServer["hc"].AsInt)
 		{
-			LogManager.Instance.logOoS<int, int>(this.ActionName, "hc", this.mHC, jSONNode["hc"].AsInt);
+			LogManager.Instance.logOoS<int, int>(this.ActionName, "hc", this.mHC, jsonServer["hc"].AsInt);
 			result = false;
 		}
-		if (jSONNode["instantTicket"] != null && this.mInstantTicket != jSONNode["instantTicket"].AsInt)
+		if (jsonServer["instantTicket"] != null && this.mInstantTicket != jsonServer["instantTicket"].AsInt)
 		{
-			LogManager.Instance.logOoS<int, int>(this.ActionName, "instantTicket", this.mInstantTicket, jSONNode["instantTicket"].AsInt);
+			LogManager.Instance.logOoS<int, int>(this.ActionName, "instantTicket", this.mInstantTicket, jsonServer["instantTicket"].AsInt);
 			result = false;
 		}
-		if (jSONNode["creatures"] != null)
+		if (jsonServer["creatures"] != null)
 		{
-			JSONArray asArray = jSONNode["creatures"].AsArray;
-			if (asArray.Count != this.mNumCreatures)
+			JSONArray serverCreatures = jsonServer["creatures"].AsArray;
+			if (serverCreatures.Count != this.mNumCreatures)
 			{
 				// The log arguments here are server count then local count, the reverse of the
 				// other fields.
-				LogManager.Instance.logOoS<int, int>(this.ActionName, "# creatures", asArray.Count, this.mNumCreatures);
+				LogManager.Instance.logOoS<int, int>(this.ActionName, "# creatures", serverCreatures.Count, this.mNumCreatures);
 				result = false;
 			}
 		}
-		if (jSONNode["runes"] != null)
+		if (jsonServer["runes"] != null)
 		{
-			JSONArray asArray2 = jSONNode["runes"].AsArray;
-			if (asArray2.Count != this.mNumRunes)
+			JSONArray serverRunes = jsonServer["runes"].AsArray;
+			if (serverRunes.Count != this.mNumRunes)
 			{
-				LogManager.Instance.logOoS<int, int>(this.ActionName, "# runes", asArray2.Count, this.mNumRunes);
+				LogManager.Instance.logOoS<int, int>(this.ActionName, "# runes", serverRunes.Count, this.mNumRunes);
 				result = false;
 			}
 		}
-		if (jSONNode["reputationPoint"] != null && this.mReputationPoints != jSONNode["reputationPoint"].AsInt)
+		if (jsonServer["reputationPoint"] != null && this.mReputationPoints != jsonServer["reputationPoint"].AsInt)
 		{
-			LogManager.Instance.logOoS<int, int>(this.ActionName, "reputationPoint", this.mReputationPoints, jSONNode["reputationPoint"].AsInt);
+			LogManager.Instance.logOoS<int, int>(this.ActionName, "reputationPoint", this.mReputationPoints, jsonServer["reputationPoint"].AsInt);
 			result = false;
 		}
-		if (jSONNode["rankingPoint"] != null && this.mRankingPoints != jSONNode["rankingPoint"].AsInt)
+		if (jsonServer["rankingPoint"] != null && this.mRankingPoints != jsonServer["rankingPoint"].AsInt)
 		{
-			LogManager.Instance.logOoS<int, int>(this.ActionName, "rankingPoint", this.mRankingPoints, jSONNode["rankingPoint"].AsInt);
+			LogManager.Instance.logOoS<int, int>(this.ActionName, "rankingPoint", this.mRankingPoints, jsonServer["rankingPoint"].AsInt);
 			result = false;
 		}
-		if (jSONNode["evolveItems"] != null)
+		if (jsonServer["evolveItems"] != null)
 		{
-			ArrayList keys = jSONNode["evolveItems"].AsObject.GetKeys();
-			for (int i = 0; i < keys.Count; i++)
+			ArrayList evolveItemKeys = jsonServer["evolveItems"].AsObject.GetKeys();
+			for (int i = 0; i < evolveItemKeys.Count; i++)
 			{
-				string text = keys[i].ToString().Replace("\"", string.Empty);
+				string evolveItemSku = evolveItemKeys[i].ToString().Replace("\"", string.Empty);
 				// A sku missing from the local dictionary, or a null dictionary because there
 				// were no rewards, falls back to the current local count.
-				int num;
-				if (this.mEvolveItems == null || !this.mEvolveItems.TryGetValue(text, out num))
+				int localCount;
+				if (this.mEvolveItems == null || !this.mEvolveItems.TryGetValue(evolveItemSku, out localCount))
 				{
-					num = EvolveItemsManager.Instance.countObtainedItem(text);
+					localCount = EvolveItemsManager.Instance.countObtainedItem(evolveItemSku);
 				}
-				if (num != jSONNode["evolveItems"][text].AsInt)
+				if (localCount != jsonServer["evolveItems"][evolveItemSku].AsInt)
 				{
-					LogManager.Instance.logOoS<int, int>(this.ActionName, "evolution item " + text, num, jSONNode["evolveItems"][text].AsInt);
+					LogManager.Instance.logOoS<int, int>(this.ActionName, "evolution item " + evolveItemSku, localCount, jsonServer["evolveItems"][evolveItemSku].AsInt);
 					result = false;
 				}
 			}
 		}
-		if (jSONNode["potions"] != null)
+		if (jsonServer["potions"] != null)
 		{
-			ArrayList keys2 = jSONNode["potions"].AsObject.GetKeys();
-			for (int j = 0; j < keys2.Count; j++)
+			ArrayList potionKeys = jsonServer["potions"].AsObject.GetKeys();
+			for (int j = 0; j < potionKeys.Count; j++)
 			{
-				string text2 = keys2[j].ToString().Replace("\"", string.Empty);
-				int num2;
-				if (this.mPotions == null || !this.mPotions.TryGetValue(text2, out num2))
+				string potionSku = potionKeys[j].ToString().Replace("\"", string.Empty);
+				int localPotionCount;
+				if (this.mPotions == null || !this.mPotions.TryGetValue(potionSku, out localPotionCount))
 				{
-					num2 = PotionsManager.Instance.countObtained(text2);
+					localPotionCount = PotionsManager.Instance.countObtained(potionSku);
 				}
-				if (num2 != jSONNode["potions"][text2].AsInt)
+				if (localPotionCount != jsonServer["potions"][potionSku].AsInt)
 				{
-					LogManager.Instance.logOoS<int, int>(this.ActionName, "potion " + text2, num2, jSONNode["potions"][text2].AsInt);
+					LogManager.Instance.logOoS<int, int>(this.ActionName, "potion " + potionSku, localPotionCount, jsonServer["potions"][potionSku].AsInt);
 					result = false;
 				}
 			}
