@@ -77,51 +77,50 @@ public class PopupShopPurchaseDetail : IPopup
 		this.mGODetails = new List<PopupShopPurchaseDetailItem>();
 		// GetComponentsInChildren includes inactive children only when asked, so any "Item" slot
 		// that is disabled in the prefab gets no detail component.
-		Transform[] componentsInChildren = this.mGOWithDetail.GetComponentsInChildren<Transform>();
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		Transform[] children = this.mGOWithDetail.GetComponentsInChildren<Transform>();
+		for (int i = 0; i < children.Length; i++)
 		{
-			Transform transform = componentsInChildren[i];
-			if (transform.name == "PackIcon")
+			Transform child = children[i];
+			if (child.name == "PackIcon")
 			{
-				UIUtils.loadRawImageKeepingHeightAR(transform.gameObject, this.mItem.Image);
+				UIUtils.loadRawImageKeepingHeightAR(child.gameObject, this.mItem.Image);
 			}
-			else if (transform.name == "Title")
+			else if (child.name == "Title")
 			{
-				this.mGOTitle = transform.gameObject;
+				this.mGOTitle = child.gameObject;
 			}
-			else if (transform.name == "Description")
+			else if (child.name == "Description")
 			{
-				this.mGODescription = transform.gameObject;
+				this.mGODescription = child.gameObject;
 			}
-			else if (transform.name == "Item")
+			else if (child.name == "Item")
 			{
-				PopupShopPurchaseDetailItem popupShopPurchaseDetailItem = transform.gameObject.AddComponent<PopupShopPurchaseDetailItem>();
-				this.mGODetails.Add(popupShopPurchaseDetailItem);
+				this.mGODetails.Add(child.gameObject.AddComponent<PopupShopPurchaseDetailItem>());
 			}
 		}
 		// Slots beyond the reward count are hidden with alpha 0 rather than removed; with 4 slots
 		// and 2 rewards, slots 2 and 3 go invisible.
-		int num = 0;
+		int slot = 0;
 		List<IProcessedReward> rewardsDict = UIRewardsHelper.getRewardsDict(this.mItem.Rewards, IUIReward.eVictoryType.E_BOTH, 1, 1);
-		while (num < this.mGODetails.Count && num < rewardsDict.Count)
+		while (slot < this.mGODetails.Count && slot < rewardsDict.Count)
 		{
-			this.mGODetails[num].setUp(rewardsDict[num]);
-			num++;
+			this.mGODetails[slot].setUp(rewardsDict[slot]);
+			slot++;
 		}
-		while (num < this.mGODetails.Count)
+		while (slot < this.mGODetails.Count)
 		{
-			this.mGODetails[num].GetComponent<CanvasGroup>().alpha = 0f;
-			num++;
+			this.mGODetails[slot].GetComponent<CanvasGroup>().alpha = 0f;
+			slot++;
 		}
 		// mGOCurrencyAnchor is the "TitleAnchor" child; a hard-currency pack gets a currency
 		// widget placed there at its local origin with unit scale.
 		if (this.mItem != null && this.mGOCurrencyAnchor != null && this.mItem.CurrencyType == Currency.eType.E_HARD)
 		{
-			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/Currencies/ScrollList/HC"));
-			gameObject.transform.SetParent(this.mGOCurrencyAnchor.transform, true);
-			gameObject.transform.localPosition = Vector3.zero;
-			gameObject.transform.localEulerAngles = Vector3.zero;
-			gameObject.transform.localScale = Vector3.one;
+			GameObject hcWidget = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/Currencies/ScrollList/HC"));
+			hcWidget.transform.SetParent(this.mGOCurrencyAnchor.transform, true);
+			hcWidget.transform.localPosition = Vector3.zero;
+			hcWidget.transform.localEulerAngles = Vector3.zero;
+			hcWidget.transform.localScale = Vector3.one;
 		}
 	}
 
@@ -171,34 +170,34 @@ public class PopupShopPurchaseDetail : IPopup
 			this.mGOButtonBuy.GetComponent<Button>().onClick.AddListener(new UnityEngine.Events.UnityAction(this.__buy));
 			GameObject goPriceText = null;
 			GameObject goPriceIcon = null;
-			Transform[] componentsInChildren = this.mGOButtonBuy.GetComponentsInChildren<Transform>();
-			for (int i = 0; i < componentsInChildren.Length; i++)
+			Transform[] buyChildren = this.mGOButtonBuy.GetComponentsInChildren<Transform>();
+			for (int i = 0; i < buyChildren.Length; i++)
 			{
-				Transform transform = componentsInChildren[i];
-				if (transform.name == "Icon")
+				Transform child = buyChildren[i];
+				if (child.name == "Icon")
 				{
-					goPriceIcon = transform.gameObject;
+					goPriceIcon = child.gameObject;
 				}
-				else if (transform.name == "Amount")
+				else if (child.name == "Amount")
 				{
-					goPriceText = transform.gameObject;
+					goPriceText = child.gameObject;
 				}
 			}
 			// The two searches reuse goPriceIcon and goPriceText, so if the HC button lacks an
 			// "Icon" or "Amount" child, the ButtonBuy object found before is written a second
 			// time.
 			this.__setPrice(goPriceIcon, goPriceText);
-			Transform[] componentsInChildren2 = this.mGOButtonBuyHC.GetComponentsInChildren<Transform>();
-			for (int j = 0; j < componentsInChildren2.Length; j++)
+			Transform[] buyHCChildren = this.mGOButtonBuyHC.GetComponentsInChildren<Transform>();
+			for (int j = 0; j < buyHCChildren.Length; j++)
 			{
-				Transform transform2 = componentsInChildren2[j];
-				if (transform2.name == "Icon")
+				Transform child = buyHCChildren[j];
+				if (child.name == "Icon")
 				{
-					goPriceIcon = transform2.gameObject;
+					goPriceIcon = child.gameObject;
 				}
-				else if (transform2.name == "Amount")
+				else if (child.name == "Amount")
 				{
-					goPriceText = transform2.gameObject;
+					goPriceText = child.gameObject;
 				}
 			}
 			this.__setPrice(goPriceIcon, goPriceText);
@@ -237,25 +236,25 @@ public class PopupShopPurchaseDetail : IPopup
 	public override void configure(string _params = "")
 	{
 		this.mSku = _params;
-		Transform[] componentsInChildren = base.gameObject.GetComponentsInChildren<Transform>();
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		Transform[] children = base.gameObject.GetComponentsInChildren<Transform>();
+		for (int i = 0; i < children.Length; i++)
 		{
-			Transform transform = componentsInChildren[i];
-			if (transform.name == "PackWithDetail")
+			Transform child = children[i];
+			if (child.name == "PackWithDetail")
 			{
-				this.mGOWithDetail = transform.gameObject;
+				this.mGOWithDetail = child.gameObject;
 			}
-			else if (transform.name == "ButtonBuy")
+			else if (child.name == "ButtonBuy")
 			{
-				this.mGOButtonBuy = transform.gameObject;
+				this.mGOButtonBuy = child.gameObject;
 			}
-			else if (transform.name == "ButtonBuyHC")
+			else if (child.name == "ButtonBuyHC")
 			{
-				this.mGOButtonBuyHC = transform.gameObject;
+				this.mGOButtonBuyHC = child.gameObject;
 			}
-			else if (transform.name == "TitleAnchor")
+			else if (child.name == "TitleAnchor")
 			{
-				this.mGOCurrencyAnchor = transform.gameObject;
+				this.mGOCurrencyAnchor = child.gameObject;
 			}
 		}
 		// With no sku, or an unknown one, mItem stays null; __configButton then reads
