@@ -71,81 +71,81 @@ public class PopupSpellUpgradeDetail : IPopup
 		if (_params != null)
 		{
 			this.mPosition = _params;
-			Transform[] componentsInChildren = base.gameObject.GetComponentsInChildren<Transform>();
-			for (int i = 0; i < componentsInChildren.Length; i++)
+			Transform[] children = base.gameObject.GetComponentsInChildren<Transform>();
+			for (int i = 0; i < children.Length; i++)
 			{
-				Transform transform = componentsInChildren[i];
-				if (transform.name == "UpgradeAnchor")
+				Transform child = children[i];
+				if (child.name == "UpgradeAnchor")
 				{
-					string text = string.Empty;
+					string suffix = string.Empty;
 					AvatarManager.TSpellMainNode mainNode = AvatarManager.Instance.getMainNode(this.mPosition);
 					if (mainNode != null)
 					{
 						// Position is "column,row". Column 6 always takes the Up prefab; in row 1
 						// even columns take Down, elsewhere odd columns do. For example "3,1"
 						// gives Up and "3,2" gives Down.
-						string[] array = mainNode.Position.Split(new char[]
+						string[] columnAndRow = mainNode.Position.Split(new char[]
 						{
 							','
 						});
 						// int.Parse throws if either part is not an integer or the position holds
 						// no comma.
-						int num = int.Parse(array[0]);
-						int num2 = int.Parse(array[1]);
-						if (num == 6)
+						int column = int.Parse(columnAndRow[0]);
+						int row = int.Parse(columnAndRow[1]);
+						if (column == 6)
 						{
-							text = "Up";
+							suffix = "Up";
 						}
-						else if (num2 == 1)
+						else if (row == 1)
 						{
-							if (num % 2 == 0)
+							if (column % 2 == 0)
 							{
-								text = "Down";
+								suffix = "Down";
 							}
 							else
 							{
-								text = "Up";
+								suffix = "Up";
 							}
 						}
-						else if (num % 2 != 0)
+						else if (column % 2 != 0)
 						{
-							text = "Down";
+							suffix = "Down";
 						}
 						else
 						{
-							text = "Up";
+							suffix = "Up";
 						}
 					}
 					// When no main node is found the suffix stays empty and the prefab name
 					// without a suffix is loaded; a null load is skipped.
-					GameObject gameObject = Resources.Load<GameObject>("UI/Popups/PopupSpellUpgradeDetail Items/PopupSpellUpgradeDetailUpgrade" + text);
-					if (gameObject != null)
+					GameObject upgradePrefab = Resources.Load<GameObject>("UI/Popups/PopupSpellUpgradeDetail Items/PopupSpellUpgradeDetailUpgrade" + suffix);
+					if (upgradePrefab != null)
 					{
-						GameObject gameObject2 = UnityEngine.Object.Instantiate<GameObject>(gameObject);
-						if (gameObject2 != null)
+						GameObject upgradeGO = UnityEngine.Object.Instantiate<GameObject>(upgradePrefab);
+						if (upgradeGO != null)
 						{
-							gameObject2.transform.SetParent(transform, false);
-							AvatarManager.setupSpell(gameObject2, this.mPosition, true, false);
+							upgradeGO.transform.SetParent(child, false);
+							AvatarManager.setupSpell(upgradeGO, this.mPosition, true, false);
 						}
 					}
 				}
-				else if (transform.name == "Text")
+				else if (child.name == "Text")
 				{
-					this.mGOText = transform.gameObject;
+					this.mGOText = child.gameObject;
 				}
-				else if (transform.name == "Title")
+				else if (child.name == "Title")
 				{
-					this.mGOTitle = transform.gameObject;
+					this.mGOTitle = child.gameObject;
 				}
 			}
 			// The scroll box is created only once, so calling configure again reuses it and
 			// translate clears it.
 			if (this.mGOLevelsBox == null)
 			{
-				GameObject gameObject3 = ScrollBox.create(false, false, false, base.gameObject, base.gameObject, "Box", ScrollBox.eScrollType.E_VERTICAL, false, 0);
-				if (gameObject3 != null)
+				GameObject boxGO = ScrollBox.create(false, false, false, base.gameObject, base.gameObject, "Box", ScrollBox.eScrollType.E_VERTICAL, false, 0);
+				if (boxGO != null)
 				{
-					this.mGOLevelsBox = gameObject3.GetComponent<ScrollBox>();
+					this.mGOLevelsBox = boxGO.GetComponent<ScrollBox>();
 				}
 			}
 			// The title, text and levels are filled here because this runs after the children have
@@ -167,10 +167,10 @@ public class PopupSpellUpgradeDetail : IPopup
 	{
 		// A direct cast throws on a node of another type, so callers must route by IsIngredient
 		// and IsSpeed first.
-		AvatarManager.TSpellNodeSkillUp tspellNodeSkillUp = (AvatarManager.TSpellNodeSkillUp)_sn;
-		if (tspellNodeSkillUp != null && tspellNodeSkillUp.SkillUp != null)
+		AvatarManager.TSpellNodeSkillUp skillUpNode = (AvatarManager.TSpellNodeSkillUp)_sn;
+		if (skillUpNode != null && skillUpNode.SkillUp != null)
 		{
-			_itemGO.GetComponent<ScreenGodAltarLevelDescriptionText>().configure(_status, tspellNodeSkillUp.SkillUp.TID, tspellNodeSkillUp.SkillUp.Suffix, tspellNodeSkillUp.SkillUp.Amount, true, true);
+			_itemGO.GetComponent<ScreenGodAltarLevelDescriptionText>().configure(_status, skillUpNode.SkillUp.TID, skillUpNode.SkillUp.Suffix, skillUpNode.SkillUp.Amount, true, true);
 			// If the node has no skill-up data the instantiated row is never added to the box and
 			// stays in the scene root.
 			this.mGOLevelsBox.add(_itemGO, true);
@@ -179,22 +179,22 @@ public class PopupSpellUpgradeDetail : IPopup
 
 	private void __translateSpeed(ScreenGodAltarLevelDescriptionText.eStatus _status, AvatarManager.ISpellNode _sn, GameObject _itemGO)
 	{
-		AvatarManager.TSpellNodeSpeed tspellNodeSpeed = (AvatarManager.TSpellNodeSpeed)_sn;
-		if (tspellNodeSpeed != null)
+		AvatarManager.TSpellNodeSpeed speedNode = (AvatarManager.TSpellNodeSpeed)_sn;
+		if (speedNode != null)
 		{
 			// Speed is stored as a fraction shown per mille times a percent sign: a value of 0.05
 			// appears as 50.
-			_itemGO.GetComponent<ScreenGodAltarLevelDescriptionText>().configure(_status, tspellNodeSpeed.TID, "%", tspellNodeSpeed.Value * 1000f, true, false);
+			_itemGO.GetComponent<ScreenGodAltarLevelDescriptionText>().configure(_status, speedNode.TID, "%", speedNode.Value * 1000f, true, false);
 			this.mGOLevelsBox.add(_itemGO, true);
 		}
 	}
 
 	private void __translateIngredient(ScreenGodAltarLevelDescriptionText.eStatus _status, AvatarManager.ISpellNode _sn, GameObject _itemGO)
 	{
-		AvatarManager.TSpellNodeIngredient tspellNodeIngredient = (AvatarManager.TSpellNodeIngredient)_sn;
-		if (tspellNodeIngredient != null && tspellNodeIngredient.Ingredient != null)
+		AvatarManager.TSpellNodeIngredient ingredientNode = (AvatarManager.TSpellNodeIngredient)_sn;
+		if (ingredientNode != null && ingredientNode.Ingredient != null)
 		{
-			_itemGO.GetComponent<ScreenGodAltarLevelDescriptionText>().configure(_status, tspellNodeIngredient.TID, string.Empty, 0f, false, true);
+			_itemGO.GetComponent<ScreenGodAltarLevelDescriptionText>().configure(_status, ingredientNode.TID, string.Empty, 0f, false, true);
 			this.mGOLevelsBox.add(_itemGO, true);
 		}
 	}
@@ -224,38 +224,38 @@ public class PopupSpellUpgradeDetail : IPopup
 
 	public override void translate()
 	{
-		string text = string.Empty;
-		List<string> list = new List<string>();
-		List<string> list2 = new List<string>();
-		AvatarManager.Instance.getNodeSkusWithSku(this.mPosition, ref text, ref list, ref list2);
+		string currentSku = string.Empty;
+		List<string> prevSkus = new List<string>();
+		List<string> nextSkus = new List<string>();
+		AvatarManager.Instance.getNodeSkusWithSku(this.mPosition, ref currentSku, ref prevSkus, ref nextSkus);
 		if (this.mGOLevelsBox != null)
 		{
 			this.mGOLevelsBox.clear();
 		}
 		// Rows are added in order: every done level, then the current one if any, then every next
 		// level.
-		GameObject original = (GameObject)Resources.Load("UI/Screens/ScreenGodAltar Items/ScreenGodAltarLevelDescriptionText");
-		using (List<string>.Enumerator enumerator = list.GetEnumerator())
+		GameObject rowPrefab = (GameObject)Resources.Load("UI/Screens/ScreenGodAltar Items/ScreenGodAltarLevelDescriptionText");
+		using (List<string>.Enumerator prevEnumerator = prevSkus.GetEnumerator())
 		{
-			while (enumerator.MoveNext())
+			while (prevEnumerator.MoveNext())
 			{
-				string current = enumerator.Current;
-				GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(original);
-				this.__translateSpellNode(ScreenGodAltarLevelDescriptionText.eStatus.E_DONE, gameObject, current);
+				string prevSku = prevEnumerator.Current;
+				GameObject rowGO = UnityEngine.Object.Instantiate<GameObject>(rowPrefab);
+				this.__translateSpellNode(ScreenGodAltarLevelDescriptionText.eStatus.E_DONE, rowGO, prevSku);
 			}
 		}
-		if (text != string.Empty)
+		if (currentSku != string.Empty)
 		{
-			GameObject gameObject2 = UnityEngine.Object.Instantiate<GameObject>(original);
-			this.__translateSpellNode(ScreenGodAltarLevelDescriptionText.eStatus.E_CURRENT, gameObject2, text);
+			GameObject rowGO = UnityEngine.Object.Instantiate<GameObject>(rowPrefab);
+			this.__translateSpellNode(ScreenGodAltarLevelDescriptionText.eStatus.E_CURRENT, rowGO, currentSku);
 		}
-		using (List<string>.Enumerator enumerator2 = list2.GetEnumerator())
+		using (List<string>.Enumerator nextEnumerator = nextSkus.GetEnumerator())
 		{
-			while (enumerator2.MoveNext())
+			while (nextEnumerator.MoveNext())
 			{
-				string current2 = enumerator2.Current;
-				GameObject gameObject3 = UnityEngine.Object.Instantiate<GameObject>(original);
-				this.__translateSpellNode(ScreenGodAltarLevelDescriptionText.eStatus.E_NEXT, gameObject3, current2);
+				string nextSku = nextEnumerator.Current;
+				GameObject rowGO = UnityEngine.Object.Instantiate<GameObject>(rowPrefab);
+				this.__translateSpellNode(ScreenGodAltarLevelDescriptionText.eStatus.E_NEXT, rowGO, nextSku);
 			}
 		}
 		AvatarManager.TSpellMainNode mainNode = AvatarManager.Instance.getMainNode(this.mPosition);
