@@ -246,25 +246,25 @@ public class TactileController : MonoBehaviour
             // speed stays at screen pixels.
             mMouseSpeed.x *= mMultiplier;
             mMouseLastPosition = Input.mousePosition;
-            float num = mInitialRotationX;
-            float num2 = mInitialRotationY;
+            float rotationX = mInitialRotationX;
+            float rotationY = mInitialRotationY;
             if (mAllowRotateX)
             {
                 // Dragging left increases the Y angle; the slot multiplier of 0.1 makes a drag
                 // turn the object ten times slower.
-                num2 += (mTouchedPosition.x - Input.mousePosition.x) * mMultiplier;
+                rotationY += (mTouchedPosition.x - Input.mousePosition.x) * mMultiplier;
             }
 
             if (mAllowRotateY)
             {
-                num += Input.mousePosition.y - mTouchedPosition.y;
+                rotationX += Input.mousePosition.y - mTouchedPosition.y;
             }
 
             // Pitch is clamped to -80..0 degrees, so the object can only be tilted one way.
-            num = Mathf.Max(-80f, num);
-            num = Mathf.Min(0f, num);
-            mCurrentRotationX = num;
-            mCurrentRotationY = num2;
+            rotationX = Mathf.Max(-80f, rotationX);
+            rotationX = Mathf.Min(0f, rotationX);
+            mCurrentRotationX = rotationX;
+            mCurrentRotationY = rotationY;
             Rotate();
             mStopped = false;
         }
@@ -290,16 +290,16 @@ public class TactileController : MonoBehaviour
                     }
                     else
                     {
-                        float num3 = mCurrentRotationX;
-                        float num4 = mCurrentRotationY;
+                        float rotationX = mCurrentRotationX;
+                        float rotationY = mCurrentRotationY;
                         if (mAllowRotateX)
                         {
-                            num4 -= mMouseSpeed.x;
+                            rotationY -= mMouseSpeed.x;
                         }
 
                         if (mAllowRotateY)
                         {
-                            num3 += mMouseSpeed.y;
+                            rotationX += mMouseSpeed.y;
                         }
 
                         // The turn count only updates while coasting, and only when the coast
@@ -323,10 +323,10 @@ public class TactileController : MonoBehaviour
                         // below 1, so speed 20 lasts about 59 frames.
                         mMouseSpeed *= 0.95f;
                         mRotated = mGO.transform.localEulerAngles;
-                        num3 = Mathf.Max(-80f, num3);
-                        num3 = Mathf.Min(0f, num3);
-                        mCurrentRotationX = num3;
-                        mCurrentRotationY = num4;
+                        rotationX = Mathf.Max(-80f, rotationX);
+                        rotationX = Mathf.Min(0f, rotationX);
+                        mCurrentRotationX = rotationX;
+                        mCurrentRotationY = rotationY;
                         Rotate();
                     }
 
@@ -350,23 +350,23 @@ public class TactileController : MonoBehaviour
                         }
 
                         mGO.transform.localEulerAngles = localEulerAngles;
-                        float num5 = 360f / (float)mSlots;
-                        int num6 = (int)(localEulerAngles.y / num5);
+                        float slotAngle = 360f / (float)mSlots;
+                        int slotIndex = (int)(localEulerAngles.y / slotAngle);
                         // Slot bounds around the current angle: with 4 slots (90 degrees each) and
-                        // y = 100, num6 = 1, num7 = 45 and num8 = 135.
-                        float num7 = (float)num6 * num5 - num5 * 0.5f;
-                        float num8 = (float)num6 * num5 + num5 * 0.5f;
+                        // y = 100, slotIndex = 1, lowerBound = 45 and upperBound = 135.
+                        float lowerBound = (float)slotIndex * slotAngle - slotAngle * 0.5f;
+                        float upperBound = (float)slotIndex * slotAngle + slotAngle * 0.5f;
                         mVFXs = new VisualFXManager();
                         // The target is whichever bound lies closer than half a slot; when y sits
                         // exactly midway, neither branch runs and mVFXs stays set without a
                         // rotation added.
-                        if (Mathf.Abs(num8 - localEulerAngles.y) < num5 * 0.5f)
+                        if (Mathf.Abs(upperBound - localEulerAngles.y) < slotAngle * 0.5f)
                         {
-                            mVFXs.addRotation(mGO, 0.2f, 0f, IEaseFunction.eType.E_LINEAL, false, false, localEulerAngles, new Vector3(0f, num8, 0f), true, ICrono.eType.E_FIXED);
+                            mVFXs.addRotation(mGO, 0.2f, 0f, IEaseFunction.eType.E_LINEAL, false, false, localEulerAngles, new Vector3(0f, upperBound, 0f), true, ICrono.eType.E_FIXED);
                         }
-                        else if (Mathf.Abs(localEulerAngles.y - num7) < num5 * 0.5f)
+                        else if (Mathf.Abs(localEulerAngles.y - lowerBound) < slotAngle * 0.5f)
                         {
-                            mVFXs.addRotation(mGO, 0.2f, 0f, IEaseFunction.eType.E_LINEAL, false, false, localEulerAngles, new Vector3(0f, num7, 0f), true, ICrono.eType.E_FIXED);
+                            mVFXs.addRotation(mGO, 0.2f, 0f, IEaseFunction.eType.E_LINEAL, false, false, localEulerAngles, new Vector3(0f, lowerBound, 0f), true, ICrono.eType.E_FIXED);
                         }
                     }
 
