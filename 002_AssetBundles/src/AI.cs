@@ -11,10 +11,10 @@ public class AI
 	{
 		if (ScreenManager.Instance.exists("UI"))
 		{
-			GameObject obj2 = ScreenManager.Instance.enqueue("UI", string.Empty, UIManager.eUILayer.E_NORMAL_UI);
-			if ((obj2 != null) && (obj2.GetComponent<ScreenUI>() != null))
+			GameObject uiScreen = ScreenManager.Instance.enqueue("UI", string.Empty, UIManager.eUILayer.E_NORMAL_UI);
+			if ((uiScreen != null) && (uiScreen.GetComponent<ScreenUI>() != null))
 			{
-				Scene gameScene = obj2.GetComponent<ScreenUI>().GameScene;
+				Scene gameScene = uiScreen.GetComponent<ScreenUI>().GameScene;
 				if (gameScene.SelectedEnemyAutoMode != null)
 				{
 					return gameScene.SelectedEnemyAutoMode.gameObject;
@@ -29,30 +29,30 @@ public class AI
 	/// </summary>
 	public static GameObject selectAliveCreature(List<GameObject> _creatures)
 	{
-		bool flag = false;
+		bool anyAlive = false;
 		int count = _creatures.Count;
 		for (int i = 0; i < count; i++)
 		{
 			if (!_creatures[i].GetComponent<Creature>().IsDead)
 			{
-				flag = true;
+				anyAlive = true;
 				break;
 			}
 		}
-		if (flag)
+		if (anyAlive)
 		{
 			// Rejection sampling: draws indices until one is alive. The scan above guarantees at
 			// least one, so the loop ends.
-			int num3 = -1;
-			while (num3 == -1)
+			int index = -1;
+			while (index == -1)
 			{
-				num3 = Random.Range(0, _creatures.Count);
-				if (_creatures[num3].GetComponent<Creature>().IsDead)
+				index = Random.Range(0, _creatures.Count);
+				if (_creatures[index].GetComponent<Creature>().IsDead)
 				{
-					num3 = -1;
+					index = -1;
 				}
 			}
-			return _creatures[num3];
+			return _creatures[index];
 		}
 		return null;
 	}
@@ -69,19 +69,19 @@ public class AI
 			{
 				// Unity's integer Random.Range excludes the upper bound, so with 3 spells indices
 				// 0, 1 and 2 are drawn. With 1 spell the range is (0, 1), which yields 0.
-				int key = Random.Range(0, spellsToUse.Count);
-				int num2 = 0;
-				bool flag = false;
-				bool flag2 = false;
+				int pick = Random.Range(0, spellsToUse.Count);
+				int aliveOpponents = 0;
+				bool hasBoss = false;
+				bool hasMiniBoss = false;
 				for (int i = 0; i < _opponents.Count; i++)
 				{
-					Creature component = _opponents[i].GetComponent<Creature>();
-					if (!component.IsDead)
+					Creature opponent = _opponents[i].GetComponent<Creature>();
+					if (!opponent.IsDead)
 					{
-						num2++;
+						aliveOpponents++;
 					}
-					flag |= component.IsBoss;
-					flag2 |= component.IsMiniBoss;
+					hasBoss |= opponent.IsBoss;
+					hasMiniBoss |= opponent.IsMiniBoss;
 				}
 				// target is null when every friend is dead. The spell still runs with a null ally
 				// target.
@@ -95,23 +95,23 @@ public class AI
 				{
 					enemy = selectAliveCreature(_opponents);
 				}
-				GameObject obj3 = ScreenManager.Instance.enqueue("UI", string.Empty, UIManager.eUILayer.E_NORMAL_UI);
-				if ((obj3 != null) && (obj3.GetComponent<ScreenUI>() != null))
+				GameObject uiScreen = ScreenManager.Instance.enqueue("UI", string.Empty, UIManager.eUILayer.E_NORMAL_UI);
+				if ((uiScreen != null) && (uiScreen.GetComponent<ScreenUI>() != null))
 				{
 					if (target != null)
 					{
-						obj3.GetComponent<ScreenUI>().GameScene.setAllyTarget(target.GetComponent<Creature>());
+						uiScreen.GetComponent<ScreenUI>().GameScene.setAllyTarget(target.GetComponent<Creature>());
 					}
 					// enemy is null if no opponent is alive and the player has no pick, so this
 					// line needs a living opponent.
-					obj3.GetComponent<ScreenUI>().GameScene.setCombatTarget(enemy.GetComponent<Creature>());
-					obj3.GetComponent<ScreenUI>().GameScene.setSpellIdxSelected(key);
+					uiScreen.GetComponent<ScreenUI>().GameScene.setCombatTarget(enemy.GetComponent<Creature>());
+					uiScreen.GetComponent<ScreenUI>().GameScene.setSpellIdxSelected(pick);
 				}
 				// The spell runs only against two or more living opponents, a boss or mini-boss,
 				// or on the last wave. Otherwise the turn returns false.
-				if (((num2 >= 2) || flag) || (flag2 || obj3.GetComponent<ScreenUI>().GameScene.CurrentSceneConfig.IsLastWave))
+				if (((aliveOpponents >= 2) || hasBoss) || (hasMiniBoss || uiScreen.GetComponent<ScreenUI>().GameScene.CurrentSceneConfig.IsLastWave))
 				{
-					_avatar.getSpellAt(spellsToUse[key]).execute(_avatar.gameObject.GetComponent<Avatar>(), target, enemy, true);
+					_avatar.getSpellAt(spellsToUse[pick]).execute(_avatar.gameObject.GetComponent<Avatar>(), target, enemy, true);
 					return true;
 				}
 			}
@@ -127,57 +127,57 @@ public class AI
 	{
 		if ((_current != null) && _current.hasValidSpells())
 		{
-			bool flag = !_current.IsEnemy;
-			AIManager.EWho ally = AIManager.EWho.E_ALLY;
-			if (!flag)
+			bool isAlly = !_current.IsEnemy;
+			AIManager.EWho who = AIManager.EWho.E_ALLY;
+			if (!isAlly)
 			{
-				ally = AIManager.EWho.E_ENEMY;
+				who = AIManager.EWho.E_ENEMY;
 				if (_current.IsBoss)
 				{
-					ally = AIManager.EWho.E_BOSS;
+					who = AIManager.EWho.E_BOSS;
 				}
 			}
-			List<int> spellsToUse = getSpellsToUse(_current, _friends, _opponents, ally);
+			List<int> spellsToUse = getSpellsToUse(_current, _friends, _opponents, who);
 			if (spellsToUse.Count != 0)
 			{
-				float num2 = Random.Range(0f, 1f);
-				int num3 = -1;
+				float roll = Random.Range(0f, 1f);
+				int pick = -1;
 				// The last usable spell is taken outright if it is the only one, or when the roll
 				// falls in the top getProbSpell3 share. For example, prob 0.2 means a roll of 0.8
 				// or more.
-				if ((spellsToUse.Count == 1) || (num2 >= (1f - AIManager.Instance.getProbSpell3(ally))))
+				if ((spellsToUse.Count == 1) || (roll >= (1f - AIManager.Instance.getProbSpell3(who))))
 				{
-					num3 = spellsToUse.Count - 1;
+					pick = spellsToUse.Count - 1;
 				}
 				else if (spellsToUse.Count == 2)
 				{
-					num3 = 0;
+					pick = 0;
 				}
 				else
 				{
 					// This repeats the test above, which already failed, so the result is always 0
 					// here.
-					num3 = (num2 >= (1f - AIManager.Instance.getProbSpell3(ally))) ? 1 : 0;
+					pick = (roll >= (1f - AIManager.Instance.getProbSpell3(who))) ? 1 : 0;
 				}
-				int num4 = spellsToUse[num3];
-				CreatureActiveSpell spell = _current.getSpellAt(num4);
-				GameObject target = selectTargetForSpell(spell, _current, _friends, _opponents, _scene, ally);
+				int spellIdx = spellsToUse[pick];
+				CreatureActiveSpell spell = _current.getSpellAt(spellIdx);
+				GameObject target = selectTargetForSpell(spell, _current, _friends, _opponents, _scene, who);
 				if (target == null)
 				{
 					Debug.LogWarning("No targets available for " + _current.name + "'s spell");
 					return false;
 				}
-				Creature component = target.GetComponent<Creature>();
-				GameObject obj3 = ScreenManager.Instance.enqueue("UI", string.Empty, UIManager.eUILayer.E_NORMAL_UI);
-				if ((obj3 != null) && (obj3.GetComponent<ScreenUI>() != null))
+				Creature targetCreature = target.GetComponent<Creature>();
+				GameObject uiScreen = ScreenManager.Instance.enqueue("UI", string.Empty, UIManager.eUILayer.E_NORMAL_UI);
+				if ((uiScreen != null) && (uiScreen.GetComponent<ScreenUI>() != null))
 				{
 					// The ally target is set when the target is on the caster's side.
-					if (!component.IsEnemy ^ _current.IsEnemy)
+					if (!targetCreature.IsEnemy ^ _current.IsEnemy)
 					{
-						obj3.GetComponent<ScreenUI>().GameScene.setAllyTarget(component);
+						uiScreen.GetComponent<ScreenUI>().GameScene.setAllyTarget(targetCreature);
 					}
-					obj3.GetComponent<ScreenUI>().GameScene.setCombatTarget(component);
-					obj3.GetComponent<ScreenUI>().GameScene.setSpellIdxSelected(num4);
+					uiScreen.GetComponent<ScreenUI>().GameScene.setCombatTarget(targetCreature);
+					uiScreen.GetComponent<ScreenUI>().GameScene.setSpellIdxSelected(spellIdx);
 				}
 				return true;
 			}
@@ -192,73 +192,73 @@ public class AI
 	private static List<int> getSpellsToUse(Creature _current, List<GameObject> _friends, List<GameObject> _opponents, AIManager.EWho _who)
 	{
 		List<int> spellsToUse = _current.getSpellsToUse();
-		List<int> list2 = new List<int>();
-		list2.Add(0);
+		List<int> usableSpells = new List<int>();
+		usableSpells.Add(0);
 		for (int i = 1; i < spellsToUse.Count; i++)
 		{
-			int item = spellsToUse[i];
-			CreatureActiveSpell spell = _current.getSpellAt(item);
+			int spellIdx = spellsToUse[i];
+			CreatureActiveSpell spell = _current.getSpellAt(spellIdx);
 			if (spell.containsRevive())
 			{
-				foreach (GameObject current in _friends)
+				foreach (GameObject friend in _friends)
 				{
-					Creature component = current.GetComponent<Creature>();
-					if (!component.IsDead)
+					Creature creature = friend.GetComponent<Creature>();
+					if (!creature.IsDead)
 					{
 						continue;
 					}
-					list2.Add(item);
+					usableSpells.Add(spellIdx);
 					break;
 				}
 			}
 			else if (spell.containsHeal() || spell.containsRegen())
 			{
-				foreach (GameObject obj3 in _friends)
+				foreach (GameObject friend in _friends)
 				{
-					Creature creature2 = obj3.GetComponent<Creature>();
+					Creature creature = friend.GetComponent<Creature>();
 					// Life over TotalLife gives a fraction. For example, 30 of 100 gives 0.3,
 					// which is compared to the heal threshold. If both are integers the division
 					// truncates.
-					if (creature2.IsDead || !((creature2.Life / creature2.TotalLife) < AIManager.Instance.getHealMaxLifePercentage(_who)))
+					if (creature.IsDead || !((creature.Life / creature.TotalLife) < AIManager.Instance.getHealMaxLifePercentage(_who)))
 					{
 						continue;
 					}
-					list2.Add(item);
+					usableSpells.Add(spellIdx);
 					break;
 				}
 			}
 			else if (spell.containsDebuffRemoval())
 			{
-				foreach (GameObject obj4 in _friends)
+				foreach (GameObject friend in _friends)
 				{
-					Creature creature3 = obj4.GetComponent<Creature>();
-					if (creature3.IsDead || !creature3.hasDebuffs(string.Empty))
+					Creature creature = friend.GetComponent<Creature>();
+					if (creature.IsDead || !creature.hasDebuffs(string.Empty))
 					{
 						continue;
 					}
-					list2.Add(item);
+					usableSpells.Add(spellIdx);
 					break;
 				}
 			}
 			else if (spell.containsBuffRemoval())
 			{
-				foreach (GameObject obj5 in _opponents)
+				foreach (GameObject opponent in _opponents)
 				{
-					Creature creature4 = obj5.GetComponent<Creature>();
-					if (creature4.IsDead || !creature4.hasBuffs(string.Empty))
+					Creature creature = opponent.GetComponent<Creature>();
+					if (creature.IsDead || !creature.hasBuffs(string.Empty))
 					{
 						continue;
 					}
-					list2.Add(item);
+					usableSpells.Add(spellIdx);
 					break;
 				}
 			}
 			else
 			{
-				list2.Add(item);
+				usableSpells.Add(spellIdx);
 			}
 		}
-		return list2;
+		return usableSpells;
 	}
 
 	/// <summary>
@@ -268,118 +268,117 @@ public class AI
 	/// </summary>
 	private static GameObject selectTargetForSpell(CreatureActiveSpell _spell, Creature _current, List<GameObject> _friends, List<GameObject> _opponents, Scene _scene, AIManager.EWho _who)
 	{
-		bool flag = _spell.containsHeal() || _spell.containsRegen();
-		bool flag2 = _spell.containsRevive();
-		bool flag3 = _spell.containsBuffRemoval();
-		bool flag4 = _spell.containsDebuffRemoval();
+		bool heals = _spell.containsHeal() || _spell.containsRegen();
+		bool revives = _spell.containsRevive();
+		bool removesBuffs = _spell.containsBuffRemoval();
+		bool removesDebuffs = _spell.containsDebuffRemoval();
 		if (_spell.targetsOpponent())
 		{
 			if (_current.tauntTarget() != null)
 			{
 				return _current.tauntTarget().gameObject;
 			}
-			if (flag3)
+			if (removesBuffs)
 			{
-				List<GameObject> list2 = new List<GameObject>();
-				foreach (GameObject obj2 in _opponents)
+				List<GameObject> buffed = new List<GameObject>();
+				foreach (GameObject opponent in _opponents)
 				{
-					Creature creature2 = obj2.GetComponent<Creature>();
-					if (!creature2.IsDead && creature2.hasBuffs(string.Empty))
+					Creature creature = opponent.GetComponent<Creature>();
+					if (!creature.IsDead && creature.hasBuffs(string.Empty))
 					{
-						list2.Add(obj2);
+						buffed.Add(opponent);
 					}
 				}
 				// Falls back to the player's pick when no opponent has buffs, or when an ally is
 				// attacking and the player's pick is buffed. playersTarget may be null here.
-				if ((list2.Count == 0) || (((playersTarget() != null) && (_who == AIManager.EWho.E_ALLY)) && list2.Contains(playersTarget())))
+				if ((buffed.Count == 0) || (((playersTarget() != null) && (_who == AIManager.EWho.E_ALLY)) && buffed.Contains(playersTarget())))
 				{
-					list2.Clear();
-					list2.Add(playersTarget());
+					buffed.Clear();
+					buffed.Add(playersTarget());
 				}
-				int num3 = Random.Range(0, list2.Count);
-				return list2[num3];
+				return buffed[Random.Range(0, buffed.Count)];
 			}
-			float[] healThresholdPercentages = AIManager.Instance.getAttackHPThreshold(_who);
+			float[] attackHPThresholds = AIManager.Instance.getAttackHPThreshold(_who);
 			// Each bucket m collects opponents at or below threshold m. An opponent may sit in
 			// several buckets.
-			List<GameObject>[] listArray2 = new List<GameObject>[healThresholdPercentages.Length];
-			List<GameObject> list3 = new List<GameObject>();
-			List<GameObject> list4 = new List<GameObject>();
-			List<GameObject> list5 = new List<GameObject>();
+			List<GameObject>[] lowHPBuckets = new List<GameObject>[attackHPThresholds.Length];
+			List<GameObject> advantaged = new List<GameObject>();
+			List<GameObject> neutral = new List<GameObject>();
+			List<GameObject> candidates = new List<GameObject>();
 			// An ally attacks the player's living pick and skips the weighted choice.
 			if ((playersTarget() != null) && ((_who == AIManager.EWho.E_ALLY) && !playersTarget().GetComponent<Creature>().IsDead))
 			{
-				list5.Add(playersTarget());
+				candidates.Add(playersTarget());
 			}
 			else
 			{
-				for (int j = 0; j < listArray2.Length; j++)
+				for (int j = 0; j < lowHPBuckets.Length; j++)
 				{
-					listArray2[j] = new List<GameObject>();
+					lowHPBuckets[j] = new List<GameObject>();
 				}
 				for (int k = 0; k < _opponents.Count; k++)
 				{
-					Creature component = _opponents[k].GetComponent<Creature>();
-					if (!component.IsDead)
+					Creature creature = _opponents[k].GetComponent<Creature>();
+					if (!creature.IsDead)
 					{
-						list5.Add(_opponents[k]);
-						float num6 = component.Life / component.TotalLife;
-						for (int m = 0; m < healThresholdPercentages.Length; m++)
+						candidates.Add(_opponents[k]);
+						float lifeFraction = creature.Life / creature.TotalLife;
+						for (int m = 0; m < attackHPThresholds.Length; m++)
 						{
-							if (num6 <= healThresholdPercentages[m])
+							if (lifeFraction <= attackHPThresholds[m])
 							{
-								listArray2[m].Add(_opponents[k]);
+								lowHPBuckets[m].Add(_opponents[k]);
 							}
 						}
-						// A counter above 1 means element advantage and goes to list3. Exactly 1
+						// A counter above 1 means element advantage and goes to advantaged. Exactly 1
 						// means neutral.
-						float num7 = CreatureConfigurations.Instance.getElement(_current.Element).getCounter(component.Element);
-						if (num7 > 1f)
+						float counter = CreatureConfigurations.Instance.getElement(_current.Element).getCounter(creature.Element);
+						if (counter > 1f)
 						{
-							list3.Add(_opponents[k]);
+							advantaged.Add(_opponents[k]);
 						}
-						else if (num7 == 1f)
+						else if (counter == 1f)
 						{
-							list4.Add(_opponents[k]);
+							neutral.Add(_opponents[k]);
 						}
 					}
 				}
 				// Only buckets 0 and 1 are read, so at least two thresholds are assumed. Low-HP
 				// targets win unless the roll chooses an advantaged opponent and one exists.
-				if (listArray2[0].Count > 0)
+				if (lowHPBuckets[0].Count > 0)
 				{
 					float counterElement1stThresholdAttack = AIManager.Instance.getCounterElement1stThresholdAttack(_who);
-					bool flag6 = Random.Range(0f, 1f) < counterElement1stThresholdAttack;
-					if (!flag6 || (list3.Count == 0))
+					bool preferAdvantaged = Random.Range(0f, 1f) < counterElement1stThresholdAttack;
+					if (!preferAdvantaged || (advantaged.Count == 0))
 					{
-						list5 = listArray2[0];
+						candidates = lowHPBuckets[0];
 					}
 					else
 					{
-						list5 = list3;
+						candidates = advantaged;
 					}
 				}
-				else if (listArray2[1].Count > 0)
+				else if (lowHPBuckets[1].Count > 0)
 				{
 					float probabilityPercentageCounterElement2ndThresholdAttack = AIManager.Instance.getCounterElement2ndThresholdAttack(_who);
-					bool flag7 = Random.Range(0f, 1f) < probabilityPercentageCounterElement2ndThresholdAttack;
-					if (!flag7 || (list3.Count == 0))
+					bool preferAdvantaged = Random.Range(0f, 1f) < probabilityPercentageCounterElement2ndThresholdAttack;
+					if (!preferAdvantaged || (advantaged.Count == 0))
 					{
-						list5 = listArray2[1];
+						candidates = lowHPBuckets[1];
 					}
 					else
 					{
-						list5 = list3;
+						candidates = advantaged;
 					}
 				}
-				else if (list3.Count > 0)
+				else if (advantaged.Count > 0)
 				{
-					list5 = list3;
+					candidates = advantaged;
 				}
 			}
-			// list5 holds every living opponent unless narrowed above. It is empty, and the index
+			// candidates holds every living opponent unless narrowed above. It is empty, and the index
 			// fails, when all opponents are dead.
-			return list5[Random.Range(0, list5.Count)];
+			return candidates[Random.Range(0, candidates.Count)];
 		}
 		if (_scene.IsSpecialDungeon)
 		{
@@ -389,83 +388,81 @@ public class AI
 				return bossCreature.gameObject;
 			}
 		}
-		if (flag2)
+		if (revives)
 		{
-			List<GameObject> list7 = new List<GameObject>();
-			foreach (GameObject obj3 in _friends)
+			List<GameObject> dead = new List<GameObject>();
+			foreach (GameObject friend in _friends)
 			{
-				Creature creature4 = obj3.GetComponent<Creature>();
-				if (creature4.IsDead)
+				Creature creature = friend.GetComponent<Creature>();
+				if (creature.IsDead)
 				{
-					list7.Add(obj3);
+					dead.Add(friend);
 				}
 			}
-			// getSpellsToUse keeps revive only when a dead friend exists, so list7 is expected to
+			// getSpellsToUse keeps revive only when a dead friend exists, so dead is expected to
 			// be non-empty.
-			int num9 = Random.Range(0, list7.Count);
-			return list7[num9];
+			return dead[Random.Range(0, dead.Count)];
 		}
-		if (flag4)
+		if (removesDebuffs)
 		{
-			List<GameObject> list5 = new List<GameObject>();
-			foreach (GameObject obj3 in _friends)
+			List<GameObject> debuffed = new List<GameObject>();
+			foreach (GameObject friend in _friends)
 			{
-				Creature creature5 = obj3.GetComponent<Creature>();
-				if (!creature5.IsDead && creature5.hasDebuffs(string.Empty))
+				Creature creature = friend.GetComponent<Creature>();
+				if (!creature.IsDead && creature.hasDebuffs(string.Empty))
 				{
-					list5.Add(obj3);
+					debuffed.Add(friend);
 				}
 			}
-			int num9 = Random.Range(0, list5.Count);
-			return list5[num9];
+			return debuffed[Random.Range(0, debuffed.Count)];
 		}
-		if (flag)
+		if (heals)
 		{
-			float[] numArray2 = AIManager.Instance.getHealThresholdPercentages(_who);
-			List<GameObject>[] listArray3 = new List<GameObject>[numArray2.Length];
-			List<GameObject> list9 = new List<GameObject>();
-			for (int n = 0; n < listArray3.Length; n++)
+			float[] healThresholds = AIManager.Instance.getHealThresholdPercentages(_who);
+			List<GameObject>[] lowHPBuckets = new List<GameObject>[healThresholds.Length];
+			List<GameObject> healCandidates = new List<GameObject>();
+			for (int n = 0; n < lowHPBuckets.Length; n++)
 			{
-				listArray3[n] = new List<GameObject>();
+				lowHPBuckets[n] = new List<GameObject>();
 			}
-			for (int num11 = 0; num11 < _friends.Count; num11++)
+			for (int k = 0; k < _friends.Count; k++)
 			{
-				Creature creature6 = _friends[num11].GetComponent<Creature>();
-				if (!creature6.IsDead)
+				Creature creature = _friends[k].GetComponent<Creature>();
+				if (!creature.IsDead)
 				{
-					list9.Add(_friends[num11]);
-					float num12 = creature6.Life / creature6.TotalLife;
+					healCandidates.Add(_friends[k]);
+					float lifeFraction = creature.Life / creature.TotalLife;
 					// Unlike the attack buckets, each friend goes only into the first threshold it
 					// meets. The earlier threshold lists are therefore preferred.
-					for (int num13 = 0; num13 < numArray2.Length; num13++)
+					for (int m = 0; m < healThresholds.Length; m++)
 					{
-						if (num12 <= numArray2[num13])
+						if (lifeFraction <= healThresholds[m])
 						{
-							listArray3[num13].Add(_friends[num11]);
+							lowHPBuckets[m].Add(_friends[k]);
 							break;
 						}
 					}
 				}
 			}
-			foreach (List<GameObject> list8 in listArray3)
+			foreach (List<GameObject> bucket in lowHPBuckets)
 			{
-				if (list8.Count > 0)
+				if (bucket.Count > 0)
 				{
-					return list8[Random.Range(0, list8.Count)];
+					return bucket[Random.Range(0, bucket.Count)];
 				}
 			}
 			// With no friend under any threshold, any living friend is healed.
-			return list9[Random.Range(0, list9.Count)];
+			return healCandidates[Random.Range(0, healCandidates.Count)];
 		}
-		List<GameObject> list10 = new List<GameObject>();
-		for (int num14 = 0; num14 < _friends.Count; num14++)
+		List<GameObject> aliveFriends = new List<GameObject>();
+		for (int k = 0; k < _friends.Count; k++)
 		{
-			Creature creature7 = _friends[num14].GetComponent<Creature>();
-			if (!creature7.IsDead)
+			Creature creature = _friends[k].GetComponent<Creature>();
+			if (!creature.IsDead)
 			{
-				list10.Add(_friends[num14]);
+				aliveFriends.Add(_friends[k]);
 			}
 		}
-		return list10[Random.Range(0, list10.Count)];
+		return aliveFriends[Random.Range(0, aliveFriends.Count)];
 	}
 }
