@@ -216,7 +216,7 @@ public class RuneManager : IContentManager
 
 							value += minValue;
 
-                            double res = (double)((double) value / mult);
+                            double res = (double) value / mult;
 
 							return (float)res;
 						}
@@ -540,9 +540,9 @@ public class RuneManager : IContentManager
 			bool isNew = false;
 			if(countUniqueSecondaryStats() < 5)
 			{
-				int num = RuneManager.Instance.CountSecStats;
+				int statCount = RuneManager.Instance.CountSecStats;
 				Dictionary<string, int> runeSecStats = getSecondaryStats();
-				for(int i = 0; i < num; i++)
+				for(int i = 0; i < statCount; i++)
 				{
 					TRuneSecondaryStat st = RuneManager.Instance.getSecondaryStatAt(i);
 					if(st != null)
@@ -557,9 +557,9 @@ public class RuneManager : IContentManager
 			}
 			else
 			{
-				int num = countUniqueSecondaryStats();
+				int uniqueStatCount = countUniqueSecondaryStats();
 				Dictionary<string, int> runeSecStats = getSecondaryStats();
-				for(int i = 0; i < num; i++)
+				for(int i = 0; i < uniqueStatCount; i++)
 				{
 					string st = getUniqueSecondaryStatAt(i);
 
@@ -1254,38 +1254,38 @@ public class RuneManager : IContentManager
 	{
 		if(_runes != null)
 		{
-			List<TRuneShape> tsh = new List<TRuneShape>();
+			List<TRuneShape> shapes = new List<TRuneShape>();
 			
-			int num = Instance.CountShapes;
-			for(int i = 0; i < num; i++)
+			int shapeCount = Instance.CountShapes;
+			for(int i = 0; i < shapeCount; i++)
 			{
-				TRuneShape ts = Instance.getShapeAt(i);
-				if(ts != null)
+				TRuneShape shape = Instance.getShapeAt(i);
+				if(shape != null)
 				{
-					tsh.Add(ts);
+					shapes.Add(shape);
 				}
 			}
 			
-			tsh.Sort(shapeSort);
+			shapes.Sort(shapeSort);
 			
-			List<TRuneRarity> trar = new List<TRuneRarity>();
+			List<TRuneRarity> rarities = new List<TRuneRarity>();
 			
-			int num2 = Instance.CountRarities;
-			for(int i = 0; i < num2; i++)
+			int rarityCount = Instance.CountRarities;
+			for(int i = 0; i < rarityCount; i++)
 			{
-				TRuneRarity ts = Instance.getRarityAt(i);
-				if(ts != null)
+				TRuneRarity rarity = Instance.getRarityAt(i);
+				if(rarity != null)
 				{
-					trar.Add(ts);
+					rarities.Add(rarity);
 				}
 			}
 			
-			trar.Sort(raritySort);
+			rarities.Sort(raritySort);
 			
 			List<string> newOrderRunes = new List<string>();
-			for(int i = 0; i < tsh.Count; i++)
+			for(int i = 0; i < shapes.Count; i++)
 			{
-				for(int j = trar.Count - 1; j >= 0 ; j--)
+				for(int j = rarities.Count - 1; j >= 0 ; j--)
 				{
 					for(int k = 0; k < _runes.Count; k++)
 					{
@@ -1293,7 +1293,7 @@ public class RuneManager : IContentManager
 						
 						if(r != null)
 						{
-							if(r.ShapeSku == tsh[i].Sku && r.RaritySku == trar[j].Sku)
+							if(r.ShapeSku == shapes[i].Sku && r.RaritySku == rarities[j].Sku)
 							{
 								newOrderRunes.Add(_runes[k]);
 							}
@@ -1996,10 +1996,10 @@ public class RuneManager : IContentManager
         {
             string id = _rune["id"].ToString().Replace("\"", string.Empty);
             string tsku = _rune["sku"].ToString();
-			string owenrId = "0";
+			string ownerId = "0";
 			if(_rune["creature"] != null)
 			{
-				owenrId = _rune["creature"].ToString().Replace("\"", string.Empty);
+				ownerId = _rune["creature"].ToString().Replace("\"", string.Empty);
 			}
 
             tsku = tsku.Replace("\"", string.Empty);
@@ -2022,18 +2022,18 @@ public class RuneManager : IContentManager
                     _newRune.incToLevel(_rune["level"].AsInt);
                 }
 
-				if(owenrId != "0")
+				if(ownerId != "0")
 				{
 					CreatureData cData = null;
 					if(_obtainedRunesDict != null && _obtainedCreaturesDict != null)
 					{	
 						// The owner id must be present in the given creature dictionary, or the
 						// indexer throws.
-						cData = _obtainedCreaturesDict[owenrId];
+						cData = _obtainedCreaturesDict[ownerId];
 					}
 					else
 					{
-						cData = CreatureManager.Instance.get(owenrId);
+						cData = CreatureManager.Instance.get(ownerId);
 					}
 					
 					if(cData != null)
