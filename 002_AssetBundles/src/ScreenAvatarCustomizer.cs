@@ -266,19 +266,19 @@ public class ScreenAvatarCustomizer : IScreen
 		this.mTempAvatarHead = AvatarConfigurations.Instance.getHeadAt(this.mTempAvatarGenre, index).Model;
 		// The first item of whichever list is open identifies the current category. That list is
 		// rebuilt so its highlighted entry matches the new random values.
-		GameObject gameObject = null;
+		GameObject firstItem = null;
 		if (this.mLeftScrollBox != null)
 		{
-			gameObject = this.mLeftScrollBox.getAt(0);
+			firstItem = this.mLeftScrollBox.getAt(0);
 		}
-		if (gameObject == null && this.mRightScrollBox != null)
+		if (firstItem == null && this.mRightScrollBox != null)
 		{
-			gameObject = this.mRightScrollBox.getAt(0);
+			firstItem = this.mRightScrollBox.getAt(0);
 		}
-		if (gameObject != null)
+		if (firstItem != null)
 		{
-			IScreenAvatarMainCustomizeItem component = gameObject.GetComponent<IScreenAvatarMainCustomizeItem>();
-			switch (component.Type)
+			IScreenAvatarMainCustomizeItem firstItemInfo = firstItem.GetComponent<IScreenAvatarMainCustomizeItem>();
+			switch (firstItemInfo.Type)
 			{
 			case IScreenAvatarMainCustomizeAction.eType.E_SKIN:
 				this.__fillSkinContent();
@@ -369,12 +369,12 @@ public class ScreenAvatarCustomizer : IScreen
 				{
 					for (int i = 0; i < this.mLeftScrollBox.Count; i++)
 					{
-						GameObject at = this.mLeftScrollBox.getAt(i);
-						if (at != null)
+						GameObject item = this.mLeftScrollBox.getAt(i);
+						if (item != null)
 						{
 							// Assumes the genre list is in the same order as the eGenre values:
 							// item i is enabled when i equals the genre's integer value.
-							at.GetComponent<ScreenAvatarMainCustomizeItemGenre>().setEnabled(i == (int)this.mTempAvatarGenre);
+							item.GetComponent<ScreenAvatarMainCustomizeItemGenre>().setEnabled(i == (int)this.mTempAvatarGenre);
 						}
 					}
 				}
@@ -394,12 +394,12 @@ public class ScreenAvatarCustomizer : IScreen
 				{
 					for (int j = 0; j < this.mLeftScrollBox.Count; j++)
 					{
-						GameObject at2 = this.mLeftScrollBox.getAt(j);
-						if (at2 != null)
+						GameObject item = this.mLeftScrollBox.getAt(j);
+						if (item != null)
 						{
 							// Hair items are numbered from 1. Item j stands for model id (j+1), so
 							// j = 0 matches "1".
-							at2.GetComponent<ScreenAvatarMainCustomizeItemHair>().setEnabled((j + 1).ToString() == this.mTempAvatarOverhead);
+							item.GetComponent<ScreenAvatarMainCustomizeItemHair>().setEnabled((j + 1).ToString() == this.mTempAvatarOverhead);
 						}
 					}
 				}
@@ -416,11 +416,11 @@ public class ScreenAvatarCustomizer : IScreen
 				{
 					for (int k = 0; k < this.mLeftScrollBox.Count; k++)
 					{
-						GameObject at3 = this.mLeftScrollBox.getAt(k);
-						if (at3 != null)
+						GameObject item = this.mLeftScrollBox.getAt(k);
+						if (item != null)
 						{
 							// Head items follow the same rule: k = 2 matches head "3".
-							at3.GetComponent<ScreenAvatarMainCustomizeItemHead>().setEnabled((k + 1).ToString() == this.mTempAvatarHead);
+							item.GetComponent<ScreenAvatarMainCustomizeItemHead>().setEnabled((k + 1).ToString() == this.mTempAvatarHead);
 						}
 					}
 				}
@@ -446,13 +446,13 @@ public class ScreenAvatarCustomizer : IScreen
 				{
 					for (int l = 0; l < this.mRightScrollBox.Count; l++)
 					{
-						GameObject at4 = this.mRightScrollBox.getAt(l);
-						if (at4 != null)
+						GameObject item = this.mRightScrollBox.getAt(l);
+						if (item != null)
 						{
-							ScreenAvatarMainCustomizeItemSkin component = at4.GetComponent<ScreenAvatarMainCustomizeItemSkin>();
+							ScreenAvatarMainCustomizeItemSkin skinItem = item.GetComponent<ScreenAvatarMainCustomizeItemSkin>();
 							// Swatches are matched by Color equality. A picker colour equal to no
 							// preset leaves every swatch unhighlighted.
-							component.setEnabled(component.SecondarySkinColor == this.mTempAvatarSkinColor);
+							skinItem.setEnabled(skinItem.SecondarySkinColor == this.mTempAvatarSkinColor);
 						}
 					}
 				}
@@ -474,11 +474,11 @@ public class ScreenAvatarCustomizer : IScreen
 				{
 					for (int m = 0; m < this.mRightScrollBox.Count; m++)
 					{
-						GameObject at5 = this.mRightScrollBox.getAt(m);
-						if (at5 != null)
+						GameObject item = this.mRightScrollBox.getAt(m);
+						if (item != null)
 						{
-							ScreenAvatarMainCustomizeItemHairColor component2 = at5.GetComponent<ScreenAvatarMainCustomizeItemHairColor>();
-							component2.setEnabled(component2.HairColor == this.mTempAvatarHairColor);
+							ScreenAvatarMainCustomizeItemHairColor hairColorItem = item.GetComponent<ScreenAvatarMainCustomizeItemHairColor>();
+							hairColorItem.setEnabled(hairColorItem.HairColor == this.mTempAvatarHairColor);
 						}
 					}
 				}
@@ -500,11 +500,11 @@ public class ScreenAvatarCustomizer : IScreen
 				{
 					for (int n = 0; n < this.mRightScrollBox.Count; n++)
 					{
-						GameObject at6 = this.mRightScrollBox.getAt(n);
-						if (at6 != null)
+						GameObject item = this.mRightScrollBox.getAt(n);
+						if (item != null)
 						{
-							ScreenAvatarMainCustomizeItemEyesColor component3 = at6.GetComponent<ScreenAvatarMainCustomizeItemEyesColor>();
-							component3.setEnabled(component3.EyesColor == this.mTempAvatarEyesColor);
+							ScreenAvatarMainCustomizeItemEyesColor eyesColorItem = item.GetComponent<ScreenAvatarMainCustomizeItemEyesColor>();
+							eyesColorItem.setEnabled(eyesColorItem.EyesColor == this.mTempAvatarEyesColor);
 						}
 					}
 				}
@@ -524,13 +524,13 @@ public class ScreenAvatarCustomizer : IScreen
 				this.mChangesMade = true;
 				if (this.mRightScrollBox != null)
 				{
-					for (int num = 0; num < this.mRightScrollBox.Count; num++)
+					for (int i = 0; i < this.mRightScrollBox.Count; i++)
 					{
-						GameObject at7 = this.mRightScrollBox.getAt(num);
-						if (at7 != null)
+						GameObject item = this.mRightScrollBox.getAt(i);
+						if (item != null)
 						{
-							ScreenAvatarMainCustomizeItemSecondaryColor component4 = at7.GetComponent<ScreenAvatarMainCustomizeItemSecondaryColor>();
-							component4.setEnabled(component4.SecondaryColor == this.mTempAvatarSecondaryColor);
+							ScreenAvatarMainCustomizeItemSecondaryColor secondaryColorItem = item.GetComponent<ScreenAvatarMainCustomizeItemSecondaryColor>();
+							secondaryColorItem.setEnabled(secondaryColorItem.SecondaryColor == this.mTempAvatarSecondaryColor);
 						}
 					}
 				}
@@ -982,31 +982,31 @@ public class ScreenAvatarCustomizer : IScreen
 	{
 		if (this.mGOColorOptionsExpander != null)
 		{
-			Transform[] componentsInChildren = this.mGOColorOptionsExpander.GetComponentsInChildren<Transform>();
-			foreach (Transform transform in componentsInChildren)
+			Transform[] children = this.mGOColorOptionsExpander.GetComponentsInChildren<Transform>();
+			foreach (Transform child in children)
 			{
 				// IconPositive shows in basic mode and IconNegative in advanced. Exactly one of
 				// them is visible.
-				if (transform.name == "IconPositive")
+				if (child.name == "IconPositive")
 				{
 					if (this.mColorMode == ScreenAvatarCustomizer.eColorMode.E_BASIC)
 					{
-						transform.GetComponent<CanvasGroup>().alpha = 1f;
+						child.GetComponent<CanvasGroup>().alpha = 1f;
 					}
 					else
 					{
-						transform.GetComponent<CanvasGroup>().alpha = 0f;
+						child.GetComponent<CanvasGroup>().alpha = 0f;
 					}
 				}
-				else if (transform.name == "IconNegative")
+				else if (child.name == "IconNegative")
 				{
 					if (this.mColorMode != ScreenAvatarCustomizer.eColorMode.E_BASIC)
 					{
-						transform.GetComponent<CanvasGroup>().alpha = 1f;
+						child.GetComponent<CanvasGroup>().alpha = 1f;
 					}
 					else
 					{
-						transform.GetComponent<CanvasGroup>().alpha = 0f;
+						child.GetComponent<CanvasGroup>().alpha = 0f;
 					}
 				}
 			}
@@ -1101,22 +1101,22 @@ public class ScreenAvatarCustomizer : IScreen
 		// Wires the screen by walking every descendant and matching object names. Renaming an
 		// object in the hierarchy silently drops its wiring. If a name occurs twice, the last
 		// match wins the field and both get listeners.
-		Transform[] componentsInChildren = this.gameObject.GetComponentsInChildren<Transform>();
-		foreach (Transform transform in componentsInChildren)
+		Transform[] children = this.gameObject.GetComponentsInChildren<Transform>();
+		foreach (Transform child in children)
 		{
-			if (transform.name == "AvatarCenter")
+			if (child.name == "AvatarCenter")
 			{
 				// The canvas component is added only once, even if configure runs again.
 				if (this.mCanvas3D == null)
 				{
-					this.mCanvas3D = transform.gameObject.AddComponent<Canvas3DAvatar>();
+					this.mCanvas3D = child.gameObject.AddComponent<Canvas3DAvatar>();
 					this.mCanvas3D.configureScene(AvatarManager.Instance.Genre, AvatarManager.Instance.Head, AvatarManager.Instance.Overhead, AvatarManager.Instance.SkinColor, AvatarManager.Instance.HairColor, AvatarManager.Instance.EyesColor, AvatarManager.Instance.SecondaryColor, 1);
 				}
 			}
-			else if (transform.name == "GenreButton")
+			else if (child.name == "GenreButton")
 			{
-				transform.gameObject.GetComponent<Button>().onClick.AddListener(new UnityAction(this.selectGenre));
-				this.mGOGenreButton = transform.gameObject;
+				child.gameObject.GetComponent<Button>().onClick.AddListener(new UnityAction(this.selectGenre));
+				this.mGOGenreButton = child.gameObject;
 				// The genre button is the initial selection, so the first select* call has a
 				// button to unmark and shrink.
 				this.mGOSelected = this.mGOGenreButton;
@@ -1124,61 +1124,61 @@ public class ScreenAvatarCustomizer : IScreen
 				// x, those on the right toward positive x.
 				this.mArrowsFXs.addMovementOffset(this.mGOGenreButton.transform.Find("Arrow").gameObject, 1f, 0f, IEaseFunction.eType.E_ABS_SIN_2_PI, true, true, new Vector3(-6f, 0f, 0f), ICrono.eType.E_FIXED);
 			}
-			else if (transform.name == "HeadButton")
+			else if (child.name == "HeadButton")
 			{
-				transform.gameObject.GetComponent<Button>().onClick.AddListener(new UnityAction(this.selectHead));
-				this.mGOHeadButton = transform.gameObject;
+				child.gameObject.GetComponent<Button>().onClick.AddListener(new UnityAction(this.selectHead));
+				this.mGOHeadButton = child.gameObject;
 				this.mArrowsFXs.addMovementOffset(this.mGOHeadButton.transform.Find("Arrow").gameObject, 1f, 0f, IEaseFunction.eType.E_ABS_SIN_2_PI, true, true, new Vector3(-6f, 0f, 0f), ICrono.eType.E_FIXED);
 			}
-			else if (transform.name == "HairButton")
+			else if (child.name == "HairButton")
 			{
-				transform.gameObject.GetComponent<Button>().onClick.AddListener(new UnityAction(this.selectHair));
-				this.mGOHairButton = transform.gameObject;
+				child.gameObject.GetComponent<Button>().onClick.AddListener(new UnityAction(this.selectHair));
+				this.mGOHairButton = child.gameObject;
 				this.mArrowsFXs.addMovementOffset(this.mGOHairButton.transform.Find("Arrow").gameObject, 1f, 0f, IEaseFunction.eType.E_ABS_SIN_2_PI, true, true, new Vector3(-6f, 0f, 0f), ICrono.eType.E_FIXED);
 			}
-			else if (transform.name == "SkinButton")
+			else if (child.name == "SkinButton")
 			{
-				transform.gameObject.GetComponent<Button>().onClick.AddListener(new UnityAction(this.selectSkin));
-				this.mGOSkinButton = transform.gameObject;
+				child.gameObject.GetComponent<Button>().onClick.AddListener(new UnityAction(this.selectSkin));
+				this.mGOSkinButton = child.gameObject;
 				this.mArrowsFXs.addMovementOffset(this.mGOSkinButton.transform.Find("Arrow").gameObject, 1f, 0f, IEaseFunction.eType.E_ABS_SIN_2_PI, true, true, new Vector3(6f, 0f, 0f), ICrono.eType.E_FIXED);
 			}
-			else if (transform.name == "HairColorButton")
+			else if (child.name == "HairColorButton")
 			{
-				transform.gameObject.GetComponent<Button>().onClick.AddListener(new UnityAction(this.selectHairColor));
-				this.mGOHairColorButton = transform.gameObject;
+				child.gameObject.GetComponent<Button>().onClick.AddListener(new UnityAction(this.selectHairColor));
+				this.mGOHairColorButton = child.gameObject;
 				this.mArrowsFXs.addMovementOffset(this.mGOHairColorButton.transform.Find("Arrow").gameObject, 1f, 0f, IEaseFunction.eType.E_ABS_SIN_2_PI, true, true, new Vector3(6f, 0f, 0f), ICrono.eType.E_FIXED);
 			}
-			else if (transform.name == "EyesColorButton")
+			else if (child.name == "EyesColorButton")
 			{
-				transform.gameObject.GetComponent<Button>().onClick.AddListener(new UnityAction(this.selectEyesColor));
-				this.mGOEyesColorButton = transform.gameObject;
+				child.gameObject.GetComponent<Button>().onClick.AddListener(new UnityAction(this.selectEyesColor));
+				this.mGOEyesColorButton = child.gameObject;
 				this.mArrowsFXs.addMovementOffset(this.mGOEyesColorButton.transform.Find("Arrow").gameObject, 1f, 0f, IEaseFunction.eType.E_ABS_SIN_2_PI, true, true, new Vector3(6f, 0f, 0f), ICrono.eType.E_FIXED);
 			}
-			else if (transform.name == "SecondaryColorButton")
+			else if (child.name == "SecondaryColorButton")
 			{
-				transform.gameObject.GetComponent<Button>().onClick.AddListener(new UnityAction(this.selectSecondaryColor));
-				this.mGOSecondaryColorButton = transform.gameObject;
+				child.gameObject.GetComponent<Button>().onClick.AddListener(new UnityAction(this.selectSecondaryColor));
+				this.mGOSecondaryColorButton = child.gameObject;
 				this.mArrowsFXs.addMovementOffset(this.mGOSecondaryColorButton.transform.Find("Arrow").gameObject, 1f, 0f, IEaseFunction.eType.E_ABS_SIN_2_PI, true, true, new Vector3(6f, 0f, 0f), ICrono.eType.E_FIXED);
 			}
-			else if (transform.name == "ButtonConfirm")
+			else if (child.name == "ButtonConfirm")
 			{
-				this.mBtnConfirmButton = transform.gameObject.GetComponent<Button>();
+				this.mBtnConfirmButton = child.gameObject.GetComponent<Button>();
 				if (this.mBtnConfirmButton != null)
 				{
 					this.mBtnConfirmButton.onClick.AddListener(new UnityAction(this.__confirm));
 				}
 			}
-			else if (transform.name == "ButtonRandom")
+			else if (child.name == "ButtonRandom")
 			{
-				this.mBtnRandomButton = transform.gameObject.GetComponent<Button>();
+				this.mBtnRandomButton = child.gameObject.GetComponent<Button>();
 				if (this.mBtnRandomButton != null)
 				{
 					this.mBtnRandomButton.onClick.AddListener(new UnityAction(this.__random));
 				}
 			}
-			else if (transform.name == "ColorOptionsExpander")
+			else if (child.name == "ColorOptionsExpander")
 			{
-				this.mGOColorOptionsExpander = transform.gameObject;
+				this.mGOColorOptionsExpander = child.gameObject;
 				// Removing before adding keeps one listener on this button if configure runs
 				// again.
 				this.mGOColorOptionsExpander.GetComponent<Button>().onClick.RemoveListener(new UnityAction(this.__switchColorMode));
@@ -1187,17 +1187,17 @@ public class ScreenAvatarCustomizer : IScreen
 				this.mGOColorOptionsExpander.GetComponent<CanvasGroup>().alpha = 0f;
 				this.mGOColorOptionsExpander.GetComponent<CanvasGroup>().interactable = false;
 			}
-			else if (transform.name == "ColorPickerAnchor")
+			else if (child.name == "ColorPickerAnchor")
 			{
-				this.mGOColorPickerAnchor = transform.gameObject;
+				this.mGOColorPickerAnchor = child.gameObject;
 			}
-			else if (transform.name == "LeftPanelContent")
+			else if (child.name == "LeftPanelContent")
 			{
-				this.mGOLeftTitle = transform.Find("ListTitle").gameObject;
+				this.mGOLeftTitle = child.Find("ListTitle").gameObject;
 			}
-			else if (transform.name == "RightPanelContent")
+			else if (child.name == "RightPanelContent")
 			{
-				this.mGORightTitle = transform.Find("ListTitle").gameObject;
+				this.mGORightTitle = child.Find("ListTitle").gameObject;
 			}
 		}
 		// Order matters: icons for the current genre first, then the mode state, then the back
@@ -1254,19 +1254,19 @@ public class ScreenAvatarCustomizer : IScreen
 	{
 		if (this.mGOColorOptionsExpander != null)
 		{
-			Transform[] componentsInChildren = this.mGOColorOptionsExpander.GetComponentsInChildren<Transform>();
-			foreach (Transform transform in componentsInChildren)
+			Transform[] children = this.mGOColorOptionsExpander.GetComponentsInChildren<Transform>();
+			foreach (Transform child in children)
 			{
-				if (transform.name == "Text")
+				if (child.name == "Text")
 				{
 					// The toggle's text names the mode it will switch to, not the current one.
 					if (this.mColorMode == ScreenAvatarCustomizer.eColorMode.E_BASIC)
 					{
-						transform.GetComponent<Text>().text = TranslationsManager.Instance.get("TID_ADVANCED_OPTIONS", string.Empty, string.Empty, string.Empty);
+						child.GetComponent<Text>().text = TranslationsManager.Instance.get("TID_ADVANCED_OPTIONS", string.Empty, string.Empty, string.Empty);
 					}
 					else
 					{
-						transform.GetComponent<Text>().text = TranslationsManager.Instance.get("TID_BASIC_OPTIONS", string.Empty, string.Empty, string.Empty);
+						child.GetComponent<Text>().text = TranslationsManager.Instance.get("TID_BASIC_OPTIONS", string.Empty, string.Empty, string.Empty);
 					}
 				}
 			}
