@@ -424,8 +424,8 @@ public class UIRewardsHelper
 				// The tail after idx is removed by deleting at idx+1 repeatedly. The head is then
 				// removed from the highest index down, so the indices still to be removed do not
 				// shift.
-				int num = _pattern.Count - (idx + 1);
-				for(int i = 0; i < num; i++)
+				int tailCount = _pattern.Count - (idx + 1);
+				for(int i = 0; i < tailCount; i++)
 				{
 					_pattern.RemoveAt(idx + 1);
 				}
@@ -465,8 +465,8 @@ public class UIRewardsHelper
 			}
 			if(idx != -1)
 			{
-				int num = _pattern.Count - (idx + 1);
-				for(int i = 0; i < num; i++)
+				int tailCount = _pattern.Count - (idx + 1);
+				for(int i = 0; i < tailCount; i++)
 				{
 					_pattern.RemoveAt(idx + 1);
 				}
@@ -2227,13 +2227,13 @@ public class UIRewardsHelper
 				TrackingStatesManager.TrackRuneEcoEarn( TrackingStatesManager.eCurrency.HC, _where, (int)PlayerProfile.Instance.getCurrency( Currency.eType.E_HARD ), (int)PlayerProfile.Instance.getCurrency( Currency.eType.E_HARD ) + hc.Amount );
 				break;
 			case IUIReward.eRewardType.E_INSTANT_TICKET:
-				TProcessedRewardInstantTicket itk = (TProcessedRewardInstantTicket)_rewards [i];
-				TrackingStatesManager.TrackRuneEcoEarn( TrackingStatesManager.eCurrency.Instant_Tickets, _where, (int)PlayerProfile.Instance.getCurrency( Currency.eType.E_TICKETS ), (int)PlayerProfile.Instance.getCurrency( Currency.eType.E_TICKETS ) + itk.Amount );
+				TProcessedRewardInstantTicket ticket = (TProcessedRewardInstantTicket)_rewards [i];
+				TrackingStatesManager.TrackRuneEcoEarn( TrackingStatesManager.eCurrency.Instant_Tickets, _where, (int)PlayerProfile.Instance.getCurrency( Currency.eType.E_TICKETS ), (int)PlayerProfile.Instance.getCurrency( Currency.eType.E_TICKETS ) + ticket.Amount );
 				break;
 			case IUIReward.eRewardType.E_POTION:
-				TProcessedRewardPotion potions = (TProcessedRewardPotion)_rewards [i];
-				string potionSku = PotionsManager.Instance.getSkuForSize( potions.Size );
-				TrackingStatesManager.TrackRuneEcoEarn( TrackingStatesManager.getPotionCurrencyType ( potions.Size ), _where, PotionsManager.Instance.countObtained( potionSku ), PotionsManager.Instance.countObtained( potionSku ) + potions.Amount );
+				TProcessedRewardPotion potion = (TProcessedRewardPotion)_rewards [i];
+				string potionSku = PotionsManager.Instance.getSkuForSize( potion.Size );
+				TrackingStatesManager.TrackRuneEcoEarn( TrackingStatesManager.getPotionCurrencyType ( potion.Size ), _where, PotionsManager.Instance.countObtained( potionSku ), PotionsManager.Instance.countObtained( potionSku ) + potion.Amount );
 				break;
 			case IUIReward.eRewardType.E_RUNE:
 				TProcessedRewardRune rune = (TProcessedRewardRune)_rewards [i];
@@ -2251,12 +2251,12 @@ public class UIRewardsHelper
 				TrackingStatesManager.TrackRuneEcoEarn( TrackingStatesManager.eCurrency.SC, _where, (int)PlayerProfile.Instance.getCurrency( Currency.eType.E_SOFT ), (int)PlayerProfile.Instance.getCurrency( Currency.eType.E_SOFT ) + sc.Amount );
 				break;
 			case IUIReward.eRewardType.E_GATCHA_CHEST:
-				TProcessedRewardGatchaChest cc = (TProcessedRewardGatchaChest)_rewards [i];
-				TrackingStatesManager.TrackRuneEcoEarn( TrackingStatesManager.getGatchaChestType( cc.Sku ), _where, GatchaManager.Instance.countObtainedChest( cc.Sku ), GatchaManager.Instance.countObtainedChest( cc.Sku ) + cc.Amount );
+				TProcessedRewardGatchaChest chest = (TProcessedRewardGatchaChest)_rewards [i];
+				TrackingStatesManager.TrackRuneEcoEarn( TrackingStatesManager.getGatchaChestType( chest.Sku ), _where, GatchaManager.Instance.countObtainedChest( chest.Sku ), GatchaManager.Instance.countObtainedChest( chest.Sku ) + chest.Amount );
 				break;
 			case IUIReward.eRewardType.E_GATCHA_STONE:
-				TProcessedRewardGatchaStone cs = (TProcessedRewardGatchaStone)_rewards [i];
-				TrackingStatesManager.TrackRuneEcoEarn( TrackingStatesManager.getGatchaStoneType( cs.Sku ), _where, GatchaManager.Instance.countObtainedStone( cs.Sku ), GatchaManager.Instance.countObtainedStone( cs.Sku ) + cs.Amount );
+				TProcessedRewardGatchaStone stone = (TProcessedRewardGatchaStone)_rewards [i];
+				TrackingStatesManager.TrackRuneEcoEarn( TrackingStatesManager.getGatchaStoneType( stone.Sku ), _where, GatchaManager.Instance.countObtainedStone( stone.Sku ), GatchaManager.Instance.countObtainedStone( stone.Sku ) + stone.Amount );
 				break;
 			}
 		}
