@@ -1096,6 +1096,8 @@ public class ScrollBox : MonoBehaviour
             // add/remove
             mObjects.Insert(_pos, _new);
             mObjects.Remove(_prev);
+            int lFirstIdx = mObjectsFirstRowColumn.IndexOf(_prev);
+            if (lFirstIdx >= 0) mObjectsFirstRowColumn[lFirstIdx] = _new;
 
             // Destroyed at once rather than at the end of the frame, so the matching loop and the
             // counts never see the old item again.
