@@ -347,6 +347,10 @@ public class ButtonModifier : MonoBehaviour
                 RawImage[] rawimages = GetComponentsInChildren<RawImage>();
                 foreach (RawImage image in rawimages)
                 {
+                    if (image.texture == null)
+                    {
+                        continue;
+                    }
 
                     // Keeps the original texture as the normal state. The two copies made next
                     // become the pressed and disabled variants.
