@@ -38,9 +38,9 @@ namespace UnityEngine.UI
 
 		public virtual Color color { get { return m_Color; } set { m_Color = value; } }
 		public virtual bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
-		// With none set, the default UI material, as in Unity.
 		public virtual Material defaultMaterial { get { return defaultGraphicMaterial; } }
-		public virtual Material material { get { return m_Material != null ? m_Material : defaultGraphicMaterial; } set { m_Material = value; } }
+		// With none set, the default UI material, as in Unity.
+		public virtual Material material { get { return m_Material != null ? m_Material : defaultMaterial; } set { m_Material = value; } }
 
 		public RectTransform rectTransform { get { return transform as RectTransform; } }
 		public CanvasRenderer canvasRenderer { get { return GetComponent<CanvasRenderer>(); } }
