@@ -313,8 +313,8 @@ public class Canvas3D : MonoBehaviour
 	
 	
 	/// <summary>
-	/// One light is shared by all instances and counted by references. Its culling mask holds only
-	/// the layer of the instance that created it.
+	/// One light is shared by all instances and counted by references. Its culling mask holds the
+	/// layer of every instance that uses it.
 	/// </summary>
 	private void __addLight()
 	{
@@ -331,6 +331,8 @@ public class Canvas3D : MonoBehaviour
 			
 			mGOLight.name = "PopupLightCanvas";
 		}
+		// Each instance adds its own layer, so the shared light reaches every model.
+		mGOLight.GetComponent<Light>().cullingMask |= 1 << LayerMask.NameToLayer(mLayer);
 		mLightUsage++;
 	}
 	private void __removeLight()

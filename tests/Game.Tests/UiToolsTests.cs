@@ -297,6 +297,23 @@ public class UiToolsTests
 		Assert.True(IEaseFunction.create(IEaseFunction.eType.E_BACK_OUT).getValue(1f, 2f) > 1f);
 	}
 
+	// Two Canvas3D on their own layers share one light, which lights both layers.
+	[Fact]
+	public void Canvas3DSharedLightLightsEveryLayer()
+	{
+		GameBoot.Ensure();
+		Canvas3D first = new GameObject("Canvas3DFirst").AddComponent<Canvas3D>();
+		Canvas3D second = new GameObject("Canvas3DSecond").AddComponent<Canvas3D>();
+		first.configure();
+		second.configure();
+		Assert.NotEqual(first.Layer, second.Layer);
+		int mask = GameObject.Find("PopupLightCanvas").GetComponent<Light>().cullingMask;
+		Assert.NotEqual(0, mask & (1 << LayerMask.NameToLayer(first.Layer)));
+		Assert.NotEqual(0, mask & (1 << LayerMask.NameToLayer(second.Layer)));
+		UnityEngine.Object.DestroyImmediate(second.gameObject);
+		UnityEngine.Object.DestroyImmediate(first.gameObject);
+	}
+
 	// The game loop hands the asset bundle manager over at start; a bundle that is not downloaded
 	// is reported, and an asset load from it ends with nothing.
 	[Fact]
