@@ -381,6 +381,11 @@ public class TactileController : MonoBehaviour
             mFXs.Update();
             mCurrentRotationY = mFXs.Get();
             Rotate();
+            // A finished front or back45 tween is dropped, so the stop above can complete.
+            if (mFXs.IsFinished())
+            {
+                mFXs = null;
+            }
         }
 
         if (mVFXs != null)

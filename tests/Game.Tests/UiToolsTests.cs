@@ -297,6 +297,26 @@ public class UiToolsTests
 		Assert.True(IEaseFunction.create(IEaseFunction.eType.E_BACK_OUT).getValue(1f, 2f) > 1f);
 	}
 
+	// A model turned to the front while it auto-rotates stops there, then auto-rotation resumes.
+	[Fact]
+	public void TactileFrontStopsThenAutoRotationResumes()
+	{
+		GameBoot.Ensure();
+		GameObject model = new GameObject("TactileModel");
+		TactileController tactile = new GameObject("TactileArea").AddComponent<TactileController>();
+		tactile.configure(model, true, false, 30f, 0f);
+		for (int i = 0; i < 6; i++) Player.RunFrame(1f / 30f);
+		tactile.front();
+		// The 0.1 s turn to the front ends within 6 frames of 1/30 s.
+		for (int i = 0; i < 6; i++) Player.RunFrame(1f / 30f);
+		float frontY = model.transform.eulerAngles.y;
+		Assert.InRange(frontY, 180f, 181f);
+		for (int i = 0; i < 30; i++) Player.RunFrame(1f / 30f);
+		Assert.True(model.transform.eulerAngles.y > frontY + 1f, frontY + " " + model.transform.eulerAngles.y);
+		UnityEngine.Object.Destroy(tactile.gameObject);
+		UnityEngine.Object.Destroy(model);
+	}
+
 	// Two Canvas3D on their own layers share one light, which lights both layers.
 	[Fact]
 	public void Canvas3DSharedLightLightsEveryLayer()
