@@ -120,7 +120,7 @@ public class ManagerGameFlowActionGameActionDungeonSpecialStart : ManagerGameFlo
 	protected override void __applyAction()
 	{
         // Register the fight in the missions and remember the last played level
-		LevelManager.TRegion region = LevelManager.Instance.getRegionWithDifficultyLevel(mDifficultyLevelSku);
+		SpecialDungeonManager.TRegion region = SpecialDungeonManager.Instance.getRegionWithLevel(mDifficultyLevelSku);
 		// If the level has no region, the mission fight is skipped, but the level is still stored
 		// as the last one played.
 		if (region != null)

@@ -216,6 +216,17 @@ public class EconomyTests
 		UnityEngine.Object.Destroy(row);
 	}
 
+	// Starting a special dungeon run counts as a fight for "daily_fight_5" (any dungeon, any region).
+	[Fact]
+	public void SpecialDungeonStartCountsAsAFight()
+	{
+		GameBoot.LogIn();
+		IMission mission = MissionsManager.Instance.get("daily_fight_5")[0];
+		MissionsManager.Instance.resetMissions();
+		GameBoot.Run(() => Flow.addActionDungeonSpecialStart("sd_dl_1", false, null));
+		Assert.Equal("1", mission.Current);
+	}
+
 	// When the day ends the timer sends daily/reload and the daily missions start again.
 	[Fact]
 	public void DailyResetReloadsMissions()
