@@ -83,10 +83,10 @@ public class ManagerGameFlowActionGameActionRuneUpgrade : ManagerGameFlowActionG
             RuneManager.TRuneLevelUpSuccess _upgradeData = RuneManager.Instance.getRuneLevelUpSuccessAtLevel(_rune.Level, _rune.RaritySku);
             if (_upgradeData != null)
             {
-                // A roll of 0 to 99 succeeds if it is at or below Probability. For example, with
-                // Probability 30, rolls 0 to 30 succeed.
+                // A roll of 0 to 99 succeeds if it is below Probability, a percent. For example,
+                // with Probability 30, rolls 0 to 29 succeed.
                 int _randProb = RandomMD5.Instance.nextInt(100);
-                mSuccess = _randProb <= _upgradeData.Probability;
+                mSuccess = _randProb < _upgradeData.Probability;
                 // A secondary stat is rolled only on success at levels 3, 6, 9 and so on, which
                 // draws further random values.
                 if (this.mSuccess && _rune.Level > 1 && (_rune.Level % 3) == 0)

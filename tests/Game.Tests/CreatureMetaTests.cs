@@ -254,6 +254,31 @@ public class CreatureMetaTests
 		Assert.Null(RuneManager.Instance.getRune(rune));
 	}
 
+	// A power up succeeds on a roll (0 to 99) below its success percent: with the same first roll of 80, level 1
+	// (100 %) levels up and level 2 (80 %) fails; the server keeps level 2.
+	[Fact]
+	public void RuneUpgradeFailsOnARollAtItsPercent()
+	{
+		int log = Start("scVictory:1000");
+		string rune = ((TProcessedRewardRune)Win("rune:pattern_runes_1", 1)[0]).ID.ToString();
+		long seed = 0;
+		while (RandomMD5.getInstanceWithSeed(seed).nextInt(100) != 80) seed++;
+		List<bool> outcomes = new List<bool>();
+		for (int i = 0; i < 2; i++)
+		{
+			// As PopupRunePowerup: paid, rolled, and the level raised on success.
+			Pay(RuneManager.Instance.getRuneUpgradeAtLevelAndRarity(RuneManager.Instance.getRune(rune).Level, "rarity_1").SC, () =>
+			{
+				RandomMD5.getInstanceWithSeed(seed);
+				ManagerGameFlow.getThis().addActionRuneUpgrade(rune, (ok, value, stat) => { outcomes.Add(ok); if (ok) RuneManager.Instance.getRune(rune).incLevel(); });
+			});
+			Replied(() => outcomes.Count > i && ManagerGameFlow.getThis().hasPendingActions(), log);
+		}
+		Assert.Equal(new[] { true, false }, outcomes);
+		GameBoot.Resync();
+		Assert.Equal(2, RuneManager.Instance.getRune(rune).Level);
+	}
+
 	// The runes screen's power-up button opens the RunePowerup popup (built as its prefab would be);
 	// each power up pays the upgrade's price, rolls on the client and raises the level on success (from level 3 with
 	// a secondary stat), and the server agrees; short of soft currency it offers the shop and sends nothing. Close
