@@ -40,7 +40,7 @@ public class MissionCompleteRegion : IMission
 		}
 	}
 	
-	public override eType Type { get { return eType.E_MISSION_WIN; } }
+	public override eType Type { get { return eType.E_MISSION_COMPLETE_REGION; } }
 	public override string Text
 	{
 		get
