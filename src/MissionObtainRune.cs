@@ -35,7 +35,7 @@ public class MissionObtainRune : IMission
     {
         get
         {
-            return IMission.eType.E_MISSION_CAPTURE_CREATURE;
+            return IMission.eType.E_MISSION_GET_RUNE;
         }
     } //Type
     public override string Text
