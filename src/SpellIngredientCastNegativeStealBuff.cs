@@ -91,14 +91,17 @@ public class SpellIngredientCastNegativeStealBuff : ISpellIngredient
 	}
 	
 	/// <summary>
-	/// Checks the casting character itself, not the rivals, and casts it to Creature, so this is
-	/// only correct for non-avatar characters.
+	/// Usable by a non-avatar caster while some rival carries a buff to steal.
 	/// </summary>
 	public override bool canUse(CharacterActions _character) {
 		// For now avatar can't receive buff
-		if (_character.IsAvatar == false && ((Creature)_character).hasBuffs()) 
+		if (_character.IsAvatar == false) 
 		{
-			return true;	
+			foreach (GameObject target in ISpellIngredient.getTargets(_character.IsEnemy, this.Team)) {
+				if (target.GetComponent<Creature>().hasBuffs()) {
+					return true;
+				}
+			}
 		}
 		
 		return false;

@@ -217,6 +217,21 @@ public class BattleTests : IDisposable
 		Assert.True(ally.hasDebuffs("decreaseDefense"));
 	}
 
+	// A buff steal is worth casting while a rival carries a buff: once the enemies are buffed an ally may steal,
+	// a buffed enemy (whose rivals carry none) may not.
+	[Fact]
+	public void StealBuffIsUsableOnlyAgainstBuffedRivals()
+	{
+		Scene scene = Play("level_1_1", "dl_1_1", false, false);
+		Creature water = C(scene.Enemies, 0), air = C(scene.Enemies, 1), ally = C(scene.Allies, 0);
+		ISpellIngredient steal = SpellIngredientCastNegativeStealBuff.getValidIngredient(false, new ISpellIngredient.TIngredient("stealBuff", "all"));
+		Assert.False(steal.canUse(ally));
+		Cast(air, 1, air, null);
+		Assert.True(water.hasBuffs() && !ally.hasBuffs());
+		Assert.True(steal.canUse(ally));
+		Assert.False(steal.canUse(water));
+	}
+
 	// The turn order gives the first turns to the fastest fighters.
 	[Fact]
 	public void TurnOrderFollowsSpeed()
