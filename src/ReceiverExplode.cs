@@ -23,8 +23,8 @@ public class ReceiverExplode : IReceiver
 		if (!mCreature.IsDead)
 		{
 			Debug.TaggedLog(DebugTags.GAMEPLAY_TAG, "Creature received explode!!");
-			// Damage is the ingredient amount scaled by the creature's own bomb damage, e.g. 2 x
-			// 150 gives 300 passed to changeLife.
+			// Damage is the ingredient amount scaled by the creature's own bomb damage, which the
+			// bomb stores negative (prepareCastBomb), e.g. 2 x -150 gives -300 passed to changeLife.
 			float amt = mIngredient.Amount * mCreature.getBombDamage();
 			mCreature.changeLife(amt, Creature.eLifeAddType.E_BY_BOMB);
 			mCreature.Anim.tint(AnimatorManager.eTint.E_HIT, 0.5f, 0f);
