@@ -88,9 +88,9 @@ public class PopupSettingsItemPower : IPopupSettingsItem {
 		} else {
 			val = 2;
 		}
-		_go.GetComponent<UnityEngine.UI.Slider>().value = val;
 		_go.GetComponent<UnityEngine.UI.Slider>().minValue = minValue;
 		_go.GetComponent<UnityEngine.UI.Slider>().maxValue = maxValue;
+		_go.GetComponent<UnityEngine.UI.Slider>().value = val;
 		// This call is a no-op because mIsSet is still false.
 		__listener(val);
 		mIsSet = true;

@@ -169,6 +169,29 @@ public class UiToolsTests
 		}
 	}
 
+	// The power row's slider shows the mode in use: uncapped frame rate is its third step.
+	[Fact]
+	public void PowerSliderShowsTheUncappedMode()
+	{
+		GameBoot.Ensure();
+		bool powerSaving = GlobalConfiguration.POWER_SAVING_MODE, fixed30 = GlobalConfiguration.FIXED_TO_30_FPS;
+		GameObject row = new GameObject("Power");
+		try
+		{
+			Slider slider = GameBoot.Child(row, "Slider", typeof(Slider)).GetComponent<Slider>();
+			GlobalConfiguration.POWER_SAVING_MODE = false;
+			GlobalConfiguration.FIXED_TO_30_FPS = false;
+			row.AddComponent<PopupSettingsItemPower>().configure();
+			Assert.Equal(2f, slider.value);
+		}
+		finally
+		{
+			UnityEngine.Object.Destroy(row);
+			GlobalConfiguration.POWER_SAVING_MODE = powerSaving;
+			GlobalConfiguration.FIXED_TO_30_FPS = fixed30;
+		}
+	}
+
 	// Picking another language in the popup stores its code, and the game's texts come in it once the
 	// game starts again (ManagerQualitySettings.startGame); the language in use, or the list terminator, stores nothing.
 	[Theory]
