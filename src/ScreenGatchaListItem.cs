@@ -429,6 +429,7 @@ public class ScreenGatchaListItem : IScrollBoxItem
 		}
 
 		// Operate
+		mIsFree = false;
 		if (amount != 0)
 		{
 			// Collectable //
@@ -566,9 +567,8 @@ public class ScreenGatchaListItem : IScrollBoxItem
 					timeLeft = 0;
 				}
 
-				// Once the countdown reaches zero, the flag is set and nothing in this class
-				// clears it, so the item stays free until other code changes that. The text is
-				// left as is here so translate() can show the "free" label.
+				// Once the countdown reaches zero, the flag is set until the item is configured
+				// again. The text is left as is here so translate() can show the "free" label.
 				if (timeLeft == 0)
 				{
 					mIsFree = true;

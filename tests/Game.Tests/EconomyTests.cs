@@ -123,6 +123,35 @@ public class EconomyTests
 		Assert.InRange(FreebiesManager.Instance.getRemainingTime(FreebiesManager.eType.E_GATCHA_CHEST), 8 * 3600 - 60, 8 * 3600);
 	}
 
+	// The small chest's list item is free when its timer ends; once the timer runs again, the
+	// recreated item is no longer free and shows the countdown.
+	[Fact]
+	public void ChestItemIsFreeOnlyWhileItsTimerIsOver()
+	{
+		GameBoot.LogIn();
+		GameObject row = new GameObject("Item");
+		try
+		{
+			foreach (string name in new[] { "ObjectPrice", "ObjectAmount" }) GameBoot.Child(row, name, typeof(CanvasGroup));
+			Text time = GameBoot.Child(GameBoot.Child(row, "Timer", typeof(CanvasGroup)), "Price", typeof(Text)).GetComponent<Text>();
+			ScreenGatchaListItem item = row.AddComponent<ScreenGatchaListItem>();
+			FreebiesManager.Instance.setRemainingTime(FreebiesManager.eType.E_GATCHA_CHEST, 0);
+			item.configure(ScreenGatchaListItem.eType.E_CHEST, GatchaManager.eRewardSize.E_SMALL);
+			Assert.True(item.IsTimed);
+			Assert.True(item.IsFree);
+			Assert.Equal(TranslationsManager.Instance.get("TID_FREE"), time.text);
+			FreebiesManager.Instance.setRemainingTime(FreebiesManager.eType.E_GATCHA_CHEST, 8 * 3600);
+			item.recreate();
+			Assert.False(item.IsFree);
+			Assert.NotEqual(TranslationsManager.Instance.get("TID_FREE"), time.text);
+		}
+		finally
+		{
+			UnityEngine.Object.Destroy(row);
+			FreebiesManager.Instance.setRemainingTime(FreebiesManager.eType.E_GATCHA_CHEST, 0);
+		}
+	}
+
 	// The free stone gives a creature of the stone's ranks under the id the screen took, and is
 	// free again only the next day, after a new login too.
 	[Fact]
