@@ -191,10 +191,9 @@ public class ScreenTradeSystem : IScreen
 					ManagerTrades lManagerTrades = ManagerTrades.getThis();
 					if (lManagerTrades != null)
 					{
-						// The loop bound is the count of offers to receive while the offers read
-						// are the done ones; every non-null offer is passed to setUp on the same
-						// holder, one after another.
-						int lMax = lManagerTrades.CountOffersToReceive;
+						// Every done offer is passed to setUp on the same holder, one after
+						// another.
+						int lMax = lManagerTrades.CountOffersDone;
 						for (int lIndex = 0; lIndex < lMax; lIndex++)
 						{
 							ManagerTrades.TTradeOffer lTTradeOffer = ManagerTrades.getThis().getOfferDoneAt(lIndex);

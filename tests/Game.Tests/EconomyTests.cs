@@ -357,4 +357,36 @@ public class EconomyTests
 			GameBoot.Unprime();
 		}
 	}
+
+	// A done trade's creature is shown under the screen's creature anchor, whatever the number of
+	// offers to receive.
+	[Fact]
+	public void TradeScreenShowsTheDoneOfferWithNoOfferToReceive()
+	{
+		GameBoot.LogIn();
+		ManagerTrades trades = ManagerTrades.getThis();
+		object toReceive = GameBoot.Field(trades, "mOffersToReceive"), done = GameBoot.Field(trades, "mOffersDone");
+		GameObject screen = new GameObject("TradeSystem");
+		GameObject holder = new GameObject("Holder");
+		GameBoot.Child(holder, "Name", typeof(Text));
+		holder.AddComponent<ScreenTradeSystemCreatureHolder>();
+		GameBoot.Prime("UI/Screens/ScreenTradeSystem Items/ScreenTradeSystemCreatureHolder", holder);
+		try
+		{
+			GameBoot.SetField(trades, "mOffersToReceive", new System.Collections.Generic.List<ManagerTrades.TTradeOffer>());
+			GameBoot.SetField(trades, "mOffersDone", new System.Collections.Generic.List<ManagerTrades.TTradeOffer> { new ManagerTrades.TTradeOffer(200f, "Teodor", "creature_1fire", "creature_2fire", "creature_3water", "creature_4earth") });
+			GameObject anchor = GameBoot.Child(screen, "AnchorCreature");
+			screen.AddComponent<ScreenTradeSystem>().configure();
+			ScreenTradeSystemCreatureHolder shown = anchor.GetComponentInChildren<ScreenTradeSystemCreatureHolder>();
+			Assert.True(shown.HasCreature);
+			Assert.Equal("creature_1fire", shown.Sku);
+		}
+		finally
+		{
+			GameBoot.SetField(trades, "mOffersToReceive", toReceive);
+			GameBoot.SetField(trades, "mOffersDone", done);
+			UnityEngine.Object.Destroy(screen);
+			GameBoot.Unprime();
+		}
+	}
 }
