@@ -244,8 +244,6 @@ public class UIScrollListFilter : IScrollBoxItem
 		}
 		else if(mFilterType.isRune())
 		{
-			// A rune filter with a known type sets no path, so the load below gets only the
-			// suffix.
 			RuneManager.TRuneType _type = RuneManager.Instance.getTypeAt(mFilterType.getRune());
 			
 			if(_type == null)
@@ -253,6 +251,8 @@ public class UIScrollListFilter : IScrollBoxItem
 				mGOIcon.GetComponent<CanvasGroup>().alpha = 0f;				
 				return;
 			}
+			
+			_resources = "UI/Assets/Buttons/Icons/" + _type.IconName;
 		}
 		
 		

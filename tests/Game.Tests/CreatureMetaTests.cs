@@ -387,6 +387,23 @@ public class CreatureMetaTests
 		finally { teams.LastUsedTeam = last; }
 	}
 
+	// A rune type's filter tab loads that type's icon.
+	[Fact]
+	public void RuneFilterTabShowsTheRuneTypeIcon()
+	{
+		GameBoot.Ensure();
+		GameObject tab = new GameObject("Tab");
+		try
+		{
+			RawImage icon = GameBoot.Child(tab, "Icon", typeof(RawImage), typeof(CanvasGroup)).GetComponent<RawImage>();
+			GameBoot.Child(tab, "Text", typeof(Text), typeof(CanvasGroup));
+			ScrollBox box = GameBoot.Child(tab, "Box", typeof(ScrollBox)).GetComponent<ScrollBox>();
+			tab.AddComponent<UIScrollListFilter>().configure(UIScrollListFilterClass.idRuneType(0), false, true, box, null, UIScrollListFilter.eSide.E_BOTTOM);
+			Assert.Equal(RuneManager.Instance.getTypeAt(0).IconName, icon.texture.name);
+		}
+		finally { UnityEngine.Object.Destroy(tab); }
+	}
+
 	// The customised avatar (what ScreenAvatarCustomizer.__save sets, from the presets) is sent
 	// with profile/avatar and comes back at the next universe load.
 	[Fact]
