@@ -10,14 +10,14 @@ public class UIScrollListFilterTypeCreatureClass : UIScrollListFilterTypeCreatur
 	private UIScrollListFilterTypeCreatureClass() {
 	}
 
-	/// <summary>
-	/// Only the class and mode are stored; the mission, inverse and obtained arguments are ignored
-	/// and keep their defaults.
-	/// </summary>
 	public UIScrollListFilterTypeCreatureClass(
 		string _class, bool _blockOnMission, bool _inverse, bool _onlyObtained, CreatureStats.eMode _mode
 	) : base() {
 		mClass = _class;
+		mManagerQuests = ManagerQuests.getThis();
+		mBlockOnMission = _blockOnMission;
+		mInverse = _inverse;
+		mOnlyObtained = _onlyObtained;
 		mMode = _mode;
 	}
 

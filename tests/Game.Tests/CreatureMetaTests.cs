@@ -404,6 +404,19 @@ public class CreatureMetaTests
 		finally { UnityEngine.Object.Destroy(tab); }
 	}
 
+	// A class filter asked for obtained creatures lists the player's creatures of that class.
+	[Fact]
+	public void ClassFilterOfObtainedCreaturesListsOwnedOnes()
+	{
+		GameBoot.LogIn();
+		List<string> owned = CreatureManager.Instance.ObtainedSkus;
+		string cls = CreatureManager.Instance.get(owned[0]).Class;
+		UIScrollListFilterTypeCreatureClass filter = new UIScrollListFilterTypeCreatureClass(cls, true, false, true, CreatureStats.eMode.E_NONE);
+		List<string> shown = filter.getSKUs.FindAll(filter.showSKU);
+		Assert.Contains(owned[0], shown);
+		Assert.All(shown, id => Assert.Contains(id, owned));
+	}
+
 	// The customised avatar (what ScreenAvatarCustomizer.__save sets, from the presets) is sent
 	// with profile/avatar and comes back at the next universe load.
 	[Fact]
