@@ -37,8 +37,7 @@ public class UIScrollListFilterTypeCreatureRank : UIScrollListFilterTypeCreature
 	public override bool showSKU(string sku) {
 		CreatureData cd = CreatureManager.Instance.get(sku);
 		bool showCreature = !mBlockDefenders || !PVPManager.Instance.DefenseCreatures.Contains(sku);
-		// cd is dereferenced here before the null check below, whenever mBlockFavourites is set.
-		bool showFavourite = !mBlockFavourites || !cd.IsFavorite;
+		bool showFavourite = !mBlockFavourites || cd == null || !cd.IsFavorite;
 		return base.showSKU(sku) && cd != null && cd.Rank == mRank && showCreature && showFavourite;
 	}
 }

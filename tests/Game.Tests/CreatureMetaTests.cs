@@ -417,6 +417,19 @@ public class CreatureMetaTests
 		Assert.All(shown, id => Assert.Contains(id, owned));
 	}
 
+	// Filters that block favourites hide a sku the creature manager does not know, with or without
+	// an exclusion list.
+	[Fact]
+	public void FavouriteBlockingFiltersHideAnUnknownSku()
+	{
+		GameBoot.LogIn();
+		foreach (List<string> excluded in new[] { null, new List<string>() })
+		{
+			Assert.False(new UIScrollListFilterTypeCreatureRank(1, false, false, true, CreatureStats.eMode.E_NONE, false, true, false, false, excluded).showSKU("unknown"));
+			Assert.False(new UIScrollListFilterTypeCreatureElement("fire", false, false, true, CreatureStats.eMode.E_NONE, false, true, false, false, excluded, false).showSKU("unknown"));
+		}
+	}
+
 	// The customised avatar (what ScreenAvatarCustomizer.__save sets, from the presets) is sent
 	// with profile/avatar and comes back at the next universe load.
 	[Fact]
