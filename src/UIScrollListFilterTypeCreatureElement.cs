@@ -59,8 +59,7 @@ public class UIScrollListFilterTypeCreatureElement : UIScrollListFilterTypeCreat
 	public override bool showSKU(string sku) {
 		CreatureData cd = CreatureManager.Instance.get(sku);
 		bool showCreature = !mBlockDefenders || !PVPManager.Instance.DefenseCreatures.Contains(sku);
-		// cd is dereferenced here before the null check below, whenever mBlockFavourites is set.
-		bool showFavourite = !mBlockFavourites || !cd.IsFavorite;
+		bool showFavourite = !mBlockFavourites || cd == null || !cd.IsFavorite;
 		// Repeats the defender and favourite checks of the base, which skips them when mExcluded
 		// is null; this way they apply without an exclusion list too.
 		return base.showSKU(sku) && cd != null && cd.Element == mElement && showCreature && showFavourite;
