@@ -174,7 +174,7 @@ public abstract class UIScrollListFilterTypeCreature : IUIScrollListFilterType {
 
 		CreatureData cd = CreatureManager.Instance.get(sku);
 		bool showCreature = !mBlockDefenders || !PVPManager.Instance.DefenseCreatures.Contains(sku);
-		bool showFavourite = !mBlockFavourites || !cd.IsFavorite;
+		bool showFavourite = !mBlockFavourites || cd == null || !cd.IsFavorite;
 
 		return !mExcluded.Contains(sku) && showCreature && showFavourite; 
 	}
