@@ -331,14 +331,13 @@ public class ScreenMapDetail : IScreen
 	}
 
 	/// <summary>
-	/// Can be called again on the same screen; the previous map is destroyed immediately so the
-	/// lookup below cannot find a stale "MapAnchor".
+	/// Can be called again on the same screen; the screen's own "MapAnchor" is found again and set
+	/// up for the new region.
 	/// </summary>
 	public override void configure(string _params = "")
 	{
 		if(mGOMap != null)
 		{
-			GameObject.DestroyImmediate(mGOMap);
 			mGOMap = null;
 		}
         mCurrentRegionSku = _params;

@@ -192,6 +192,36 @@ public class UiToolsTests
 		}
 	}
 
+	// The region map screens can be configured again on the same screen: their own map anchor is set up
+	// for the region given.
+	[Fact]
+	public void MapDetailScreensConfigureAgain()
+	{
+		GameBoot.Ensure();
+		GameObject screen = new GameObject("MapDetail");
+		GameObject sdScreen = new GameObject("MapSDDetail");
+		try
+		{
+			GameObject anchor = GameBoot.Child(screen, "MapAnchor", typeof(IScreenMapDetailMap));
+			ScreenMapDetail detail = screen.AddComponent<ScreenMapDetail>();
+			detail.configure("region_1");
+			detail.configure("region_1");
+			Assert.True(anchor != null);
+			Assert.Equal("region_1", anchor.GetComponent<IScreenMapDetailMap>().RegionSku);
+			GameObject sdAnchor = GameBoot.Child(sdScreen, "MapAnchor", typeof(IScreenMapSDDetailMap));
+			ScreenMapSDDetail sdDetail = sdScreen.AddComponent<ScreenMapSDDetail>();
+			sdDetail.configure("sd_region_1");
+			sdDetail.configure("sd_region_1");
+			Assert.True(sdAnchor != null);
+			Assert.Equal("sd_region_1", sdAnchor.GetComponent<IScreenMapSDDetailMap>().RegionSku);
+		}
+		finally
+		{
+			UnityEngine.Object.Destroy(screen);
+			UnityEngine.Object.Destroy(sdScreen);
+		}
+	}
+
 	// Picking another language in the popup stores its code, and the game's texts come in it once the
 	// game starts again (ManagerQualitySettings.startGame); the language in use, or the list terminator, stores nothing.
 	[Theory]
