@@ -198,14 +198,13 @@ public class ScreenMapSDDetail : IScreen
     }
 
     /// <summary>
-    /// _params is the region sku. The old map is destroyed at once so the child scan below cannot
-    /// find it again.
+    /// _params is the region sku. The screen's own "MapAnchor" is found again by the child scan
+    /// below and set up for that region.
     /// </summary>
     public override void configure(string _params = "")
     {
         if (mGOMap != null)
         {
-            DestroyImmediate(mGOMap);
             mGOMap = null;
         }
 
