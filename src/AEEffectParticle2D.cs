@@ -52,8 +52,8 @@ public class AEEffectParticle2D : IAEEffect
 				m_pParticlesController.RemoveParticle(m_kRelatedParticle);
 			}
 			m_kRelatedParticle = null;
-			// Only a created particle re-arms creation; a failed attempt stays latched until a
-			// particle exists.
+			// A failed attempt stays latched until ConfigureInternals re-arms it when the event
+			// plays again.
 			m_bTriedToCreate = false;
 		}
 	}

@@ -78,7 +78,8 @@ public class AEEffectRepeaterUILogic : IAEEffectUILogic
 
 
         // The repeat bounds default to the event's span: the left one to the start time, the right
-        // one to start plus duration. For example, start 2.0 and duration 0.5 give 2.0 and 2.5.
+        // one to start plus duration, both fractions of the action. For example, start 0.2 and duration
+        // 0.4 give 0.2 and 0.6.
         // The duration listener later clamps both to this span.
         if (AEEditorManager.SharedInstance.m_kCurrentlyEditingTimeLineEvent.m_kEventJSONData["RepeatLPos"] == null)
         {
