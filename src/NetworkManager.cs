@@ -560,14 +560,14 @@ public class NetworkManager : MonoBehaviour
 
 		if(dataStream != null)
 		{
-			if(bodyData != null)
-			{
-				dataStream.Write (bodyData, 0, bodyData.Length);
-			}
-			dataStream.Close();
-
 			try 
 			{
+				if(bodyData != null)
+				{
+					dataStream.Write (bodyData, 0, bodyData.Length);
+				}
+				dataStream.Close();
+
 				response = (HttpWebResponse)request.GetResponse ();
 				iStatusCode = (int)response.StatusCode;
 			}
@@ -578,14 +578,25 @@ public class NetworkManager : MonoBehaviour
 				{
 					iStatusCode = (int)((HttpWebResponse)ex.Response).StatusCode;
 					Stream respStream = ex.Response.GetResponseStream ();
-					if(iStatusCode == 426)
+					try
 					{
-						strResponse = ReadResponse(respStream, ((HttpWebResponse)ex.Response).ContentEncoding, m_kEntryPointProps[m_pCurrentRequestBeingProcessed.m_strEndPoint]);
+						if(iStatusCode == 426)
+						{
+							strResponse = ReadResponse(respStream, ((HttpWebResponse)ex.Response).ContentEncoding, m_kEntryPointProps[m_pCurrentRequestBeingProcessed.m_strEndPoint]);
+						}
+						else 
+						{
+							Debug.Log("Exception UPLOAD PACKET Protocol error = "+(ex.Status == WebExceptionStatus.ProtocolError)+"   statusCode: " + iStatusCode);
+							if (m_kEntryPointProps.ContainsKey(NETWORK_ERROR_RESPONSE_ENTRYPOINT))
+							{
+								strResponse = ReadResponse(respStream, ((HttpWebResponse)ex.Response).ContentEncoding, m_kEntryPointProps[NETWORK_ERROR_RESPONSE_ENTRYPOINT]);
+							}
+						}
 					}
-					else 
+					catch(Exception readEx)
 					{
-						Debug.Log("Exception UPLOAD PACKET Protocol error = "+(ex.Status == WebExceptionStatus.ProtocolError)+"   statusCode: " + iStatusCode);
-						strResponse = ReadResponse(respStream, ((HttpWebResponse)ex.Response).ContentEncoding, m_kEntryPointProps[NETWORK_ERROR_RESPONSE_ENTRYPOINT]);
+						Debug.Log("Exception: " + readEx.Message);
+						iStatusCode = -1;
 					}
 					respStream.Close();
 				}
@@ -593,6 +604,11 @@ public class NetworkManager : MonoBehaviour
 				{
 					Debug.Log("UPLOAD PACKET No response in exception!");
 				}
+			}
+			catch(Exception ex)
+			{
+				strResponse = "none";
+				Debug.Log("UPLOAD PACKET Exception: " + ex.Message);
 			}
 
 			if (kEntryPoint != null)
@@ -666,7 +682,19 @@ public class NetworkManager : MonoBehaviour
 
 			if(response != null)
 			{
-				strResponse = ReadResponse(response.GetResponseStream(), response.ContentEncoding, m_kEntryPointProps[m_pCurrentRequestBeingProcessed.m_strEndPoint]);
+				try
+				{
+					strResponse = ReadResponse(response.GetResponseStream(), response.ContentEncoding, m_kEntryPointProps[m_pCurrentRequestBeingProcessed.m_strEndPoint]);
+				}
+				catch(Exception ex)
+				{
+					// A reply cut short fails the request like no reply, and it is sent again.
+					Debug.Log("Exception: " + ex.Message);
+					strResponse = "none";
+					iStatusCode = -1;
+					bResponseOk = false;
+					bRequestUnauthorized = true;
+				}
 				Debug.Log("UPLOAD PACKET ["+iStatusCode+"] Response: "+strResponse);
 			}
 		}

@@ -1,5 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
 using SimpleJSON;
 using UnityEngine;
 using UnityEngine.UI;
@@ -224,6 +228,70 @@ public class SessionTests
 		string result;
 		delta.ProcessDeltaModifiers("a\nb\nc", out result);
 		Assert.Equal(expected.Replace(",", Environment.NewLine), result);
+	}
+
+	// A network manager of its own (error-code callback only for the codes given) sends one request to the
+	// address until done: the code its callbacks are called with (401 once the retries are used up), 0 if none.
+	static int CodeOfOneRequest(string url, Func<int, bool> done, params int[] errorCodes)
+	{
+		GameBoot.Ensure();
+		NetworkManager net = new GameObject("NetworkManagerAlone").AddComponent<NetworkManager>();
+		int code = 0;
+		NetworkManager.OnResponse callback = (body, action, c) => { code = c; return false; };
+		net.RegistryEndPoint("/alone", NetworkManager.EPacketEncryption.E_ENCRYPTION_NONE, new[] { 200 }, callback);
+		if (errorCodes.Length > 0)
+			net.RegistryErrorCodeCallBack(errorCodes, callback);
+		Dictionary<string, string> headers = new Dictionary<string, string>();
+		net.UploadPacket("/alone", url, "{}", ref headers);
+		GameBoot.RunUntil(() => done(code), 10);
+		UnityEngine.Object.Destroy(net.gameObject);
+		return code;
+	}
+
+	// An error status no callback takes goes the failed-request way (retries, then the endpoint's callback).
+	[Fact]
+	public void ErrorStatusWithoutErrorCallbackFailsTheRequest()
+	{
+		GameBoot.Ensure();
+		Assert.Equal(401, CodeOfOneRequest("http://127.0.0.1:" + GameBoot.Server.Port + "/nowhere", code => code != 0));
+	}
+
+	// A connection closed before the whole reply (a 200, or an error with its callback) is read fails
+	// the request, which is sent again; it is not taken as that status.
+	[Theory]
+	[InlineData("200 OK")]
+	[InlineData("503 Service Unavailable")]
+	public void ReplyCutShortFailsTheRequest(string status)
+	{
+		int requests = 0;
+		TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+		listener.Start();
+		ThreadPool.QueueUserWorkItem(_ =>
+		{
+			try
+			{
+				while (true)
+					using (TcpClient client = listener.AcceptTcpClient())
+					{
+						NetworkStream stream = client.GetStream();
+						string request = "";
+						byte[] buffer = new byte[4096];
+						for (int read = 1; read > 0 && !request.EndsWith("\r\n\r\n{}"); request += Encoding.ASCII.GetString(buffer, 0, read))
+							read = stream.Read(buffer, 0, buffer.Length);
+						Interlocked.Increment(ref requests);
+						byte[] reply = Encoding.ASCII.GetBytes("HTTP/1.1 " + status + "\r\nContent-Length: 100\r\n\r\n{}");
+						stream.Write(reply, 0, reply.Length);
+					}
+			}
+			catch (Exception) { }
+		});
+		try
+		{
+			int code = CodeOfOneRequest("http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/cut", c => c != 0 || requests >= 2, 503);
+			Assert.True(requests >= 2);
+			Assert.NotEqual(int.Parse(status.Substring(0, 3)), code);
+		}
+		finally { listener.Stop(); }
 	}
 
 	// With HTTPS on, an address is moved to https once: one already on https stays, and only its scheme changes.
