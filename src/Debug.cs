@@ -421,21 +421,25 @@ public class Debug
 
 	private void __addMessage(string _tag, object _message)
 	{
-		// Tags are kept in first-seen order and never removed, even after every message with that
-		// tag has been trimmed out of mMessages. Untagged logs register string.Empty as a tag.
-		if (!mTags.Contains(_tag))
+		// Worker threads (the network thread) log too, so the lists are changed and read under lock.
+		lock (mMessages)
 		{
-			mTags.Add(_tag);
-		}
+			// Tags are kept in first-seen order and never removed, even after every message with that
+			// tag has been trimmed out of mMessages. Untagged logs register string.Empty as a tag.
+			if (!mTags.Contains(_tag))
+			{
+				mTags.Add(_tag);
+			}
 
-		mMessages.Add(new TMessage(_tag, _message));
-		
-		// Trims one message per add, so mMessages never holds more than MAX_MESSAGES (100). The
-		// 101st add drops the oldest entry at index 0. RemoveAt(0) shifts the whole list each time
-		// the cap is hit.
-		if (mMessages.Count > MAX_MESSAGES)
-		{
-			mMessages.RemoveAt(0);
+			mMessages.Add(new TMessage(_tag, _message));
+			
+			// Trims one message per add, so mMessages never holds more than MAX_MESSAGES (100). The
+			// 101st add drops the oldest entry at index 0. RemoveAt(0) shifts the whole list each time
+			// the cap is hit.
+			if (mMessages.Count > MAX_MESSAGES)
+			{
+				mMessages.RemoveAt(0);
+			}
 		}
 	}
 
@@ -490,11 +494,14 @@ public class Debug
 		// The same mReturnMessages list is cleared and refilled on every call. A list returned
 		// earlier changes under the caller when getAllMessages or getMessagesByTag runs again, so
 		// callers should copy it if they need to keep it.
-		mReturnMessages.Clear();
-
-		foreach (TMessage message in mMessages)
+		lock (mMessages)
 		{
-			mReturnMessages.Add(message);
+			mReturnMessages.Clear();
+
+			foreach (TMessage message in mMessages)
+			{
+				mReturnMessages.Add(message);
+			}
 		}
 
 		return mReturnMessages;
@@ -502,15 +509,18 @@ public class Debug
 
 	private List<TMessage> __getMessagesByTag(string _tag)
 	{
-		mReturnMessages.Clear();
-		
-		foreach (TMessage message in mMessages)
+		lock (mMessages)
 		{
-			// Ordinal string equality. getMessagesByTag(string.Empty) returns the untagged
-			// messages, and a null tag matches nothing stored through the untagged overloads.
-			if (message.Tag == _tag)
+			mReturnMessages.Clear();
+			
+			foreach (TMessage message in mMessages)
 			{
-				mReturnMessages.Add(message);
+				// Ordinal string equality. getMessagesByTag(string.Empty) returns the untagged
+				// messages, and a null tag matches nothing stored through the untagged overloads.
+				if (message.Tag == _tag)
+				{
+					mReturnMessages.Add(message);
+				}
 			}
 		}
 		

@@ -492,6 +492,22 @@ public class UiToolsTests
 		Assert.True(GameBoot.RunUntil(() => popup == null, 5));
 	}
 
+	// Messages logged from another thread (as the network thread logs) while the console reads them
+	// keep the console's list whole: reads never fail, and the last 100 are kept.
+	[Fact]
+	public void ConsoleMessagesLoggedFromAnotherThreadWhileRead()
+	{
+		GameBoot.Ensure();
+		System.Threading.Thread worker = new System.Threading.Thread(() => { for (int i = 0; i < 20000; i++) Debug.TaggedLog("UiToolsThread", i); });
+		Assert.DoesNotContain(null, Debug.getAllMessages());
+		worker.Start();
+		while (worker.IsAlive)
+			Assert.DoesNotContain(null, Debug.getAllMessages());
+		List<Debug.TMessage> all = Debug.getAllMessages();
+		Assert.Equal(100, all.Count);
+		Assert.Equal(19999, all.FindLast(m => m.Tag == "UiToolsThread").Object);
+	}
+
 	// The cheats tab's console toggle turns the debug console on, asks for the Debug screen (whose
 	// prefab is not written) and tells the cheats popup, whose message fades out through VisualFXManager's alpha
 	// effect; the console lists the last 100 messages by tag.
