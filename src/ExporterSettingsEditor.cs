@@ -40,8 +40,8 @@ public class ExporterSettingsEditor: Editor
 		// once.
 		m_strError = "";
 		
-		// The literal "OASIS URL" counts as an unfilled URL.
-		if(pTarget.m_strOASISUrl == "OASIS URL")
+		// An empty URL or the literal "OASIS URL" counts as an unfilled URL.
+		if(string.IsNullOrEmpty(pTarget.m_strOASISUrl) || pTarget.m_strOASISUrl == "OASIS URL")
 		{
 			m_strError += "OasisUrl not completed;";
 		}

@@ -432,6 +432,34 @@ public class UiToolsTests
 		}
 	}
 
+	// An empty URL field is as unfilled as the placeholder: Export lists it and exports nothing.
+	[Theory]
+	[InlineData("")]
+	[InlineData(null)]
+	public void ExporterSettingsExportRefusesAnEmptyUrl(string url)
+	{
+		ExporterSettings settings = ScriptableObject.CreateInstance<ExporterSettings>();
+		ExporterSettingsEditor editor = ScriptableObject.CreateInstance<ExporterSettingsEditor>();
+		editor.target = settings;
+		settings.m_strOASISUrl = url;
+		settings.m_ContentXMLFile = Resources.Load<TextAsset>("Content/tutorialDefinitions");
+		settings.m_TrackingEventsXMLFile = Resources.Load<TextAsset>("Content/tutorialDefinitions");
+		string exported = SmartFoxManager.SharedInstance.m_strOasisURL;
+		GameObject converter = new GameObject("XmlConverter", typeof(XmlConverter));
+		GUILayout.PressedButton = "Export";
+		try
+		{
+			editor.OnInspectorGUI();
+			Assert.Equal("OasisUrl not completed;", GameBoot.Field(editor, "m_strError"));
+			Assert.Equal(exported, SmartFoxManager.SharedInstance.m_strOasisURL);
+		}
+		finally
+		{
+			GUILayout.PressedButton = null;
+			UnityEngine.Object.Destroy(converter);
+		}
+	}
+
 	// The "triggered_missions" steps of tutorialDefinitions run through TutorialManager: on the
 	// Missions screen out of battle the guide's dialog shows its message, two seconds later it is hidden
 	// and the group is saved on the server (tutorial/module/completed), and the group counts as complete.
